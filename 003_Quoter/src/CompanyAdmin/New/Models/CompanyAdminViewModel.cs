@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using QuoteSession;
+using DataObjects.Web;
+using Quoter.Extensions;
+using Telerik.Windows.Controls.GridView;
+using Telerik.Windows.Data;
+using HelperFunctions = Quoter.HelperFunctions;
+using System.Windows.Threading;
+
+namespace Quoter.CompanyAdmin.New.Models
+{
+    /// <summary>
+    /// Backs the company admin page: the selected sub-page, the current company and any load error.
+    /// </summary>
+    public class CompanyAdminViewModel : ViewModel
+    {
+        PageSelection m_SelectedPage;
+        CompanyViewModel m_CurrentCompany;
+        string m_ErrorMessage;
+        private Dictionary<string, CompanyViewModel> m_dictCompanyViewModels = new Dictionary<string, CompanyViewModel>();
+
+        public CompanyAdminViewModel()
+        {
+            // The company loads only for users allowed to manage users. Otherwise CurrentCompany
+            // stays null.
+            if (Global.CurrentSecurity != null && Global.CurrentSecurity.ManageUsers)
+            {
+                // Runs off the calling thread, so CurrentCompany and ErrorMessage are set from a
+                // pool thread.
+                Task.Run(LoadCompany);
+            }
+
+            // Offline, SelectedPage stays None unless in the designer.
+            if ((Global.Session != null && !Global.Session.OfflineMode) || new FrameworkElement().IsInDesignMode())
+            {
+                this.SelectedPage = PageSelection.CompanyAdmin;
+            }
+        }
+
+        private async Task LoadCompany()
+        {
+            this.ErrorMessage = null;
+            try
+            {
+                var selectionCollection = new CompanySelectionCollection(autoRefresh: false);
+                await selectionCollection.RefreshTask();
+
+                var selectedCompany = selectionCollection.Companies
+                    .FirstOrDefault(c => c.UniqueID == Global.Session.UniqueCompanyID);
+
+                // If no company matches the session's ID, null is passed on.
+                this.CurrentCompany = new CompanyViewModel(selectedCompany);
+            }
+            catch (Exception ex)
+            {
+                // RefreshTask swallows its own failures, so this catches errors after it, such as
+                // building the CompanyViewModel.
+                this.ErrorMessage = "Error loading company data: " + ex.Message;
+            }
+        }
+
+        public enum PageSelection
+        {
+            None,CompanyAdmin, Targets, Security, Teams
+        }
+        
+        public PageSelection SelectedPage
+        {
+            get
+            {
+                return m_SelectedPage;
+            }
+            set
+            {
+                if (m_SelectedPage != value)
+                {
+                    m_SelectedPage = value;
+                    OnPropertyChanged("SelectedPage");
+                }
+            }
+        }
+
+        public CompanyViewModel CurrentCompany
+        {
+            get => m_CurrentCompany;
+            set => SetValue(ref m_CurrentCompany, value);
+        }
+
+        public string ErrorMessage
+        {
+            get => m_ErrorMessage;
+            set => SetValue(ref m_ErrorMessage, value);
+        }
+
+    }
+}

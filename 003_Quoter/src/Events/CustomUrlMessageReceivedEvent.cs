@@ -1,0 +1,13 @@
+using Prism.Events;
+using Quoter.UtilityClasses.CustomURLProtocol;
+
+namespace Quoter.Events
+{
+    /// <summary>
+    /// Subscribers receive a CustomProtocolAction; this class adds nothing beyond that payload
+    /// type.
+    /// </summary>
+    internal class CustomUrlMessageReceivedEvent: PubSubEvent<CustomProtocolAction>
+    {
+    }
+}

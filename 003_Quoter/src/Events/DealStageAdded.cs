@@ -1,0 +1,13 @@
+using SytaBex.Models;
+using Prism.Events;
+
+
+namespace Quoter.Events
+{
+    /// <summary>
+    /// The payload is an array, so one publish can report several stages.
+    /// </summary>
+    public class DealStageAdded: PubSubEvent<Stage[]>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Prism.Events;
+using Quoter.Products;
+
+namespace Quoter.Events
+{
+    /// <summary>
+    /// This carries no payload; subscribers receive no argument from Publish.
+    /// </summary>
+    internal class StageBoardReadyForColumns: PubSubEvent
+    {
+
+    }
+}

@@ -1,0 +1,19 @@
+using SytaBex.Models;
+using Quoter.Controls;
+using SytaBex.Controls;
+using Quoter.Extensions;
+using Quoter.Controls.Quotations;
+
+namespace Quoter.Integration.Pastel
+{
+    public partial class LineItemCalcDetailsControl
+    {
+        /// <summary>
+        /// The markup is empty, so the constructor only loads the XAML.
+        /// </summary>
+        public LineItemCalcDetailsControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

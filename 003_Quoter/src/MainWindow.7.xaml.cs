@@ -1,0 +1,618 @@
+#region Usings
+
+using SytaBex.Models;
+using Microsoft.Win32;
+using ModelsAppCompany;
+using PortalDTO.ModelsCompany;
+using PortalDTO.ModelsLead;
+using PortalDTO.ModelsProduct;
+using QuoteTemplate.Merge;
+using Quoter.Banners;
+using Quoter.ClientAdmin;
+using Quoter.CompanyAdmin;
+using Quoter.ContactAdmin;
+using Quoter.CustomReport;
+using Quoter.Dashboards;
+using Quoter.DataManagement;
+using Quoter.Dev;
+using Quoter.Dialogs;
+using Quoter.Dialogs.AddressPicker;
+using Quoter.Enums;
+using Quoter.Helpers;
+using Quoter.Helpers.ApiSdks;
+using Quoter.Helpers.Extensions;
+using Quoter.Helpers.OutboundCommunications;
+using Quoter.Helpers.UiSync;
+using Quoter.Helpers.Updates;
+using Quoter.Helpers.Windows;
+using Quoter.Interfaces;
+using Quoter.LeadAdmin;
+using Quoter.Licensing;
+using Quoter.Models;
+using Quoter.Models.Exmployee;
+using Quoter.PackageAdmin;
+using Quoter.PriceLists;
+using Quoter.ProductAdmin;
+using Quoter.Products;
+using Quoter.ProductToken;
+using Quoter.QuoteOptions;
+using Quoter.Quotes;
+using Quoter.Reports;
+using Quoter.SecurityAdmin;
+using Quoter.Social;
+using Quoter.Tablets;
+using Quoter.Teams;
+using Quoter.TermsAdmin;
+using Quoter.Theme;
+using Quoter.UserSettings;
+using Quoter.WebApis.SQL_Logger;
+using Quoter.Wizards.LeadWizards;
+using Quoter.Wizards.QuoteWizards;
+using System.Windows;
+using System.Windows.Input;
+using Telerik.Windows;
+using Telerik.Windows.Controls;
+using TheTools.Trees;
+using Velopack;
+
+#endregion
+
+namespace Quoter
+{
+    public partial class MainWindow : RadWindow
+    {
+        internal MainWindow mainWindow;
+        internal System.Windows.Controls.DockPanel mainDockPanel;
+        internal RadRibbonView ribbonBar;
+
+        internal RadRibbonTab rbntabDashboard;
+        internal RadRibbonSplitButton ribbonDashboardButtonNewQuote;
+        internal RadRibbonSplitButton ribbonDashboardOpen_Quote;
+        internal RadMenuItem mnuDashboardOpenServerMyQuotes;
+        internal RadMenuItem mnuDashboardOpenServerAll;
+        internal RadMenuItem mnuDashboardOpenServerTeam;
+        internal RadMenuItem mnuDashboardOpenLocal;
+        internal RadRibbonButton ribbontBtn_RefreshDashboard;
+        internal RadRibbonButton ribbontBtn_ResetDashboard;
+        internal RadRibbonSplitButton ribbonDashboardIntegrationPastel;
+        internal RadMenuItem mnuDashboardIntegrationPastel_Refresh;
+        internal RadMenuItem mnuDashboardIntegrationPastel_Full_Refresh;
+        internal RadRibbonButton ribbonDashboardLeadsNewButton;
+        internal RadRibbonButton ribbonDashboardLeadsPoolButton;
+        internal Quoter.Controls.TutorialVideoButton dashboardCreatingQuoteButton;
+        internal Quoter.Controls.TutorialVideoButton dashboardDashboardVideoButton;
+        internal Quoter.Controls.TutorialVideoButton dashboardLeadsVideoButton;
+        internal RadRibbonSplitButton ribbonDashboardExitButton;
+        internal RadMenuItem mnuDashboardExitLogout;
+
+        internal RadRibbonTab rbntabQuotes;
+        internal RadRibbonSplitButton ribbonButtonNewQuote;
+        internal RadRibbonSplitButton ribbonOpen_Quote;
+        internal RadMenuItem mnuOpenServerMyQuotes;
+        internal RadMenuItem mnuOpenServerAll;
+        internal RadMenuItem mnuOpenServerTeam;
+        internal RadMenuItem mnuOpenLocal;
+        internal RadMenuItem mnuCopyOption;
+        internal RadRibbonSplitButton ribbonGenerate_Quote;
+        internal RadRibbonSplitButton ribbonEmail_Quote;
+        internal RadRibbonGroup ribbonGroupCumulus;
+        internal RadRibbonSplitButton ribbonCumulus_Quote;
+        internal RadRibbonButton ribbonLeadsNewButton;
+        internal RadRibbonButton ribbonLeadsPoolButton;
+        internal RadRibbonToggleButton ribbonStatusDraftButton;
+        internal RadRibbonToggleButton ribbonStatusActiveButton;
+        internal RadRibbonToggleButton ribbonStatusRejectedButton;
+        internal RadRibbonToggleButton ribbonStatusAcceptedButton;
+        internal RadRibbonGroup ribbonDev_Group;
+        internal System.Windows.Controls.TextBox ribbonCombo_Dev_QuoteTemplate;
+        internal RadRibbonButton ribbontBtn_Dev_Browse;
+        internal RadRibbonButton ribbonGenerate_Quote_Dev;
+        internal RadRibbonButton ribbonDev_StartMcpServer;
+        internal RadRibbonSplitButton ribbonIntegrationPastel;
+        internal RadMenuItem mnuIntegrationPastel_Refresh;
+        internal RadMenuItem mnuIntegrationPastel_Full_Refresh;
+        internal Quoter.Controls.TutorialVideoButton creatingQuoteButton;
+        internal Quoter.Controls.TutorialVideoButton dashboardVideoButton;
+        internal Quoter.Controls.TutorialVideoButton leadsVideoButton;
+        internal RadRibbonSplitButton ribbonExitButton;
+        internal RadMenuItem mnuExitLogout;
+
+        internal RadRibbonTab rbntabAdmin;
+        internal RadRibbonSplitButton ribbonButtonProductAdd;
+        internal RadRibbonButton ribbonButtonPackageSave;
+        internal RadRibbonButton ribbonButtonProductDelete;
+        internal RadRibbonSplitButton ribbonAdminSubscriptionButton;
+        internal RadRibbonSplitButton ribbonAdminExport;
+        internal RadRibbonSplitButton ribbonAdminImport;
+        internal RadRibbonButton ribbonButtonPackageEditor;
+        internal RadRibbonButton ribbonButtonEditPriceLists;
+        internal RadRibbonButton ribbonButtonCalcWorkbooks;
+        internal RadRibbonButton ribbonButtonSetupNotes;
+        internal RadBadge badgeSetupNotes;
+        internal Quoter.Controls.TutorialVideoButton tutorialVideoProducts;
+        internal Quoter.Controls.TutorialVideoButton tutorialVideoImportExport;
+        internal Quoter.Controls.TutorialVideoButton tutorialVideoPriceUpdates;
+
+        internal RadRibbonTab rbntabClients;
+        internal RadRibbonButton ribbonButtonNewClient;
+
+        internal RadRibbonTab rbntabCompanyAdmin;
+        internal RadRibbonToggleButton rbnToggle_CompanyAdmin_ViewCompanyList;
+        internal RadRibbonToggleButton rbnToggle_CompanyAdmin_ViewTargets;
+        internal RadRibbonToggleButton rbnToggle_CompanyAdmin_Security;
+        internal RadRibbonToggleButton rbnToggle_CompanyAdmin_Teams;
+
+        internal RadRibbonTab rbntabReports;
+        internal RadRibbonButton ribbonServerEventLog;
+        internal System.Windows.Controls.RadioButton dtFilterToday;
+        internal System.Windows.Controls.RadioButton dtFilter7Days;
+        internal System.Windows.Controls.RadioButton dtFilter14Days;
+        internal System.Windows.Controls.RadioButton dtFilterLastMonth;
+        internal System.Windows.Controls.RadioButton dtFilterPreviousMonth;
+        internal System.Windows.Controls.RadioButton dtFilterThisYear;
+        internal System.Windows.Controls.RadioButton dtFilterLastYear;
+        internal RadDatePicker reportDateFrom;
+        internal RadDatePicker reportDateTo;
+
+        internal System.Windows.Controls.Image bannerTopLeft;
+        internal System.Windows.Controls.Image bannerTopCenter;
+        internal System.Windows.Controls.Image bannerTopRight;
+        internal Quoter.ExceptionViewer.ExceptionView exceptionViewerControl;
+        internal NotificationGrid notificationGrid;
+        internal Quoter.InitialSetup.Wizard wizardFirstTime;
+
+        /// <summary>
+        /// Builds the whole window in code, and the order of steps matters. Every field below is
+        /// null until this runs. The DockPanel lays its children out in the order they are added.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            mainWindow = this;
+            mainWindow.Loaded += RibbonWindow_Loaded;
+
+            var feedbackButton = new System.Windows.Controls.Button();
+            feedbackButton.Click += ribbonFeedbackButton_Click;
+
+            ribbonBar = new RadRibbonView();
+            ribbonBar.SelectionChanged += ribbonBar_SelectionChanged;
+            ribbonBar.Items.Add(CreateDashboardTab());
+            ribbonBar.Items.Add(CreateQuotesTab());
+            ribbonBar.Items.Add(CreateAdminTab());
+            ribbonBar.Items.Add(CreateClientsTab());
+            ribbonBar.Items.Add(CreateCompanyAdminTab());
+            ribbonBar.Items.Add(CreateReportsTab());
+            ribbonBar.Items.Add(CreateThemeTab());
+
+            bannerTopLeft = new System.Windows.Controls.Image();
+            bannerTopCenter = new System.Windows.Controls.Image();
+            bannerTopRight = new System.Windows.Controls.Image();
+            var bannerPanel = new System.Windows.Controls.Primitives.UniformGrid { Columns = 3 };
+            bannerPanel.Children.Add(bannerTopLeft);
+            bannerPanel.Children.Add(bannerTopCenter);
+            bannerPanel.Children.Add(bannerTopRight);
+
+            exceptionViewerControl = new Quoter.ExceptionViewer.ExceptionView();
+            notificationGrid = new NotificationGrid();
+            wizardFirstTime = new Quoter.InitialSetup.Wizard();
+
+            var contentGrid = new System.Windows.Controls.Grid();
+            contentGrid.Children.Add(notificationGrid);
+            contentGrid.Children.Add(wizardFirstTime);
+
+            mainDockPanel = new System.Windows.Controls.DockPanel();
+            AddDocked(feedbackButton, System.Windows.Controls.Dock.Top);
+            AddDocked(ribbonBar, System.Windows.Controls.Dock.Top);
+            AddDocked(bannerPanel, System.Windows.Controls.Dock.Top);
+            AddDocked(exceptionViewerControl, System.Windows.Controls.Dock.Bottom);
+            mainDockPanel.Children.Add(contentGrid);
+
+            Content = mainDockPanel;
+        }
+
+        /// <summary>
+        /// Only valid after mainDockPanel has been created. Insertion order decides each element's
+        /// position.
+        /// </summary>
+        private void AddDocked(UIElement element, System.Windows.Controls.Dock dock)
+        {
+            System.Windows.Controls.DockPanel.SetDock(element, dock);
+            mainDockPanel.Children.Add(element);
+        }
+
+        /// <summary>
+        /// Mirrors several Quotes-tab commands. It uses separate controls and fields because a WPF
+        /// element can have only one parent, but the handlers are the same. Keep the two tabs in
+        /// step when a command changes.
+        /// </summary>
+        private RadRibbonTab CreateDashboardTab()
+        {
+            rbntabDashboard = new RadRibbonTab();
+
+            // The copy menu items are not kept in fields, so they can't be reached after
+            // construction.
+            ribbonDashboardButtonNewQuote = CreateSplitButton(ribbonQuote_New_Click,
+                CreateMenuItem(ribbonQuote_Copy_CurrentQuote),
+                CreateMenuItem(ribbonQuote_Copy_CurrentOption));
+
+            mnuDashboardOpenServerMyQuotes = CreateMenuItem(ribbonQuote_Open_Server);
+            mnuDashboardOpenServerAll = CreateMenuItem(ribbonQuote_Open_Server_All);
+            mnuDashboardOpenServerTeam = CreateMenuItem(ribbonQuote_Open_Server_Team);
+            mnuDashboardOpenLocal = CreateMenuItem(ribbonQuote_Open_Click);
+            // The button face and the "my quotes" item both call ribbonQuote_Open_Server.
+            ribbonDashboardOpen_Quote = CreateSplitButton(ribbonQuote_Open_Server,
+                mnuDashboardOpenServerMyQuotes,
+                mnuDashboardOpenServerAll,
+                mnuDashboardOpenServerTeam,
+                mnuDashboardOpenLocal);
+
+            ribbontBtn_RefreshDashboard = CreateButton(ribbontBtn_RefreshDashboard_Click);
+            ribbontBtn_ResetDashboard = CreateButton(ribbontBtn_ResetDashboard_Click);
+
+            mnuDashboardIntegrationPastel_Refresh = CreateMenuItem(mnuIntegrationPastel_Partial_Refresh_Click);
+            mnuDashboardIntegrationPastel_Full_Refresh = CreateMenuItem(mnuIntegrationPastel_Full_Refresh_Click);
+            // Three different handlers: one for the button face, a partial refresh item and a full
+            // refresh item.
+            ribbonDashboardIntegrationPastel = CreateSplitButton(mnuIntegrationPastel_Refresh_Click,
+                mnuDashboardIntegrationPastel_Refresh,
+                mnuDashboardIntegrationPastel_Full_Refresh);
+
+            ribbonDashboardLeadsNewButton = CreateButton(ribbonLeads_New_Click);
+            ribbonDashboardLeadsPoolButton = CreateButton(ribbonLeads_Pool_Click);
+
+            dashboardCreatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
+            dashboardDashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
+            dashboardLeadsVideoButton = new Quoter.Controls.TutorialVideoButton();
+            var helpVideosButton = CreateVideoSplitButton(ribbonDashboardHelp_Video_Splitbutton_Click,
+                CreateVideoItem(dashboardCreatingQuoteButton, ribbonDashboardHelp_CreatingQuote_Click),
+                CreateVideoItem(dashboardDashboardVideoButton, ribbonDashboardHelp_DashboardVideo_Click),
+                CreateVideoItem(dashboardLeadsVideoButton, ribbonDashboardHelp_LeadsVideo_Click));
+
+            var newsButton = CreateButton(ribbonHelp_News);
+
+            // The button face runs the exit handler, and only the menu item runs logout.
+            mnuDashboardExitLogout = CreateMenuItem(menuLogout_Click);
+            ribbonDashboardExitButton = CreateSplitButton(ribbonExitButton_Click, mnuDashboardExitLogout);
+
+            rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardButtonNewQuote, ribbonDashboardOpen_Quote, ribbontBtn_RefreshDashboard, ribbontBtn_ResetDashboard));
+            rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardIntegrationPastel));
+            rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardLeadsNewButton, ribbonDashboardLeadsPoolButton));
+            rbntabDashboard.Items.Add(CreateGroup(helpVideosButton, newsButton));
+            rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardExitButton));
+
+            return rbntabDashboard;
+        }
+
+        /// <summary>
+        /// Every control here is a new instance, even where a Dashboard counterpart exists. Reusing
+        /// a Dashboard instance would try to give one element two parents.
+        /// </summary>
+        private RadRibbonTab CreateQuotesTab()
+        {
+            rbntabQuotes = new RadRibbonTab();
+
+            ribbonButtonNewQuote = CreateSplitButton(ribbonQuote_New_Click,
+                CreateMenuItem(ribbonQuote_Copy_CurrentQuote),
+                CreateMenuItem(ribbonQuote_Copy_CurrentOption));
+
+            mnuOpenServerMyQuotes = CreateMenuItem(ribbonQuote_Open_Server);
+            mnuOpenServerAll = CreateMenuItem(ribbonQuote_Open_Server_All);
+            mnuOpenServerTeam = CreateMenuItem(ribbonQuote_Open_Server_Team);
+            mnuOpenLocal = CreateMenuItem(ribbonQuote_Open_Click);
+            ribbonOpen_Quote = CreateSplitButton(ribbonQuote_Open_Server,
+                mnuOpenServerMyQuotes,
+                mnuOpenServerAll,
+                mnuOpenServerTeam,
+                mnuOpenLocal);
+
+            var saveButton = CreateButton(ribbonQuote_Save_Server);
+
+            mnuCopyOption = CreateMenuItem(ribbonQuote_Copy_Option_Click);
+            var addOptionButton = CreateSplitButton(ribbonOption_Add_Click, mnuCopyOption);
+            var deleteOptionButton = CreateButton(ribbonOption_Delete_Click);
+            var customProductButton = CreateButton(ribbonAdd_Custom_Product);
+
+            // With no menu items passed, these split buttons get no drop-down content from
+            // CreateSplitButton.
+            ribbonGenerate_Quote = CreateSplitButton(ribbonGenerate_Quote_Click);
+            ribbonEmail_Quote = CreateSplitButton(ribbonEmail_Quote_Click);
+
+            ribbonCumulus_Quote = CreateSplitButton(ribbonCumulus_Quote_Click);
+            // Kept in a field, unlike most groups, so the whole group can be reached as one unit.
+            // ribbonDev_Group below is kept the same way.
+            ribbonGroupCumulus = CreateGroup(ribbonCumulus_Quote);
+
+            ribbonLeadsNewButton = CreateButton(ribbonLeads_New_Click);
+            ribbonLeadsPoolButton = CreateButton(ribbonLeads_Pool_Click);
+            var userButton = CreateButton(ribbonUser_Click);
+
+            ribbonStatusDraftButton = CreateToggleButton(ribbonStatus_Draft_Click);
+            ribbonStatusActiveButton = CreateToggleButton(ribbonStatus_Active_Click);
+            ribbonStatusRejectedButton = CreateToggleButton(ribbonStatus_Rejected_Click);
+            ribbonStatusAcceptedButton = CreateToggleButton(ribbonStatus_Accepted_Click);
+
+            ribbonCombo_Dev_QuoteTemplate = new System.Windows.Controls.TextBox();
+            ribbontBtn_Dev_Browse = CreateButton(ribbontBtn_Dev_Browse_Click);
+            ribbonGenerate_Quote_Dev = CreateButton(ribbonGenerate_Quote_Dev_Click);
+            ribbonDev_StartMcpServer = CreateButton(ribbonDev_StartMcpServer_Click);
+            ribbonDev_Group = CreateGroup(
+                ribbonCombo_Dev_QuoteTemplate,
+                ribbontBtn_Dev_Browse,
+                ribbonGenerate_Quote_Dev,
+                CreateButton(ribbonDev_GenerateXML),
+                CreateButton(ribbonDev_Show_Merged_XML),
+                CreateButton(ribbonDev_ToggleExceptions),
+                ribbonDev_StartMcpServer);
+
+            // Despite its name, this field is wired to the partial refresh handler. The button
+            // face uses mnuIntegrationPastel_Refresh_Click.
+            mnuIntegrationPastel_Refresh = CreateMenuItem(mnuIntegrationPastel_Partial_Refresh_Click);
+            mnuIntegrationPastel_Full_Refresh = CreateMenuItem(mnuIntegrationPastel_Full_Refresh_Click);
+            ribbonIntegrationPastel = CreateSplitButton(mnuIntegrationPastel_Refresh_Click,
+                mnuIntegrationPastel_Refresh,
+                mnuIntegrationPastel_Full_Refresh);
+
+            creatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
+            dashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
+            leadsVideoButton = new Quoter.Controls.TutorialVideoButton();
+            var helpVideosButton = CreateVideoSplitButton(ribbonHelp_Video_Splitbutton_Click,
+                CreateVideoItem(creatingQuoteButton, ribbonHelp_CreatingQuote_Click),
+                CreateVideoItem(dashboardVideoButton, ribbonHelp_DashboardVideo_Click),
+                CreateVideoItem(leadsVideoButton, ribbonHelp_LeadsVideo_Click));
+
+            var newsButton = CreateButton(ribbonHelp_News);
+
+            mnuExitLogout = CreateMenuItem(menuLogout_Click);
+            ribbonExitButton = CreateSplitButton(ribbonExitButton_Click, mnuExitLogout);
+
+            rbntabQuotes.Items.Add(CreateGroup(ribbonButtonNewQuote, ribbonOpen_Quote, saveButton));
+            rbntabQuotes.Items.Add(CreateGroup(addOptionButton, deleteOptionButton, customProductButton));
+            rbntabQuotes.Items.Add(CreateGroup(ribbonGenerate_Quote, ribbonEmail_Quote));
+            rbntabQuotes.Items.Add(ribbonGroupCumulus);
+            rbntabQuotes.Items.Add(CreateGroup(ribbonLeadsNewButton, ribbonLeadsPoolButton, userButton));
+            rbntabQuotes.Items.Add(CreateGroup(ribbonStatusDraftButton, ribbonStatusActiveButton, ribbonStatusRejectedButton, ribbonStatusAcceptedButton));
+            rbntabQuotes.Items.Add(ribbonDev_Group);
+            rbntabQuotes.Items.Add(CreateGroup(ribbonIntegrationPastel));
+            rbntabQuotes.Items.Add(CreateGroup(helpVideosButton, newsButton));
+            rbntabQuotes.Items.Add(CreateGroup(ribbonExitButton));
+
+            return rbntabQuotes;
+        }
+
+        private RadRibbonTab CreateAdminTab()
+        {
+            rbntabAdmin = new RadRibbonTab();
+
+            ribbonButtonProductAdd = CreateSplitButton(ribbonAdmin_Product_Add_Click,
+                CreateMenuItem(ribbonAdmin_Product_Add_Copy_Click));
+            ribbonButtonPackageSave = CreateButton(ribbonAdmin_Product_Save_Click);
+            ribbonButtonProductDelete = CreateButton(ribbonAdmin_Product_Delete_Click);
+
+            ribbonAdminSubscriptionButton = CreateSplitButton(ribbonAdmin_Subscription_Click);
+
+            // The button face and the first menu item both call ribbonAdmin_ExportCSV. Import
+            // below follows the same pattern with ribbonAdmin_Import.
+            ribbonAdminExport = CreateSplitButton(ribbonAdmin_ExportCSV,
+                CreateMenuItem(ribbonAdmin_ExportCSV),
+                CreateMenuItem(ribbonAdmin_ExportExcel),
+                CreateMenuItem(ribbonAdmin_Export_To_Dump));
+            ribbonAdminImport = CreateSplitButton(ribbonAdmin_Import,
+                CreateMenuItem(ribbonAdmin_Import),
+                CreateMenuItem(ribbonAdmin_Import_From_Dump));
+
+            var priceUpdateButton = CreateButton(ribbonAdmin_PriceUpdate);
+            var customPropertyButton = CreateButton(ribbonAdmin_CustomPropertyEditor);
+
+            ribbonButtonPackageEditor = CreateButton(ribbonAdmin_PackageEditor);
+            ribbonButtonEditPriceLists = CreateButton(ribbonAdmin_EditPriceLists);
+            ribbonButtonCalcWorkbooks = CreateButton(ribbonAdmin_EditWorkbooks);
+            ribbonButtonSetupNotes = CreateButton(ribbonAdmin_SetupNotes);
+            badgeSetupNotes = new RadBadge();
+            // The badge is added after the button in the same Grid cell, so it is drawn over the
+            // button.
+            var setupNotesHost = new System.Windows.Controls.Grid();
+            setupNotesHost.Children.Add(ribbonButtonSetupNotes);
+            setupNotesHost.Children.Add(badgeSetupNotes);
+
+            tutorialVideoProducts = new Quoter.Controls.TutorialVideoButton();
+            tutorialVideoImportExport = new Quoter.Controls.TutorialVideoButton();
+            tutorialVideoPriceUpdates = new Quoter.Controls.TutorialVideoButton();
+
+            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonProductAdd, ribbonButtonPackageSave, ribbonButtonProductDelete));
+            rbntabAdmin.Items.Add(CreateGroup(ribbonAdminSubscriptionButton));
+            rbntabAdmin.Items.Add(CreateGroup(ribbonAdminExport, ribbonAdminImport, priceUpdateButton, customPropertyButton));
+            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonPackageEditor, ribbonButtonEditPriceLists, ribbonButtonCalcWorkbooks, setupNotesHost));
+            rbntabAdmin.Items.Add(CreateGroup(
+                CreateVideoItem(tutorialVideoProducts, ribbonPackage_ProductsVideo_Click),
+                CreateVideoItem(tutorialVideoImportExport, ribbonPackage_ImportExportVideo_Click),
+                CreateVideoItem(tutorialVideoPriceUpdates, ribbonPackage_PriceUpdates_Click)));
+
+            return rbntabAdmin;
+        }
+
+        private RadRibbonTab CreateClientsTab()
+        {
+            rbntabClients = new RadRibbonTab();
+
+            ribbonButtonNewClient = new RadRibbonButton();
+
+            rbntabClients.Items.Add(CreateGroup(
+                ribbonButtonNewClient,
+                CreateButton(ribbonClient_Merge),
+                CreateButton(ribbonClient_Import),
+                CreateButton(ribbonContact_Import)));
+
+            return rbntabClients;
+        }
+
+        private RadRibbonTab CreateCompanyAdminTab()
+        {
+            rbntabCompanyAdmin = new RadRibbonTab();
+
+            rbnToggle_CompanyAdmin_ViewCompanyList = CreateToggleButton(ribbonCompanyAdmin_CompanyListView);
+            rbnToggle_CompanyAdmin_ViewTargets = CreateToggleButton(ribbonCompanyAdmin_TargetView);
+            rbnToggle_CompanyAdmin_Security = CreateToggleButton(ribbonCompanyAdmin_SecurityView);
+            rbnToggle_CompanyAdmin_Teams = CreateToggleButton(ribbonCompanyAdmin_TeamsView);
+
+            rbntabCompanyAdmin.Items.Add(CreateGroup(
+                rbnToggle_CompanyAdmin_ViewCompanyList,
+                rbnToggle_CompanyAdmin_ViewTargets,
+                rbnToggle_CompanyAdmin_Security,
+                rbnToggle_CompanyAdmin_Teams));
+
+            return rbntabCompanyAdmin;
+        }
+
+        private RadRibbonTab CreateReportsTab()
+        {
+            rbntabReports = new RadRibbonTab();
+
+            ribbonServerEventLog = new RadRibbonButton();
+
+            // All seven radio buttons share one click handler, which can only tell them apart by
+            // sender.
+            dtFilterToday = CreateDateFilter();
+            dtFilter7Days = CreateDateFilter();
+            dtFilter14Days = CreateDateFilter();
+            dtFilterLastMonth = CreateDateFilter();
+            dtFilterPreviousMonth = CreateDateFilter();
+            dtFilterThisYear = CreateDateFilter();
+            dtFilterLastYear = CreateDateFilter();
+
+            reportDateFrom = new RadDatePicker();
+            reportDateTo = new RadDatePicker();
+
+            rbntabReports.Items.Add(CreateGroup(ribbonServerEventLog));
+            rbntabReports.Items.Add(CreateGroup(
+                dtFilterToday,
+                dtFilter7Days,
+                dtFilter14Days,
+                dtFilterLastMonth,
+                dtFilterPreviousMonth,
+                dtFilterThisYear,
+                dtFilterLastYear,
+                reportDateFrom,
+                reportDateTo));
+            rbntabReports.Items.Add(CreateGroup(CreateButton(ribbonReports_CreateCustom)));
+
+            return rbntabReports;
+        }
+
+        private RadRibbonTab CreateThemeTab()
+        {
+            var themeTab = new RadRibbonTab();
+
+            // Seven buttons share one handler and are built identically here. The handler sees
+            // only the sender to know which was clicked.
+            themeTab.Items.Add(CreateGroup(
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle),
+                CreateButton(ribbonTheme_Toggle)));
+            themeTab.Items.Add(CreateGroup(CreateButton(ribbonDev_Org)));
+
+            return themeTab;
+        }
+
+        /// <summary>
+        /// Each call returns a new radio button already wired to reportDateFilterRadio_Click.
+        /// </summary>
+        private System.Windows.Controls.RadioButton CreateDateFilter()
+        {
+            var radio = new System.Windows.Controls.RadioButton();
+            radio.Click += reportDateFilterRadio_Click;
+            return radio;
+        }
+
+        /// <summary>
+        /// Takes object so that TextBoxes, radio buttons, date pickers and Grid hosts can go into a
+        /// group alongside ribbon buttons. Items are added in argument order.
+        /// </summary>
+        private static RadRibbonGroup CreateGroup(params object[] items)
+        {
+            var group = new RadRibbonGroup();
+            foreach (var item in items)
+            {
+                group.Items.Add(item);
+            }
+            return group;
+        }
+
+        private static RadRibbonButton CreateButton(RoutedEventHandler handler)
+        {
+            var button = new RadRibbonButton();
+            button.Click += handler;
+            return button;
+        }
+
+        private static RadRibbonToggleButton CreateToggleButton(RoutedEventHandler handler)
+        {
+            var button = new RadRibbonToggleButton();
+            button.Click += handler;
+            return button;
+        }
+
+        /// <summary>
+        /// Telerik menu items raise Click as RadRoutedEventHandler, not the WPF RoutedEventHandler
+        /// used by the buttons.
+        /// </summary>
+        private static RadMenuItem CreateMenuItem(RadRoutedEventHandler handler)
+        {
+            var item = new RadMenuItem();
+            item.Click += handler;
+            return item;
+        }
+
+        /// <summary>
+        /// The context menu is created only when at least one item is passed. With none,
+        /// DropDownContent keeps its default.
+        /// </summary>
+        private static RadRibbonSplitButton CreateSplitButton(RoutedEventHandler handler, params RadMenuItem[] items)
+        {
+            var button = new RadRibbonSplitButton();
+            button.Click += handler;
+            if (items.Length > 0)
+            {
+                var menu = new RadContextMenu();
+                foreach (var item in items)
+                {
+                    menu.Items.Add(item);
+                }
+                button.DropDownContent = menu;
+            }
+            return button;
+        }
+
+        /// <summary>
+        /// Unlike CreateSplitButton, this always sets DropDownContent, even when no items are
+        /// passed (an empty StackPanel).
+        /// </summary>
+        private static RadRibbonSplitButton CreateVideoSplitButton(RoutedEventHandler handler, params UIElement[] items)
+        {
+            var button = new RadRibbonSplitButton();
+            button.Click += handler;
+            var panel = new System.Windows.Controls.StackPanel();
+            foreach (var item in items)
+            {
+                panel.Children.Add(item);
+            }
+            button.DropDownContent = panel;
+            return button;
+        }
+
+        /// <summary>
+        /// The click is taken from the wrapping Grid's MouseLeftButtonDown, which bubbles up from
+        /// the video button. The Grid has no Background, so only the area covered by the child is
+        /// hit-testable.
+        /// </summary>
+        private static System.Windows.Controls.Grid CreateVideoItem(Quoter.Controls.TutorialVideoButton videoButton, MouseButtonEventHandler handler)
+        {
+            var grid = new System.Windows.Controls.Grid();
+            grid.MouseLeftButtonDown += handler;
+            grid.Children.Add(videoButton);
+            return grid;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using QuoteViewModel;
+using System.Text.Json.Nodes;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Quoter.QuoteView
+{
+}

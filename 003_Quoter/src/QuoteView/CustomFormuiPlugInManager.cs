@@ -1,0 +1,6 @@
+using Quoter;
+using System.Runtime.Loader;
+
+namespace Quoter.QuoteView
+{
+}

@@ -1,0 +1,159 @@
+using SytaBex.Models;
+using Quoter.Events;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace Quoter.QuoteView.Memos
+{
+    public class MemosViewModel : ViewModel
+    {
+        #region Constructor
+        public MemosViewModel()
+        {
+            // Only events whose QuoteContext is the current Quote get through. Passing false for
+            // keepSubscriberReferenceAlive makes Prism hold this view model weakly, so the
+            // subscription does not keep it alive.
+            Global.EventAggregator.GetEvent<NewMemoEvent>().Subscribe(async (m) => await NewMemoAdded(m),
+                                                                      Prism.Events.ThreadOption.BackgroundThread,
+                                                                      false,
+                                                                      f => f.QuoteContext == Quote);
+
+            Global.EventAggregator.GetEvent<MemoDeleted>().Subscribe((m) =>
+            {
+                Memos.Remove(m);
+                Quote.Memos.Remove(m);
+                RaisePropertyChanged(nameof(Count));
+            }, Prism.Events.ThreadOption.UIThread,
+            false,
+            f => f.QuoteContext == Quote);
+        }
+
+        private async Task NewMemoAdded(MemoViewModel memo)
+        {
+            // This handler runs on a background thread, so the UI-bound collection is changed
+            // through the dispatcher.
+            Application.Current.Dispatcher.Invoke(() => Memos.Add(memo));
+            RaisePropertyChanged(nameof(Count));
+            await Task.Delay(50);
+            // A quote with idQuote 0 has not been stored yet, so the memo is not saved. It is
+            // still added to Quote.Memos below, so it stays with the quote.
+            if (Quote.idQuote != 0)
+            {
+                memo.Memo.fidQuote = Quote.idQuote;
+                memo.Memo.fidClient = (int?)Quote.Client?.ClientID;
+                try
+                {
+                    await memo.Save();
+                }
+                catch (Exception ex)
+                {
+                    // A failed save is only logged, and the memo stays in both lists.
+                    Logger.Error(ex, "Failed saving new memo");
+                }
+            }
+
+            Quote.Memos.Add(memo);
+        }
+        #endregion
+
+        #region Public Properties
+
+        public qtQuote Quote { get; set; }
+        public ObservableCollection<MemoViewModel> Memos { get; set; } = new ObservableCollection<MemoViewModel>();
+
+        private readonly SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
+
+        public bool IsBusy
+        {
+            get => _IsBusy;
+            set => SetValueIfChanged(ref _IsBusy, value);
+        }
+        private bool _IsBusy;
+
+        public int Count
+        {
+            get => Memos.Count;
+            set
+            {
+
+            }
+        }
+        #endregion
+
+        #region Public Methods
+
+        public async Task LoadMemos()
+        {
+            if (_isLoadedForQuote == Quote)
+                return;
+
+            try
+            {
+                await semaphoreSlim.WaitAsync();
+                // Checked again after taking the semaphore, because a call that was waiting may
+                // find the quote already loaded.
+                if (_isLoadedForQuote == Quote)
+                    return;
+
+                IsBusy = true;
+                // Only memos already saved (idMemo not 0) are dropped and reloaded. Unsaved ones
+                // stay in the list.
+                var removeMemos = Memos.Where(m => m.Memo.idMemo != 0).ToArray();
+                foreach (var memo in removeMemos)
+                {
+                    Memos.Remove(memo);
+                }
+                if (Quote == null)
+                    return;
+
+                // No need to load anything if the quote hasn't been assigned a number yet - the QuoteMemos property
+                // has already been loaded from previous activiy - which doesn't merit a DB roundtrip
+                if (string.IsNullOrWhiteSpace(Quote.QuoteNumber))
+                {
+                    foreach (var memo in Quote.Memos)
+                    {
+                        Memos.Add(memo);
+                    }
+                }
+                else
+                {
+                    var memoRecords = await Global.APIClient.Memos.GetMemosForQuote(Quote.QuoteNumber);
+                    foreach (var memo in memoRecords)
+                    {
+                        var mvm = new MemoViewModel(memo);
+                        mvm.QuoteContext = Quote;
+                        // Loaded records start with no pending changes.
+                        mvm.ClearChangedTracking();
+                        Memos.Add(mvm);
+                    }
+
+                    // Quote.Memos is replaced with the same instances shown in Memos, including
+                    // the unsaved ones that were kept.
+                    Quote.Memos.Clear();
+                    Quote.Memos.AddRange(Memos);
+                }
+                RaisePropertyChanged(nameof(Count));
+
+                // This is set only after a load that completes, so a failed load is tried again on
+                // the next call.
+                _isLoadedForQuote = Quote;
+            }
+            catch (Exception)
+            { }
+            finally
+            {
+                IsBusy = false;
+                semaphoreSlim.Release();
+            }
+        }
+        private qtQuote _isLoadedForQuote;
+
+        private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
+        #endregion
+    }
+}
