@@ -15,7 +15,12 @@ namespace XSLFormFieldProcessor
         DateTime,
         Check,
         Combo,
-        Select
+        Select,
+        Undefined,
+        String,
+        Currency,
+        Boolean,
+        MultiSelect
     }
 
 }
