@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using DocuSign.Models;
-using DocuSign.SDK;
 
 namespace DocuSign
 {

@@ -129,7 +129,7 @@ public class PDFFormFieldTagProcessor
                     }
                 );
             }
-            else if (fieldType == "dropdown")
+            else if (fieldType == "company")
             {
                 theSigner.Tabs.CompanyTabs ??= [];
                 theSigner.Tabs.CompanyTabs.Add(
@@ -169,7 +169,7 @@ public class PDFFormFieldTagProcessor
                     }
                 );
             }
-            else if (fieldType == "zip")
+            else if (fieldType == "zip5" || fieldType == "zip5Dash4")
             {
                 theSigner.Tabs.ZipTabs ??= [];
                 theSigner.Tabs.ZipTabs.Add(
@@ -189,7 +189,7 @@ public class PDFFormFieldTagProcessor
                     }
                 );
             }
-            else if (fieldType == "socialSecurityNumber")
+            else if (fieldType == "ssn")
             {
                 theSigner.Tabs.SsnTabs ??= [];
                 theSigner.Tabs.SsnTabs.Add(
@@ -204,6 +204,96 @@ public class PDFFormFieldTagProcessor
                 theSigner.Tabs.EmailAddressTabs ??= [];
                 theSigner.Tabs.EmailAddressTabs.Add(
                     new EmailAddress
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "date")
+            {
+                theSigner.Tabs.DateTabs ??= [];
+                theSigner.Tabs.DateTabs.Add(
+                    new Date
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "firstName")
+            {
+                theSigner.Tabs.FirstNameTabs ??= [];
+                theSigner.Tabs.FirstNameTabs.Add(
+                    new FirstName
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "lastName")
+            {
+                theSigner.Tabs.LastNameTabs ??= [];
+                theSigner.Tabs.LastNameTabs.Add(
+                    new LastName
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "title")
+            {
+                theSigner.Tabs.TitleTabs ??= [];
+                theSigner.Tabs.TitleTabs.Add(
+                    new Title
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "envelopeId")
+            {
+                theSigner.Tabs.EnvelopeIdTabs ??= [];
+                theSigner.Tabs.EnvelopeIdTabs.Add(
+                    new EnvelopeId
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "approve")
+            {
+                theSigner.Tabs.ApproveTabs ??= [];
+                theSigner.Tabs.ApproveTabs.Add(
+                    new Approve
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "decline")
+            {
+                theSigner.Tabs.DeclineTabs ??= [];
+                theSigner.Tabs.DeclineTabs.Add(
+                    new Decline
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "view")
+            {
+                theSigner.Tabs.ViewTabs ??= [];
+                theSigner.Tabs.ViewTabs.Add(
+                    new View
+                    {
+                        TabLabel = f.Name
+                    }
+                );
+            }
+            else if (fieldType == "signerAttachment")
+            {
+                theSigner.Tabs.SignerAttachmentTabs ??= [];
+                theSigner.Tabs.SignerAttachmentTabs.Add(
+                    new SignerAttachment
                     {
                         TabLabel = f.Name
                     }

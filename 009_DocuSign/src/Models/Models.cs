@@ -22,7 +22,10 @@ public enum DocuSignFieldType
     Phone,
     List,
     Note,
-    Title
+    Title,
+    Company,
+    Label,
+    SignerAttachment
 }
 
 public sealed class DocuSignTokenSet
@@ -107,6 +110,8 @@ public sealed class FormField
         if (lower.Contains("docusignlastname") || lower.Contains("esignlastname")) return "lastName";
         if (lower.Contains("docusignfirstname") || lower.Contains("esignfirstname")) return "firstName";
         if (lower.Contains("docusignemailaddress") || lower.Contains("esignemailaddress")) return "emailAddress";
+        if (lower.Contains("docusignemail") || lower.Contains("esignemail")) return "email";
+        if (lower.Contains("docusignphone") || lower.Contains("esignphone")) return "phone";
         if (lower.Contains("docusignnumber") || lower.Contains("esignnumber")) return "number";
         if (lower.Contains("docusigndate") || lower.Contains("esigndate")) return "date";
         if (lower.Contains("docusignssn") || lower.Contains("esignssn")) return "ssn";

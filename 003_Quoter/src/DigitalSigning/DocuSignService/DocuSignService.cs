@@ -1,13 +1,11 @@
-using SytaBex.ClientAPI.API;
 using SytaBex.ClientAPI.Logging;
 using SytaBex.DocSigningInterface;
-using SytaBex.DocSigningInterface.PluginImplementations;
 using SytaBex.Models;
 using SytaBex.Models.Plugins;
 
 using DocuSign;
 
-using DocuSign.AnchorTabProcessor;
+using static DocuSign.AnchorTabProcessor;
 using DocuSign.Models;
 
 using Microsoft.Extensions.Logging.Abstractions;
@@ -140,7 +138,7 @@ namespace Quoter.DigitalSigning.DocuSignService
                 PDFFormField.PDFFieldType.Text => DocuSignFieldType.Text,
                 PDFFormField.PDFFieldType.DropDown => DocuSignFieldType.List,
                 PDFFormField.PDFFieldType.ComboBox => DocuSignFieldType.List,
-                PDFFormField.PDFFieldType.Checkbox => DocuSignFieldType.Checkbox,
+                PDFFormField.PDFFieldType.Checkbox => DocuSignFieldType.Check,
                 PDFFormField.PDFFieldType.Radio => DocuSignFieldType.Radio,
                 PDFFormField.PDFFieldType.Label => DocuSignFieldType.Label,
                 PDFFormField.PDFFieldType.FullName => DocuSignFieldType.FullName,

@@ -9,7 +9,6 @@ using NLog;
 using QuoteTemplateGenerator.PDFForms;
 using Signiflow;
 using Signiflow.SigniflowModels;
-using Document = Signiflow.SigniflowModels.Document;
 using ILogger = NLog.ILogger;
 using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
