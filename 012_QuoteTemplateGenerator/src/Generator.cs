@@ -1,6 +1,5 @@
 using Saxon.Api;
 using Siberix.Report;
-using Siberix.Report.Linear.Containers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +44,17 @@ namespace QuoteTemplateGenerator
         /// </summary>
         public IEnumerable<PDFFormField> PDFFields => _pdfFormFieldList?.Fields;
 
+        /// <summary>
+        /// How many people will sign the document; the template reads it as the stylesheet
+        /// parameter SigningParticipants.
+        /// </summary>
+        public int SigningParticipants { get; set; }
+
+        /// <summary>
+        /// How the form fields are handed on in the PDF (see PDFFormFieldSettings.FieldExportStyle).
+        /// </summary>
+        public PDFFormFieldSettings.FieldExportStyle PDFFieldExportStyle { get; set; } = PDFFormFieldSettings.FieldExportStyle.Fields;
+
         public async Task<bool> GenerateQuoteUsingFile(string quoteXml, string templateFile, Stream outputStream)
         {
             string templateContent = File.ReadAllText(templateFile);
@@ -65,10 +75,24 @@ namespace QuoteTemplateGenerator
         }
 
         /// <summary>
+        /// Runs only the XSLT step and returns the report writer XML it produced; no PDF is built.
+        /// </summary>
+        public async Task<string> GenerateReportWriterXMLUsingFile(string quoteXml, string templateFile)
+        {
+            string templateContent = File.ReadAllText(templateFile);
+
+            using (MemoryStream reportXml = new MemoryStream())
+            {
+                await GenerateQuote(quoteXml, templateContent, null, reportXml);
+                return System.Text.Encoding.UTF8.GetString(reportXml.ToArray());
+            }
+        }
+
+        /// <summary>
         /// Both inputs must be non-empty; an empty quote throws QuoteXmlException, an empty
         /// template throws QuoteFileGenerationException.
         /// </summary>
-        private async Task<bool> GenerateQuote(string quoteXml, string templateContent, Stream outputStream)
+        private async Task<bool> GenerateQuote(string quoteXml, string templateContent, Stream outputStream, Stream reportXmlOutput = null)
         {
             #region Validation
             if (string.IsNullOrEmpty(quoteXml))
@@ -88,14 +112,15 @@ namespace QuoteTemplateGenerator
             }
             #endregion
 
-            return await XSLTGenerateQuote(quoteXml, templateContent, outputStream);
+            return await XSLTGenerateQuote(quoteXml, templateContent, outputStream, reportXmlOutput);
         }
 
         /// <summary>
         /// A null output stream means validate only: the template is compiled and run, but no
-        /// report is built, no Error elements are checked and nothing is published.
+        /// report is built, no Error elements are checked and nothing is published. The
+        /// transform's result is copied to reportXmlOutput when one is given.
         /// </summary>
-        internal async Task<bool> XSLTGenerateQuote(string xmlContent, string templateContent, Stream outputStream)
+        internal async Task<bool> XSLTGenerateQuote(string xmlContent, string templateContent, Stream outputStream, Stream reportXmlOutput = null)
         {
             // Yields first so the caller gets control back before the synchronous transform and
             // publish work starts.
@@ -173,7 +198,7 @@ namespace QuoteTemplateGenerator
                 // A new list per run; the field functions registered below add to it while the
                 // transform runs.
                 _pdfFormFieldList = new FieldList();
-                PDFFormFieldSettings formFieldSettings = new PDFFormFieldSettings();
+                PDFFormFieldSettings formFieldSettings = new PDFFormFieldSettings() { ExportStyle = PDFFieldExportStyle };
                 ExtensionRegistration.RegisterFunctions(proc,
                     _resourceService, _imageService, MarkdownToSiberixSettings.Default, _pdfFormFieldList, formFieldSettings, _formFieldValueService,
                     _calcMessageService);
@@ -184,11 +209,17 @@ namespace QuoteTemplateGenerator
                 templateContent = xslElements.ToString();
                 XsltTransformer trans = xsltCompiler.Compile(new StringReader(templateContent)).Load();
                 trans.InitialContextNode = doc;
+                trans.SetParameter(new QName("SigningParticipants"), new XdmAtomicValue(SigningParticipants));
                 Serializer serializer = proc.NewSerializer();
                 using (MemoryStream tempResult = new MemoryStream())
                 {
                     serializer.SetOutputStream(tempResult);
                     trans.Run(serializer);
+                    if (reportXmlOutput != null)
+                    {
+                        tempResult.Position = 0;
+                        tempResult.CopyTo(reportXmlOutput);
+                    }
                     if (!validateOnly)
                     {
                         tempResult.Seek(0, SeekOrigin.Begin);

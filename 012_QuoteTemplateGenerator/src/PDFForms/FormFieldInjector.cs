@@ -5,7 +5,6 @@ using System.Windows;
 
 using System.Windows.Media;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Export;
 using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows.Documents.Fixed.Model.Annotations;
 using Telerik.Windows.Documents.Fixed.Model.ColorSpaces;
@@ -136,8 +135,10 @@ namespace QuoteTemplateGenerator.PDFForms
                             field.OriginalTextFragment = textFragment;
                             // The placeholder text is blanked so it does not show through the
                             // field; the fragment is kept because its font size, colours and
-                            // spacing style the field text later.
-                            textFragment.Text = string.Empty;
+                            // spacing style the field text later. For FDFProcessingInstruction
+                            // export it stays, as the anchor a signing service places its tab on.
+                            if (_settings.ExportStyle != PDFFormFieldSettings.FieldExportStyle.FDFProcessingInstruction)
+                                textFragment.Text = string.Empty;
                             // The first match wins; a placeholder repeated later in the document
                             // receives no field.
                             return page;
@@ -399,9 +400,17 @@ namespace QuoteTemplateGenerator.PDFForms
 
                 case PDFFormField.PDFFieldType.Text:
                 case PDFFormField.PDFFieldType.MultiLineText:
+                case PDFFormField.PDFFieldType.Date:
+                case PDFFormField.PDFFieldType.DateSigned:
+                case PDFFormField.PDFFieldType.FullName:
+                case PDFFormField.PDFFieldType.FirstName:
+                case PDFFormField.PDFFieldType.LastName:
+                case PDFFormField.PDFFieldType.Number:
+                case PDFFormField.PDFFieldType.Email:
                     CreateTextWidget(field, createdWidgets, out createdField);
                     break;
                 case PDFFormField.PDFFieldType.Signature:
+                case PDFFormField.PDFFieldType.Initial:
                     CreateSignatureWidget(field, page, createdWidgets, out createdField);
                     break;
                 case PDFFormField.PDFFieldType.Combo:

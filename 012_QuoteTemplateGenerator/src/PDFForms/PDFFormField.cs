@@ -74,6 +74,16 @@ namespace QuoteTemplateGenerator.PDFForms
         public double? DashLength;
 
         /// <summary>
+        /// The signer this field belongs to, counted from 1; null when the template set none.
+        /// </summary>
+        public int? SignerIndex;
+
+        /// <summary>
+        /// Flags such as read-only and required; null when the template gave none.
+        /// </summary>
+        public XsltFunctions.FormFields.FormFieldAttributes Attributes;
+
+        /// <summary>
         /// Constructed directly, FieldType stays at its zero value, Text.
         /// </summary>
         public PDFFormField(string name)
@@ -89,7 +99,20 @@ namespace QuoteTemplateGenerator.PDFForms
             Combo,
             ComboText,
             Radio,
-            Signature
+            Signature,
+            Date,
+            DateSigned,
+            DateTime,
+            FullName,
+            FirstName,
+            LastName,
+            Number,
+            Email,
+            Company,
+            Title,
+            Label,
+            Initial,
+            Unknown
         }
 
         public override string ToString()

@@ -13,6 +13,25 @@ namespace QuoteTemplateGenerator.PDFForms
         public RgbColor WidgetBackgroundColour { get; set; }
 
         /// <summary>
+        /// How form fields are handed on: as PDF form fields, or (FDFProcessingInstruction) with
+        /// each field's identifier text left in the page for a signing service to anchor on.
+        /// </summary>
+        public enum FieldExportStyle
+        {
+            Fields,
+            AcroForm,
+            FDFProcessingInstruction
+        }
+
+        public FieldExportStyle ExportStyle { get; set; }
+
+        /// <summary>
+        /// The signer that fields created from now on belong to, counted from 1; changed by
+        /// cq:set-signer-index.
+        /// </summary>
+        public int CurrentSignerIndex { get; set; }
+
+        /// <summary>
         /// Constructors
         /// </summary>
         public PDFFormFieldSettings()
@@ -20,6 +39,8 @@ namespace QuoteTemplateGenerator.PDFForms
             // Default is a pale warm tint given as 0-255 RGB components; callers may replace it
             // before the form fields are styled.
             WidgetBackgroundColour = new RgbColor(253, 245, 230);
+            ExportStyle = FieldExportStyle.Fields;
+            CurrentSignerIndex = 1;
         }
     }
 }

@@ -32,7 +32,19 @@ namespace QuoteTemplateGenerator.XsltFunctions
             proc.RegisterExtensionFunction(new CheckField(pdfFormFields, formFieldValueService));
             proc.RegisterExtensionFunction(new ComboField(pdfFormFields, formFieldValueService));
             proc.RegisterExtensionFunction(new ComboTextField(pdfFormFields, formFieldValueService));
-            proc.RegisterExtensionFunction(new SignatureField(pdfFormFields, formFieldValueService));
+            // The signer-aware field functions share one context, so cq:set-signer-index changes
+            // the signer of every such field made after it.
+            var formFieldContext = new FormFieldFunctionContext(pdfFormFields, formFieldValueService, proc, formFieldSettings);
+            proc.RegisterExtensionFunction(new SignatureField(formFieldContext));
+            proc.RegisterExtensionFunction(new InitialsField(formFieldContext));
+            proc.RegisterExtensionFunction(new DateField(formFieldContext));
+            proc.RegisterExtensionFunction(new DateSignedField(formFieldContext));
+            proc.RegisterExtensionFunction(new FullNameField(formFieldContext));
+            proc.RegisterExtensionFunction(new FirstNameField(formFieldContext));
+            proc.RegisterExtensionFunction(new LastNameField(formFieldContext));
+            proc.RegisterExtensionFunction(new NumberField(formFieldContext));
+            proc.RegisterExtensionFunction(new EmailField(formFieldContext));
+            proc.RegisterExtensionFunction(new SetSignerIndex(formFieldSettings));
             proc.RegisterExtensionFunction(new RadioField(pdfFormFields, formFieldValueService));
             proc.RegisterExtensionFunction(new FieldBackground(formFieldSettings));
             proc.RegisterExtensionFunction(new ImageDimensions(imageService));

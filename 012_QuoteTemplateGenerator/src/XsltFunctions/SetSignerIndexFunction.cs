@@ -19,7 +19,7 @@ namespace QuoteTemplateGenerator.XsltFunctions
             _settings = settings ?? throw new ArgumentNullException(nameof(settings));
         }
 
-        public override IEnumerator<XdmItem> Call(IEnumerator<XdmItem>[] arguments, DynamicContext context)
+        public override IXdmEnumerator Call(IXdmEnumerator[] arguments, DynamicContext context)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace QuoteTemplateGenerator.XsltFunctions
             }
 
             // Returns an empty sequence, so the call adds nothing to the output tree.
-            return XdmExtensions.GetEmptyEnumerator();
+            return EmptyEnumerator.INSTANCE;
         }
     }
 

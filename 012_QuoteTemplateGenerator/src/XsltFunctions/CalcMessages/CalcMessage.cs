@@ -90,24 +90,24 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
                 Group = group
             };
 
-            // Type names match exactly and case-sensitively; detail maps to QUOTED_DETAIL. Any
+            // Type names match exactly and case-sensitively; detail maps to Detail. Any
             // other value, null included, throws before the message is saved.
             switch(type)
             {
                 case "info":
-                    msg.MessageType = CalcMessageType.INFO;
+                    msg.MessageType = CalcMessageType.Info;
                     break;
 
                 case "warning":
-                    msg.MessageType = CalcMessageType.WARNING;
+                    msg.MessageType = CalcMessageType.Warning;
                     break;
 
                 case "error":
-                    msg.MessageType = CalcMessageType.ERROR;
+                    msg.MessageType = CalcMessageType.Error;
                     break;
 
                 case "detail":
-                    msg.MessageType = CalcMessageType.QUOTED_DETAIL;
+                    msg.MessageType = CalcMessageType.Detail;
                     break;
 
                 default:

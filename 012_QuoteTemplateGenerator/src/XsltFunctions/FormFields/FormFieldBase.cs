@@ -14,6 +14,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
     {
         protected FieldList _fieldList;
         protected IFormFieldValueService _formFieldValueService = null;
+        protected FormFieldFunctionContext _context;
 
         private int _requiredParamCount;
         private string _functionName;
@@ -24,6 +25,12 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
             _fieldList = fieldList;
             _requiredParamCount = requiredParamCount;
             _formFieldValueService = formFieldValueService;
+        }
+
+        public FormFieldBase(string functionName, int requiredParamCount, FormFieldFunctionContext context)
+            : this(functionName, requiredParamCount, context.FieldList, context.FormFieldValueService)
+        {
+            _context = context;
         }
 
         /// <summary>

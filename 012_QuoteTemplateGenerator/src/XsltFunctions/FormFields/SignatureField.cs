@@ -16,6 +16,10 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
         {
         }
 
+        public SignatureField(FormFieldFunctionContext context, string functionName = "signature-field") : base(functionName, 2, context)
+        {
+        }
+
         public override XdmSequenceType[] ArgumentTypes
         {
             get
@@ -35,7 +39,9 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
 
         public override SignatureFieldCall CreateCallClass()
         {
-            return new SignatureFieldCall( _fieldList , _formFieldValueService );
+            return _context != null
+                ? new SignatureFieldCall(_context, PDFFormField.PDFFieldType.Signature)
+                : new SignatureFieldCall( _fieldList , _formFieldValueService );
         }
     }
 }

@@ -8,8 +8,20 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
 {
     public class SignatureFieldCall : FormFieldFieldCallBase
     {
+        PDFFormField.PDFFieldType _fieldType = PDFFormField.PDFFieldType.Signature;
+        PDFFormFieldSettings _fieldSettings;
+
         public SignatureFieldCall( FieldList fieldList , IFormFieldValueService formFieldValueService ) : base(fieldList, formFieldValueService)
         {
+        }
+
+        /// <summary>
+        /// A signature-like field of the given type, belonging to the signer current when it is made.
+        /// </summary>
+        public SignatureFieldCall(FormFieldFunctionContext context, PDFFormField.PDFFieldType fieldType) : this(context.FieldList, context.FormFieldValueService)
+        {
+            _fieldType = fieldType;
+            _fieldSettings = context.FieldSettings;
         }
 
 
@@ -23,7 +35,11 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
             string mapToField = arguments[1].GetFirstAtomicParamValue<string>();
 
             // create a new signature field 
-            SignatureFormField sigField = new SignatureFormField( fieldName );
+            SignatureFormField sigField = new SignatureFormField( fieldName )
+            {
+                FieldType = _fieldType,
+                SignerIndex = _fieldSettings?.CurrentSignerIndex
+            };
 
             // append the signature field to our fieldlist (required for pdf conversion)
             _fieldList.Add(sigField);
