@@ -231,6 +231,13 @@ namespace SytaBex.ClientAPI
             set { _AreasRepository = value; }
         }
 
+        private SubscriptionsRepository _subscriptionsRepository;
+        public SubscriptionsRepository Subscriptions
+        {
+            get { return _subscriptionsRepository ?? (_subscriptionsRepository = new SubscriptionsRepository(_webService)); }
+            set { _subscriptionsRepository = value; }
+        }
+
         private CustomFieldsRepository _customFieldsRepository;
 
         public CustomFieldsRepository CustomFields

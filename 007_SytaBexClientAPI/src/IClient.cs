@@ -45,6 +45,7 @@ namespace SytaBex.ClientAPI
         CurrenciesRepository Currencies { get; }
         CustomFieldsRepository CustomFields { get; }
         AreasRepository Areas { get; }
+        SubscriptionsRepository Subscriptions { get; }
         /// <summary>
         /// Shared HTTP layer beneath the repositories; it holds the tokens and base path used by
         /// every request.

@@ -92,18 +92,18 @@ namespace SytaBex.ClientAPI.Logging
 
         private LogItem.LogTypeEnum GetPluginLogType(LogLevel logLevel)
         {
-            // Trace, None and unknown levels all map to Undefined, and Critical is sent as Error,
-            // because LogItem has no separate values for them.
+            // None and unknown levels map to Trace, and Critical is sent as Error, because LogItem
+            // has no separate values for them.
             return logLevel switch
             {
-                LogLevel.Trace => LogItem.LogTypeEnum.Undefined,
+                LogLevel.Trace => LogItem.LogTypeEnum.Trace,
                 LogLevel.Debug => LogItem.LogTypeEnum.Debug,
                 LogLevel.Information => LogItem.LogTypeEnum.Info,
                 LogLevel.Warning => LogItem.LogTypeEnum.Warning,
                 LogLevel.Error => LogItem.LogTypeEnum.Error,
                 LogLevel.Critical => LogItem.LogTypeEnum.Error,
-                LogLevel.None => LogItem.LogTypeEnum.Undefined,
-                _ => LogItem.LogTypeEnum.Undefined,
+                LogLevel.None => LogItem.LogTypeEnum.Trace,
+                _ => LogItem.LogTypeEnum.Trace,
             };
         }
 

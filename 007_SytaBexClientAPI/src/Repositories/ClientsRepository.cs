@@ -5,6 +5,8 @@ using SytaBex.ClientAPI.Services;
 
 namespace SytaBex.ClientAPI.Repositories;
 
+using Client = SytaBex.Models.Client;
+
 public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<Client>, ICreate<Client>, IDelete<Client>, IGetPagedList<Client>
 {
     /// <summary>
@@ -53,10 +55,10 @@ public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<C
 
     public async Task<IEnumerable<Client>> Get(bool includeLogos)
     {
-        return await Get(includeLogos, false, ClientListMode.FullClient);
+        return await Get(includeLogos, false, ClientListMode.Live);
     }
 
-    public async Task<IEnumerable<Client>> Get(bool includeLogos, bool includeContacts, ClientListMode listMode = ClientListMode.FullClient)
+    public async Task<IEnumerable<Client>> Get(bool includeLogos, bool includeContacts, ClientListMode listMode = ClientListMode.Live)
     {
         // The boolean and enum values are written into the query through their default string
         // conversion.
@@ -75,7 +77,7 @@ public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<C
 
     public IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, int pageSize = 50)
     {
-        return GetPaged(includeLogos, includeContacts, ClientListMode.FullClient, pageSize);
+        return GetPaged(includeLogos, includeContacts, ClientListMode.Live, pageSize);
     }
 
     /// <summary>

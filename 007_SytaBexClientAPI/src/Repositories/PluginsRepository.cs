@@ -208,13 +208,12 @@ namespace SytaBex.ClientAPI.Repositories
                 if (r.IsSuccessStatusCode)
                 {
                     var res = await WebService.GetResponseContentAs<LogItem.LogTypeEnum>(r);
-                    // LogTypeEnum has no Warning member here; Event is mapped to Warning. Any
-                    // unmapped value returns defaultLevel.
+                    // Any unmapped value returns defaultLevel.
                     return res switch
                     {
                         LogItem.LogTypeEnum.Trace => LogLevel.Trace,
                         LogItem.LogTypeEnum.Debug => LogLevel.Debug,
-                        LogItem.LogTypeEnum.Event => LogLevel.Warning,
+                        LogItem.LogTypeEnum.Warning => LogLevel.Warning,
                         LogItem.LogTypeEnum.Error => LogLevel.Error,
                         LogItem.LogTypeEnum.Info => LogLevel.Information,
                         _ => defaultLevel,

@@ -197,7 +197,7 @@ namespace SytaBex.ClientAPI.Services
                     return;
                 }
 
-                conn = new HubConnection(hubUrl);
+                conn = new HubConnection(hubUrl, useDefaultUrl: false);
 
                 // Authenticate with the current access token.
                 conn.Headers["Authorization"] = "Bearer " + webService.CurrentAccessToken;
