@@ -1,0 +1,86 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Spreadsheet): RadSpreadsheet, its worksheet editor, formula bar and ribbon galleries.
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Documents.Spreadsheet.Model;
+using Telerik.Windows.Controls.Spreadsheet.Worksheets;
+
+namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
+{
+    public class Selection
+    {
+        public event EventHandler SelectionChanged;
+    }
+
+    public class WorksheetEditorPresenter
+    {
+        public double HorizontalOffset { get; set; }
+        public double VerticalOffset { get; set; }
+    }
+
+    /// <summary>The editor of one worksheet inside RadSpreadsheet.</summary>
+    public class RadWorksheetEditor : Control
+    {
+        public Selection Selection { get; } = new Selection();
+        public WorksheetEditorPresenter ActivePresenter { get; } = new WorksheetEditorPresenter();
+    }
+}
+
+namespace Telerik.Windows.Controls.Spreadsheet.Controls
+{
+    public class RadSpreadsheetFormulaBar : Control
+    {
+        public static readonly DependencyProperty RadSpreadsheetProperty =
+            DependencyProperty.Register(nameof(RadSpreadsheet), typeof(RadSpreadsheet), typeof(RadSpreadsheetFormulaBar));
+
+        public RadSpreadsheet RadSpreadsheet { get => (RadSpreadsheet)GetValue(RadSpreadsheetProperty); set => SetValue(RadSpreadsheetProperty, value); }
+    }
+
+    public class ThemeGallery : Control
+    {
+    }
+
+    public class ColorGallery : Control
+    {
+    }
+
+    public class FontGallery : Control
+    {
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    public class RadSpreadsheet : Control
+    {
+        private Workbook workbook;
+        private RadWorksheetEditor activeWorksheetEditor;
+
+        public Workbook Workbook
+        {
+            get => workbook;
+            set
+            {
+                if (workbook == value) return;
+                workbook = value;
+                WorkbookChanged?.Invoke(this, EventArgs.Empty);
+                ActiveWorksheetEditor = value == null ? null : new RadWorksheetEditor();
+            }
+        }
+
+        /// <summary>The worksheet shown; the user picks it from the sheet tabs.</summary>
+        public Worksheet ActiveWorksheet { get; set; }
+
+        public RadWorksheetEditor ActiveWorksheetEditor
+        {
+            get => activeWorksheetEditor;
+            private set
+            {
+                activeWorksheetEditor = value;
+                ActiveSheetEditorChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler WorkbookChanged;
+        public event EventHandler ActiveSheetEditorChanged;
+    }
+}
