@@ -8,6 +8,9 @@ namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
 {
     public class Selection
     {
+        /// <summary>The cell that has the focus (A1 until the user moves it).</summary>
+        public CellIndex ActiveCellIndex { get; set; } = new CellIndex(0, 0);
+
         public event EventHandler SelectionChanged;
     }
 
@@ -15,6 +18,9 @@ namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
     {
         public double HorizontalOffset { get; set; }
         public double VerticalOffset { get; set; }
+
+        /// <summary>The cell under a point of the view; the stand-in lays out no cells, so no point hits one.</summary>
+        public CellIndex GetCellIndexFromViewPoint(System.Windows.Point point) => null;
     }
 
     /// <summary>The editor of one worksheet inside RadSpreadsheet.</summary>

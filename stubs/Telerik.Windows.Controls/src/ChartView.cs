@@ -30,7 +30,6 @@ namespace Telerik.Windows.Controls.ChartView
     {
         None,
         Single,
-        Multiple,
     }
 
     public class ChartSelectionChangedEventArgs : EventArgs

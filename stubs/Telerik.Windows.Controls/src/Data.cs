@@ -21,28 +21,8 @@ namespace Telerik.Windows.Data
 
     public enum FilterOperator
     {
-        IsLessThan,
-        IsLessThanOrEqualTo,
         IsEqualTo,
-        IsNotEqualTo,
-        IsGreaterThanOrEqualTo,
-        IsGreaterThan,
-        StartsWith,
-        EndsWith,
         Contains,
-        DoesNotContain,
-        IsContainedIn,
-        IsNotContainedIn,
-        IsNull,
-        IsNotNull,
-        IsEmpty,
-        IsNotEmpty,
-    }
-
-    public enum FilterCompositionLogicalOperator
-    {
-        And,
-        Or,
     }
 
     public interface IFilterDescriptor : INotifyPropertyChanged
@@ -76,8 +56,6 @@ namespace Telerik.Windows.Data
 
     public class CompositeFilterDescriptor : FilterDescriptorBase
     {
-        public FilterCompositionLogicalOperator LogicalOperator { get; set; }
-        public FilterDescriptorCollection FilterDescriptors { get; } = new FilterDescriptorCollection();
     }
 
     public class ItemChangedEventArgs<T> : EventArgs

@@ -70,7 +70,6 @@ namespace Telerik.Windows.Automation.Peers
     public enum AutomationMode
     {
         Disabled,
-        Basic,
         Advanced,
     }
 

@@ -32,28 +32,19 @@ namespace Telerik.Windows.Diagrams.Core
 
     public enum LayoutType
     {
-        Sugiyama,
         Tree,
     }
 
     public enum TreeLayoutType
     {
         Undefined,
-        TreeDown,
-        TreeUp,
-        TreeLeft,
-        TreeRight,
         MindmapHorizontal,
-        MindmapVertical,
-        RadialTree,
-        TipOverTree,
     }
 
     public class TreeLayoutSettings
     {
         public TreeLayoutType TreeLayoutType { get; set; }
         public double VerticalDistance { get; set; }
-        public double HorizontalDistance { get; set; }
         public bool AnimateTransitions { get; set; }
         public IList<IShape> Roots { get; } = new List<IShape>();
     }

@@ -66,23 +66,42 @@ namespace Telerik.Windows.DragDrop
             => (element as UIElement)?.RemoveHandler(routedEvent, handler);
 
         public static void AddDragInitializeHandler(DependencyObject element, DragInitializeEventHandler handler, bool handledEventsToo = false) => Add(element, DragInitializeEvent, handler, handledEventsToo);
-        public static void RemoveDragInitializeHandler(DependencyObject element, DragInitializeEventHandler handler) => Remove(element, DragInitializeEvent, handler);
         public static void AddGiveFeedbackHandler(DependencyObject element, GiveFeedbackEventHandler handler, bool handledEventsToo = false) => Add(element, GiveFeedbackEvent, handler, handledEventsToo);
-        public static void RemoveGiveFeedbackHandler(DependencyObject element, GiveFeedbackEventHandler handler) => Remove(element, GiveFeedbackEvent, handler);
         public static void AddPreviewGiveFeedbackHandler(DependencyObject element, GiveFeedbackEventHandler handler, bool handledEventsToo = false) => Add(element, PreviewGiveFeedbackEvent, handler, handledEventsToo);
         public static void AddDragOverHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) => Add(element, DragOverEvent, handler, handledEventsToo);
         public static void RemoveDragOverHandler(DependencyObject element, DragEventHandler handler) => Remove(element, DragOverEvent, handler);
         public static void AddDropHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) => Add(element, DropEvent, handler, handledEventsToo);
-        public static void RemoveDropHandler(DependencyObject element, DragEventHandler handler) => Remove(element, DropEvent, handler);
         public static void AddPreviewDropHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo = false) => Add(element, PreviewDropEvent, handler, handledEventsToo);
         public static void RemovePreviewDropHandler(DependencyObject element, DragEventHandler handler) => Remove(element, PreviewDropEvent, handler);
         public static void AddDragDropCompletedHandler(DependencyObject element, DragDropCompletedEventHandler handler, bool handledEventsToo = false) => Add(element, DragDropCompletedEvent, handler, handledEventsToo);
-        public static void RemoveDragDropCompletedHandler(DependencyObject element, DragDropCompletedEventHandler handler) => Remove(element, DragDropCompletedEvent, handler);
+    }
+
+    /// <summary>The data a drag carries, by format.</summary>
+    public interface IDragPayload : IDataObject
+    {
+    }
+
+    internal sealed class DragPayload : IDragPayload
+    {
+        private readonly DataObject data = new DataObject();
+
+        public object GetData(string format) => data.GetData(format);
+        public object GetData(Type format) => data.GetData(format);
+        public object GetData(string format, bool autoConvert) => data.GetData(format, autoConvert);
+        public bool GetDataPresent(string format) => data.GetDataPresent(format);
+        public bool GetDataPresent(Type format) => data.GetDataPresent(format);
+        public bool GetDataPresent(string format, bool autoConvert) => data.GetDataPresent(format, autoConvert);
+        public string[] GetFormats() => data.GetFormats();
+        public string[] GetFormats(bool autoConvert) => data.GetFormats(autoConvert);
+        public void SetData(object value) => data.SetData(value);
+        public void SetData(string format, object value) => data.SetData(format, value);
+        public void SetData(Type format, object value) => data.SetData(format, value);
+        public void SetData(string format, object value, bool autoConvert) => data.SetData(format, value, autoConvert);
     }
 
     public static class DragDropPayloadManager
     {
-        public static IDataObject GeneratePayload(object dataConverter) => new DataObject();
+        public static IDragPayload GeneratePayload(object dataConverter) => new DragPayload();
 
         public static object GetDataFromObject(object draggedData, string format)
         {
@@ -91,8 +110,6 @@ namespace Telerik.Windows.DragDrop
         }
 
         public static string[] GetFormats(object draggedData) => (draggedData as IDataObject)?.GetFormats() ?? Array.Empty<string>();
-
-        public static void SetData(object draggedData, string format, object value) => (draggedData as IDataObject)?.SetData(format, value);
     }
 }
 
@@ -162,16 +179,8 @@ namespace Telerik.Windows.Controls.DragDrop
     public enum DragStatus
     {
         None,
-        DragQuery,
-        DragInProgress,
         DragComplete,
-        DragCancel,
-        DropDestinationQuery,
-        DropSourceQuery,
-        DropPossible,
-        DropImpossible,
         DropComplete,
-        DropCancel,
     }
 
     public class DragDropOptions

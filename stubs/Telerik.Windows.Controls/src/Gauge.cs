@@ -26,12 +26,26 @@ namespace Telerik.Windows.Controls.Gauge
 
     public class BarIndicator : Control
     {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register(nameof(Value), typeof(double), typeof(BarIndicator));
+
+        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
     }
 
     public class RadialScale : Control
     {
         public static readonly DependencyProperty RangesProperty =
             DependencyProperty.Register(nameof(Ranges), typeof(GaugeRangeCollection), typeof(RadialScale));
+        public static readonly DependencyProperty MinProperty =
+            DependencyProperty.Register(nameof(Min), typeof(double), typeof(RadialScale));
+        public static readonly DependencyProperty MaxProperty =
+            DependencyProperty.Register(nameof(Max), typeof(double), typeof(RadialScale), new PropertyMetadata(100.0));
+        public static readonly DependencyProperty MajorTickStepProperty =
+            DependencyProperty.Register(nameof(MajorTickStep), typeof(double), typeof(RadialScale));
+
+        public double Min { get => (double)GetValue(MinProperty); set => SetValue(MinProperty, value); }
+        public double Max { get => (double)GetValue(MaxProperty); set => SetValue(MaxProperty, value); }
+        public double MajorTickStep { get => (double)GetValue(MajorTickStepProperty); set => SetValue(MajorTickStepProperty, value); }
 
         public GaugeRangeCollection Ranges { get => (GaugeRangeCollection)GetValue(RangesProperty); set => SetValue(RangesProperty, value); }
 

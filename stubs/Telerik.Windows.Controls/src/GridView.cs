@@ -13,8 +13,6 @@ namespace Telerik.Windows.Controls
     {
         Auto,
         Pixel,
-        SizeToCells,
-        SizeToHeader,
         Star,
     }
 
@@ -32,8 +30,6 @@ namespace Telerik.Windows.Controls
         public double Value { get; }
         public GridViewLengthUnitType UnitType { get; }
         public bool IsAuto => UnitType == GridViewLengthUnitType.Auto;
-        public bool IsStar => UnitType == GridViewLengthUnitType.Star;
-        public bool IsAbsolute => UnitType == GridViewLengthUnitType.Pixel;
 
         /// <summary>The width the column is shown at (the stand-in lays nothing out, so the set value).</summary>
         public double DisplayValue => Value;
@@ -41,7 +37,7 @@ namespace Telerik.Windows.Controls
         public static implicit operator GridViewLength(double value) => new GridViewLength(value);
     }
 
-    /// <summary>Reads "Auto", "SizeToCells", "SizeToHeader", "*", "2*" or a number of pixels.</summary>
+    /// <summary>Reads "Auto", "*", "2*" or a number of pixels.</summary>
     public class GridViewLengthConverter : System.ComponentModel.TypeConverter
     {
         public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType) =>
@@ -53,8 +49,6 @@ namespace Telerik.Windows.Controls
             if (value is not string text) return base.ConvertFrom(context, culture, value);
             text = text.Trim();
             if (text.Equals("Auto", StringComparison.OrdinalIgnoreCase)) return new GridViewLength(1, GridViewLengthUnitType.Auto);
-            if (text.Equals("SizeToCells", StringComparison.OrdinalIgnoreCase)) return new GridViewLength(1, GridViewLengthUnitType.SizeToCells);
-            if (text.Equals("SizeToHeader", StringComparison.OrdinalIgnoreCase)) return new GridViewLength(1, GridViewLengthUnitType.SizeToHeader);
             if (text.EndsWith("*"))
             {
                 string factor = text.Substring(0, text.Length - 1);
@@ -76,6 +70,8 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(IsVisible), typeof(bool), typeof(GridViewColumn), new PropertyMetadata(true));
         public static readonly DependencyProperty IsReadOnlyProperty =
             DependencyProperty.Register(nameof(IsReadOnly), typeof(bool), typeof(GridViewColumn));
+        public static readonly DependencyProperty FilteringControlProperty =
+            DependencyProperty.Register(nameof(FilteringControl), typeof(IFilteringControl), typeof(GridViewColumn));
         public static readonly DependencyProperty UniqueNameProperty =
             DependencyProperty.Register(nameof(UniqueName), typeof(string), typeof(GridViewColumn));
 
@@ -84,10 +80,14 @@ namespace Telerik.Windows.Controls
         public DataTemplate CellTemplate { get => (DataTemplate)GetValue(CellTemplateProperty); set => SetValue(CellTemplateProperty, value); }
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
+        public IFilteringControl FilteringControl { get => (IFilteringControl)GetValue(FilteringControlProperty); set => SetValue(FilteringControlProperty, value); }
         public string UniqueName { get => (string)GetValue(UniqueNameProperty); set => SetValue(UniqueNameProperty, value); }
 
         /// <summary>The grid that holds the column.</summary>
         public GridViewDataControl DataControl { get; internal set; }
+
+        /// <summary>The width the column is shown at (the stand-in lays nothing out, so the set width).</summary>
+        public double ActualWidth => Width.Value;
 
         /// <summary>The column's position among the grid's columns.</summary>
         public int DisplayIndex { get; set; }
@@ -125,7 +125,6 @@ namespace Telerik.Windows.Controls
     public class FieldFilterDescriptor
     {
         public FilterDescriptor Filter1 { get; } = new FilterDescriptor();
-        public FilterDescriptor Filter2 { get; } = new FilterDescriptor();
     }
 
     public class GridViewDataColumn : GridViewBoundColumnBase
@@ -156,29 +155,20 @@ namespace Telerik.Windows.Controls
 
     public enum GridViewClipboardCopyMode
     {
-        None = 0,
-        Cells = 1,
-        Header = 2,
-        Footer = 4,
-        SkipHiddenColumns = 8,
-        All = Cells | Header | Footer,
+        None,
+        Cells,
     }
 
     public enum GridViewClipboardPasteMode
     {
-        None = 0,
-        Cells = 1,
-        SkipHiddenColumns = 2,
-        AllSelectedCells = 4,
-        AllSelectedRows = 8,
-        Default = Cells,
+        None,
+        Cells,
     }
 
     public enum GridViewSelectionUnit
     {
         FullRow,
         Cell,
-        Mixed,
     }
 
     public class GridViewCellInfo
@@ -229,6 +219,8 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(CanUserSortColumns), typeof(bool), typeof(GridViewDataControl), new PropertyMetadata(true));
         public static readonly DependencyProperty ClipboardCopyModeProperty =
             DependencyProperty.Register(nameof(ClipboardCopyMode), typeof(GridViewClipboardCopyMode), typeof(GridViewDataControl));
+        public static readonly DependencyProperty RowDetailsTemplateProperty =
+            DependencyProperty.Register(nameof(RowDetailsTemplate), typeof(DataTemplate), typeof(GridViewDataControl));
         public static readonly DependencyProperty ClipboardPasteModeProperty =
             DependencyProperty.Register(nameof(ClipboardPasteMode), typeof(GridViewClipboardPasteMode), typeof(GridViewDataControl));
 
@@ -236,6 +228,7 @@ namespace Telerik.Windows.Controls
         public bool AutoGenerateColumns { get => (bool)GetValue(AutoGenerateColumnsProperty); set => SetValue(AutoGenerateColumnsProperty, value); }
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public GridViewSelectionUnit SelectionUnit { get => (GridViewSelectionUnit)GetValue(SelectionUnitProperty); set => SetValue(SelectionUnitProperty, value); }
+        public DataTemplate RowDetailsTemplate { get => (DataTemplate)GetValue(RowDetailsTemplateProperty); set => SetValue(RowDetailsTemplateProperty, value); }
         public Style RowStyle { get => (Style)GetValue(RowStyleProperty); set => SetValue(RowStyleProperty, value); }
         public Style AlternateRowStyle { get => (Style)GetValue(AlternateRowStyleProperty); set => SetValue(AlternateRowStyleProperty, value); }
         public bool CanUserSortColumns { get => (bool)GetValue(CanUserSortColumnsProperty); set => SetValue(CanUserSortColumnsProperty, value); }
@@ -260,6 +253,12 @@ namespace Telerik.Windows.Controls
         public GridViewRow RowInEditMode { get; set; }
 
         public new event SelectionChangeEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.RemovedItems.Cast<object>().ToList(), e.AddedItems.Cast<object>().ToList()));
+        }
         public event EventHandler<GridViewAddingNewEventArgs> AddingNewDataItem;
         public event EventHandler<GridViewCellEditEndedEventArgs> CellEditEnded;
         public event EventHandler<CellEventArgs> CellLoaded;

@@ -3,12 +3,13 @@ using System.Collections;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Controls
 {
     public class RadComboBox : ComboBox
     {
+        public bool AllowMultipleSelection { get; set; }
+
         public System.Collections.ObjectModel.ObservableCollection<object> SelectedItems { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
     }
 
@@ -55,13 +56,16 @@ namespace Telerik.Windows.Controls
         public event RadRoutedEventHandler ValueChanged { add => AddHandler(ValueChangedEvent, value); remove => RemoveHandler(ValueChangedEvent, value); }
     }
 
-    public class RadNumericUpDown : RangeBase
+    public class RadNumericUpDown : Control
     {
-        public static readonly new DependencyProperty ValueProperty =
+        public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register(nameof(Value), typeof(double?), typeof(RadNumericUpDown),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty MinimumProperty =
+            DependencyProperty.Register(nameof(Minimum), typeof(double), typeof(RadNumericUpDown));
 
-        public new double? Value { get => (double?)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public double? Value { get => (double?)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
     }
 
     public enum InputMode
@@ -144,13 +148,23 @@ namespace Telerik.Windows.Controls
     public class RadColorEditor : Control
     {
     }
+}
+
+namespace Telerik.Windows.Controls.ColorEditor.Pad
+{
+    /// <summary>The colour pad inside RadColorEditor.</summary>
+    public class Pad : Control
+    {
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
 
     public enum TextSearchMode
     {
         StartsWith,
-        StartsWithCaseSensitive,
         Contains,
-        ContainsCaseSensitive,
     }
 
     public interface IFilteringBehavior
@@ -160,15 +174,16 @@ namespace Telerik.Windows.Controls
 
     public class FilteringBehavior : IFilteringBehavior
     {
+        /// <summary>The items whose text starts with (or, in Contains mode, holds) the search text, ignoring case.</summary>
         public virtual IEnumerable<object> FindMatchingItems(string searchText, IList items, IEnumerable<object> escapedItems, string textSearchPath, TextSearchMode textSearchMode)
         {
-            var comparison = textSearchMode == TextSearchMode.StartsWithCaseSensitive || textSearchMode == TextSearchMode.ContainsCaseSensitive
-                ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            bool contains = textSearchMode == TextSearchMode.Contains || textSearchMode == TextSearchMode.ContainsCaseSensitive;
+            searchText ??= string.Empty;
             return items.Cast<object>().Except(escapedItems ?? Enumerable.Empty<object>()).Where(item =>
             {
                 string text = item?.ToString() ?? string.Empty;
-                return contains ? text.Contains(searchText ?? string.Empty, comparison) : text.StartsWith(searchText ?? string.Empty, comparison);
+                return textSearchMode == TextSearchMode.Contains
+                    ? text.Contains(searchText, StringComparison.OrdinalIgnoreCase)
+                    : text.StartsWith(searchText, StringComparison.OrdinalIgnoreCase);
             }).ToList();
         }
     }
@@ -187,8 +202,6 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(IsDropDownOpen), typeof(bool), typeof(RadAutoCompleteBox));
         public static readonly DependencyProperty FilteringBehaviorProperty =
             DependencyProperty.Register(nameof(FilteringBehavior), typeof(IFilteringBehavior), typeof(RadAutoCompleteBox));
-        public static readonly DependencyProperty TextSearchPathProperty =
-            DependencyProperty.Register(nameof(TextSearchPath), typeof(string), typeof(RadAutoCompleteBox));
         public static readonly DependencyProperty TextSearchModeProperty =
             DependencyProperty.Register(nameof(TextSearchMode), typeof(TextSearchMode), typeof(RadAutoCompleteBox), new PropertyMetadata(TextSearchMode.StartsWith));
 
@@ -200,7 +213,6 @@ namespace Telerik.Windows.Controls
         public string SearchText { get => (string)GetValue(SearchTextProperty); set => SetValue(SearchTextProperty, value); }
         public bool IsDropDownOpen { get => (bool)GetValue(IsDropDownOpenProperty); set => SetValue(IsDropDownOpenProperty, value); }
         public IFilteringBehavior FilteringBehavior { get => (IFilteringBehavior)GetValue(FilteringBehaviorProperty); set => SetValue(FilteringBehaviorProperty, value); }
-        public string TextSearchPath { get => (string)GetValue(TextSearchPathProperty); set => SetValue(TextSearchPathProperty, value); }
         public TextSearchMode TextSearchMode { get => (TextSearchMode)GetValue(TextSearchModeProperty); set => SetValue(TextSearchModeProperty, value); }
 
         /// <summary>The items the last Populate found.</summary>
@@ -213,7 +225,7 @@ namespace Telerik.Windows.Controls
         {
             IList items = ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var behavior = FilteringBehavior ?? new FilteringBehavior();
-            FilteredItems = behavior.FindMatchingItems(searchText, items, Enumerable.Empty<object>(), TextSearchPath, TextSearchMode)?.ToList() ?? new List<object>();
+            FilteredItems = behavior.FindMatchingItems(searchText, items, Enumerable.Empty<object>(), null, TextSearchMode)?.ToList() ?? new List<object>();
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

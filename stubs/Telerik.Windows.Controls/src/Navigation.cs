@@ -4,24 +4,22 @@ using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls
 {
-    public class RadMenuItem : HeaderedItemsControl
+    /// <summary>A menu item whose Click is raised as a RadRoutedEvent.</summary>
+    public class RadMenuItem : MenuItem
     {
-        public static readonly RoutedEvent ClickEvent =
+        public static readonly new RoutedEvent ClickEvent =
             EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadMenuItem));
 
-        public static readonly DependencyProperty CommandProperty =
-            DependencyProperty.Register(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(RadMenuItem));
-
-        public System.Windows.Input.ICommand Command
-        {
-            get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
-
-        public event RadRoutedEventHandler Click
+        public new event RadRoutedEventHandler Click
         {
             add => AddHandler(ClickEvent, value);
             remove => RemoveHandler(ClickEvent, value);
+        }
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            RaiseEvent(new RadRoutedEventArgs(ClickEvent, this));
         }
     }
 
@@ -48,6 +46,12 @@ namespace Telerik.Windows.Controls
         public Orientation TabOrientation { get; set; }
 
         public new event RadSelectionChangedEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, new RadSelectionChangedEventArgs(e.RoutedEvent, e.RemovedItems, e.AddedItems));
+        }
     }
 
     public class RadTabItem : TabItem
@@ -83,14 +87,17 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty IsBusyProperty =
             DependencyProperty.Register(nameof(IsBusy), typeof(bool), typeof(RadBusyIndicator));
+        public static readonly DependencyProperty BusyContentProperty =
+            DependencyProperty.Register(nameof(BusyContent), typeof(object), typeof(RadBusyIndicator));
         public static readonly DependencyProperty DisplayAfterProperty =
             DependencyProperty.Register(nameof(DisplayAfter), typeof(TimeSpan), typeof(RadBusyIndicator));
         public static readonly DependencyProperty AnimationStyleProperty =
-            DependencyProperty.Register(nameof(AnimationStyle), typeof(Style), typeof(RadBusyIndicator));
+            DependencyProperty.Register(nameof(AnimationStyle), typeof(string), typeof(RadBusyIndicator));
 
         public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
+        public object BusyContent { get => GetValue(BusyContentProperty); set => SetValue(BusyContentProperty, value); }
         public TimeSpan DisplayAfter { get => (TimeSpan)GetValue(DisplayAfterProperty); set => SetValue(DisplayAfterProperty, value); }
-        public Style AnimationStyle { get => (Style)GetValue(AnimationStyleProperty); set => SetValue(AnimationStyleProperty, value); }
+        public string AnimationStyle { get => (string)GetValue(AnimationStyleProperty); set => SetValue(AnimationStyleProperty, value); }
     }
 }
 
@@ -99,7 +106,6 @@ namespace Telerik.Windows.Controls.TabControl
     public enum TabStripAlign
     {
         Left,
-        Center,
         Right,
         Justify,
     }

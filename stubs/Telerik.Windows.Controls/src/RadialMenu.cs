@@ -8,11 +8,7 @@ namespace Telerik.Windows.Controls.RadialMenu.Commands
 {
     public enum CommandId
     {
-        Unknown,
         NavigateToView,
-        NavigateBack,
-        Open,
-        Close,
     }
 
     public class CommandService
@@ -27,7 +23,7 @@ namespace Telerik.Windows.Controls.RadialMenu
     {
         public NavigateContext(RadRadialMenuItem menuItem) { MenuItemTarget = menuItem; }
 
-        public RadRadialMenuItem MenuItemTarget { get; }
+        internal RadRadialMenuItem MenuItemTarget { get; }
     }
 }
 

@@ -47,6 +47,12 @@ namespace Telerik.Windows.Controls
         public string Title { get; set; }
 
         public new event RadSelectionChangedEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, new RadSelectionChangedEventArgs(e.RoutedEvent, e.RemovedItems, e.AddedItems));
+        }
     }
 
     public class RadRibbonTab : HeaderedItemsControl

@@ -65,6 +65,8 @@ namespace Telerik.Windows.Controls
 
         public Collection<TreeListViewTableDefinition> ChildTableDefinitions { get; } = new Collection<TreeListViewTableDefinition>();
 
+        /// <summary>The column that shows the expand/collapse toggles.</summary>
+        public int HierarchyColumnIndex { get; set; }
         public bool IsDragDropEnabled { get; set; }
         public bool IsDragPreviewEnabled { get; set; }
         public bool IsDragTooltipEnabled { get; set; }
