@@ -19,5 +19,6 @@ namespace DataObjects.Web {
         /// Unlike Subscription, this is not nullable, so an unset value is 0.
         /// </summary>
         public double PriceModificationPercent { get; set; }
+        public bool CanPublish { get; set; }
     }
 }

@@ -17,6 +17,7 @@ namespace DataObjects.Web
         public string Name { get; set; }
         public int CompanyID { get; set; }
         public string Surname { get; set; }
+        public string Email { get; set; }
     }
 
     /// <summary>
@@ -24,7 +25,6 @@ namespace DataObjects.Web
     /// </summary>
     public class DetailedUser : User
     {
-        public string Email { get; set; }
         public string Telephone { get; set; }
         public string Address { get; set; }
         public string Extension { get; set; }

@@ -5,6 +5,6 @@ namespace SytaBex.DocSigningInterface
     /// </summary>
     public enum DocumentSignatureRequestResponseStatus
     {
-        None, Success, Error, NotRegistered, DoesntMatchFilter, AwaitingSignature, Signed, Abandoned
+        None, Success, Error, NotRegistered, DoesntMatchFilter, AwaitingSignature, Signed, Abandoned, Unknown, Created, NoValidRegisteredServiceMessage
     }
 }

@@ -136,7 +136,8 @@ namespace SytaBex.Models
             /// <summary>
             /// New members go after this one so earlier numeric values stay put.
             /// </summary>
-            SendForSignature
+            SendForSignature,
+            ImportContacts
         };
     }
 }

@@ -7,5 +7,6 @@ public enum ClientListMode
 {
     Live = 0,
     Archived = 1,
-    Deleted = 2
+    Deleted = 2,
+    All = 3
 }

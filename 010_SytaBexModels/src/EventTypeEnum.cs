@@ -16,5 +16,11 @@ public enum EventTypeEnum
     PrintQuote = 8,
     EmailQuote = 9,
     Memo = 10,
-    StatusChange = 11
+    StatusChange = 11,
+    MY_QUOTE_NEW = 12,
+    MY_QUOTE_ACCEPT = 13,
+    MY_QUOTE_REQUOTE = 14,
+    MY_QUOTE_EXPIRE = 15,
+    MY_QUOTE_DECLINE = 16,
+    MY_QUOTE_STATE = 17
 }

@@ -13,5 +13,6 @@ public enum MemoType
     Image = 5,
     Document = 6,
     Email = 7,
-    CheckOut = 8
+    CheckOut = 8,
+    Other = 9
 }

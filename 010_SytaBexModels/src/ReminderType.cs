@@ -10,5 +10,8 @@ public enum ReminderType
     Email = 2,
     Meeting = 3,
     ContractReview = 4,
-    Followup = 5
+    Followup = 5,
+    ToDo = 6,
+    Appointment = 7,
+    Standard = 8
 }

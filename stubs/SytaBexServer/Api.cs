@@ -311,6 +311,7 @@ public static class Api
             {
                 ClientListMode.Archived => cl.Archived,
                 ClientListMode.Deleted => cl.Deleted,
+                ClientListMode.All => true,
                 _ => !cl.Archived && !cl.Deleted
             });
             return J(Page(c, clients).ToList());

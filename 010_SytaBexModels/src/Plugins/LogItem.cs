@@ -56,7 +56,10 @@ namespace SytaBex.Models.Plugins
             Debug,
             Warning,
             Error,
-            Info
+            Info,
+            Inbound,
+            Outbound,
+            Unknown
         }
     }
 }

@@ -47,7 +47,8 @@ namespace SytaBex.Models.Plugins
         public enum PluginDeliveryMethod
         {
             AzureBus,
-            Webhook
+            Webhook,
+            InternalPlugin
         }
 
         public enum PluginTier

@@ -64,5 +64,10 @@ public enum PluginEventType
     DocumentSignatureRequest = 44,
 
     ClientContactCreated = 45,
-    ClientContactUpdated = 46
+    ClientContactUpdated = 46,
+
+    SingleUser = 47,
+
+    PricingBook_Sync_After = 48,
+    Opportunity_Create_After = 49
 }
