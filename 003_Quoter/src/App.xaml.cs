@@ -12,12 +12,9 @@ using Quoter.AdvancedCalculation;
 using Quoter.Calculation;
 using Quoter.DigitalSigning;
 using Quoter.Events;
-using Quoter.Helpers;
 using Quoter.Integration;
-using Quoter.PackageCore;
-using Quoter.ScopedLogger;
 using Quoter.Services;
-using Quoter.UtilityClasses.CustomURLProtocol;
+using static Quoter.UtilityClasses.CustomURLProtocol;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -82,10 +79,10 @@ namespace Quoter
             VelopackApp.Build().Run();
 
             var startupAction = CustomProtocolAction.Parse(string.Join(" ",e.Args));
-            if (startupAction.Action != CustomProtocolAction.ActionChoice.ACTION_UNKNOWN)
+            if (startupAction.Action != CustomProtocolAction.ActionType.None)
             {
                 //send command to an already running instance
-                var alreadyRunning = CustomProtocolAction.SendCommandLineToExistingNamedPipe(string.Join(" ",e.Args)).GetAwaiter().GetResult();
+                var alreadyRunning = UtilityClasses.CustomURLProtocol.SendCommandLineToExistingNamedPipe(string.Join(" ",e.Args)).GetAwaiter().GetResult();
                 if (alreadyRunning)
                 {
                     Logger.Info("Application exiting after sending command line to existing named pipe");
@@ -306,7 +303,7 @@ namespace Quoter
                         {
                             Logger.Info("Logging out user due to inactivity");
                             MainWindow mainWindow = Global.TheMainWindow as MainWindow;
-                            mainWindow?.DoLogout(saveChanges: false, exiting: false, message: "You have been logged out due to inactivity");
+                            mainWindow?.DoLogout(checkForChanges: false, exitAfterLogout: false, loginWindowMessage: "You have been logged out due to inactivity");
                         }
                         catch (Exception ex)
                         {

@@ -5,31 +5,23 @@ using System.Linq;
 using System.Windows;
 using SytaBex.ClientAPI;
 using SytaBex.ClientAPI.Extensions;
-using SytaBex.ClientAPI.Helpers;
 using SytaBex.ClientAPI.Interfaces;
 using SytaBex.ClientAPI.Services;
-using DataObjects.EFPackageCache;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
 using Quoter.DigitalSigning;
-using Quoter.Helpers;
-using Quoter.Launchpad;
 using Quoter.Services;
 using Unity;
 using Unity.Microsoft.DependencyInjection;
 using Velopack;
 using Quoter.Events;
-using Quoter.PackageCore;
-using Quoter.ScopedLogger;
 using System.Diagnostics;
 using System.Net.Mail;
 using System.Net.Http;
-using SytaBex.ClientAPI.Models.RealtimeAPI;
 using NLog.Extensions.Logging;
 using Microsoft.Extensions.Logging;
 using LazyCache.Providers;
-using Quoter.CustomEvents;
 
 namespace Quoter
 {
@@ -39,7 +31,7 @@ namespace Quoter
 
         public void PerformStartupConfiguration()
         {
-            IUnityContainer container;
+            UnityContainer container;
 
             try
             {
@@ -92,8 +84,8 @@ namespace Quoter
             }
 
             // Register custom URL protocol
-            URLProtocol.RegisterLoginListener();
-            URLProtocol.RegisterURLProtocol();
+            UtilityClasses.CustomURLProtocol.RegisterLoginListener();
+            UtilityClasses.CustomURLProtocol.RegisterURLProtocol();
         }
 
     }

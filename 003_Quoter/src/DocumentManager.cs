@@ -1,7 +1,7 @@
 using Prism.Events;
 using Quoter.Events;
 using Quoter.Extensions;
-using Quoter.UtilityClasses.CustomURLProtocol;
+using static Quoter.UtilityClasses.CustomURLProtocol;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -2,7 +2,6 @@ using SytaBex.Models;
 using DataObjects;
 using Quoter.Database;
 using Quoter.LiveQuoteCalc;
-using Quoter.Models;
 using Quoter.OfflineMode;
 using Quoter.Security;
 using Quoter.UtilityClasses;

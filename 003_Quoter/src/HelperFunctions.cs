@@ -41,7 +41,7 @@ internal static class HelperFunctions
     /// Returns the DataContext of source cast to T, but only when source is a U; any other source,
     /// or a DataContext of another type, gives null.
     /// </summary>
-    internal static T ObjectFromSource<T, U>(object source)
+    internal static T ObjectFromSource<T, U>(this object source)
         where T : class where U : FrameworkElement
     {
         var ele = source as U;
@@ -198,7 +198,7 @@ internal static class HelperFunctions
     /// Gets the encoded bytes back from the image's source: a local file, an HTTP download, or the
     /// whole stream from its start. Any failure gives null.
     /// </summary>
-    public static byte[]? BytesFromImage(BitmapImage? bmi)
+    public static byte[]? BytesFromImage(this BitmapImage? bmi)
     {
         if (bmi == null)
             return null;
@@ -337,7 +337,7 @@ internal static class HelperFunctions
     /// width 150. Null input gives null. Out of memory returns the original image, and any other
     /// error returns null.
     /// </summary>
-    public static BitmapImage ClampBitmapImage(BitmapImage? image, int width, int height)
+    public static BitmapImage ClampBitmapImage(this BitmapImage? image, int width, int height)
     {
         if (image == null)
             return null;

@@ -330,7 +330,7 @@ namespace Quoter
                 if (Global.Session.OfflineMode == false)
                 {
                     string s;
-                    if (exi is CoreWCF.EndpointNotFoundException)
+                    if (exi is System.ServiceModel.EndpointNotFoundException)
                         s = "Unable to communicate with server, check your internet connection.";
                     else
                     {
@@ -618,6 +618,15 @@ namespace Quoter
         }
 
         #endregion
+
+        /// <summary>
+        /// Shows a message (e.g. why the user was logged out) above the company list.
+        /// </summary>
+        public void SetMessage(string message)
+        {
+            lblError.Text = message;
+            lblError.Visibility = Visibility.Visible;
+        }
 
         void btnSelectCompany_Click(object sender, RoutedEventArgs e)
         {

@@ -1,6 +1,4 @@
 using SytaBex.Models;
-using SytaBex.Models.Services;
-using SytaBex.Models.Services.Interfaces;
 using Microsoft.Win32;
 using Quoter.AdvancedCalculation.UI;
 using Quoter.Events;
@@ -340,7 +338,7 @@ namespace Quoter
 
                         beforeSaveAction?.Invoke(quote);
 
-                        await Global.Session.SaveQuoteToServer(quote);
+                        await Global.Session.SaveQuoteToServer(quote, null, true);
                         UpdateStatusChecks();
                     }));
                 }
@@ -362,7 +360,7 @@ namespace Quoter
         {
             if (Global.DocManager.ActiveQuote == null) return;
 
-            if (Global.DocManager.ActiveQuote.FullValidation() != ValidationResultEnum.Pass)
+            if (Global.DocManager.ActiveQuote.FullValidation() > 0)
             {
                 UpdateStatusChecks();
                 return;
@@ -377,7 +375,7 @@ namespace Quoter
         private void ribbonStatus_Active_Click(object sender, RoutedEventArgs e)
         {
             if (Global.DocManager.ActiveQuote == null) return;
-            if (Global.DocManager.ActiveQuote.FullValidation() != ValidationResultEnum.Pass)
+            if (Global.DocManager.ActiveQuote.FullValidation() > 0)
             {
                 UpdateStatusChecks();
                 return;
@@ -443,7 +441,7 @@ namespace Quoter
 
                 // The quote is saved whether or not the workflow started, so any override that was
                 // set is kept.
-                await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote);
+                await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
             });
         }
 
@@ -487,7 +485,7 @@ namespace Quoter
                 }
 
                 if (msg != String.Empty) MessageBox.Show(msg);
-                await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote);
+                await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
             });
         }
 
@@ -495,7 +493,7 @@ namespace Quoter
         {
             // Quote is accepted - decline any tasks for the quote.
             if (Global.DocManager.ActiveQuote == null) return;
-            if (Global.DocManager.ActiveQuote.FullValidation() != ValidationResultEnum.Pass)
+            if (Global.DocManager.ActiveQuote.FullValidation() > 0)
             {
                 UpdateStatusChecks();
                 return;
@@ -536,7 +534,7 @@ namespace Quoter
 
                     string msg = "";
                     // There's one option, so set it to the accepted option
-                    Global.DocManager.ActiveQuote.SetAcceptedOption(Global.DocManager.ActiveQuote.Options[0].idQuoteOption);
+                    Global.DocManager.ActiveQuote.SetAcceptedOption(Global.DocManager.ActiveQuote.Options[0].idOption);
                     // See whether the quote had a workflow override set from the active pane (and it wasn't the quote's original workflow).
                     var quoteOverride = Global.DocManager.ActiveQuote.WorkflowOverride;
                     var quoteWorkflow = Global.DocManager.ActiveQuote.WorkflowName;
@@ -558,7 +556,7 @@ namespace Quoter
                     }
 
                     // Trigger the post processing using the client API then we'll invoke it from there
-                    await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote);
+                    await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
                 });
             }
         }
@@ -568,12 +566,12 @@ namespace Quoter
         /// </summary>
         private void OnManualQuoteStatusChange()
         {
-            if (Global.DocManager.ActiveQuote.FullValidation() != ValidationResultEnum.Pass)
+            if (Global.DocManager.ActiveQuote.FullValidation() > 0)
             {
                 return;
             }
 
-            _ = Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote);
+            _ = Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
         }
 
         private void ribbonIntegrations_Export(object sender, RoutedEventArgs e)

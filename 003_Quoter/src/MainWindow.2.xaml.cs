@@ -1,43 +1,18 @@
-using SytaBex.Quote;
 using DataObjects.Web;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using NLog;
-using QuoteSync;
-using QuoteTemplateGenerator.Functions;
-using QuoteTemplateGenerator.Quotes;
-using QuoteTemplateGenerator.Templates;
-using QuoteTemplateGenerator.Vectors;
-using Quoter.Communication;
-using Quoter.Controls.Product;
-using Quoter.Controls.QuoteView;
 using Quoter.Converters;
-using Quoter.DataResolvers;
 using Quoter.Events;
 using Quoter.Extensions;
-using Quoter.GoogleAPI;
-using Quoter.HelperFunctions;
-using Quoter.HeroIntegration;
 using Quoter.Integration;
-using Quoter.IntelliQuote;
-using Quoter.Models;
-using Quoter.MonthendManager;
-using Quoter.Notifications;
 using Quoter.OnlinePackageEditor;
-using Quoter.OptionView;
-using Quoter.Pastel6Plugin.CommonQuotes;
-using Quoter.Prism;
-using Quoter.Projects;
-using Quoter.ProjectView;
 using Quoter.Properties;
 using Quoter.QuoteDocumentView;
 using Quoter.QuoteView;
-using Quoter.SalesPlatformGateway;
 using Quoter.Security;
-using Quoter.SignalR;
 using Quoter.Subscriptions;
 using Quoter.Tutor;
-using Quoter.Updates;
 using Quoter.UtilityClasses;
 using System;
 using System.Collections.Generic;
@@ -58,10 +33,8 @@ using System.Windows.Media.Imaging;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.DragDrop;
-using Telerik.Windows.Controls.Localization;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
-using UserSettingType = DataObjects.Web.UserCustomSetting.SettingType;
 
 namespace Quoter
 {
@@ -402,7 +375,7 @@ namespace Quoter
                             var rcm = new Telerik.Windows.Controls.RadContextMenu();
                             foreach (var sc in catalogs)
                             {
-                                var rmi = new RadMenuItem() { Header = sc.DisplayName, Tag = sc.Identifier, IsEnabled = sc.CanPublish };
+                                var rmi = new RadMenuItem() { Header = sc.Name, Tag = sc.SubscriptionIdentifier, IsEnabled = sc.CanPublish };
                                 rmi.Click += new RadRoutedEventHandler(OnPublishCatalogMenu_Click);
                                 rcm.Items.Add(rmi);
                             }
@@ -463,12 +436,12 @@ namespace Quoter
                 {
                     try
                     {
-                        DesignerCatalogLockInfo lockInfo = null;
+                        SytaBex.Models.DesignerCatalogLockInfo lockInfo = null;
                         try
                         {
                             // A failed status lookup is treated as no lock, so the designer still
                             // opens.
-                            lockInfo = await Global.APIClient.Subscriptions_CatalogLockStatus(identifier);
+                            lockInfo = await Global.APIClient.Subscriptions.CatalogLockStatus(identifier);
                         }
                         catch (Exception ex)
                         {
@@ -751,7 +724,7 @@ namespace Quoter
                         // is likely to be suspended, etc.. 
                         Global.Session.WriteAudit(new SytaBex.Models.AuditLog()
                         {
-                            ActionType = SytaBex.Models.AuditLog.AuditActionType.QuoteGenerated,
+                            ActionType = SytaBex.Models.AuditLog.AuditActionType.GenerateQuoteDocument,
                             Description = $"Generated {templateName} for {quote.QuoteNumber}.{quote.Version}",
                             DataKey = quote.idQuote
                         });

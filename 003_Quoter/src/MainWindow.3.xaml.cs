@@ -11,7 +11,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using SytaBex.Interfaces;
 using SytaBex.Models;
 using Microsoft.Win32;
 using NLog;
@@ -22,14 +21,13 @@ using Quoter.ImportExport;
 using Quoter.QuoteDocumentView;
 using Quoter.ServerQuoteBrowser;
 using Quoter.TemplateDebugging;
-using Quoter.Themes;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using LivePDFView = Quoter.QuoteDocumentView.LivePDFView;
 
 namespace Quoter
 {
-    public partial class MainWindow : RadWindow, IComponentConnector, IStyleConnector
+    public partial class MainWindow : RadWindow
     {
         private void option_AcceptanceChanged(object sender, EventArgs e)
         {
@@ -404,7 +402,7 @@ namespace Quoter
             }
 
             // The save runs in both cases, after any category tree rebuild.
-            Global.Package.Save(updateCalcEngine: true, safeSave: true);
+            Global.Package.Save(null, true, true);
 
             this.Cursor = System.Windows.Input.Cursors.Arrow;
         }

@@ -1,4 +1,3 @@
-using Quoter.Models;
 using SecCom;
 using System.Linq;
 using System;

@@ -3,16 +3,13 @@ using Newtonsoft.Json;
 using Quoter.ClientView;
 using Quoter.Controls;
 using Quoter.Events;
-using Quoter.Events.ProductEvents;
 using Quoter.ImportExport.Clients;
 using Quoter.ImportExport.Contacts;
 using Quoter.Integration.ServerSync;
-using Quoter.Session;
 using Quoter.SplashNews;
 using Quoter.Subscriptions;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.TabControl;
 using Velopack;
@@ -343,7 +340,7 @@ namespace Quoter
                 // All options of the active quote are passed to Copy. The copy becomes the current
                 // document.
                 var copy = VM.DocManager.ActiveQuote.Copy(VM.DocManager.ActiveQuote.Options);
-                VM.DocManager.Add(copy, setAsCurrent: true);
+                VM.DocManager.Add(copy, bMakeActive: true);
             }
             catch (Exception ex)
             {
@@ -362,7 +359,7 @@ namespace Quoter
                 // The filter yields at most the active option. If ActiveOption is null or not in
                 // Options, an empty sequence is passed.
                 var copy = VM.DocManager.ActiveQuote.Copy(VM.DocManager.ActiveQuote.Options.Where( o => o == VM.DocManager.ActiveQuote.ActiveOption));
-                VM.DocManager.Add(copy, setAsCurrent: true);
+                VM.DocManager.Add(copy, bMakeActive: true);
             }
             catch (Exception ex)
             {

@@ -2,57 +2,11 @@
 
 using SytaBex.Models;
 using Microsoft.Win32;
-using ModelsAppCompany;
-using PortalDTO.ModelsCompany;
-using PortalDTO.ModelsLead;
-using PortalDTO.ModelsProduct;
-using QuoteTemplate.Merge;
-using Quoter.Banners;
-using Quoter.ClientAdmin;
 using Quoter.CompanyAdmin;
-using Quoter.ContactAdmin;
-using Quoter.CustomReport;
-using Quoter.Dashboards;
-using Quoter.DataManagement;
-using Quoter.Dev;
-using Quoter.Dialogs;
-using Quoter.Dialogs.AddressPicker;
-using Quoter.Enums;
-using Quoter.Helpers;
-using Quoter.Helpers.ApiSdks;
-using Quoter.Helpers.Extensions;
-using Quoter.Helpers.OutboundCommunications;
-using Quoter.Helpers.UiSync;
-using Quoter.Helpers.Updates;
-using Quoter.Helpers.Windows;
-using Quoter.Interfaces;
-using Quoter.LeadAdmin;
-using Quoter.Licensing;
-using Quoter.Models;
-using Quoter.Models.Exmployee;
-using Quoter.PackageAdmin;
-using Quoter.PriceLists;
-using Quoter.ProductAdmin;
-using Quoter.Products;
-using Quoter.ProductToken;
-using Quoter.QuoteOptions;
-using Quoter.Quotes;
-using Quoter.Reports;
-using Quoter.SecurityAdmin;
-using Quoter.Social;
-using Quoter.Tablets;
-using Quoter.Teams;
-using Quoter.TermsAdmin;
-using Quoter.Theme;
-using Quoter.UserSettings;
-using Quoter.WebApis.SQL_Logger;
-using Quoter.Wizards.LeadWizards;
-using Quoter.Wizards.QuoteWizards;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using TheTools.Trees;
 using Velopack;
 
 #endregion
@@ -168,6 +122,7 @@ namespace Quoter
         private void InitializeComponent()
         {
             mainWindow = this;
+            Resources["VM"] = new MainWindowViewModel();
             mainWindow.Loaded += RibbonWindow_Loaded;
 
             var feedbackButton = new System.Windows.Controls.Button();

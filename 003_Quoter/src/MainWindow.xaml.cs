@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
-using SytaBexAPI;
 using DataObjects;
 using FontAwesome5;
 using Newtonsoft.Json;
@@ -21,20 +20,16 @@ using Quoter.Integration;
 using Quoter.OfflineMode;
 using Quoter.Plugins;
 using Quoter.Properties;
-using Quoter.QuickAccess;
 using Quoter.QuoteDocumentView;
 using Quoter.Security;
 using Quoter.SplashNews;
 using Quoter.TemplateDebugging;
 using Quoter.UtilityClasses;
-using Telerik.Licensing.Views;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.TabControl;
-using LoadingIndicatorView = Quoter.QuickAccess.LoadingIndicatorView;
 using Quoter.MCP;
-using Settings = Quoter.QuoteTemplate.Settings;
 
 namespace Quoter;
 

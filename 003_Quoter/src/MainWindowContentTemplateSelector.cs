@@ -1,4 +1,3 @@
-using SytaBex.Views;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Quoter.Annotations;
 using Quoter.Calculation;
 using SytaBex.Models.CalculationMessages;
 using Quoter.Extensions;

@@ -6,7 +6,6 @@ using SytaBex.Models;
 using LazyCache;
 using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
-using Quoter.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,7 +157,7 @@ namespace Quoter
                 Logger.Trace($"User profile image for {userId} not found in cache, fetching from API.");
                 Logger.Debug("Fetching image for user {0}", userId);
 
-                var data = await Global.APIClient.Users.GetUserProfilePic(userId, CacheOption.AlwaysNetwork);
+                var data = await Global.APIClient.Users.GetUserProfilePic(userId, CacheOption.None);
                 // Empty or undecodable data falls back to the default picture, and that fallback
                 // is cached like a real image.
                 BitmapImage image = HelperFunctions.ImageFromBytes(data, 300) ?? DefaultUserImage;
@@ -261,7 +260,7 @@ namespace Quoter
                 // Fetch the images from the API.
                 var distinctIds = _batchFetchIds.Distinct().ToArray();
                 Logger.Trace("Distinct ids: " + string.Join(",", distinctIds));
-                var images = await Global.APIClient.Users.GetUserProfilePics(distinctIds, CacheOption.AlwaysNetwork);
+                var images = await Global.APIClient.Users.GetUserProfilePics(distinctIds, CacheOption.None);
                 foreach (var img in images)
                 {
                     string key = "user_" + img.Key;

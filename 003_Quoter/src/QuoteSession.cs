@@ -2,27 +2,20 @@ using SytaBex.ClientAPI;
 using SytaBex.ClientAPI.Exceptions;
 using SytaBex.ClientAPI.Repositories;
 using SytaBex.Models;
-using SytaBex.Models.Enums;
 using DataObjects;
 using Newtonsoft.Json;
 using NLog;
 using Quoter.CompanyAdmin;
 using Quoter.CompanyAdmin.New.Models;
-using Quoter.Configuration;
 using Quoter.Email;
 using Quoter.Events;
 using Quoter.Extensions;
-using Quoter.Features;
 using Quoter.Integration;
-using Quoter.Integration.DataSyncing;
-using Quoter.Integration.FetchingProducts;
-using Quoter.Modularity;
 using Quoter.OfflineMode;
 using Quoter.Properties;
 using Quoter.QuoteView;
 using Quoter.Security;
 using Quoter.UtilityClasses;
-using Quoter.UtilityClasses.Resync;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -899,6 +892,28 @@ namespace Quoter
             catch { msg.Detail = "Unable to update user image. Your internet connection may have been interrupted."; }
 
             return false;
+        }
+
+        /// <summary>
+        /// Stores one named setting of the current user on the server (e.g. the catalogue the
+        /// catalogue designer last published). A failure is thrown.
+        /// </summary>
+        internal void UserSettings_Set(string setting, string value)
+        {
+            if (OfflineMode)
+                throw new Exception("Unable to save user settings to the server in Offline mode.");
+
+            SecCom.EncodedParam eParam = new SecCom.EncodedParam();
+
+            eParam["UserID"] = UserID;
+            eParam["Setting"] = setting;
+            eParam["Value"] = value;
+
+            Quoter.QuoterWebService.SWWebParam baReturn = Service.SetConfig(CreateWebParam(eParam));
+
+            SecCom.EncodedParam eReturn = new SecCom.EncodedParam(baReturn.Data, baReturn.Key);
+            if (eReturn.IsError)
+                throw new Exception(eReturn.ReturnValue.SafeToString());
         }
 
         internal byte[] GetUserImage(int iUserID, string sImageType)
@@ -2375,7 +2390,7 @@ namespace Quoter
 
                 WriteAudit(new AuditLog
                 {
-                    ActionType = AuditLog.AuditActionType.QuoteOpened,
+                    ActionType = AuditLog.AuditActionType.OpenQuote,
                     DataKey = quote.idQuote,
                     Description = $"Opened quote {quote.QuoteNumber}.{quote.Version}"
                 });
@@ -3229,13 +3244,13 @@ namespace Quoter
                 {
                     foreach (string serverUser in listUsers)
                     {
-                        DataObjects.Web.User userDataObject =
-                            DataObjectBase.FromJson<DataObjects.Web.User>(serverUser);
+                        DataObjects.Web.DetailedUser userDataObject =
+                            DataObjectBase.FromJson<DataObjects.Web.DetailedUser>(serverUser);
 
                         bool bAdded = false;
-                        foreach (var tvm in vmtus.Where(item => item.UserID == userDataObject.UserID))
+                        foreach (var tvm in vmtus.Where(item => item.UserID == userDataObject.idUser))
                         {
-                            tvm.Name = string.Format("{0} {1}", userDataObject.FirstName, userDataObject.Surname);
+                            tvm.Name = string.Format("{0} {1}", userDataObject.Name, userDataObject.Surname);
                             tvm.Email = userDataObject.Email;
                             bAdded = true;
                         }
@@ -3244,8 +3259,8 @@ namespace Quoter
                         {
                             var vm = new Targets.Setup.TargetUserViewModel()
                             {
-                                UserID = userDataObject.UserID,
-                                Name = string.Format("{0} {1}", userDataObject.FirstName, userDataObject.Surname),
+                                UserID = userDataObject.idUser,
+                                Name = string.Format("{0} {1}", userDataObject.Name, userDataObject.Surname),
                                 Email = userDataObject.Email,
                                 EntityType = Targets.Setup.EntityType.Users
                             };

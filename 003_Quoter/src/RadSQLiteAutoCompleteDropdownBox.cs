@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Telerik.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
 
 namespace Quoter
 {

@@ -13,8 +13,6 @@ using Quoter.Extensions;
 using Quoter.Tags;
 using Telerik.Windows.Controls.Navigation;
 using Clipboard = System.Windows.Clipboard;
-using DragImageTargetBehavior;
-using qtMail;
 using Quoter.Properties;
 
 namespace Quoter

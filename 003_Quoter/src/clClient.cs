@@ -1,7 +1,6 @@
 using SytaBex.ClientAPI;
 using SytaBex.Models;
 using Newtonsoft.Json;
-using Quoter.Integration.RecordServerSync;
 using Quoter.Integration.ServerSync;
 using System.ComponentModel;
 using System.Windows;
@@ -689,9 +688,9 @@ public class SyncedClient : NotifyingSyncedRecord<qtClient>
     /// no match are skipped, and nulls never overwrite existing values. A matching name whose value
     /// type cannot be assigned makes SetValue throw.
     /// </summary>
-    public SyncedClient(Client client) : this()
+    public SyncedClient(SytaBex.Models.Client client) : this()
     {
-        foreach (var prop in typeof(Client).GetProperties())
+        foreach (var prop in typeof(SytaBex.Models.Client).GetProperties())
         {
             object sytaBexObj = prop.GetValue(client);
             if (sytaBexObj != null)

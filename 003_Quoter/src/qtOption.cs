@@ -1,12 +1,10 @@
 using SytaBex.Models.CalculationMessages;
-using DataObjects.Logging;
 using Newtonsoft.Json;
 using Quoter.AdvancedCalculation;
 using Quoter.AdvancedCalculation.Configurators;
 using Quoter.Calculation;
 using Quoter.Extensions;
 using Quoter.Integration;
-using Quoter.Integration.TWS;
 using Quoter.LiveQuoteCalc;
 using Quoter.QuoteView;
 using Quoter.QuoteView.CalcMessagesView;

@@ -2,12 +2,9 @@ using SytaBex;
 using SytaBex.Models;
 using Newtonsoft.Json;
 using Quoter.AdvancedCalculation;
-using Quoter.Files;
 using Quoter.Integration;
 using Quoter.Integration.ServerSync;
 using Quoter.Tags;
-using Quoter.UI.Dialogs;
-using Quoter.UI.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -43,7 +40,7 @@ namespace Quoter
 		internal qtPaymentOptions PaymentOptions = new qtPaymentOptions();
 		internal List<qtPackageArea> Areas = new List<qtPackageArea>();
 		internal ObservableCollection<CustomField> CustomFields = new ObservableCollection<CustomField>();
-        internal ObservableCollection<qtCustomReport> CustomReports = new ObservableCollection<qtCustomReport>();
+        internal ObservableCollection<SytaBex.Models.Reports.ReportDefinition> CustomReports = new ObservableCollection<SytaBex.Models.Reports.ReportDefinition>();
         internal DateTime LastPackageResyncAttempt = DateTime.MinValue;
 
         private qtPriceLists m_priceLists = new qtPriceLists();
@@ -866,22 +863,22 @@ namespace Quoter
 
                     if (savedResources)
                     {
-                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.CustomFieldsSaved, Description = "Custom fields changed" });
+                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.CustomFieldsChange, Description = "Custom fields changed" });
                     }
 
                     if (saveAreas)
                     {
-                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.TemplatesSaved, Description = "Quote templates changed" });
+                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.UpdateTemplate, Description = "Quote templates changed" });
                     }
 
                     if (savingProducts)
                     {
-                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.ProductsAndPricesSaved, Description = "Products saved" });
+                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.ProductsSaved, Description = "Products saved" });
                     }
 
                     if (PriceImportPendingSave)
                     {
-                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.PricesImported, Description = "Prices imported" });
+                        Global.Session.WriteAudit(new AuditLog() { ActionType = AuditLog.AuditActionType.PriceImport, Description = "Prices imported" });
                         // The flag is reset only after a successful save, so a failed save keeps
                         // the pending "Prices imported" audit for the next try.
                         PriceImportPendingSave = false;

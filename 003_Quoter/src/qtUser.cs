@@ -273,6 +273,20 @@ namespace Quoter {
                 OnPropertyChanged("Type");
             }
         }
+        private string m_DefaultQuoteStatus;
+        /// <summary>
+        /// The status whose first workflow a quote starts when it is made active; copied from the
+        /// login's user data like the other properties.
+        /// </summary>
+        public string DefaultQuoteStatus {
+            get {
+                return m_DefaultQuoteStatus;
+            }
+            set {
+                m_DefaultQuoteStatus = value;
+                OnPropertyChanged("DefaultQuoteStatus");
+            }
+        }
         private bool? m_Developer = null;
         public bool? Developer {
             get {

@@ -1,6 +1,4 @@
-using SytaBex.Site.Models.Sales;
 using Quoter.Extensions;
-using Quoter.ViewModels.UtilityViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

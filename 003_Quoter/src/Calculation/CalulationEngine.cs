@@ -47,7 +47,7 @@ namespace Quoter.Calculation
                            // Assumes FactorOverrideBy has a value whenever FactorOverride is set;
                            // .Value throws otherwise, and only FactorLookupException is caught
                            // here.
-                           SytaBex.Models.User u = await Global.APIClient.Users.Get(po.FactorOverrideBy.Value, SytaBex.ClientAPI.Caches.CacheOption.UseScope);
+                           SytaBex.Models.User u = await Global.APIClient.Users.Get(po.FactorOverrideBy.Value, SytaBex.ClientAPI.Caches.CacheOption.Cached);
                             po.ErrorTooltip = $"Factor override: {po.FactorOverride:n6} by {u.FirstName} {u.Surname}";
                         }
                        

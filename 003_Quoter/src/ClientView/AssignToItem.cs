@@ -1,5 +1,4 @@
 using SytaBex.Models;
-using Quoter.UserControls;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -12,7 +12,6 @@ using Quoter.Extensions;
 using Quoter.ImportExport.Contacts;
 using Quoter.QuoteView.Memos;
 using Quoter.Tags;
-using Quoter.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -29,9 +28,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using static Quoter.ClientView.ClientViewModelCsv;
 using TB.ComponentModel;
-using Webpage.Controls;
 using Color = System.Windows.Media.Color;
 using Window = System.Windows.Window;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
@@ -419,7 +416,7 @@ namespace Quoter.ClientView
         /// client is saved and is neither archived nor deleted.
         /// </summary>
         public bool CanArchiveSelection => CanManageClients &&
-            SelectedClientListMode == ClientListMode.CurrentOnly &&
+            SelectedClientListMode == ClientListMode.Live &&
             SelectedClientsList?.Any(c => c.idClient != 0 && !c.Archived && !c.Deleted) == true;
 
         /// <summary>
@@ -427,7 +424,7 @@ namespace Quoter.ClientView
         /// not-deleted client in the selection.
         /// </summary>
         public bool CanDeleteSelection => CanManageClients &&
-            SelectedClientListMode != ClientListMode.ArchivedOnly &&
+            SelectedClientListMode != ClientListMode.Archived &&
             SelectedClientsList?.Any(c => c.idClient != 0 && !c.Deleted) == true;
 
         /// <summary>
@@ -435,25 +432,25 @@ namespace Quoter.ClientView
         /// appear only in the other modes.
         /// </summary>
         public bool CanRestoreSelection => CanManageClients &&
-            SelectedClientListMode != ClientListMode.CurrentOnly &&
+            SelectedClientListMode != ClientListMode.Live &&
             SelectedClientsList?.Any(c => c.idClient != 0) == true;
 
         public IEnumerable<ClientListMode> AvailableClientListModes =>
             CanManageClients
-                ? new[] { ClientListMode.CurrentOnly, ClientListMode.All, ClientListMode.ArchivedOnly }
-                : new[] { ClientListMode.CurrentOnly };
+                ? new[] { ClientListMode.Live, ClientListMode.All, ClientListMode.Archived }
+                : new[] { ClientListMode.Live };
 
-        private ClientListMode _SelectedClientListMode = ClientListMode.CurrentOnly;
+        private ClientListMode _SelectedClientListMode = ClientListMode.Live;
         public ClientListMode SelectedClientListMode
         {
-            // Users without ManageClients always see CurrentOnly, whatever the field holds.
-            get => CanManageClients ? _SelectedClientListMode : ClientListMode.CurrentOnly;
+            // Users without ManageClients always see Live, whatever the field holds.
+            get => CanManageClients ? _SelectedClientListMode : ClientListMode.Live;
             set
             {
                 // The setter enforces the same rule, so a binding cannot switch such a user to
                 // another list.
-                if (!CanManageClients && value != ClientListMode.CurrentOnly)
-                    value = ClientListMode.CurrentOnly;
+                if (!CanManageClients && value != ClientListMode.Live)
+                    value = ClientListMode.Live;
                 SetValueIfChanged(_SelectedClientListMode, value, v => {
                     _SelectedClientListMode = v;
                     RaiseClientStateActionProperties();
@@ -634,7 +631,7 @@ namespace Quoter.ClientView
 
                 try
                 {
-                    var users = await Global.APIClient.Users.GetUsers(CacheOption.UseOrReplace);
+                    var users = await Global.APIClient.Users.GetUsers(CacheOption.Cached);
                     _Users.AddRange(users);
                 }
                 catch (Exception e) { Logger.Error(e, "Unable to load teams list"); }
@@ -644,7 +641,7 @@ namespace Quoter.ClientView
                 RaisePropertyChanged("AssignToItems");
 
                 Logger.Trace("Start loading clients");
-                var clients = Global.APIClient.Clients.GetPaged(false, excludeContacts: false, SelectedClientListMode, pageSize: 500);
+                var clients = Global.APIClient.Clients.GetPaged(false, includeContacts: true, SelectedClientListMode, pageSize: 500);
                 Logger.Trace("Done loading clients");
                 var newList = new ObservableCollection<ClientViewModel>();
                 // Clients arrive as an async stream fetched in pages of 500. Each client is added
@@ -692,7 +689,7 @@ namespace Quoter.ClientView
             {
                 // The whole client list is fetched again only to collect contacts. Clients that
                 // come back with no contacts keep whatever they already had.
-                var clientsWithContacts = Global.APIClient.Clients.GetPaged(excludeContacts: true, pageSize: 500);
+                var clientsWithContacts = Global.APIClient.Clients.GetPaged(false, includeContacts: true, pageSize: 500);
                 var contactLookup = new Dictionary<int, List<ClientContact>>();
                 await foreach (var apiClient in clientsWithContacts)
                 {
@@ -963,7 +960,7 @@ namespace Quoter.ClientView
             return depth;
         }
 
-        internal ClientViewModel AddNewClient(ObservableCollection<ClientViewModel> targetCollection, Client client = null, bool autoAssignToCurrentUser = false)
+        internal ClientViewModel AddNewClient(ObservableCollection<ClientViewModel> targetCollection, SytaBex.Models.Client client = null, bool autoAssignToCurrentUser = false)
         {
             // The view model receives this instance's own _Users and _Teams lists, so the clearing
             // and refilling in LoadClientList is seen by every client.
@@ -1047,7 +1044,7 @@ namespace Quoter.ClientView
                     // again.
                     try
                     {
-                        Client[] createdClientRecords;
+                        SytaBex.Models.Client[] createdClientRecords;
                         if (batchClients.Any()) createdClientRecords = await Global.APIClient.Clients.CreateBulk(batchClients.Select(c => c.ClientModel).ToArray());
                         else break;
 
@@ -1155,7 +1152,7 @@ namespace Quoter.ClientView
                     sCSVFile.OpenFileInDefaultApp();
                     // The client sequence is enumerated again here to count the rows for the audit
                     // entry.
-                    await Global.Session.WriteAuditAsync(new AuditLog { ActionType = AuditLog.AuditActionType.ClientDetailExport, Description = $"Exported {clientsToExport.Count()} clients to CSV file {System.IO.Path.GetFileName(sCSVFile)}" });
+                    await Global.Session.WriteAuditAsync(new AuditLog { ActionType = AuditLog.AuditActionType.ExportClients, Description = $"Exported {clientsToExport.Count()} clients to CSV file {System.IO.Path.GetFileName(sCSVFile)}" });
                 }
                 catch (Exception ex)
                 {
@@ -1211,7 +1208,7 @@ namespace Quoter.ClientView
 
                     workbook.SaveAs(outputFileName);
                     outputFileName.OpenFileInDefaultApp();
-                    Global.Session.WriteAudit(new AuditLog { ActionType = AuditLog.AuditActionType.ClientDetailExport, Description = $"Exported {clientsToExport.Count()} clients to Excel file {System.IO.Path.GetFileName(outputFileName)}" });
+                    Global.Session.WriteAudit(new AuditLog { ActionType = AuditLog.AuditActionType.ExportClients, Description = $"Exported {clientsToExport.Count()} clients to Excel file {System.IO.Path.GetFileName(outputFileName)}" });
                 }
                 catch (Exception ex)
                 {
@@ -1259,7 +1256,7 @@ namespace Quoter.ClientView
 
                         await sw.FlushAsync();
                         sCSVFile.OpenFileInDefaultApp();
-                        await Global.Session.WriteAuditAsync(new AuditLog { ActionType = AuditLog.AuditActionType.ClientDetailExport, Description = $"Exported {contactCount} contacts to CSV file {System.IO.Path.GetFileName(sCSVFile)}" });
+                        await Global.Session.WriteAuditAsync(new AuditLog { ActionType = AuditLog.AuditActionType.ExportClients, Description = $"Exported {contactCount} contacts to CSV file {System.IO.Path.GetFileName(sCSVFile)}" });
                     }
                 }
                 catch (Exception ex)
@@ -1319,7 +1316,7 @@ namespace Quoter.ClientView
 
                     workbook.SaveAs(outputFileName);
                     outputFileName.OpenFileInDefaultApp();
-                    Global.Session.WriteAudit(new AuditLog { ActionType = AuditLog.AuditActionType.ClientDetailExport, Description = $"Exported {contactCount} contacts to Excel file {System.IO.Path.GetFileName(outputFileName)}" });
+                    Global.Session.WriteAudit(new AuditLog { ActionType = AuditLog.AuditActionType.ExportClients, Description = $"Exported {contactCount} contacts to Excel file {System.IO.Path.GetFileName(outputFileName)}" });
                 }
                 catch (Exception ex)
                 {

@@ -693,7 +693,7 @@ namespace Quoter.CloudiaAssistant
                     lastStep = run.LastStepId;
                     
                     // Check for requires_action status (function calls pending)
-                    if (run.Status == CloudiaModels.Enums.RunStatus.RequiresAction && run.HasPendingToolCalls)
+                    if (run.Status == CloudiaModels.Enums.RunStatus.requires_action && run.HasPendingToolCalls)
                     {
                         // After tool results are submitted, runId may point at a new response. The
                         // loop keeps polling that response, and the first delay goes back to the
@@ -705,9 +705,9 @@ namespace Quoter.CloudiaAssistant
                     
                     // Only Completed, Cancelled and Failed end the poll. Any other status keeps
                     // polling until MaxMessageFetchExceptions failures in total have built up.
-                    if (run.Status == CloudiaModels.Enums.RunStatus.Completed
-                        || run.Status == CloudiaModels.Enums.RunStatus.Cancelled
-                        || run.Status == CloudiaModels.Enums.RunStatus.Failed)
+                    if (run.Status == CloudiaModels.Enums.RunStatus.completed
+                        || run.Status == CloudiaModels.Enums.RunStatus.cancelled
+                        || run.Status == CloudiaModels.Enums.RunStatus.failed)
                     {
                         await UpdateUsageForSession(run);
 
@@ -815,7 +815,7 @@ namespace Quoter.CloudiaAssistant
                     string searchName = (firstNameToSearch + " " + surnameToSearch).Trim();
 
                     // ConfigureAwait(false) means the matching below can run off the UI thread.
-                    IEnumerable<SytaBex.Models.UserBasic> usersList = await Global.APIClient.Users.GetUsers(CacheOption.CacheFirst).ConfigureAwait(false);
+                    IEnumerable<SytaBex.Models.UserBasic> usersList = await Global.APIClient.Users.GetUsers(CacheOption.Cached).ConfigureAwait(false);
 
                     // Get a list of users that match the search criteria = exact match of firstname and/or surname given what was passed in
                     List<SytaBex.Models.UserBasic> exactMatches = usersList.Where(u => 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using QuoteSession;
 using Quoter.Extensions;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Quoter.UtilityClasses.ThemeAwareColourBehavior;
+using static Quoter.UtilityClasses.ThemeAwareColourBehavior;
 using Telerik.Windows.Controls;
 
 namespace Quoter.Controls

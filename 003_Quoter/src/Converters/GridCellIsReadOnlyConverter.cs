@@ -7,7 +7,6 @@ using Telerik.Windows.Controls.GridView;
 using Quoter.Extensions;
 using System.Reflection;
 using System.Globalization;
-using QuoterExternals;
 
 namespace Quoter.Converters;
 

@@ -8,7 +8,6 @@ using SytaBex.Models;
 using Quoter;
 using Quoter.Controls;
 using Quoter.Extensions;
-using QuoterExternals;
 using TB.ComponentModel;
 using System.Windows.Threading;
 using System.Windows.Data;

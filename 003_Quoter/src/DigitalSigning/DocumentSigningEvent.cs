@@ -137,7 +137,7 @@ public class DocumentSigningEvent : ViewModel, IDocumentSigningEvent
         if(this.DownloadDocumentAsyncAction is not null)
             returnStream = await this.DownloadDocumentAsyncAction.Invoke(this);
         else
-            returnStream = await this.DownloadDocument();
+            returnStream = await this.DownloadDocumentAsync();
         return returnStream;
     }
 
@@ -284,11 +284,11 @@ public class DocumentSigningEvent : ViewModel, IDocumentSigningEvent
    
 
     // returns null when the event does not carry a signed document
-    public async Task<Stream?> DownloadDocument()
+    public async Task<Stream?> DownloadDocumentAsync()
     {
         // Only the signed-document-ready event carries a downloadable copy; every other event type
         // returns null, which the download command skips silently.
-        if (this.EventType == DocumentSigningEventType.SigningSignedDocumentReady)
+        if (this.EventType == DocumentSigningEventType.DocumentAvailable)
         {
             // Attempt to download document from the provided DownloadUrl.
             if (Uri.TryCreate(this.DownloadUrl, UriKind.Absolute, out Uri? uri))

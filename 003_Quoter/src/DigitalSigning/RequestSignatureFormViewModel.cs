@@ -30,7 +30,7 @@ public class RequestSignatureFormViewModel : ViewModel
         this.SigningService.Participants = quote.SignatureParticipants;
 
         // ensure the signing user is registered
-        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Signatory))
+        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Signer))
         {
 
             // add the user to the signers list
@@ -39,7 +39,7 @@ public class RequestSignatureFormViewModel : ViewModel
                 Email = quote.User.Email,
                 FirstName = quote.User.FirstName,
                 LastName = quote.User.Surname,
-                ParticipantType = SignatureParticipantType.Signatory,
+                ParticipantType = SignatureParticipantType.Signer,
                 Phone = String.IsNullOrWhiteSpace(quote.User.Cellphone) ? quote.User.BusinessPhone : quote.User.Cellphone,
                 SignOrder = 1,
             };
@@ -237,20 +237,20 @@ public class RequestSignatureFormViewModel : ViewModel
 
                 string responseMessage = response.ResponseStatus switch
                 {
-                    DocumentSignatureRequestResponseStatus.Submitted => asDraft ? "Document sent as draft" : "Document sent for signature",
+                    DocumentSignatureRequestResponseStatus.Success => asDraft ? "Document sent as draft" : "Document sent for signature",
                     DocumentSignatureRequestResponseStatus.Error => $"Error: {response.Message}",
-                    DocumentSignatureRequestResponseStatus.NoValidRegisteredService => "No signing services registered to handle this request",
+                    DocumentSignatureRequestResponseStatus.NotRegistered => "No signing services registered to handle this request",
                     DocumentSignatureRequestResponseStatus.NoValidRegisteredServiceMessage => response.Message,
-                    DocumentSignatureRequestResponseStatus.Sent => "Document has been sent and is awaiting signature",
+                    DocumentSignatureRequestResponseStatus.AwaitingSignature => "Document has been sent and is awaiting signature",
                     DocumentSignatureRequestResponseStatus.Signed => "Document has been signed",
                     DocumentSignatureRequestResponseStatus.Abandoned => "Document has been abandoned",
                     _ => "Unknown error",
                 };
 
                 // Audit result and update UI based on the response status.
-                if (response.ResponseStatus == DocumentSignatureRequestResponseStatus.Submitted)
+                if (response.ResponseStatus == DocumentSignatureRequestResponseStatus.Success)
                 {
-                    // Only a Submitted response is audited and locks the form; every other status
+                    // Only a Success response is audited and locks the form; every other status
                     // keeps sending available.
                     await this.SigningService.AuditSentForSignature(
                         this.Quote.QuoteNumber,

@@ -7,8 +7,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using NLog;
 using Quoter;
-using Quoter.PackageResource;
-using Quoter.PDFForms;
 using Quoter.QuoteDocumentView;
 using QuoteTemplateGenerator.PDFForms;
 using System;
@@ -220,7 +218,7 @@ namespace Quoter.DigitalSigning
 
                 await Global.APIClient.AuditRepository.Create(new AuditLog()
                 {
-                    ActionType = AuditLog.AuditActionType.StatusChanged,
+                    ActionType = AuditLog.AuditActionType.SendForSignature,
                     DataKey = quoteId,
                     fidUser = (int?)Global.Session.UserID,
                     Description = $"Sent {quoteNumber} document {documentName} for digital signature to {ServiceName}"

@@ -1,6 +1,4 @@
-using Quoter.TemplatedBody;
 using Quoter;
-using Quoter.Models;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Media;

@@ -83,7 +83,7 @@ namespace Quoter.Email
                     smtp.UseDefaultCredentials = false;
                     smtp.Credentials = null;
                 }
-                if (CommonExtensions.Extensions.SafeTo<bool>((object)adminSettings.UseSSL))
+                if (CommonExtensions.ObjectExtensions.SafeToBool((object)adminSettings.UseSSL))
                 {
                     smtp.EnableSsl = true;
                 }
@@ -150,7 +150,7 @@ namespace Quoter.Email
                     (
                         new SytaBex.Models.AuditLog()
                         {
-                            ActionType = SytaBex.Models.AuditLog.AuditActionType.DocumentEmailed,
+                            ActionType = SytaBex.Models.AuditLog.AuditActionType.EmailQuote,
                             Description = $"{model.TemplateName} for {model.Quote.QuoteNumber}.{model.Quote.Version} emailed to {model.EmailTo}",
                             DataKey = model.Quote.idQuote
                         }
@@ -220,7 +220,7 @@ namespace Quoter.Email
             EmailEditorAttachment attachment = (sender as FrameworkElement).DataContext as EmailEditorAttachment;
             try
             {
-                CommonExtensions.Extensions.OpenFileInDefaultApp(attachment.FilePath);
+                CommonExtensions.StringExtensions.OpenFileInDefaultApp(attachment.FilePath);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Quoter.Documents;
 using Quoter.Extensions;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.FormatProviders;
@@ -11,7 +10,6 @@ using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Model.Styles;
 using System.Collections.Generic;
 using Telerik.Windows.Documents.TextSearch;
-using Quoter.TemplateFile;
 
 namespace Quoter.Email
 {

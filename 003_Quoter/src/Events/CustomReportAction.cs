@@ -1,5 +1,4 @@
 using Prism.Events;
-using Quoter.Models;
 using Quoter.Report;
 
 

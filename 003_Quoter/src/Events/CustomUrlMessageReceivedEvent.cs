@@ -1,5 +1,5 @@
 using Prism.Events;
-using Quoter.UtilityClasses.CustomURLProtocol;
+using static Quoter.UtilityClasses.CustomURLProtocol;
 
 namespace Quoter.Events
 {

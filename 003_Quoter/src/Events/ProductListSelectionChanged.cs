@@ -1,5 +1,4 @@
 using Prism.Events;
-using Quoter.Products;
 
 namespace Quoter.Events
 {

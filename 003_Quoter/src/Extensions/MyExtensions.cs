@@ -442,7 +442,7 @@ namespace Quoter.Extensions
             return TrySafeCreateBitmapImage(new Uri("pack://application:,,,/" + assembly.GetName().Name + ";component/" + pathInApplication, UriKind.Absolute));
         }
 
-        public static Uri ResourceUriFromPath(string pathInApplication)
+        public static Uri ResourceUriFromPath(this string pathInApplication)
         {
             bool isInDesignMode = DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject());
             // In the designer the path is returned as given instead of as an application pack URI.
@@ -454,7 +454,7 @@ namespace Quoter.Extensions
             return new Uri("pack://application:,,,/" + Assembly.GetCallingAssembly().GetName().Name + ";component/" + pathInApplication, UriKind.Absolute);
         }
 
-        public static BitmapImage TrySafeCreateBitmapImage(Uri uriToImage)
+        public static BitmapImage TrySafeCreateBitmapImage(this Uri uriToImage)
         {
             var bmi = new BitmapImage();
             try
@@ -501,7 +501,7 @@ namespace Quoter.Extensions
             return bmi;
         }
 
-        public static BitmapImage TrySafeCreateBitmapImage(MemoryStream memStream)
+        public static BitmapImage TrySafeCreateBitmapImage(this MemoryStream memStream)
         {
             var bmi = new BitmapImage();
             try

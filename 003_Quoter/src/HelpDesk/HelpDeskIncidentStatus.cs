@@ -1,5 +1,4 @@
 using SytaBex.Models;
-using SytaBex.Models.HelpDesk;
 using Quoter.HelpDesk;
 
 namespace Quoter.HelpDesk

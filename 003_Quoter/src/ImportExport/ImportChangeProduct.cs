@@ -168,7 +168,7 @@ public class ImportChangeProduct
 			{
 				switch (pi.Name)
 				{
-					case nameof(qtProductHeader.Type):
+					case nameof(qtProduct.Type):
 						//this is the method we want to use here - it prodces an entirely new navigatable copy of the product, but preserving the ID. 
 						pi.SetValue(pSource, ici.Value.ToEnum(ProductType.Product));
 						// Later changes in this loop and the child handling below act on the

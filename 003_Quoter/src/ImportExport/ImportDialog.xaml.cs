@@ -458,7 +458,7 @@ public partial class ImportDialog : RadWindow
 
             Global.Session.WriteAudit(new AuditLog
             {
-                ActionType = AuditLog.AuditActionType.ImportPriceListItems,
+                ActionType = AuditLog.AuditActionType.PriceImport,
                 Description = $"Imported products from {importtype} file - changed {changecount} products and updated the {plname} price list"
             });
         }

@@ -2,8 +2,6 @@ using ClosedXML.Excel;
 using SytaBex.Models;
 using CommonExtensions;
 using Microsoft.Win32;
-using Quoter.Model;
-using Quoter.Shared;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

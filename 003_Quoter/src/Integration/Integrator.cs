@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using static DataObjects.IntegrationMapToQuote;
 
 namespace Quoter.Integration
 {

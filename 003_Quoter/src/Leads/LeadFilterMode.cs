@@ -1,4 +1,3 @@
-using SytaBex.Models.Leads;
 using Quoter.Leads;
 using System.Collections.Concurrent;
 

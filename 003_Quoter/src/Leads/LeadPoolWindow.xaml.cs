@@ -1,6 +1,5 @@
 using SytaBex.Models;
 using DataObjects;
-using Quoter.MainWindow_Pages.JobManager_Page.FilterWindow;
 using Quoter.Security;
 
 using System;
@@ -12,20 +11,15 @@ using System.Windows.Controls;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Docking;
-using Quoter.MainWindow_Pages.JobManager_Page.BaseList_Page.Toolbar_Buttons;
 using Quoter.UtilityClasses;
 using Telerik.Windows.Documents.Fixed.Functionality;
-using Quoter.MailTemplates;
 using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Data;
-using Quoter.MainWindow_Pages.Dialogs.PurchaseOrderDialog;
-using Quoter.Dialogs;
 using System.Windows.Threading;
 
 using SytaBex.ClientAPI.Caches;
 
 using Prism.Events;
-using Quoter.MainWindow_Pages.JobManager_Page;
 using Quoter.Events;
 
 namespace Quoter.Leads

@@ -102,7 +102,7 @@ namespace Quoter.Leads
         {
             try
             {
-                var allUsers = await Global.APIClient.Users.GetUsers(CacheOption.UsePublicCacheAndFetchNewData);
+                var allUsers = await Global.APIClient.Users.GetUsers(CacheOption.None);
 
                 await m_Dispatcher.BeginInvoke(() => {
                     foreach (var user in allUsers.OrderBy(us => us.FirstName).ThenBy(us => us.Surname))

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Quoter.ViewModel;
 using Telerik.Windows.Controls;
 using Newtonsoft.Json;
 using QuoteTemplateGenerator;

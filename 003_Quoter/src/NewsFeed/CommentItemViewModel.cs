@@ -3,7 +3,6 @@ using System.Windows.Media.Imaging;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Quoter.Images;
 using Quoter.UtilityClasses;
 
 namespace Quoter.NewsFeed

@@ -42,7 +42,7 @@ namespace Quoter.NewsFeed
             _updatedCursor = DateTime.Now.AddMonths(-1).BeginningOfDay();
             var pageEnd = DateTime.Now.EndOfDay();
 
-            var page = await _newsRepository.GetPage(_updatedCursor, pageEnd, PageSize, loadComments: true);
+            var page = await _newsRepository.GetPage(_updatedCursor, pageEnd, PageSize, includeComments: true);
             Merge(page);
 
             await EnsureInitialMinimumItemsAsync(pageEnd);
@@ -60,7 +60,7 @@ namespace Quoter.NewsFeed
 
             while (true)
             {
-                var updates = (await _newsRepository.GetUpdates(cursor, UpdateLimit, afterId, loadComments: true)).ToArray();
+                var updates = (await _newsRepository.GetUpdates(cursor, UpdateLimit, afterId, includeComments: true)).ToArray();
                 Merge(updates);
 
                 // A short batch means the server has nothing newer, so the loop ends; only a full
@@ -90,7 +90,7 @@ namespace Quoter.NewsFeed
                 DateTime.Now.EndOfDay(),
                 PageSize,
                 _oldestItemId,
-                loadComments: true)).ToArray();
+                includeComments: true)).ToArray();
 
             Merge(page, appendOlder: true);
 
@@ -122,7 +122,7 @@ namespace Quoter.NewsFeed
             // across all history before paging further back.
             if (!_oldestItemId.HasValue)
             {
-                var page = (await _newsRepository.GetPage(HistoryStartDate, pageEnd, PageSize, loadComments: true)).ToArray();
+                var page = (await _newsRepository.GetPage(HistoryStartDate, pageEnd, PageSize, includeComments: true)).ToArray();
                 Merge(page);
 
                 if (page.Length < PageSize)
@@ -133,7 +133,7 @@ namespace Quoter.NewsFeed
             // empty page means the start of history was reached.
             while (FeedList.Count < InitialMinimumItems && _oldestItemId.HasValue)
             {
-                var page = (await _newsRepository.GetPage(HistoryStartDate, pageEnd, PageSize, _oldestItemId, loadComments: true)).ToArray();
+                var page = (await _newsRepository.GetPage(HistoryStartDate, pageEnd, PageSize, _oldestItemId, includeComments: true)).ToArray();
                 if (page.Length == 0)
                     return;
 
@@ -180,7 +180,7 @@ namespace Quoter.NewsFeed
             var announcementType = _typesById.Values.SingleOrDefault(f => f.name.Equals("Announcement", StringComparison.OrdinalIgnoreCase));
             if (announcementType == null)
             {
-                Global.Session.AddNotification(new NotificationMessage(name: "Announcement", message: "Couldn't make your announcement: no valid news item types available.", secondsToDisplay: 5));
+                Global.Session.AddNotification(new NotificationMessage("Announcement", "Couldn't make your announcement: no valid news item types available.", 5));
                 return 0;
             }
 
@@ -221,7 +221,7 @@ namespace Quoter.NewsFeed
             catch (Exception ex)
             {
                 ExceptionViewManager.AddException(ex);
-                Global.Session.AddNotification(new NotificationMessage(name: "Announcement", message: "Couldn't make your announcement: " + ex.Message, secondsToDisplay: 5));
+                Global.Session.AddNotification(new NotificationMessage("Announcement", "Couldn't make your announcement: " + ex.Message, 5));
                 return 0;
             }
         }
@@ -390,7 +390,7 @@ namespace Quoter.NewsFeed
             newsitem.OrigUserEmail = item.orig_email;
             newsitem.TeamName = item.teamname;
             newsitem.TeamID = item.teamid;
-            newsitem.ItemType = IsTargetType(item.type_id) ? NewsItemType.Target : NewsItemType.Comment;
+            newsitem.ItemType = IsTargetType(item.type_id) ? NewsItemType.TargetReached : NewsItemType.Default;
             newsitem.RefreshProfileImage();
 
             SyncComments(newsitem, item);

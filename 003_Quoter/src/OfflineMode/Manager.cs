@@ -3,7 +3,6 @@ using DataObjects.Web;
 using Dapper;
 using Quoter.Database;
 using Quoter.Extensions;
-using Quoter.OfflineMode.Server;
 using Quoter.Properties;
 using SecCom;
 using System;

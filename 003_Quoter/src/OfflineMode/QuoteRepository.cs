@@ -6,11 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Xml;
 using DataObjects;
-using DataObjects.Models;
-using DataObjects.Search;
 using DataObjects.Web;
 using Quoter.Extensions;
-using Resources.Localization;
 using NLog;
 
 namespace Quoter.OfflineMode
@@ -37,7 +34,7 @@ namespace Quoter.OfflineMode
         /// Lazy: the folder is read each time this is enumerated. Files that cannot be parsed are
         /// skipped, not reported.
         /// </summary>
-        internal IEnumerable<Quote.BasicInfo> Quotes
+        internal IEnumerable<DataObjects.Web.Quote.BasicInfo> Quotes
         {
             get
             {
@@ -184,14 +181,14 @@ namespace Quoter.OfflineMode
         /// Returns null for any unreadable file. Created and Modified come from file timestamps,
         /// not from the XML.
         /// </summary>
-        private Quote.BasicInfo InfoFromXml(string xmlFile)
+        private DataObjects.Web.Quote.BasicInfo InfoFromXml(string xmlFile)
         {
             var document = new XmlDocument();
             try
             {
                 document.Load(xmlFile);
                 var fileInfo = new FileInfo(xmlFile);
-                var response = new Quote.BasicInfo
+                var response = new DataObjects.Web.Quote.BasicInfo
                 {
                     QuoteXmlLength = fileInfo.Length.SafeToInt32(),
                     Status = document.SelectSingleNode("Quote/Status").SafeInnerText(),

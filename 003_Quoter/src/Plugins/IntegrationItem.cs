@@ -277,7 +277,7 @@ namespace Quoter.Plugins
 			return _SettingsStorage.GetSettingValue(key, defaultValue);
 		}
 
-		public virtual void SetSettingValue<T>(string key, T value, SettingsStorage.IntegrationSettingsStorage storage, SettingsStorage.IntegrationSettingsProtection protection = SettingsStorage.IntegrationSettingsProtection.None)
+		public virtual void SetSettingValue<T>(string key, T value, SettingsStorage.IntegrationSettingsStorage storage = SettingsStorage.IntegrationSettingsStorage.Default, SettingsStorage.IntegrationSettingsProtection protection = SettingsStorage.IntegrationSettingsProtection.None)
 		{
 			_SettingsStorage.SetSettingValue(key, value, storage, protection);
 			// Notifies using the setting key as the property name, so bindings whose path equals
@@ -314,7 +314,7 @@ namespace Quoter.Plugins
 				Microsoft.Extensions.Logging.LogLevel.Warning => LogTypeEnum.Warning,
 				Microsoft.Extensions.Logging.LogLevel.Error => LogTypeEnum.Error,
 				Microsoft.Extensions.Logging.LogLevel.Critical => LogTypeEnum.Error,
-				_ => LogTypeEnum.Information,
+				_ => LogTypeEnum.Info,
 			};
 		}
 

@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 
 using Prism.Commands;
 
-using Quoter.ViewModels;
 
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Quoter.ViewModels;
 using System.Windows;
 using Telerik.Windows.Controls;
 

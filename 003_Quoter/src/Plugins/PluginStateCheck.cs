@@ -126,7 +126,7 @@ namespace Quoter.Plugins
                         //Build a log string based on recent logs
                         var logDetails = new StringBuilder();
                         // Info entries are dropped, so the details list only warnings and errors.
-                        foreach (var log in state.RecentLogs.Where(l => l.LogType != SytaBex.Models.Plugins.LogType.Info))
+                        foreach (var log in state.RecentLogs.Where(l => l.LogType != SytaBex.Models.Plugins.LogItem.LogTypeEnum.Info))
                         {
                             // Detail is appended only when it differs from Message, which keeps a
                             // line like "Timeout - Timeout" from appearing.

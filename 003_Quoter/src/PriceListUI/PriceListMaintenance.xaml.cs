@@ -2,7 +2,6 @@ using SytaBex.ClientAPI;
 using SytaBex.Models;
 using Quoter.Extensions;
 using Quoter.Integration.ServerSync;
-using Quoter.QuoteService;
 using Quoter.Services;
 using System;
 using System.Collections.Generic;
@@ -366,7 +365,7 @@ namespace Quoter.PriceListUI
                 // counted.
                 Global.Session.WriteAudit(new AuditLog()
                 {
-                    ActionType = AuditLog.AuditActionType.PriceListMaintenance,
+                    ActionType = AuditLog.AuditActionType.PriceListUpdate,
                     Description = $"Price List Maintenance: {changeCount} price lists changed"
                 });
 

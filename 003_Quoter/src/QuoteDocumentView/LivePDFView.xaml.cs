@@ -1,6 +1,5 @@
 using System.Drawing.Printing;
 using System.Windows;
-using DataObjects.ServiceInterfaces;
 using SytaBex.Models;
 using Prism.Events;
 using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.UI;

@@ -15,7 +15,6 @@ using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using NLog;
 using Quoter.DigitalSigning;
-using Quoter.DigitalSigning.Configuration;
 using Quoter.Email;
 using Quoter.Extensions;
 using QuoteTemplateGenerator.Exceptions;
@@ -60,7 +59,7 @@ namespace Quoter.QuoteDocumentView
         internal bool UpdateRequired = false;
 
         //Track the current approval status to set it on the UI
-        private ApprovalStatus _Approval;
+        private DataObjects.Web.ApprovalStatus _Approval;
 
         // Used by renewal forms and "view latest" to avoid trying to use a context with a blank QuoteNumber
         internal string TemplateFilePath = null;
@@ -125,7 +124,7 @@ namespace Quoter.QuoteDocumentView
             set => SetValue(ref m_LiveUpdates, value, nameof(LiveUpdates));
         }
 
-        public ApprovalStatus Approval
+        public DataObjects.Web.ApprovalStatus Approval
         {
             get => _Approval;
             set => SetValueIfChanged(ref _Approval, value, nameof(Approval));
@@ -179,16 +178,16 @@ namespace Quoter.QuoteDocumentView
             {
                 // The team-wide setting overrides whatever reason the quote already had and
                 // creates ApprovalInfo when missing. Because of that, a quote under this rule
-                // never falls through to NotApplicable when its ApprovalInfo is null.
+                // never falls through to NotRequired when its ApprovalInfo is null.
                 if (Global.CurrentSecurity.TeamSecuritySettings?.RequiresApproval ?? false)
                 {
                     ApprovalReasons = $"you require approval for all quotes.";
-                    quote.ApprovalInfo = quote.ApprovalInfo ?? new QuoteApprovalInfo();
+                    quote.ApprovalInfo = quote.ApprovalInfo ?? new DataObjects.Web.QuoteApprovalInfo();
                     quote.ApprovalInfo.ApprovalRequiredReason = ApprovalReasons;
                 }
-                // Without ApprovalInfo the quote counts as NotApplicable, which CanGenerate treats
+                // Without ApprovalInfo the quote counts as NotRequired, which CanGenerate treats
                 // the same as Approved.
-                Approval = quote.ApprovalInfo?.Status ?? ApprovalStatus.NotApplicable;
+                Approval = quote.ApprovalInfo?.Status ?? DataObjects.Web.ApprovalStatus.NotRequired;
             }
 
             RaisePropertyChanged(nameof(ApprovalRequestedFuzzyTime));
@@ -347,7 +346,7 @@ namespace Quoter.QuoteDocumentView
 
                         await Global.Session.WriteAuditAsync(new AuditLog()
                         {
-                            ActionType = AuditLog.AuditActionType.ExportQuote,
+                            ActionType = AuditLog.AuditActionType.SaveQuotePDF,
                             Description = $"{TemplateName} for {QuoteContext.QuoteNumber}.{QuoteContext.Version} saved as {Path.GetFileName(file)}",
                             DataKey = QuoteContext.idQuote
                         });
@@ -645,7 +644,7 @@ namespace Quoter.QuoteDocumentView
 
                         await Global.Session.WriteAuditAsync(new AuditLog()
                         {
-                            ActionType = AuditLog.AuditActionType.EmailQuoteDoc,
+                            ActionType = AuditLog.AuditActionType.EmailQuote,
                             Description = $"{TemplateName} for {QuoteContext.QuoteNumber}.{QuoteContext.Version} emailed to {QuoteContext.Client?.Email}",
                             DataKey = QuoteContext.idQuote
                         });
@@ -759,7 +758,7 @@ namespace Quoter.QuoteDocumentView
                             }
                             else
                             {
-                                QuoteContext.ApprovalInfo = QuoteContext.ApprovalInfo ?? new QuoteApprovalInfo();
+                                QuoteContext.ApprovalInfo = QuoteContext.ApprovalInfo ?? new DataObjects.Web.QuoteApprovalInfo();
                                 //Once approval is requested the revision should be locked until it is approved or rejected
                                 //Don't want to re-save here, as this call already did
                                 QuoteContext.ApprovalInfo.ApprovalRequested = DateTime.Now;
@@ -918,7 +917,103 @@ namespace Quoter.QuoteDocumentView
         /// </summary>
         internal bool CanGenerate()
         {
-            return !IsBusy && (Approval == ApprovalStatus.Approved || Approval == ApprovalStatus.NotApplicable);
+            return !IsBusy && (Approval == DataObjects.Web.ApprovalStatus.Approved || Approval == DataObjects.Web.ApprovalStatus.NotRequired);
+        }
+
+        /// <summary>
+        /// Generates the PDF of the quote handed over by ChangeQuoteContext with the chosen
+        /// template and shows it. Nothing runs while a generation is busy or before a quote and a
+        /// template are set. The update request is cleared first, so a change made during the run
+        /// regenerates on a later tick. When the run came with a quote save (quoteSavingTask) and
+        /// that save reached the server, the server is told of the generation and gets a copy of
+        /// the document. Errors go to Messages and DetailMessage. The refresh timer, paused by the
+        /// tick that started the run, is restarted at the end.
+        /// </summary>
+        internal async Task<bool> GenerateQuoteAndUpdate(bool suppressForm)
+        {
+            if (IsBusy || NextQuoteContext == null || string.IsNullOrEmpty(TemplateFilePath))
+            {
+                RestartUpdateTimer();
+                return false;
+            }
+
+            IsBusy = true;
+            SetUpdateRequired(false);
+            try
+            {
+                if (QuoteContext != NextQuoteContext)
+                    QuoteContext = NextQuoteContext;
+
+                qtQuote quote = QuoteContext;
+                string templateFile = TemplateFilePath;
+                Messages = string.Empty;
+                DetailMessage = string.Empty;
+
+                var quoteCreator = new QuoteFileCreator();
+                quoteCreator.SetQuote(quote);
+                var memStream = new MemoryStream();
+                bool success = await Task.Run(async () =>
+                {
+                    string quoteXml = await quote.OutputToXML();
+                    return await quoteCreator.GenericGenerateQuote(quoteXml, templateFile, memStream, ".pdf", suppressForm);
+                });
+
+                if (!success)
+                {
+                    memStream.Dispose();
+                    return false;
+                }
+
+                _hasFormFields = quoteCreator.HasFormFields;
+                memStream.Seek(0, SeekOrigin.Begin);
+                // The view model owns the stream from here; the next source replaces and disposes it.
+                System.Windows.Application.Current.Dispatcher.Invoke(() => PDFSource = memStream);
+
+                Task<bool> savingTask = quoteSavingTask;
+                quoteSavingTask = null;
+                if (savingTask != null)
+                {
+                    bool saved;
+                    try { saved = await savingTask; }
+                    catch (Exception) { saved = false; }
+
+                    if (saved)
+                    {
+                        await NotifyOfQuoteGeneration();
+                        using (var documentCopy = new MemoryStream(memStream.ToArray()))
+                        {
+                            await UploadQuoteDocument(documentCopy, TemplateName, quote);
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (QuoteFileCreator.QuoteFileCreatorException ex)
+            {
+                BuildMessagesFromException(ex);
+                return false;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Unable to generate the quote document");
+                Messages = "Unable to create the quote PDF.";
+                DetailMessage = ex.Message;
+                return false;
+            }
+            finally
+            {
+                IsBusy = false;
+                RestartUpdateTimer();
+            }
+        }
+
+        private void RestartUpdateTimer()
+        {
+            System.Windows.Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (m_Timer != null)
+                    m_Timer.IsEnabled = true;
+            }));
         }
 
         #endregion

@@ -129,13 +129,13 @@ namespace Quoter.QuoteView
 
         private void OnAttachDocs_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
-            ShowNewMemoDialog(MemoType.DocumentAttachment);
+            ShowNewMemoDialog(MemoType.Document);
             e.Handled = true;
         }
 
         private void OnAttachImages_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
-            ShowNewMemoDialog(MemoType.ImageAttachment);
+            ShowNewMemoDialog(MemoType.Image);
             e.Handled = true;
         }
 

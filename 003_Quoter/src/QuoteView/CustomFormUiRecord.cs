@@ -1,4 +1,3 @@
-using QuoteViewModel;
 using System.Text.Json.Nodes;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,8 +2,6 @@ namespace Quoter.QuoterWebService {
     using System.Diagnostics;
     using System.ServiceModel;
 
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class ServiceSoapClient : System.ServiceModel.ClientBase<Quoter.QuoterWebService.ServiceSoap>, Quoter.QuoterWebService.ServiceSoap
     {
         private System.IAsyncResult OnBeginClearUserHashes(object[] inValues, System.AsyncCallback callback, object asyncState)

@@ -1,8 +1,6 @@
 namespace Quoter.QuoterWebService {
     using System;
 
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class ServiceSoapClient : System.ServiceModel.ClientBase<ServiceSoap>, ServiceSoap {
 
         public event System.EventHandler<GetQuoteVersionsCompletedEventArgs> GetQuoteVersionsCompleted;

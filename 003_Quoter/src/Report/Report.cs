@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Quoter.Extensions;
-using WavrSocket;
 
 
 namespace Quoter.Report

@@ -203,7 +203,7 @@ public class ReportFrameViewModel : ViewModel
   {
     bool viewOnly = parameter?.ToString() == "View";
     StartExport(ReportBase.ExportType.CSV,
-        viewOnly ? ReportBase.ExportViewType.Current : ReportBase.ExportViewType.All);
+        viewOnly ? ReportBase.ExportViewType.CurrentView : ReportBase.ExportViewType.All);
   }
 
   public ICommand ExportToExcelCommand => _ExportToExcelCommand ??= new DelegateCommand<object>(ExportToExcel);
@@ -211,7 +211,7 @@ public class ReportFrameViewModel : ViewModel
   {
     bool viewOnly = parameter?.ToString() == "View";
     StartExport(ReportBase.ExportType.Excel,
-        viewOnly ? ReportBase.ExportViewType.Current : ReportBase.ExportViewType.All);
+        viewOnly ? ReportBase.ExportViewType.CurrentView : ReportBase.ExportViewType.All);
   }
 
   private void StartExport(ReportBase.ExportType exportType, ReportBase.ExportViewType viewType)

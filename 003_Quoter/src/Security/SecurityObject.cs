@@ -7,7 +7,6 @@ using System.Windows;
 using SytaBex.ClientAPI;
 using Quoter.Controls;
 using Quoter.Extensions;
-using Quoter.QuoteObject;
 
 namespace Quoter.Security
 {

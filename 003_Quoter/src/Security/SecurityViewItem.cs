@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Quoter.Annotations;
 using Quoter.UtilityClasses;
 using System.Runtime.CompilerServices;
 

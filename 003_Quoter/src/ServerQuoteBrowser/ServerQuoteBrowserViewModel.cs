@@ -425,7 +425,7 @@ namespace Quoter.ServerQuoteBrowser
                 // when it is set, otherwise live.
                 QuotesRespository.ArchivalStatus? includeLive = ShowArchived
                     ? QuotesRespository.ArchivalStatus.Archived
-                    : QuotesRespository.ArchivalStatus.Live;
+                    : QuotesRespository.ArchivalStatus.NotArchived;
                 bool? includeDeleted = ShowDeleted;
                 var userId = null as int?;
                 // With neither scope flag set, only the current user's quotes are requested. With
@@ -438,7 +438,7 @@ namespace Quoter.ServerQuoteBrowser
                     teamId = Global.APIClient.Session.TeamMember?.fidTeam;
                 IEnumerable<SytaBex.Models.QuoteHeader> fetchedQuotes = await client.GetWithFilter(
                     fromDate, toDate, null, null, includeLive, includeDeleted,
-                    userId: userId, teamid: teamId,
+                    userId: userId, teamId: teamId,
                     cancellationToken: cancellationToken);
                 // A superseded fetch drops its result here instead of mixing it into the list.
                 if (cancellationToken.IsCancellationRequested) return;

@@ -5,7 +5,6 @@ using QuoteTemplateGenerator;
 using Quoter.Events;
 using SytaBex.Models;
 using Quoter.Leads;
-using Quoter.QuoteObject;
 using Telerik.Windows.Controls;
 
 namespace Quoter.ServerQuoteBrowser

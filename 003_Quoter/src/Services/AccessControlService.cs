@@ -22,7 +22,7 @@ namespace Quoter.Services
         public async Task<ObservableCollection<UserTeamLink>> LoadAvailableUsersAndTeamsAsync()
         {
             // Users may come from the cache, while teams are always requested from the back end.
-            var users = await Global.APIClient.Users.GetUsers(CacheOption.UseCache);
+            var users = await Global.APIClient.Users.GetUsers(CacheOption.Cached);
             var teams = await Global.APIClient.Teams.Get();
 
             var availableLinks = new ObservableCollection<UserTeamLink>();

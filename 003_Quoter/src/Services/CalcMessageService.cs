@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SytaBex.Models.CalculationMessages;
-using SytaBex.Models.QuoteTemplate;
 using QuoteTemplateGenerator.Services;
 
 namespace Quoter.Services

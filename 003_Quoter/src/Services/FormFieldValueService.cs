@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SytaBex.Models.QuoteTemplate;
 using QuoteTemplateGenerator.Services;
 
 namespace Quoter.Services;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using SytaBex.Models.QuoteTemplate;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices.WindowsRuntime;

@@ -290,16 +290,16 @@ namespace Quoter.Services
                         await ShowLeadAssignedAlertAsync(notification.EntityId).ConfigureAwait(true);
                         break;
 
-                    case UserRealtimeEventType.LeadDeclined:
+                    case UserRealtimeEventType.LeadAssignmentRemoved:
                         Global.EventAggregator.GetEvent<DashboardRefresh>().Publish(DashboardRefresh.RefreshItem.Leads);
                         break;
 
-                    case UserRealtimeEventType.QuoteApprovalRequested:
+                    case UserRealtimeEventType.QuoteApprovalRequired:
                         Global.EventAggregator.GetEvent<DashboardRefresh>().Publish(DashboardRefresh.RefreshItem.Approvals);
                         await ShowApprovalRequiredAlertAsync(notification.EntityId).ConfigureAwait(true);
                         break;
 
-                    case UserRealtimeEventType.QuoteApprovalCancelled:
+                    case UserRealtimeEventType.QuoteApprovalQueueChanged:
                         Global.EventAggregator.GetEvent<DashboardRefresh>().Publish(DashboardRefresh.RefreshItem.Approvals);
                         break;
 
@@ -395,7 +395,7 @@ namespace Quoter.Services
                 case UserRealtimeEventType.LeadAssigned:
                     DesktopAlerts.ShowDesktopAlert("A lead has been assigned to you.", "New lead assigned", FontAwesome5.EFontAwesomeIcon.Solid_Bell);
                     break;
-                case UserRealtimeEventType.QuoteApprovalRequested:
+                case UserRealtimeEventType.QuoteApprovalRequired:
                     DesktopAlerts.ShowDesktopAlert(
                         "A quote requires your approval.",
                         "Quote approval required",

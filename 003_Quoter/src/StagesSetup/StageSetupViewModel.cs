@@ -1,5 +1,4 @@
 using SytaBex.Models;
-using EventHookup;
 using NLog;
 using Prism.Commands;
 using Quoter.Tags;

@@ -1,5 +1,4 @@
 using SytaBex.Models;
-using EventHookup;
 using System;
 using System.Windows.Media;
 

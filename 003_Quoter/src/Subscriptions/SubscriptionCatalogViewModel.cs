@@ -21,15 +21,15 @@ namespace Quoter.Subscriptions;
 public class SubscriptionCatalogViewModel : ViewModelBase, IEditableObject
 {
     // Backup values
-    private SubscriptionCatalog _backup;
+    private DataObjects.Web.SubscriptionCatalog _backup;
     private string _backupURLSegment;
     private qtPriceList _backupPriceList;
 
     // Primary data object
-    private SubscriptionCatalog _item;
+    private DataObjects.Web.SubscriptionCatalog _item;
 
     [Display(AutoGenerateField = false)]
-    public SubscriptionCatalog Item => _item;
+    public DataObjects.Web.SubscriptionCatalog Item => _item;
 
     // Backing store properties
     private bool m_URLInUse;
@@ -45,7 +45,7 @@ public class SubscriptionCatalogViewModel : ViewModelBase, IEditableObject
 
     public SubscriptionCatalogViewModel ()
     {
-        _item = new SubscriptionCatalog();
+        _item = new DataObjects.Web.SubscriptionCatalog();
         // A new catalog starts with a random key and identifier; the identifier is sent with URL
         // checks alongside the URL.
         _item.SecurityKey = Guid.NewGuid().ToString();
@@ -66,7 +66,7 @@ public class SubscriptionCatalogViewModel : ViewModelBase, IEditableObject
         m_BaseURL += "/subscriptions/";
     }
 
-    public SubscriptionCatalogViewModel(SubscriptionCatalog item) : this ()
+    public SubscriptionCatalogViewModel(DataObjects.Web.SubscriptionCatalog item) : this ()
     {
         _item = item;
         // Recovers the segment by stripping the base URL, case-insensitively, from the stored URL;
@@ -81,7 +81,7 @@ public class SubscriptionCatalogViewModel : ViewModelBase, IEditableObject
 
     public void BeginEdit()
     {
-        _backup = new SubscriptionCatalog();
+        _backup = new DataObjects.Web.SubscriptionCatalog();
         // Backup, segment and price list must be captured together so CancelEdit can restore all
         // three.
         this.CopyProperties(_backup);

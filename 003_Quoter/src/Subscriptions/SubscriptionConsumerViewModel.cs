@@ -35,7 +35,7 @@ public class SubscriptionConsumerViewModel : ViewModelBase
                 // ObservableCollection changes must happen on the UI thread, hence the dispatcher.
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    foreach (Subscription sub in subs)
+                    foreach (DataObjects.Web.Subscription sub in subs)
                     {
                         var s = new SubscriptionItemViewModel(sub);
                         m_Subscriptions.Add(s);

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using SytaBex.Client.Models;
 using SytaBex.Models;
 using Microsoft.Win32;
 using NLog;

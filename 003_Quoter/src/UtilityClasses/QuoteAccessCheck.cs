@@ -1,13 +1,8 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using SytaBex.ClientAPI.DistributedCollections;
-using SytaBex.ClientAPI.DistributedCollections.Comparers;
 using SytaBex.Models;
-using SytaBex.Services;
 using SytaBex.ClientAPI.Exceptions;
-using SytaBex.ClientAPI.Managers;
-using SytaBex.Shared.Services;
 using NLog;
 
 namespace Quoter.UtilityClasses;

@@ -1,7 +1,6 @@
 using SytaBex.ClientAPI.Exceptions;
 using SytaBex.Models;
 using Quoter.Events;
-using Quoter.QuoteModel;
 using Quoter.QuoteView.AcceptanceDialog;
 using System;
 using System.Linq;
@@ -349,7 +348,7 @@ namespace Quoter.UtilityClasses
         {
             try
             {
-                var newStatus = Enum.Parse<QuoteStatusEnum>(destinationStage.MainStatus);
+                var newStatus = Enum.Parse<SytaBex.Models.QuoteStatusEnum>(destinationStage.MainStatus);
                 var quoteFull = await Global.APIClient.Quotes.SetStatus(idQuote, new StatusChange()
                 {
                     Status = newStatus,

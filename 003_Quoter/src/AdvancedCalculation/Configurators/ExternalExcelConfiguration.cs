@@ -2,13 +2,11 @@ using SytaBex.ClientAPI.Exceptions;
 using SytaBex.Models;
 using CommonExtensions;
 using NLog;
-using Quoter.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using static Quoter.ConfigDialog;
 using Attachment = SytaBex.Models.Attachment;
 
 namespace Quoter.AdvancedCalculation.Configurators
@@ -422,7 +420,7 @@ namespace Quoter.AdvancedCalculation.Configurators
 
                     // Rows are read from ConfigRowStart onward using the column indexes above;
                     // unset columns pass -1.
-                    var parts = FetchProductRows(sheet, m_product.ConfigRowStart, nameCol, partCol, descCol, qtyCol,
+                    var parts = ConfigDialog.FetchProductRows(sheet, m_product.ConfigRowStart, nameCol, partCol, descCol, qtyCol,
                         priceCol, monthlyCol, onceOffCol, markupPercentCol, markupValueCol, discountPercentCol,
                         discountValueCol, false);
 

@@ -1,5 +1,4 @@
 using DataObjects;
-using SytaBex.Client.Utilities;
 using SytaBex.Models;
 using LazyCache;
 using Prism.Events;
@@ -14,13 +13,11 @@ using Telerik.Documents.Spreadsheet.Model;
 using Telerik.Documents.Spreadsheet.Utilities;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Spreadsheet.Worksheets;
-using Quoter.Prism.Events;
 using Telerik.Documents.Spreadsheet.Formatting;
 using Telerik.Documents.Spreadsheet.Expressions.Functions;
 using Telerik.Documents.Spreadsheet.Expressions;
 using Telerik.Windows.Data;
 using System.Data.Common;
-using Quoter.Model;
 
 namespace Quoter.AdvancedCalculation.UI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using QuoteSession;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using DataObjects.Web;
@@ -169,9 +168,9 @@ namespace Quoter.CompanyAdmin.OrgChart
                 node.NodeType = 0;
                 node.User = new User
                     {
-                        FirstName = user.FirstName,
+                        Name = user.FirstName,
                         Surname = user.Surname,
-                        UserID = user.UserID,
+                        idUser = user.UserID,
                         Email = user.Email
                     };
             }
@@ -211,9 +210,9 @@ namespace Quoter.CompanyAdmin.OrgChart
                     new OrgChartNodeUser
                     { 
                         Email = node.User.Email,
-                        FirstName= node.User.FirstName,
+                        FirstName= node.User.Name,
                         Surname = node.User.Surname,
-                        UserID = node.User.UserID,
+                        UserID = node.User.idUser,
                         CompanyID = Global.Session.CompanyID
                     };                    
                     break;
@@ -272,10 +271,10 @@ namespace Quoter.CompanyAdmin.OrgChart
                     OrgChartNodeUser user =
                             new OrgChartNodeUser
                             {
-                                FirstName = u.FirstName,
+                                FirstName = u.Name,
                                 Surname = u.Surname,
                                 Email = u.Email,
-                                Cellphone = u.Cellphone,
+                                Cellphone = u.Telephone,
                                 UserID = u.idUser,
                                 CompanyID = Global.Session.CompanyID
                             };

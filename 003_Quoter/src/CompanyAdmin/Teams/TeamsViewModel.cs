@@ -299,7 +299,7 @@ namespace Quoter.CompanyAdmin.Teams
 
                 try
                 {
-                    IEnumerable<UserBasic> allUsers = await Global.APIClient.Users.GetUsers(CacheOption.ResetCache);
+                    IEnumerable<UserBasic> allUsers = await Global.APIClient.Users.GetUsers(CacheOption.None);
                     await Application.Current.Dispatcher.BeginInvoke(() =>
                     {
                         // Add all the users to the unallocated list as default

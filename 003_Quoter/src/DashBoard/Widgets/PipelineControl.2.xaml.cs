@@ -136,6 +136,38 @@ namespace Quoter.DashBoard.Widgets
 		}
 
 
+		/// <summary>
+		/// The reverse of ReseatPipelineGrid: the grid leaves containerGrid for a popup laid over it
+		/// at its current size, so it can widen past the widget while the mouse is over it.
+		/// </summary>
+		private void OnPipelineGrid_MouseEnter(object sender, MouseEventArgs e)
+		{
+			lock (pipelineGrid)
+			{
+				if (pipelineGrid.Parent is Popup)
+					return;
+
+				// ReseatPipelineGrid adds this handler again once the grid is back in place.
+				pipelineGrid.MouseEnter -= OnPipelineGrid_MouseEnter;
+
+				double width = pipelineGrid.ActualWidth;
+				double height = pipelineGrid.ActualHeight;
+				containerGrid.Children.Remove(pipelineGrid);
+				pipelineGrid.Width = width;
+				pipelineGrid.Height = height;
+
+				var popPipelineGrid = new Popup
+				{
+					PlacementTarget = containerGrid,
+					Placement = PlacementMode.Relative,
+					StaysOpen = true,
+					Child = pipelineGrid
+				};
+				popPipelineGrid.Opened += Pop_Opened;
+				popPipelineGrid.IsOpen = true;
+			}
+		}
+
 		private void Pipelinegrid_LostFocus(object sender, RoutedEventArgs e)
 		{
 			ReseatPipelineGrid();

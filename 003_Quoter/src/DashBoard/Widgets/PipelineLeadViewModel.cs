@@ -40,7 +40,7 @@ namespace Quoter.DashBoard.Widgets
                 // Memos must be loaded first, because they are copied onto the new quote below.
                 await this.LoadMemos();
 
-                var quote = new Quoter.QuoteView.qtQuote()
+                var quote = new Quoter.qtQuote()
                 {
                     Client =
                     {
@@ -69,10 +69,10 @@ namespace Quoter.DashBoard.Widgets
                     LeadSource = this.Lead.LeadSource,
                     FlashNotes = true,
                     User = Global.User,
-                    Currency = Global.Package.Currencies.GetBaseCurrency().Clone() as Quoter.QuoteView.qtCurrency,
+                    Currency = Global.Package.Currencies.GetBaseCurrency().Clone() as Quoter.qtCurrency,
                 };
                 // A new quote starts with exactly one option.
-                quote.AddOption(new QuoteView.qtOption() { Name = "Option 1" });
+                quote.AddOption(new qtOption() { Name = "Option 1" });
                 quote.AttachCustomFields();
 
                 // Each memo is re-pointed to the new quote and marked changed, so it is saved with

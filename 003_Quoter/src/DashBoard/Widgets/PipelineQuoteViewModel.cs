@@ -354,16 +354,16 @@ namespace Quoter.DashBoard.Widgets
             }
         }
 
-        public ApprovalStatus ApprovalStatus { get; }
+        public SytaBex.Models.ApprovalStatus ApprovalStatus { get; }
 
         public string ApprovalStatusText
         {
             get
             {
-                // None shows as blank, and every other status shows its enum name.
+                // NotRequired shows as blank, and every other status shows its enum name.
                 return ApprovalStatus switch
                 {
-                    ApprovalStatus.None => string.Empty,
+                    SytaBex.Models.ApprovalStatus.NotRequired => string.Empty,
                     _ => ApprovalStatus.ToString()
                 };
             }
@@ -409,7 +409,7 @@ namespace Quoter.DashBoard.Widgets
             ClosurePercentage = info.ClosurePercentage.GetValueOrDefault();
             ExpectedClosureDate = info.ExpectedClosureDate;
             ApprovalResponse = info.ApprovalResponse;
-            ApprovalStatus = info.ApprovalStatusEnum;
+            ApprovalStatus = (SytaBex.Models.ApprovalStatus)info.ApprovalStatusEnum;
             ApprovalRequested = info.ApprovalRequested;
             Monthly = info.Monthly;
             Reference = info.Reference;
@@ -419,7 +419,7 @@ namespace Quoter.DashBoard.Widgets
 
         }
 
-        public PipelineQuoteViewModel(Quote.BasicInfo info) : this()
+        public PipelineQuoteViewModel(DataObjects.Web.Quote.BasicInfo info) : this()
         {
 
             QuoteNumber = info.QuoteNumber;
@@ -436,7 +436,7 @@ namespace Quoter.DashBoard.Widgets
             UserName = info.UserName;
             ApprovalRequested = info.ApprovalRequested;
             ApprovalResponse = info.ApprovalResponse;
-            ApprovalStatus = info.ApprovalStatusEnum;
+            ApprovalStatus = (SytaBex.Models.ApprovalStatus)info.ApprovalStatusEnum;
             Monthly = info.AverageMonthly;
             Reference = info.Reference;
             // Must stay last, for the same reason as in the other constructors.

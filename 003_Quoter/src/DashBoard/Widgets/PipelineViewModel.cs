@@ -13,7 +13,6 @@ using Quoter.Leads;
 using SytaBex.Models;
 using Quoter.Extensions;
 using SytaBex.ClientAPI;
-using Quoter.LeadItemPreview;
 using System.Threading;
 
 namespace Quoter.DashBoard.Widgets

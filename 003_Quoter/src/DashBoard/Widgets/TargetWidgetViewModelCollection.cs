@@ -14,12 +14,9 @@ using Quoter.DashBoard.Widgets.TeamTargets;
 using static Quoter.QuoteSession;
 using System.Security.Cryptography;
 using DataObjects.Web;
-using Quoter.DashBoard.Dashboards;
-using Quoter.DashBoard.Widgets.TargetView;
 using Quoter.Targets.Setup;
 using Quoter.Events;
 using Team = DataObjects.Web.Team;
-using Quoter.ClientAPI;
 using Prism.Events;
 
 namespace Quoter.DashBoard.Widgets

@@ -3,7 +3,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Extensions.DependencyInjection;
-using static QuoteModel;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Telerik.Windows.Data;

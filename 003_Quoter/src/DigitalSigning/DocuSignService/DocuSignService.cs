@@ -136,9 +136,9 @@ namespace Quoter.DigitalSigning.DocuSignService
             {
                 PDFFormField.PDFFieldType.Unknown => DocuSignFieldType.Text,
                 PDFFormField.PDFFieldType.Text => DocuSignFieldType.Text,
-                PDFFormField.PDFFieldType.DropDown => DocuSignFieldType.List,
-                PDFFormField.PDFFieldType.ComboBox => DocuSignFieldType.List,
-                PDFFormField.PDFFieldType.Checkbox => DocuSignFieldType.Check,
+                PDFFormField.PDFFieldType.Combo => DocuSignFieldType.List,
+                PDFFormField.PDFFieldType.ComboText => DocuSignFieldType.List,
+                PDFFormField.PDFFieldType.Check => DocuSignFieldType.Check,
                 PDFFormField.PDFFieldType.Radio => DocuSignFieldType.Radio,
                 PDFFormField.PDFFieldType.Label => DocuSignFieldType.Label,
                 PDFFormField.PDFFieldType.FullName => DocuSignFieldType.FullName,
@@ -182,8 +182,8 @@ namespace Quoter.DigitalSigning.DocuSignService
             );
 
             foreach (var c in fields.Where(ff => 
-                ff.FieldType == PDFFormField.PDFFieldType.ComboBox 
-                || ff.FieldType == PDFFormField.PDFFieldType.DropDown))
+                ff.FieldType == PDFFormField.PDFFieldType.ComboText 
+                || ff.FieldType == PDFFormField.PDFFieldType.Combo))
             {
                 var comboField = c as ComboFormField;
                 // Combo fields are matched to their tab by name; with duplicate names only the
@@ -297,7 +297,7 @@ namespace Quoter.DigitalSigning.DocuSignService
 				return new DocumentSignatureRequestResponse
 				{
 					IntegrationId = IntegrationId,
-					ResponseStatus = DocumentSignatureRequestResponseStatus.Sent,
+					ResponseStatus = DocumentSignatureRequestResponseStatus.AwaitingSignature,
 					DocumentId = summary?.EnvelopeId,
 					DocumentName = documentName,
 					Status = summary?.Status,
@@ -617,7 +617,7 @@ namespace Quoter.DigitalSigning.DocuSignService
 
 				
 				// If envelope is completed, add a DocumentAvailable event
-				if (currentStatus == DocumentSignatureRequestResponseStatus.Completed)
+				if (currentStatus == DocumentSignatureRequestResponseStatus.Signed)
 				{
 					var documentAvailableEvent = new DocumentSigningEvent
 					{
@@ -692,7 +692,7 @@ namespace Quoter.DigitalSigning.DocuSignService
 			}
 			// Only the first participant marked as sender owner is checked, and it must have a
 			// non-blank email.
-			string ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.SenderOwner)?.Email;
+			string ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.Owner)?.Email;
 			if(string.IsNullOrWhiteSpace(ownerEmail))
 			{
 				string msg = @$"No owner email provided";

@@ -18,27 +18,27 @@ namespace Quoter.DigitalSigning.Docusign
 
             switch (statusText?.ToLower())
             {
-                // Both a voided and a declined envelope count as Canceled, so the status alone
+                // Both a voided and a declined envelope count as Abandoned, so the status alone
                 // cannot tell them apart.
                 case "voided":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Canceled;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Abandoned;
                     break;
                 case "declined":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Canceled;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Abandoned;
                     break;
                 case "completed":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Completed;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.Signed;
                     break;
                 // Created, sent and delivered envelopes are all still awaiting signatures and
                 // share one in-progress status.
                 case "sent":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.DeliveryInProgress;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.AwaitingSignature;
                     break;
                 case "delivered":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.DeliveryInProgress;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.AwaitingSignature;
                     break;
                 case "created":
-                    sigRequestStatus = DocumentSignatureRequestResponseStatus.DeliveryInProgress;
+                    sigRequestStatus = DocumentSignatureRequestResponseStatus.AwaitingSignature;
                     break;
                 default:
                     sigRequestStatus = DocumentSignatureRequestResponseStatus.Unknown;
@@ -49,23 +49,23 @@ namespace Quoter.DigitalSigning.Docusign
         }
 
         /// <summary>
-        /// Any status value not listed falls through to NoActivity.
+        /// Any status value not listed falls through to Info.
         /// </summary>
         internal static DocumentSigningEventType EventTypeFromResponseStatus(DocumentSignatureRequestResponseStatus status)
         {
             return status switch
             {
-                DocumentSignatureRequestResponseStatus.Completed => DocumentSigningEventType.Complete,
-                DocumentSignatureRequestResponseStatus.DeliveryInProgress => DocumentSigningEventType.InProgress,
+                DocumentSignatureRequestResponseStatus.Signed => DocumentSigningEventType.Completed,
+                DocumentSignatureRequestResponseStatus.AwaitingSignature => DocumentSigningEventType.Pending,
                 DocumentSignatureRequestResponseStatus.Unknown => DocumentSigningEventType.Error,
-                DocumentSignatureRequestResponseStatus.Canceled => DocumentSigningEventType.Canceled,
-                _ => DocumentSigningEventType.NoActivity,
+                DocumentSignatureRequestResponseStatus.Abandoned => DocumentSigningEventType.Abandoned,
+                _ => DocumentSigningEventType.Info,
             };
         }
 
         /// <summary>
         /// The action text is lowered without a null check, so a null action throws here. Any text
-        /// not listed is treated as NoActivity.
+        /// not listed is treated as Info.
         /// </summary>
         internal static DocumentSigningEventType EventTypeFromAction(string docusignAction)
         {
@@ -74,34 +74,34 @@ namespace Quoter.DigitalSigning.Docusign
                 // Registered, opened and correction-initiated actions are treated as no reportable
                 // activity.
                 case "registered":
-                    return DocumentSigningEventType.NoActivity;
+                    return DocumentSigningEventType.Info;
                 case "sent invitations":
-                    return DocumentSigningEventType.Delivered;
+                    return DocumentSigningEventType.Sent;
                 case "opened":
-                    return DocumentSigningEventType.NoActivity;
+                    return DocumentSigningEventType.Info;
                 case "viewed":
-                    return DocumentSigningEventType.DocViewed;
+                    return DocumentSigningEventType.Viewed;
                 case "signed":
                     return DocumentSigningEventType.Signed;
                 case "printable copy attached to email":
-                    return DocumentSigningEventType.Delivered;
+                    return DocumentSigningEventType.Sent;
                 case "printable copy delivered":
-                    return DocumentSigningEventType.Delivered;
+                    return DocumentSigningEventType.Sent;
                 case "declined":
                     return DocumentSigningEventType.Declined;
                 case "resent":
-                    return DocumentSigningEventType.Delivered;
+                    return DocumentSigningEventType.Sent;
                 case "voided":
-                    return DocumentSigningEventType.Canceled;
+                    return DocumentSigningEventType.Abandoned;
                 case "correction initiated":
-                    return DocumentSigningEventType.NoActivity;
+                    return DocumentSigningEventType.Info;
                 case "corrected":
-                    return DocumentSigningEventType.Corrected;
+                    return DocumentSigningEventType.Updated;
                 case "correction completed":
-                    return DocumentSigningEventType.Corrected;
+                    return DocumentSigningEventType.Updated;
             }
 
-            return DocumentSigningEventType.NoActivity;
+            return DocumentSigningEventType.Info;
         }
     }
 }

@@ -93,11 +93,11 @@ public class SigniflowService : SigningService
 		ValidateDocument(documentName, participants);
 		
 		// Null participants are already rejected by ValidateDocument, so this list is never null
-		// here; only Signer entries are sent, and Sender or other roles never become remote
+		// here; only Signer entries are sent, and Owner or other roles never become remote
 		// participants.
 		List<ISignatureParticipant>? signingParticipants = participants?.Where(p => p.ParticipantType == SignatureParticipantType.Signer).ToList();
 		var countOfSignaturesNeeded = signingParticipants.Count;
-		var ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.Sender)?.Email;
+		var ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.Owner)?.Email;
 		
 		await PrepareSigniflowAPI();
 		
@@ -131,7 +131,7 @@ public class SigniflowService : SigningService
         });
 		var signiflowResponse = await SigniflowAPI.CreateNewDocument(newDoc);
 
-		// A null response returns null rather than a Failure response, so callers must handle
+		// A null response returns null rather than an Error response, so callers must handle
 		// both.
 		if (signiflowResponse == null)
 		{
@@ -167,7 +167,7 @@ public class SigniflowService : SigningService
 		var response = new DocumentSignatureRequestResponse
 		               {
 			               IntegrationId = IntegrationId,
-			               ResponseStatus =  signiflowResponse.success ? DocumentSignatureRequestResponseStatus.Success : DocumentSignatureRequestResponseStatus.Failure,
+			               ResponseStatus =  signiflowResponse.success ? DocumentSignatureRequestResponseStatus.Success : DocumentSignatureRequestResponseStatus.Error,
 			               DocumentId   = signiflowResponse.documentId.ToString(),
 			               DocumentName = documentName,
 			               Status = signiflowResponse.message,
@@ -227,13 +227,13 @@ public class SigniflowService : SigningService
 		if (string.IsNullOrEmpty(remoteDocumentId))
 		{
 			logger.Error("Document ID is null or empty");
-			return DocumentSignatureRequestResponseStatus.Failure;
+			return DocumentSignatureRequestResponseStatus.Error;
 		}
 
 		if (!long.TryParse(remoteDocumentId, out documentId))
 		{
 			logger.Error("Document ID is not a valid number");
-			return DocumentSignatureRequestResponseStatus.Failure;
+			return DocumentSignatureRequestResponseStatus.Error;
 		}
 		
 		var signiflowDoc = await SigniflowAPI.GetExistingDocumentAsync(documentId);
@@ -241,7 +241,7 @@ public class SigniflowService : SigningService
 		if (signiflowDoc is null)
 		{
 			logger.Error("Signiflow document is null");
-			return DocumentSignatureRequestResponseStatus.Failure;
+			return DocumentSignatureRequestResponseStatus.Error;
 		}
 		
 		var status = StatusFromSigniflowStatusText(signiflowDoc.status);
@@ -350,17 +350,17 @@ public class SigniflowService : SigningService
 				}
 				else if (participant.actionRequired == "View" && participant.actionTaken == "Viewed")
 				{
-					eventType = DocumentSigningEventType.ReadReceiptRecipientDeliveryConfirmed;
+					eventType = DocumentSigningEventType.Viewed;
 				}
 				// event is a rejected event
 				else if (participant.actionTaken == "Rejected")
 				{
-					eventType = DocumentSigningEventType.RecipientDecline;
+					eventType = DocumentSigningEventType.Declined;
 				}
 				// event is a cancelled event
 				else if (participant.actionTaken == "Cancelled" || participant.actionTaken == "Abandoned")
 				{
-					eventType = DocumentSigningEventType.Voided;
+					eventType = DocumentSigningEventType.Abandoned;
 				}
 			}
 			else
@@ -386,17 +386,17 @@ public class SigniflowService : SigningService
 
 		var currentStatus = StatusFromSigniflowStatusText(signiflowDoc.status);
 		
-		// This turns the overall document status into one summary event; InProgress gives Unknown
+		// This turns the overall document status into one summary event; AwaitingSignature gives Unknown
 		// because no single action describes it.
 		var eventTypeStatus = currentStatus switch
 		                      {
-			                      DocumentSignatureRequestResponseStatus.Completed   => DocumentSigningEventType.Signed,
-			                      DocumentSignatureRequestResponseStatus.InProgress  => DocumentSigningEventType.Unknown,
-			                      DocumentSignatureRequestResponseStatus.Failure     => DocumentSigningEventType.Failure,
-			                      DocumentSignatureRequestResponseStatus.Closed      => DocumentSigningEventType.Voided,
-			                      DocumentSignatureRequestResponseStatus.Created     => DocumentSigningEventType.None,
-			                      DocumentSignatureRequestResponseStatus.Success     => DocumentSigningEventType.None,
-			                      _                                                  => DocumentSigningEventType.None
+			                      DocumentSignatureRequestResponseStatus.Signed            => DocumentSigningEventType.Signed,
+			                      DocumentSignatureRequestResponseStatus.AwaitingSignature => DocumentSigningEventType.Unknown,
+			                      DocumentSignatureRequestResponseStatus.Error             => DocumentSigningEventType.Error,
+			                      DocumentSignatureRequestResponseStatus.Abandoned         => DocumentSigningEventType.Abandoned,
+			                      DocumentSignatureRequestResponseStatus.Created           => DocumentSigningEventType.Info,
+			                      DocumentSignatureRequestResponseStatus.Success           => DocumentSigningEventType.Info,
+			                      _                                                        => DocumentSigningEventType.Info
 		                      };
 		
 		var statusEvent = new DocumentSigningEvent
@@ -412,7 +412,7 @@ public class SigniflowService : SigningService
 		events.Add(statusEvent);
 
 		// add a final event if the document is completed to indicate the signed document is available
-		if (currentStatus == DocumentSignatureRequestResponseStatus.Completed)
+		if (currentStatus == DocumentSignatureRequestResponseStatus.Signed)
 		{
 			// The header is followed by a line break, then one " - First Last" line per
 			// participant whose actionTaken is Signed.
@@ -427,7 +427,7 @@ public class SigniflowService : SigningService
 			
 			var documentAvailableEvent = new DocumentSigningEvent
 			{
-				EventType = DocumentSigningEventType.DownloadDocument,
+				EventType = DocumentSigningEventType.DocumentAvailable,
 				Timestamp = signiflowDoc.lastModifiedDate.ToLocalTime(),
 				DocumentName = signiflowDoc.name,
 				RemoteDocumentId = signiflowDoc.id.ToString(),
@@ -537,20 +537,20 @@ public class SigniflowService : SigningService
 	}
 	
 	/// <summary>
-	/// Any status text not listed, including null or a changed spelling, maps to Failure.
+	/// Any status text not listed, including null or a changed spelling, maps to Error.
 	/// </summary>
 	private DocumentSignatureRequestResponseStatus StatusFromSigniflowStatusText(string statusText)
 	{
 		var status = statusText switch
 		             {
-			             "Cancelled" => DocumentSignatureRequestResponseStatus.Closed,
-			             "Rejected" => DocumentSignatureRequestResponseStatus.Closed,
-			             "Completed" => DocumentSignatureRequestResponseStatus.Completed,
-			             "In Progress" => DocumentSignatureRequestResponseStatus.InProgress,
-			             "Delete" => DocumentSignatureRequestResponseStatus.Closed,
-			             "Pending Release" => DocumentSignatureRequestResponseStatus.InProgress,
-			             "Pending Upload" => DocumentSignatureRequestResponseStatus.InProgress,
-			             _ => DocumentSignatureRequestResponseStatus.Failure
+			             "Cancelled" => DocumentSignatureRequestResponseStatus.Abandoned,
+			             "Rejected" => DocumentSignatureRequestResponseStatus.Abandoned,
+			             "Completed" => DocumentSignatureRequestResponseStatus.Signed,
+			             "In Progress" => DocumentSignatureRequestResponseStatus.AwaitingSignature,
+			             "Delete" => DocumentSignatureRequestResponseStatus.Abandoned,
+			             "Pending Release" => DocumentSignatureRequestResponseStatus.AwaitingSignature,
+			             "Pending Upload" => DocumentSignatureRequestResponseStatus.AwaitingSignature,
+			             _ => DocumentSignatureRequestResponseStatus.Error
 		             };
 		
 		return status;
@@ -575,7 +575,7 @@ public class SigniflowService : SigningService
 			throw new DocumentValidationException(msg);
 		}
         
-		var ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.Sender)?.Email;
+		var ownerEmail = participants?.FirstOrDefault(p => p.ParticipantType == SignatureParticipantType.Owner)?.Email;
         
 		if (string.IsNullOrWhiteSpace(ownerEmail))
 		{

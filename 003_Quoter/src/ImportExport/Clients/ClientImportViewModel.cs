@@ -90,7 +90,7 @@ namespace Quoter.ImportExport.Clients
             }
             try
             {
-                var users = await Global.APIClient.Users.GetUsers(CacheOption.IgnoreCache);
+                var users = await Global.APIClient.Users.GetUsers(CacheOption.None);
                 _Users.AddRange(users);
             }
             catch (Exception ex)
@@ -326,7 +326,7 @@ namespace Quoter.ImportExport.Clients
                 }
                 Global.Session.WriteAudit(new AuditLog
                 {
-                    ActionType = AuditLog.AuditActionType.ImportedClients,
+                    ActionType = AuditLog.AuditActionType.ImportClients,
                     Description = $"Imported clients: {added} new records and {updated} existing"
                 });
             }

@@ -1,7 +1,5 @@
-using OdbcTest;
 using Prism.Events;
 using Quoter.Extensions;
-using Quoter.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Quoter.Models;
 using System;
 using System.Collections.Generic;
 using Quoter.Extensions;

@@ -1,8 +1,6 @@
 using SytaBex.Models;
 using Quoter.Controls;
-using SytaBex.Controls;
 using Quoter.Extensions;
-using Quoter.Controls.Quotations;
 
 namespace Quoter.Integration.Pastel
 {

@@ -1,5 +1,4 @@
 using Quoter.Extensions;
-using Quoter.Models;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
 

@@ -1,12 +1,9 @@
-using SytaBex.Controls;
-using Quoter.Controls.Quotations;
 using Quoter.Extensions;
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
 using SytaBex.Models;
-using SytaBex.Integration;
 
 namespace Quoter.Integration.Pastel
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using Quoter.Extensions;
-using Quoter.Models;
 
 namespace Quoter.Integration.Pastel
 {

@@ -1,5 +1,4 @@
 using Quoter.Extensions;
-using Quoter.Models;
 using System;
 using System.Collections;
 using System.Collections.Generic;

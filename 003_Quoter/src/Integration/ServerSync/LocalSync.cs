@@ -1,6 +1,5 @@
 using SytaBex.Models;
 using DataObjects.Web;
-using Quoter.Cache;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -115,16 +115,16 @@ namespace Quoter.Integration.ServerSync
         }
 
         internal static ProductImageSyncState ImageState(SyncedRecord record) =>
-            record is SytaBex.Models.qtProduct product ? product.ImageSyncState : (record as SytaBex.Models.qtProductImage)?.ImageSyncState;
+            record is Quoter.qtProduct product ? product.ImageSyncState : (record as Quoter.qtProductImage)?.ImageSyncState;
 
         internal static Byte[] ReadImage(SyncedRecord record)
         {
-            var source = record is SytaBex.Models.qtProduct product
+            var source = record is Quoter.qtProduct product
                 ? product.ProductImage.Value
-                : ((SytaBex.Models.qtProductImage)record).Image.Value;
+                : ((Quoter.qtProductImage)record).Image.Value;
             var bytes = HelperFunctions.BytesFromImage(source);
-            var failed = (record as SytaBex.Models.qtProduct)?.ProductImage.Failed
-                ?? ((SytaBex.Models.qtProductImage)record).Image.Failed;
+            var failed = (record as Quoter.qtProduct)?.ProductImage.Failed
+                ?? ((Quoter.qtProductImage)record).Image.Failed;
             // A failed load, or an image that exists but gives no bytes, stops the save instead of
             // sending an empty image.
             if (failed || source != null && bytes == null)
@@ -137,9 +137,9 @@ namespace Quoter.Integration.ServerSync
         {
             var property = base.CreateProperty(member, memberSerialization);
 
-            bool isProductImage = typeof(SytaBex.Models.qtProduct).IsAssignableFrom(member.DeclaringType)
+            bool isProductImage = typeof(Quoter.qtProduct).IsAssignableFrom(member.DeclaringType)
                 && member.Name == "ProductImageData";
-            bool isProductImageItem = typeof(SytaBex.Models.qtProductImage).IsAssignableFrom(member.DeclaringType)
+            bool isProductImageItem = typeof(Quoter.qtProductImage).IsAssignableFrom(member.DeclaringType)
                 && member.Name == "ImageData";
             if (isProductImage || isProductImageItem)
             {
@@ -157,8 +157,8 @@ namespace Quoter.Integration.ServerSync
 
         bool PrepareImage(SyncedRecord record)
         {
-            bool imageResolved = record is SytaBex.Models.qtProduct product
-                ? product.ProductImage.Resolved : ((SytaBex.Models.qtProductImage)record).Image.Resolved;
+            bool imageResolved = record is Quoter.qtProduct product
+                ? product.ProductImage.Resolved : ((Quoter.qtProductImage)record).Image.Resolved;
             bool write = ImageState(record).PrepareUpload(
                 record.ID == 0, imageResolved, () => ReadImage(record), out var bytes);
             if (write)

@@ -1,6 +1,4 @@
-using SytaBex.Models.Enums;
 using System;
-using Quoter.Cache;
 using Quoter.Integration.ServerSync;
 using SytaBex.Models;
 using System.Collections.Concurrent;

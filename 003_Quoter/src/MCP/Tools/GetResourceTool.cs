@@ -1,4 +1,3 @@
-using Quoter.Models;
 using System;
 using System.IO;
 using System.Threading.Tasks;

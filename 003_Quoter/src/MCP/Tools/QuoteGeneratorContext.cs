@@ -1,5 +1,4 @@
 using Quoter.MCP.Services;
-using Quoter.Models;
 using Quoter.Services;
 using QuoteTemplateGenerator;
 using QuoteTemplateGenerator.Exceptions;

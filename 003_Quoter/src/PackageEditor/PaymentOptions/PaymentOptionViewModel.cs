@@ -1,4 +1,3 @@
-using SytaBex.ClientAPI.Tools;
 using DataObjects;
 using System;
 using System.Linq;

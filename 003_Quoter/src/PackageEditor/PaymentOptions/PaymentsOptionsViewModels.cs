@@ -1,7 +1,3 @@
-using DataObjects.QuoterExceptions;
-using Quoter.Logging;
-using QuoterObjects.MainObjects;
-using QuoterObjects.PackageEditorObjects;
 using System.Collections;
 using System.ComponentModel.DataAnnotations;
 using System.Text;

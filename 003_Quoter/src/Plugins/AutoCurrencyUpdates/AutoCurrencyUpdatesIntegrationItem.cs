@@ -8,10 +8,9 @@ using System.Windows;
 using Prism.Commands;
 using SytaBex.ClientAPI;
 using SytaBex.ClientAPI.Exceptions;
-using SytaBex.ClientAPI.Utility.SettingsStorage;
+using static SytaBex.ClientAPI.Utility.SettingsStorage;
 using SytaBex.Models;
 using SytaBex.Models.Plugins;
-using SytaBex.PlugIns;
 using Quoter.Extensions;
 
 namespace Quoter.Plugins.AutoCurrencyUpdates
@@ -188,9 +187,9 @@ namespace Quoter.Plugins.AutoCurrencyUpdates
         private Dictionary<string, string> NormaliseSettings(out string globalPercent)
         {
             if (!_SettingsLoaded)
-                throw new ValidationException("Load currency update settings before saving or activating this integration.");
+                throw new System.ComponentModel.DataAnnotations.ValidationException("Load currency update settings before saving or activating this integration.");
             if (string.IsNullOrWhiteSpace(BaseCurrencyCode))
-                throw new ValidationException("Configure a base currency in SytaBex before enabling automatic updates.");
+                throw new System.ComponentModel.DataAnnotations.ValidationException("Configure a base currency in SytaBex before enabling automatic updates.");
 
             globalPercent = CurrencyBufferViewModel.NormalisePercent(GlobalPercent, "Global buffer");
             return CurrencyBuffers.ToDictionary(
@@ -272,17 +271,17 @@ namespace Quoter.Plugins.AutoCurrencyUpdates
         public override async Task<bool> RegisterPlugin()
         {
             // The sync event is rebuilt on every registration so exactly one timer event is sent.
-            this.registration.Identifier = IntegrationIdentifier;
+            this.ActualPlugin.Identifier = IntegrationIdentifier;
             AddSyncEvent();
-            this.registration.DeliveryMethod = Plugin.PluginDeliveryMethod.InternalPlugin;
+            this.ActualPlugin.DeliveryMethod = Plugin.PluginDeliveryMethod.InternalPlugin;
 
             // Kept so it can be restored if the base call clears the registration when the server
             // returns no plugin.
-            var registration = this.registration;
+            var registration = this.ActualPlugin;
             var registered = await base.RegisterPlugin();
-            if (this.registration == null)
+            if (this.ActualPlugin == null)
             {
-                this.registration = registration;
+                this.ActualPlugin = registration;
                 ErrorMessage = "Unable to register currency update plugin: the server returned no plugin.";
                 return false;
             }
@@ -339,15 +338,15 @@ namespace Quoter.Plugins.AutoCurrencyUpdates
 
         private void AddSyncEvent()
         {
-            if (registration.Events == null)
-                registration.Events = new List<PluginEvent>();
+            if (ActualPlugin.Events == null)
+                ActualPlugin.Events = new List<PluginEvent>();
             // Cleared so repeated registrations don't accumulate duplicate timer events.
-            registration.Events.Clear();
-            registration.AddEvents(new PluginEvent
+            ActualPlugin.Events.Clear();
+            ActualPlugin.AddEvents(new PluginEvent
             {
                 TimerName = RecurringSyncTimerName,
                 Cron = DailySyncCron,
-                EventType = PluginEventType.Timer
+                EventType = PluginEventType.TimerEvent
             });
         }
 

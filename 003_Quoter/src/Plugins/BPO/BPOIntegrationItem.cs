@@ -33,7 +33,7 @@ public class BPOIntegrationItem : IntegrationItem
         ImageUri = "Plugins/BPO/nucleus-logo.png".ResourceUriFromPath();
         // Cron "0 23 * * *" fires once a day at 23:00. The name must stay equal to
         // RecurringResyncTimerName, which the manual trigger and RegisterEvents also use.
-        bqr.AddEvents(new PluginEvent
+        ActualPlugin.AddEvents(new PluginEvent
         {
             TimerName = RecurringResyncTimerName,
             Cron = "0 23 * * *",
@@ -41,7 +41,7 @@ public class BPOIntegrationItem : IntegrationItem
         });
         // Added on every construction. SaveSettings strips it again whenever PostSalesOrders is
         // off.
-        bqr.AddEvents(PluginEventType.QuoteUpdate);
+        ActualPlugin.AddEvents(PluginEventType.QuoteSaved);
         TriggerResyncCommand = new DelegateCommand(async () => await TriggerResyncTimer());
     }
 
@@ -65,7 +65,7 @@ public class BPOIntegrationItem : IntegrationItem
         get => GetSettingValue<string?>(nameof(Password), null);
         // Unlike the other settings, the password is kept in plugin settings with encryption.
         set => SetSettingValue(nameof(Password), value, 
-            IntegrationSettingsStorage.PluginSettings, IntegrationSettingsProtection.Encrypted);
+            SettingsStorage.IntegrationSettingsStorage.PluginSettings, SettingsStorage.IntegrationSettingsProtection.Encrypted);
     }
     
     public bool PostSalesOrders
@@ -165,8 +165,8 @@ public class BPOIntegrationItem : IntegrationItem
     {
         if (PostSalesOrders)
         {
-            if (string.IsNullOrWhiteSpace(PostToNucleusStage)) throw new ValidationException("A stage to post on is required when posting quotes to Nucleus");
-            if (string.IsNullOrWhiteSpace(NucleusQuoteEndpoint)) throw new ValidationException("A Nucleus quote endpoint is required when posting quotes to Nucleus");
+            if (string.IsNullOrWhiteSpace(PostToNucleusStage)) throw new System.ComponentModel.DataAnnotations.ValidationException("A stage to post on is required when posting quotes to Nucleus");
+            if (string.IsNullOrWhiteSpace(NucleusQuoteEndpoint)) throw new System.ComponentModel.DataAnnotations.ValidationException("A Nucleus quote endpoint is required when posting quotes to Nucleus");
         }
         return await base.ValidateSettings();
     }
@@ -191,22 +191,22 @@ public class BPOIntegrationItem : IntegrationItem
         if (PostSalesOrders)
         {
             // Adds QuoteUpdate only when it is missing, so repeated saves never duplicate it.
-            if (bqr.Events is null || bqr.Events.Count == 0 || !bqr.Events.Any(e => e.EventType == PluginEventType.QuoteUpdate))
+            if (ActualPlugin.Events is null || ActualPlugin.Events.Count == 0 || !ActualPlugin.Events.Any(e => e.EventType == PluginEventType.QuoteSaved))
             {
-                bqr.AddEvents(PluginEventType.QuoteUpdate);
+                ActualPlugin.AddEvents(PluginEventType.QuoteSaved);
             }
         }
         // Otherwise remove if there
         else
         {
-            if (bqr.Events is not null && bqr.Events.Count > 0 && bqr.Events.Any(e => e.EventType == PluginEventType.QuoteUpdate))
+            if (ActualPlugin.Events is not null && ActualPlugin.Events.Count > 0 && ActualPlugin.Events.Any(e => e.EventType == PluginEventType.QuoteSaved))
             {
                 // Copied to a list first so Events is not modified while the query is still
                 // enumerating it.
-                var remove = bqr.Events.Where(e => e.EventType == PluginEventType.QuoteUpdate).ToList();
+                var remove = ActualPlugin.Events.Where(e => e.EventType == PluginEventType.QuoteSaved).ToList();
                 foreach (var ev in remove)
                 {
-                    bqr.Events.Remove(ev);
+                    ActualPlugin.Events.Remove(ev);
                 }
             }
         }

@@ -20,16 +20,16 @@ namespace Quoter.Plugins.DynamicsBC
         {
             ImageUri = MyExtensions.ResourceUriFromPath("Plugins/DynamicsBC/dynamics-bc-logo.png");
             // Expects the base constructor to have created Plugin.
-            Plugin.AddEvents(SytaBex.Models.Plugins.PluginEventType.PricingBook_Sync_After);
+            ActualPlugin.AddEvents(SytaBex.Models.Plugins.PluginEventType.PricingBook_Sync_After);
 
             // The timer name and cron here must match those in RegisterEvents and
             // TriggerResyncTimer. "0 6-18 * * *" fires at minute 0 of hours 6 through 18, which is
             // 13 runs a day with the last at 18:00.
-            Plugin.AddEvents(new PluginEvent()
+            ActualPlugin.AddEvents(new PluginEvent()
             {
                 TimerName = RecurringResyncTimerName,
                 Cron = "0 6-18 * * *", // Daily, hourly between 6 am and 6 pm
-                EventType = SytaBex.Models.Plugins.PluginEventType.RecurringTimer,
+                EventType = SytaBex.Models.Plugins.PluginEventType.TimerEvent,
             });
 
             // Failures inside the resync become notifications, so the command never throws to the

@@ -1,7 +1,5 @@
 using SytaBex.Models;
 using SytaBex.Models.Plugins;
-using Quoter.Behaviours;
-using Quoter.UserControls.Integration;
 using System.IO.Compression;
 using System.Windows;
 using System.Windows.Automation;

@@ -1,4 +1,4 @@
-using SytaBex.ClientAPI.Utility.SettingsStorage;
+using static SytaBex.ClientAPI.Utility.SettingsStorage;
 using SytaBex.Models.Plugins;
 using Newtonsoft.Json;
 using Quoter.Extensions;
@@ -23,7 +23,7 @@ namespace Quoter.Plugins.DynamicsCE
             ImageUri = MyExtensions.ResourceUriFromPath("Plugins/DynamicsCE/dynamics-logo.png");
             // Plugin is null-checked here before subscribing to the after-create opportunity
             // event.
-            Plugin?.AddEvents(PluginEventType.Opportunity_Create_After);
+            ActualPlugin?.AddEvents(PluginEventType.Opportunity_Create_After);
         }
 
         [Required]

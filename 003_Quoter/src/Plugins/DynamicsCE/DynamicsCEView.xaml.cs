@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using Telerik.Windows.Controls.GridView;
 
 namespace Quoter.Plugins.DynamicsCE

@@ -1,4 +1,4 @@
-using SytaBex.ClientAPI.Utility.SettingsStorage;
+using static SytaBex.ClientAPI.Utility.SettingsStorage;
 using SytaBex.Models;
 using SytaBex.Models.Integration;
 using SytaBex.Models.Plugins;
@@ -45,7 +45,7 @@ namespace Quoter.Plugins.Generic
         public GenericIntegrationItem()
             : base("Generic Integration", "Custom integration which can be manually configured", "", Guid.Empty)
         {
-            ImageUri = this.ResourceUriFromPath($"Plugins/Generic/generic-integration-icon.png");
+            ImageUri = MyExtensions.ResourceUriFromPath("Plugins/Generic/generic-integration-icon.png");
             BuildEventList();
         }
 
@@ -56,7 +56,7 @@ namespace Quoter.Plugins.Generic
         public GenericIntegrationItem(PluginWithEvents plugin)
             : base(plugin.Name , "Custom integration", plugin.Description, Guid.Parse(plugin.Identifier))
         {
-            ImageUri = this.ResourceUriFromPath($"Plugins/Generic/generic-integration-icon.png");
+            ImageUri = MyExtensions.ResourceUriFromPath("Plugins/Generic/generic-integration-icon.png");
             Plugin = plugin;
             IsActive = plugin.Active;
             BuildEventList();
@@ -80,7 +80,7 @@ namespace Quoter.Plugins.Generic
         {
             var timerEvent = new PluginEvent()
             {
-                EventType = PluginEventType.OnPluginTimerEvent,
+                EventType = PluginEventType.TimerEvent,
                 TimerName = "New Timer",
                 Cron = "0 0 * * *" // Default to daily at midnight
             };
@@ -104,7 +104,7 @@ namespace Quoter.Plugins.Generic
         /// </summary>
         private void TriggerTimerEvent(PluginEvent timerEvent)
         {
-            if (timerEvent.EventType == PluginEventType.OnPluginTimerEvent && !string.IsNullOrEmpty(timerEvent.TimerName))
+            if (timerEvent.EventType == PluginEventType.TimerEvent && !string.IsNullOrEmpty(timerEvent.TimerName))
             {
                 // The server call runs off the UI thread so the panel stays responsive. Message
                 // boxes are marshalled back through the dispatcher because WPF windows must be
@@ -376,10 +376,10 @@ namespace Quoter.Plugins.Generic
         /// </summary>
         public override async Task<bool> SaveSettings()
         {
-            Plugin.Events = Events.Where(e => e.Selected).Select(e => e.Event).ToList();
+            ActualPlugin.Events = Events.Where(e => e.Selected).Select(e => e.Event).ToList();
             foreach (var timerEvent in TimerEvents)
             {
-                Plugin.Events.Add(timerEvent);
+                ActualPlugin.Events.Add(timerEvent);
             }
 
             // Deletions run before the remaining settings are written, so a removed setting is
@@ -421,25 +421,25 @@ namespace Quoter.Plugins.Generic
         private void BuildEventList()
         {
             _events.Clear();
-            foreach (var eventType in EventTypes.Where(e => e != PluginEventType.OnPluginTimerEvent))
+            foreach (var eventType in EventTypes.Where(e => e != PluginEventType.TimerEvent))
             {
                 _events.Add(new PluginEventSelection()
                 {
                     Event = new PluginEvent { EventType = eventType },
-                    Selected = Plugin?.Events.Any(e => e.EventType == eventType) ?? false,
+                    Selected = ActualPlugin?.Events.Any(e => e.EventType == eventType) ?? false,
                 });
             }
             _events.Sort(s => s.Event.EventType.ToString(), MyExtensions.OrderByDirection.Ascending);
         }
 
         /// <summary>
-        /// Adds the same PluginEvent instances held in Plugin.Events, so edits to a timer change
+        /// Adds the same PluginEvent instances held in ActualPlugin.Events, so edits to a timer change
         /// the plugin's event object directly until SaveSettings rebuilds the list.
         /// </summary>
         private void BuildTimerEventList()
         {
             _timerEvents.Clear();
-            var timerEvents = Plugin?.Events.Where(e => e.EventType == PluginEventType.OnPluginTimerEvent) ?? new List<PluginEvent>();
+            var timerEvents = ActualPlugin?.Events.Where(e => e.EventType == PluginEventType.TimerEvent) ?? new List<PluginEvent>();
             foreach (var timerEvent in timerEvents)
             {
                 _timerEvents.Add(timerEvent);

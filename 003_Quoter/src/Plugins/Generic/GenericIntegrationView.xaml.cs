@@ -53,7 +53,7 @@ namespace Quoter.Plugins.Generic
             // null, so the event passes through unhandled.
             if (sender is Telerik.Windows.Controls.RadLayoutControl layoutControl)
             {
-                IntegrationSettingsWindow settingsWindow = Extensions.HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControl);
+                IntegrationSettingsWindow settingsWindow = HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControl);
                 if (settingsWindow == null) return;
 
                 scrollViewer = settingsWindow.FindChildByType<ScrollViewer>();
@@ -61,7 +61,7 @@ namespace Quoter.Plugins.Generic
             }
             else if (sender is Telerik.Windows.Controls.LayoutControlGroup layoutControlGroup)
             {
-                IntegrationSettingsWindow settingsWindow = Extensions.HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControlGroup);
+                IntegrationSettingsWindow settingsWindow = HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControlGroup);
                 if (settingsWindow == null) return;
 
                 scrollViewer = settingsWindow.FindChildByType<ScrollViewer>();
@@ -69,7 +69,7 @@ namespace Quoter.Plugins.Generic
             }
             else if (sender is Telerik.Windows.Controls.LayoutControlExpanderGroup layoutControlExpanderGroup)
             {
-                IntegrationSettingsWindow settingsWindow = Extensions.HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControlExpanderGroup);
+                IntegrationSettingsWindow settingsWindow = HelperFunctions.TryFindParent<IntegrationSettingsWindow>(layoutControlExpanderGroup);
                 if (settingsWindow == null) return;
 
                 scrollViewer = settingsWindow.FindChildByType<ScrollViewer>();
@@ -94,7 +94,7 @@ namespace Quoter.Plugins.Generic
         /// </summary>
         private void RadGridView_AddingNewDataItem_TimerEvent(object sender, GridViewAddingNewEventArgs e)
         {
-            PluginEvent pluginEvent = new PluginEvent(PluginEventType.RecurringTimer);
+            PluginEvent pluginEvent = new PluginEvent(PluginEventType.TimerEvent);
             pluginEvent.Cron = "0 0 * * *"; // daily at midnight
             e.NewObject = pluginEvent;
         }

@@ -1,4 +1,4 @@
-using SytaBex.ClientAPI.Utility.SettingsStorage;
+using static SytaBex.ClientAPI.Utility.SettingsStorage;
 using Quoter.Extensions;
 using SytaBex.Models;
 using System;

@@ -1,6 +1,5 @@
 using CoreWCF;
 using DataObjects.Web;
-using LazyCache.Extensions;
 using Prism.Commands;
 using Prism.Events;
 using Quoter.Extensions;

@@ -1,7 +1,4 @@
 using DataObjects;
-using QuoteTemplateGenerator.QuoteGeneration;
-using Quoter.Docs.Controls;
-using Quoter.Docs.ViewModels;
 using Quoter.Extensions;
 using Quoter.Integration;
 using Quoter.Maps;

@@ -156,7 +156,7 @@ namespace Quoter.QuoteView.ClientView
 				var newTagModel = new TagViewModel(newTag);
 				AvailableTags.Add(newTagModel);
 				// The new tag is applied to the current quote straight away.
-				await Quote.ToggleTagCommandExecute(newTagModel);
+				await ToggleTagCommandExecute(newTagModel);
             }
 			catch (SytaBex.ClientAPI.Exceptions.APICommunicationException ex)
 			{

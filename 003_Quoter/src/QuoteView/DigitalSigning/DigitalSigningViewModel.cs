@@ -10,8 +10,6 @@ using System.Threading;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Quoter.QuoteView.Memos;
-using SytaBex.Models.Actions.Memos;
-using SytaBex.Models.Actions.Reminders;
 using Quoter.DigitalSigning;
 using System.IO;
 using SytaBex.DocSigningInterface;
@@ -145,7 +143,7 @@ namespace Quoter.QuoteView.DigitalSigning
         }
         private void AttachDocumentToMemoAsDocumentCommandExecute(DocumentSigningEvent eventParameter)
         {
-            StartAttachDocumentAsMemo(eventParameter, MemoType.memoDocument, ReminderType.reminderNone);
+            StartAttachDocumentAsMemo(eventParameter, MemoType.Document, ReminderType.None);
         }
         private ICommand _AttachDocumentToMemoAsContractReviewCommand;
         public ICommand AttachDocumentToMemoAsContractReviewCommand
@@ -161,7 +159,7 @@ namespace Quoter.QuoteView.DigitalSigning
         }
         private void AttachDocumentToMemoAsContractReviewCommandExecute(DocumentSigningEvent eventParameter)
         {
-            StartAttachDocumentAsMemo(eventParameter, MemoType.memoContractReview, reminderType: ReminderType.reminderContractReview);
+            StartAttachDocumentAsMemo(eventParameter, MemoType.Reminder, reminderType: ReminderType.ContractReview);
         }
         private ICommand _AttachDocumentToMemoAsNoteCommand;
         public ICommand AttachDocumentToMemoAsNoteCommand
@@ -177,7 +175,7 @@ namespace Quoter.QuoteView.DigitalSigning
         }
         private void AttachDocumentToMemoAsNoteCommandExecute(DocumentSigningEvent eventParameter)
         {
-            StartAttachDocumentAsMemo(eventParameter, MemoType.memoNote, ReminderType.reminderNone);
+            StartAttachDocumentAsMemo(eventParameter, MemoType.Note, ReminderType.None);
         }
         private ICommand _AttachDocumentToMemoAsReminderCommand;
         public ICommand AttachDocumentToMemoAsReminderCommand
@@ -197,7 +195,7 @@ namespace Quoter.QuoteView.DigitalSigning
         /// </summary>
         private void AttachDocumentToMemoAsReminderCommandExecute(DocumentSigningEvent eventParameter)
         {
-            StartAttachDocumentAsMemo(eventParameter, MemoType.memoContractReview, reminderType: ReminderType.reminderContractReview);
+            StartAttachDocumentAsMemo(eventParameter, MemoType.Reminder, reminderType: ReminderType.ContractReview);
         }
         #endregion
         public DigitalSigningViewModel()
@@ -236,7 +234,7 @@ namespace Quoter.QuoteView.DigitalSigning
         /// </summary>
         private readonly SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
 
-        private void StartAttachDocumentAsMemo(DocumentSigningEvent documentEvent, MemoType memoType, ReminderType reminderType = SytaBex.Models.ReminderType.reminderNone)
+        private void StartAttachDocumentAsMemo(DocumentSigningEvent documentEvent, MemoType memoType, ReminderType reminderType = SytaBex.Models.ReminderType.None)
         {
             Task.Run(async () =>
             {
@@ -248,7 +246,7 @@ namespace Quoter.QuoteView.DigitalSigning
         /// A null stream from the event ends the call silently with nothing attached and no window
         /// shown.
         /// </summary>
-        private async Task AttachDocumentAsMemo(DocumentSigningEvent documentEvent, MemoType memoType, ReminderType reminderType = ReminderType.reminderNone)
+        private async Task AttachDocumentAsMemo(DocumentSigningEvent documentEvent, MemoType memoType, ReminderType reminderType = ReminderType.None)
         {
             if (m_SigningService is null)
                 return;

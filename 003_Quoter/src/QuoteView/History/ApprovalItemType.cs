@@ -1,6 +1,4 @@
-using SytaBex.Models.Quote;
 using DataObjects;
-using DataObjects.History;
 using LazyCache;
 using Newtonsoft.Json;
 using NLog;

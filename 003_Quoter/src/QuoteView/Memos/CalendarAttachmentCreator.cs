@@ -10,8 +10,6 @@ using Ical.Net.Serialization;
 
 using NLog;
 
-using Quoter.CommonCode;
-using Quoter.UI.Modern;
 
 using System;
 using System.IO;
@@ -19,7 +17,6 @@ using System.Net.Mail;
 using System.Net.Mime;
 using System.Text;
 using System.Threading.Tasks;
-using SytaBex.Models.CQCore.Globals;
 
 namespace Quoter.QuoteView.Memos
 {
@@ -43,15 +40,15 @@ namespace Quoter.QuoteView.Memos
                 DateTime? endDate = GetEndTime(calDate, Memo.ReminderType);
                 var calendar = new Calendar { Method = "PUBLISH" };
                 var e = calendar.Create<CalendarEvent>();
-                e.Start = new CalDateTime(calDate, includeTime: true);
+                e.Start = new CalDateTime(calDate, hasTime: true);
                 if (endDate != null)
-                    e.End = new CalDateTime(endDate.Value, includeTime: true);
+                    e.End = new CalDateTime(endDate.Value, hasTime: true);
                 e.Summary = $"{Memo.ReminderTypeString}: {Memo.Title}";
                 e.Description = await BuildDescription(Memo);
                 // Created and DtStamp both use the memo's creation time converted to UTC, not the
                 // export time.
-                e.Created = new CalDateTime(Memo.Created!.Value.ToUniversalTime(), includeTime: true);
-                e.DtStamp = new CalDateTime(Memo.Created!.Value.ToUniversalTime(), includeTime: true);
+                e.Created = new CalDateTime(Memo.Created!.Value.ToUniversalTime(), hasTime: true);
+                e.DtStamp = new CalDateTime(Memo.Created!.Value.ToUniversalTime(), hasTime: true);
                 e.Organizer = new Ical.Net.DataTypes.Organizer
                 {
                     CommonName = $"{Global.APIClient.Session.User!.FirstName} {Global.APIClient.Session.User.Surname}",
@@ -135,7 +132,7 @@ namespace Quoter.QuoteView.Memos
                     return startTime.AddHours(1);
                 case ReminderType.Call:
                 case ReminderType.ToDo:
-                case ReminderType.FollowUp:
+                case ReminderType.Followup:
                     return startTime.AddMinutes(15);
                 case ReminderType.Appointment:
                     return startTime.AddMinutes(15);

@@ -1,7 +1,6 @@
 using SytaBex.Models;
 using Microsoft.Win32;
 using Quoter.Services;
-using Quoter.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -233,7 +232,7 @@ namespace Quoter.QuoteView.Memos
             {
                 if (!string.IsNullOrWhiteSpace(_localTempPath) && File.Exists(_localTempPath))
                 {
-                    CommonExtensions.Extensions.OpenFileInDefaultApp(_localTempPath);
+                    CommonExtensions.StringExtensions.OpenFileInDefaultApp(_localTempPath);
                 }
             }
             catch (System.IO.FileNotFoundException fnf)
@@ -334,7 +333,7 @@ namespace Quoter.QuoteView.Memos
                         Attachment.idAttachment,
                         File.OpenRead(LocalPath),
                         cancellationTokenSource.Token,
-                        (bytesWritten, totalBytes) => Progress = bytesWritten);
+                        (chunkBytes, bytesWritten, totalBytes) => Progress = bytesWritten);
                 }
                 else
                 {

@@ -25,13 +25,13 @@ namespace Quoter.QuoteView.Memos
             var result = memo?.MemoType switch
             {
                 MemoType.Meeting => MeetingTemplate,
-                MemoType.PhoneCall => PhoneCallTemplate,
+                MemoType.Call => PhoneCallTemplate,
                 MemoType.Email => EmailTemplate,
                 MemoType.CheckIn => CheckInTemplate,
-                MemoType.Notes => NotesTemplate,
+                MemoType.Note => NotesTemplate,
                 MemoType.Reminder => ReminderTemplate,
-                MemoType.Images => ImagesTemplate,
-                MemoType.Documents => DocumentsTemplate,
+                MemoType.Image => ImagesTemplate,
+                MemoType.Document => DocumentsTemplate,
                 _ => base.SelectTemplate(item, container),
             };
             // A matching type whose template property was left unset in XAML would otherwise

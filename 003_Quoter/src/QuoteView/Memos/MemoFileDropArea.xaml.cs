@@ -1,7 +1,5 @@
 using SytaBex.Models;
 using Quoter.Extensions;
-using Quoter.Helpers;
-using Quoter.ViewModels;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -36,7 +34,7 @@ namespace Quoter.QuoteView.Memos
 
             switch (memoVm.MemoType)
             {
-                case MemoType.Images:
+                case MemoType.Image:
                     HandledDroppedImages(e);
                     break;
                 default:

@@ -210,17 +210,17 @@ namespace Quoter.QuoteView.Memos
 		}
 
 		[ChangeTrackingIgnore]
-		public bool ReminderIsDone => _memo.MemoType == MemoType.RemindMe && _memo.ReminderDone.HasValue;
+		public bool ReminderIsDone => _memo.MemoType == MemoType.Reminder && _memo.ReminderDone.HasValue;
 
 		/// <summary>
 		/// A reminder due earlier today counts as due today, not expired. With no ReminderDate the
 		/// lifted comparison is false.
 		/// </summary>
 		[ChangeTrackingIgnore]
-		public bool IsReminderExpired => !this.IsReminderDueToday && _memo.MemoType == MemoType.RemindMe && _memo.ReminderDate < DateTime.Now;
+		public bool IsReminderExpired => !this.IsReminderDueToday && _memo.MemoType == MemoType.Reminder && _memo.ReminderDate < DateTime.Now;
 
 		[ChangeTrackingIgnore]
-		public bool IsReminderDueToday => _memo.MemoType == MemoType.RemindMe && _memo.ReminderDate?.Date == DateTime.Now.Date;
+		public bool IsReminderDueToday => _memo.MemoType == MemoType.Reminder && _memo.ReminderDate?.Date == DateTime.Now.Date;
 
 		[ChangeTrackingIgnore]
 		public string Story => _memo.Story;
@@ -242,11 +242,11 @@ namespace Quoter.QuoteView.Memos
 						return $"Check-in: {Title}";
 					case MemoType.Note:
 						return $"Note: {Title}";
-					case MemoType.RemindMe:
+					case MemoType.Reminder:
 						return $"{_memo.ReminderTypeString} Reminder: {Title}";
-					case MemoType.Images:
+					case MemoType.Image:
 						return $"Images: {Title}";
-					case MemoType.Documents:
+					case MemoType.Document:
 						return $"Documents: {Title}";
 				}
 
@@ -301,10 +301,10 @@ namespace Quoter.QuoteView.Memos
 					case MemoType.Note:
 						key = "MemoNoteSubtypes";
 						break;
-					case MemoType.Images:
+					case MemoType.Image:
 						key = "MemoImageSubtypes";
 						break;
-					case MemoType.Documents:
+					case MemoType.Document:
 						key = "MemoDocumentSubtypes";
 						break;
 					default:
@@ -312,7 +312,7 @@ namespace Quoter.QuoteView.Memos
 						break;
 				}
 
-                if (this.MemoType == MemoType.RemindMe)
+                if (this.MemoType == MemoType.Reminder)
 				{
 					switch (this.ReminderType)
 					{
@@ -370,13 +370,13 @@ namespace Quoter.QuoteView.Memos
 					case MemoType.Note:
 						key = "MemoNoteSubtypeRequired";
 						break;
-					case MemoType.Images:
+					case MemoType.Image:
 						key = "MemoImageSubtypeRequired";
 						break;
-					case MemoType.Documents:
+					case MemoType.Document:
 						key = "MemoDocumentSubtypeRequired";
 						break;
-					case MemoType.RemindMe:
+					case MemoType.Reminder:
 						switch (this.ReminderType)
 						{
 							case ReminderType.Call:
@@ -501,7 +501,7 @@ namespace Quoter.QuoteView.Memos
 
 		private bool AddToCalendarCanExecute(object obj)
 		{
-			return Memo?.MemoType == MemoType.RemindMe && Memo.ReminderDate.HasValue;
+			return Memo?.MemoType == MemoType.Reminder && Memo.ReminderDate.HasValue;
 		}
 
 		private void AddToCalendarExecute(object obj)
@@ -606,7 +606,7 @@ namespace Quoter.QuoteView.Memos
 		/// </summary>
 		internal async Task Save()
 		{
-			if (_memo.MemoType == MemoType.RemindMe)
+			if (_memo.MemoType == MemoType.Reminder)
 				_memo.ReminderNotificationDate = TimeBefore.CalculateRelativeDate(_memo.ReminderDate.Value);
 
 			foreach (var att in this.Attachments.Where(a => a.IsChanged() && a.IsValidForUpload))

@@ -1,11 +1,7 @@
 using SytaBex.Models;
-using Quoter.Models;
-using Quoter.QuoteView.Memos.Elements;
-using Quoter.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SytaBex.Lib;
 using Telerik.Windows.Controls;
 
 namespace Quoter.QuoteView.Memos

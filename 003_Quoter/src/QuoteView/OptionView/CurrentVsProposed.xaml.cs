@@ -1,4 +1,5 @@
 using System.Dynamic;
+using Quoter.Extensions;
 
 namespace Quoter.QuoteView.OptionView
 {

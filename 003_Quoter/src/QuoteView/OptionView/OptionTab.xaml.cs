@@ -1,14 +1,9 @@
-using AdvancedCalculation;
 using SytaBex.Models;
 using Quoter.AdvancedCalculation.Configurators;
-using Quoter.DataAccess;
 using Quoter.Extensions;
 using Quoter.GenericDragDrop;
 using Quoter.Integration;
-using Quoter.PricingView;
-using Quoter.Reports.Generators;
 using Quoter.Services;
-using Quoter.ServiceWrappers.Excel;
 using Quoter.UtilityClasses;
 using System;
 using System.Linq;
@@ -26,12 +21,8 @@ using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.DragDrop;
-using Quoter.MessageBox;
-using Quoter.RMMV;
-using Quoter.Integration.SQLiteDB;
 using LazyCache;
 using LazyCache.Providers;
-using Quoter.AdvancedCalculation.Configurators.ExternalConfigurators;
 
 namespace Quoter.QuoteView.OptionView
 {

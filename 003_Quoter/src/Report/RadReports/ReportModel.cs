@@ -23,6 +23,16 @@ namespace Quoter.Report.RadReports
         }
 
         /// <summary>
+        /// The point whose children the chart shows; right-click steps up to its parent and
+        /// selecting a point with children drills into it.
+        /// </summary>
+        public object CurrentContext
+        {
+            get { return m_CurrentContext; }
+            set { if (m_CurrentContext != value) { m_CurrentContext = value; OnPropertyChanged("CurrentContext"); } }
+        }
+
+        /// <summary>
         /// Field for pie chart categories
         /// </summary>
         internal string CategoryField { get; set; }
@@ -146,6 +156,7 @@ namespace Quoter.Report.RadReports
 
         #region Members
         private HierarchicalDataSeries m_Series;
+        private object m_CurrentContext;
         #endregion
     }
 }

@@ -7,11 +7,8 @@ using Telerik.Windows.Controls;
 using SytaBex.Models;
 using SytaBex.Models.Targets;
 
-using Quoter.Setup;
 
 using SytaBex.ClientAPI.Exceptions;
-using SytaBex.Models.Admin;
-using SytaBex.ClientAPI.Implementations;
 using System.Threading.Tasks;
 
 using System.Runtime.InteropServices;

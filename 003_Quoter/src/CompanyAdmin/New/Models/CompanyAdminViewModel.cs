@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using QuoteSession;
 using DataObjects.Web;
 using Quoter.Extensions;
 using Telerik.Windows.Controls.GridView;

@@ -9,7 +9,6 @@ using Quoter.Extensions;
 using Telerik.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows;
-using QuoteSession;
 
 namespace Quoter.CompanyAdmin.New.Models
 {

@@ -1,4 +1,3 @@
-using SytaBex.Models.Models.Quoting;
 using DataObjects.Web;
 using Microsoft.Win32;
 using QuoteTemplateGenerator;

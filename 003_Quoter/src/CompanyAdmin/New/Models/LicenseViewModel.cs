@@ -1,4 +1,3 @@
-using SytaBex.Models.Models.Quoting;
 using DataObjects.Web;
 using System;
 using System.ComponentModel.DataAnnotations;

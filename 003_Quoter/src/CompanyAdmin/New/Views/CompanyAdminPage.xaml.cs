@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Data;
 
 namespace Quoter.CompanyAdmin.New.Views

@@ -43,7 +43,7 @@ namespace Quoter.DashBoard.Widgets.Reminders
                 {
                     ReminderType.Call => "Call " + Persons + ": " + Notes,
                     ReminderType.Email => "Email " + Persons + ": " + Notes,
-                    ReminderType.FollowUp => "Follow up with " + Persons + ": " + Notes,
+                    ReminderType.Followup => "Follow up with " + Persons + ": " + Notes,
                     ReminderType.Meeting => "Meeting with " + Persons + ": " + Notes,
                     ReminderType.ContractReview => $"Contract review for {ClientName} with {Persons}: {Notes}",
                     ReminderType.Standard => "Reminder - " + Title,
@@ -65,7 +65,7 @@ namespace Quoter.DashBoard.Widgets.Reminders
                 {
                     ReminderType.Call => EFontAwesomeIcon.Solid_Phone_Alt,
                     ReminderType.Email => EFontAwesomeIcon.Solid_Envelope,
-                    ReminderType.FollowUp => EFontAwesomeIcon.Solid_Reply,
+                    ReminderType.Followup => EFontAwesomeIcon.Solid_Reply,
                     ReminderType.Meeting => EFontAwesomeIcon.Solid_Users,
                     ReminderType.ContractReview => EFontAwesomeIcon.Solid_FileSignature,
                     ReminderType.Standard => EFontAwesomeIcon.Solid_ListAlt,

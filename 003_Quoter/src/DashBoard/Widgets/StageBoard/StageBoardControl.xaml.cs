@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using SytaBex.Models;
-using Quoter.Util;
 using Telerik.Windows.Controls;
 using Application = System.Windows.Application;
 using ComboBox = System.Windows.Controls.ComboBox;

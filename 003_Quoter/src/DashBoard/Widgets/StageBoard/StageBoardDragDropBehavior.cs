@@ -1,8 +1,6 @@
 using SytaBex.ClientAPI.Exceptions;
 using SytaBex.Models;
 using Prism.Events;
-using Quoter.DashBoard.Widgets.DocumentManager;
-using Quoter.TaskBoards.Behaviors;
 using Quoter.UtilityClasses;
 using System;
 using System.Collections;
@@ -234,7 +232,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         {
             try
             {
-                QuoteStatusEnum newStatus = Enum.Parse<QuoteStatusEnum>(destinationStage.MainStatus);
+                SytaBex.Models.QuoteStatusEnum newStatus = Enum.Parse<SytaBex.Models.QuoteStatusEnum>(destinationStage.MainStatus);
                 var quoteFull = await Global.APIClient.Quotes.SetStatus(quote.Quote.idQuote, new StatusChange() { Status = newStatus, StatusMessage = statusMessage, RejectionDescription = rejectionDescription });
                 quote.Stage = quoteFull.Stage;
                 quote.Quote.Status = quoteFull.Status;

@@ -10,7 +10,6 @@ using Prism.Mvvm;
 using Prism.Commands;
 using System.Collections.ObjectModel;
 using Quoter.Tags;
-using Quoter.Users;
 using SytaBex.Models;
 using Quoter.Extensions;
 using Quoter.DashBoard.Widgets.StageBoard.Filters;
@@ -435,7 +434,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             {
                 ObservableCollection<UserFilterSourceItem> col = new ObservableCollection<UserFilterSourceItem>();
                 // Users come from the local cache and are listed by first name, then surname.
-                var users = await Global.APIClient.Users.GetUsers(SytaBex.ClientAPI.Caches.CacheOption.LoadCache);
+                var users = await Global.APIClient.Users.GetUsers(SytaBex.ClientAPI.Caches.CacheOption.Cached);
                 foreach(var user in users.OrderBy(u => u.FirstName).ThenBy(u => u.Surname))
                 {
                     col.Add(new UserFilterSourceItem(user) { Filter = this });

@@ -4,19 +4,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SytaBex.Models;
 using Prism.Commands;
-using Quoter.Dashboard;
 using Quoter.DashBoard.Widgets.StageBoard.Filters;
-using Quoter.Shared.Selection;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using SytaBex.ClientAPI;
 using SytaBex.ClientAPI.Exceptions;
 using Quoter.Events;
-using Quoter.EventTrees;
 using Quoter.Tags;
-using Quoter.Dashboards;
-using Quoter.PaneManagement;
-using Quoter.Views.Results;
 using Quoter.UtilityClasses;
 
 namespace Quoter.DashBoard.Widgets.StageBoard

@@ -356,7 +356,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
       {
       // Create users sources collection
       ObservableCollection<UserFilterSourceItem> users = [];
-      IEnumerable<UserBasic> usersEnumerable = await Global.APIClient.Users.GetUsers(CacheOption.WaitForCacheUpdate);
+      IEnumerable<UserBasic> usersEnumerable = await Global.APIClient.Users.GetUsers(CacheOption.None);
 
       foreach (UserBasic user in usersEnumerable.OrderBy(u => u.FirstName).ThenBy(u => u.Surname))
         {
@@ -458,7 +458,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
       try
         {
         Global.APIClient.WebService.IgnoreNullsInGet(true);
-        IEnumerable<QuoteHeaderWithTags> quoteHeadersEnumerable = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.NonArchived);
+        IEnumerable<QuoteHeaderWithTags> quoteHeadersEnumerable = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.NotArchived);
         var quoteHeaders = quoteHeadersEnumerable.ToList();
 
         token.ThrowIfCancellationRequested();

@@ -1,9 +1,6 @@
 using SytaBex.Models;
-using SytaBex.Services;
 using Prism.Events;
 using Quoter.Events;
-using Quoter.Interface;
-using Quoter.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;

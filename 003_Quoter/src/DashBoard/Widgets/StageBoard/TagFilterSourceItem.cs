@@ -3,11 +3,9 @@ using Quoter.Extensions;
 using Telerik.Windows.Data;
 using Quoter.Tags;
 using Newtonsoft.Json;
-using DataObjects.Tags;
 using Microsoft.Win32;
 using DataObjects.Web;
 using DataObjects;
-using Quoter.Dashboards;
 
 namespace Quoter.DashBoard.Widgets.StageBoard
 {

@@ -10,7 +10,6 @@ using DataObjects;
 using System.Windows.Media.Converters;
 using DataObjects.Web;
 using Telerik.Windows.Data;
-using Quoter.Grids.Sections.ColourLookup;
 
 namespace Quoter.DashBoard.Widgets.TeamTargets
 {

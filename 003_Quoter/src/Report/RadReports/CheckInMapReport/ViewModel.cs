@@ -1,5 +1,4 @@
 using SytaBex.ClientAPI;
-using SytaBex.ClientAPI.ApiMessages;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Quoter.Extensions;

@@ -1,5 +1,3 @@
-using SytaBex.Models.Target;
-using SytaBex.Models.Target.Extensions;
 using Quoter.Report;
 using Telerik.Windows.Controls;
 using System;

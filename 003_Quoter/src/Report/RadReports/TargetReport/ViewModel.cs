@@ -1,9 +1,5 @@
 using CommonExtensions;
 using Newtonsoft.Json.Linq;
-using Quoter.Objects;
-using Quoter.Report.Messages;
-using Quoter.Services.Interfaces;
-using Quoter.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

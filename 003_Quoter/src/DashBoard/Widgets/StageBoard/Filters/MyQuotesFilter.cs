@@ -1,6 +1,6 @@
 namespace Quoter.DashBoard.Widgets.StageBoard.Filters
 {
-    using Global;
+    using static Quoter.Global;
     
     public class MyQuotesFilter : StageBoardFilterItem
     {

@@ -1,5 +1,4 @@
 using SytaBex.Models;
-using Global;
 using System;
 using System.Collections.Generic;
 using System.Linq;
