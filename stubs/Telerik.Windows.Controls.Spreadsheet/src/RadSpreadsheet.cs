@@ -58,8 +58,9 @@ namespace Telerik.Windows.Controls
 {
     public class RadSpreadsheet : Control
     {
-        private Workbook workbook;
-        private RadWorksheetEditor activeWorksheetEditor;
+        /// <summary>A blank workbook until another is set.</summary>
+        private Workbook workbook = new Workbook();
+        private RadWorksheetEditor activeWorksheetEditor = new RadWorksheetEditor();
 
         public Workbook Workbook
         {
@@ -73,8 +74,8 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        /// <summary>The worksheet shown; the user picks it from the sheet tabs.</summary>
-        public Worksheet ActiveWorksheet { get; set; }
+        /// <summary>The worksheet shown: the workbook's active sheet.</summary>
+        public Worksheet ActiveWorksheet => workbook?.ActiveWorksheet;
 
         public RadWorksheetEditor ActiveWorksheetEditor
         {
