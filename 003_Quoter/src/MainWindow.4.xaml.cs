@@ -41,7 +41,7 @@ namespace Quoter
       }
 
       if (Global.DocManager.ActiveQuote == null) return;
-      if (Global.DocManager.ActiveQuote.FullValidation() != SytaBexCommon.ValidationState.OK) return;
+      if (Global.DocManager.ActiveQuote.FullValidation() > 0) return;
 
       if (Global.DocManager.ActiveQuote.Client.Email == null || Global.DocManager.ActiveQuote.Client.Email.Length == 0)
       {

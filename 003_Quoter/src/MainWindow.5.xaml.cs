@@ -120,34 +120,17 @@ namespace Quoter
                         emailContext.Quote = Global.DocManager.ActiveQuote;
                         emailContext.Subject = String.Format("Quote from {0}", Global.Package.GetResourceText("CompanyName", qtPackageResource.PackageResouceType.System));
 
-                        // The editor dialog and the send are queued as a separate dispatcher item,
-                        // so the "Done" set at the end of the outer callback is applied first and
-                        // the send status then overwrites it.
+                        // The editor dialog is queued as a separate dispatcher item, so the "Done"
+                        // set at the end of the outer callback is applied first.
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            emailContext.QuotePDFPath = inputPDFfile;
+                            // The body is the company's link template with the quote's link filled in
+                            emailContext.DocumentXaml = templateConversion.GetOutputXaml("EmailCumulusTemplate", z.tinyUrl);
 
-                            // View email
-                            var emailEditor = new Quoter.Email.EditorView();
+                            // View email; the editor sends it over SMTP
+                            var emailEditor = new Quoter.Email.EmailEditorWindow();
                             emailEditor.DataContext = emailContext;
-                            // ShowDialog blocks until the editor closes; the send below is
-                            // attempted whatever the dialog result is.
                             emailEditor.ShowDialog();
-
-                            // attempt SMTP send
-                            string evaluatedBody = emailContext.CurrentFormat != Email.EmailEditorModel.EmailMessageFormat.MimeHtml ? emailContext.EmailBody : templateConversion.ConvertTokens(emailContext.EmailBody);
-                            string status = QuoteTemplateGenerator.SMTP.SendMessage(
-                                            (from recipient in emailContext.EmailTo.Split(';').ToList() where !String.IsNullOrWhiteSpace(recipient) && recipient.Contains('@') select recipient).ToList<String>(),
-                                            (from recipient in emailContext.EmailCC.Split(';').ToList() where !String.IsNullOrWhiteSpace(recipient) && recipient.Contains('@') select recipient).ToList<String>(),
-                                            (from recipient in emailContext.EmailBCC.Split(';').ToList() where !String.IsNullOrWhiteSpace(recipient) && recipient.Contains('@') select recipient).ToList<String>(),
-                                            emailContext.Subject,
-                                            emailContext.EditorSelection == Email.EmailEditorModel.EmailEditorSelection.Inline ? evaluatedBody : "",
-                                            emailContext.EditorSelection == Email.EmailEditorModel.EmailEditorSelection.Attachment ? emailContext.AttachmentPath : "",
-                                            emailContext.EmailFrom,
-                                            emailContext.SMTPHost,
-                                            emailContext.SMTPPort,
-                                            emailContext.SMTPPassword);
-                            msg.Detail = status;
                         }));
                     }
                     catch (Exception xept)

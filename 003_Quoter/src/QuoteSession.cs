@@ -3229,7 +3229,7 @@ namespace Quoter
                             Schedule = new Targets.TargetRecurrenceSchedule(target.Schedule.Pattern)
                             {
                                 Name = target.Schedule.Name,
-                                TargetBasedOn = (Targets.TargetBase)target.Schedule.BasedOn,
+                                TargetBasedOn = (SytaBex.Models.Targets.TargetBasedOn)target.Schedule.BasedOn,
                                 idTargetSchedule = target.Schedule.idTargetSchedule
                             },
                             EntityType = target.fidTeam.HasValue ? Targets.Setup.EntityType.Teams :

@@ -15,11 +15,11 @@ namespace Quoter
         public List<string> Messages { get; set; } = new List<string>();
 
         /// <summary>
-        /// The approvers one per line, for the confirmation message.
+        /// The approvers as one comma-separated line, for the confirmation message.
         /// </summary>
         public string GetRequiredApprovalsString()
         {
-            return string.Join(System.Environment.NewLine, RequiredApprovals);
+            return string.Join(", ", RequiredApprovals);
         }
     }
 }

@@ -6,6 +6,7 @@ using Telerik.Windows.Controls;
 using Quoter.Extensions;
 using System;
 using System.Collections.Generic;
+using static Quoter.QuoteSession;
 
 
 namespace Quoter.CompanyAdmin

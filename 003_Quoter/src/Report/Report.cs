@@ -194,7 +194,7 @@ namespace Quoter.Report
                     // Filter is matched against Field, while the chart groups by GroupBy. A
                     // drilled key only matches when both name the same value. Because level is
                     // declared inside the loop, each deferred Where captures its own level.
-                    rows = rows.Where(r => r.SafeToString(level.Field).CompareTo(level.Filter) == 0);
+                    rows = rows.Where(r => FieldValue(r, level.Field).SafeToString().CompareTo(level.Filter) == 0);
                 }
             }
             var end_rows = rows.ToList();
@@ -208,8 +208,8 @@ namespace Quoter.Report
                 if (!IsFinalLevel)
                 {
                     // Group by current field
-                    var groups = end_rows.GroupBy(r => r.SafeToString(cur_level.GroupBy))
-                        .Select(g => new { Key = g.Key, Total = g.Sum(r => r.SafeToDouble(ValueField)) });
+                    var groups = end_rows.GroupBy(r => FieldValue(r, cur_level.GroupBy).SafeToString())
+                        .Select(g => new { Key = g.Key, Total = g.Sum(r => FieldValue(r, ValueField).SafeToDouble()) });
                     foreach (var g in groups)
                     {
                         var cd = new ChartData(g.Key.SafeToString(), Convert.ToDouble(g.Total.ToString()));
@@ -220,7 +220,7 @@ namespace Quoter.Report
                 else
                 {
                     // Show raw data
-                    var objs = end_rows.Select(r => new { ID = r.SafeToString( cur_level.IDField), Key = r.SafeToString(cur_level.GroupBy), Total = r.SafeToDouble(ValueField) });
+                    var objs = end_rows.Select(r => new { ID = FieldValue(r, cur_level.IDField).SafeToString(), Key = FieldValue(r, cur_level.GroupBy).SafeToString(), Total = FieldValue(r, ValueField).SafeToDouble() });
                     foreach (var o in objs)
                     {
                         var cd = new ChartData(o.Key.ToString(), Convert.ToDouble(o.Total.ToString()));

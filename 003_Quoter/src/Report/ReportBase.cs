@@ -304,6 +304,21 @@ namespace Quoter.Report
         }
 
         /// <summary>
+        /// The value of the named column in a row; null when the row has no such column.
+        /// </summary>
+        internal static object FieldValue(object row, string field)
+        {
+            if (string.IsNullOrEmpty(field))
+                return null;
+            foreach (var cell in RowValues(row))
+            {
+                if (cell.Key == field)
+                    return cell.Value;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The named values of one row, whatever form the report keeps it in.
         /// </summary>
         private static IEnumerable<KeyValuePair<string, object>> RowValues(object row)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Telerik.Windows.Controls;
+using SytaBex.Models.Targets;
 namespace Quoter.Targets
 {
     /// <summary>
@@ -56,8 +57,8 @@ namespace Quoter.Targets
             set { if (m_StartDate != value) { m_StartDate = value; OnPropertyChanged("StartDate"); } }
         }
 
-        TargetBase m_TargetBasedOn;
-        public TargetBase TargetBasedOn
+        TargetBasedOn m_TargetBasedOn;
+        public TargetBasedOn TargetBasedOn
         {
             get { return m_TargetBasedOn; }
             // The switch runs on every assignment, even when the value is unchanged, so the
@@ -67,16 +68,16 @@ namespace Quoter.Targets
                 if (m_TargetBasedOn != value) { m_TargetBasedOn = value; OnPropertyChanged("TargetBasedOn"); }
                 switch (m_TargetBasedOn)
                 {
-                    case TargetBase.Sales:
+                    case TargetBasedOn.Sales:
                         TargetBasedOnText = "Sales";
                         break;
-                    case TargetBase.GP:
+                    case TargetBasedOn.GP:
                         TargetBasedOnText = "Gross Profit";
                         break;
-                    case TargetBase.Units:
+                    case TargetBasedOn.Units:
                         TargetBasedOnText = "Units";
                         break;
-                    case TargetBase.Monthly:
+                    case TargetBasedOn.Monthly:
                         TargetBasedOnText = "Monthly";
                         break;
                     default:
@@ -143,7 +144,7 @@ namespace Quoter.Targets
         /// </summary>
         internal TargetRecurrenceSchedule()
         {
-            TargetBasedOn = TargetBase.Sales;
+            TargetBasedOn = TargetBasedOn.Sales;
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Attachment = SytaBex.Models.Attachment;
+using static Quoter.AdvancedCalculation.Configurators.ConfigDialog;
 
 namespace Quoter.AdvancedCalculation.Configurators
 {
@@ -426,7 +427,7 @@ namespace Quoter.AdvancedCalculation.Configurators
 
                     // Marshalled to the UI thread because watcher events arrive on a worker
                     // thread.
-                    System.Windows.Application.Current.Dispatcher.Invoke(() => ConfigDialog.ProcessParts(m_product, parts, ImportStyle.AllRowsAccessories));
+                    System.Windows.Application.Current.Dispatcher.Invoke(() => ConfigDialog.ProcessParts(m_product, parts, ConfigDialog.ImportStyle.AllRowsAccessories));
                 }
 
             }

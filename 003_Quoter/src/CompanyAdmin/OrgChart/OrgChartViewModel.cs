@@ -5,6 +5,7 @@ using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using DataObjects.Web;
+using static Quoter.QuoteSession;
 
 namespace Quoter.CompanyAdmin.OrgChart
 {

@@ -367,7 +367,7 @@ namespace Quoter.DashBoard.Widgets
         /// Used to set the dimensions of the pie in relation to the absolute values of its sub-parts
         /// </summary>
         internal double MaxTargetEndRangeValue { get; set; }
-        internal Quoter.Targets.TargetBase? BasedOn { get; set; }
+        internal SytaBex.Models.Targets.TargetBasedOn? BasedOn { get; set; }
 
         /// <summary>
         /// Colour strings go through BrushConverter, so both named colours like "Gold" and

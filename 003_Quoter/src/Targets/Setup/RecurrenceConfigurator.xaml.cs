@@ -146,7 +146,7 @@ namespace Quoter.Targets.Setup
                 theSelected.StartDate = (DateTime)this.startdate.SelectedDate;
                 // Maps by position, so the ComboBoxItem order in the XAML must follow TargetBase's
                 // numeric values.
-                theSelected.TargetBasedOn = (TargetBase)this.comboBasedOn.SelectedIndex;
+                theSelected.TargetBasedOn = (SytaBex.Models.Targets.TargetBasedOn)this.comboBasedOn.SelectedIndex;
 
                 if (DoneEditing != null)
                     DoneEditing(theSelected, null);

@@ -66,7 +66,7 @@ namespace Quoter.Targets.Setup.RecurrenceControls
 						TargetRecurrenceSchedule Schedule = this.contentEdit.Content as TargetRecurrenceSchedule;
 						Schedule.Name = this.textName.Text.Trim();
 						// Combo positions must follow the order of the TargetBase values.
-						Schedule.TargetBasedOn = (TargetBase)this.comboBasedOn.SelectedIndex;
+						Schedule.TargetBasedOn = (SytaBex.Models.Targets.TargetBasedOn)this.comboBasedOn.SelectedIndex;
 						RecurrenceEditFinished?.Invoke(this, null);
 					}
 				}

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using static Quoter.Global;
 
 namespace Quoter.DashBoard.Widgets.StageBoard.Filters
 {
