@@ -2,7 +2,6 @@ using System.Drawing.Printing;
 using System.Windows;
 using SytaBex.Models;
 using Prism.Events;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.UI;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Fixed;
 

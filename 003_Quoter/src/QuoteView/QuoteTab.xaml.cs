@@ -1,5 +1,7 @@
+using System.Windows.Controls;
 using Quoter.Maps;
 using Quoter.QuoteView.OptionView;
+using Quoter.Extensions;
 
 namespace Quoter.QuoteView
 {

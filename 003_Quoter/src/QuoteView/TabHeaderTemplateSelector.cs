@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using Quoter.QuoteView.Attachments;
 using Quoter.QuoteView.ClientView;
 using Quoter.QuoteView.History;
