@@ -6,7 +6,6 @@ using Telerik.Windows.Controls;
 using System.Linq.Expressions;
 using System.Windows.Controls.Primitives;
 using Quoter.Extensions;
-using Telerik.Windows.Controls.Docking;
 using Telerik.Windows.Controls.GridView;
 
 namespace Quoter

@@ -64,8 +64,6 @@ namespace Quoter
 
     public enum QuoteStatusEnum { Draft, Active, Deleted, Rejected, Accepted };
 
-    public enum ProductStyleEnum { Units, Area, Volume }
-
     /// <summary>
     /// Values follow declaration order, so new entries belong at the end to keep stored numbers.
     /// </summary>

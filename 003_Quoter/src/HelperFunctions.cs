@@ -1,6 +1,5 @@
 using Microsoft.IO;
 using Telerik;
-using Telerik.Licensing;
 using Telerik.Windows.Controls;
 using System.Buffers;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Telerik.Windows.Controls.Gestures;
  
 namespace Quoter 
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Docking;
 
 using Quoter.ProductEditing;
 

@@ -136,6 +136,7 @@ namespace Quoter
             ribbonBar.Items.Add(CreateClientsTab());
             ribbonBar.Items.Add(CreateCompanyAdminTab());
             ribbonBar.Items.Add(CreateReportsTab());
+            ribbonBar.Items.Add(CreateIntegrationsTab());
             ribbonBar.Items.Add(CreateThemeTab());
 
             bannerTopLeft = new System.Windows.Controls.Image();
@@ -151,6 +152,7 @@ namespace Quoter
             wizardFirstTime = new Quoter.InitialSetup.Wizard();
 
             var contentGrid = new System.Windows.Controls.Grid();
+            contentGrid.Children.Add(CreateViewHost());
             contentGrid.Children.Add(notificationGrid);
             contentGrid.Children.Add(wizardFirstTime);
 
@@ -181,7 +183,7 @@ namespace Quoter
         /// </summary>
         private RadRibbonTab CreateDashboardTab()
         {
-            rbntabDashboard = new RadRibbonTab();
+            rbntabDashboard = new RadRibbonTab { Tag = "DashboardTab" };
 
             // The copy menu items are not kept in fields, so they can't be reached after
             // construction.
@@ -223,6 +225,15 @@ namespace Quoter
                 CreateVideoItem(dashboardLeadsVideoButton, ribbonDashboardHelp_LeadsVideo_Click));
 
             var newsButton = CreateButton(ribbonHelp_News);
+            var tutorialsButton = CreateSplitButton(ribbonHelp_UserManual,
+                CreateMenuItem(ribbonHelp_UserManual),
+                CreateMenuItem(ribbonHelp_Tutorials_CreateAProduct),
+                CreateMenuItem(ribbonHelp_Tutorials_CreateAQuote),
+                CreateMenuItem(ribbonHelp_Tutorials_QuoteOptions),
+                CreateMenuItem(ribbonHelp_Tutorials_Dashboard),
+                CreateMenuItem(ribbonHelp_Tutorials_Leads),
+                CreateMenuItem(ribbonHelp_Tutorials_Reports),
+                CreateMenuItem(ribbonHelp_Tutorials_Targets));
 
             // The button face runs the exit handler, and only the menu item runs logout.
             mnuDashboardExitLogout = CreateMenuItem(menuLogout_Click);
@@ -231,7 +242,7 @@ namespace Quoter
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardButtonNewQuote, ribbonDashboardOpen_Quote, ribbontBtn_RefreshDashboard, ribbontBtn_ResetDashboard));
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardIntegrationPastel));
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardLeadsNewButton, ribbonDashboardLeadsPoolButton));
-            rbntabDashboard.Items.Add(CreateGroup(helpVideosButton, newsButton));
+            rbntabDashboard.Items.Add(CreateGroup(helpVideosButton, newsButton, tutorialsButton));
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardExitButton));
 
             return rbntabDashboard;
@@ -243,7 +254,7 @@ namespace Quoter
         /// </summary>
         private RadRibbonTab CreateQuotesTab()
         {
-            rbntabQuotes = new RadRibbonTab();
+            rbntabQuotes = new RadRibbonTab { Tag = "QuotesTab" };
 
             ribbonButtonNewQuote = CreateSplitButton(ribbonQuote_New_Click,
                 CreateMenuItem(ribbonQuote_Copy_CurrentQuote),
@@ -260,6 +271,9 @@ namespace Quoter
                 mnuOpenLocal);
 
             var saveButton = CreateButton(ribbonQuote_Save_Server);
+            var saveFileButton = CreateButton(ribbonQuote_Save_Click);
+            var closeButton = CreateButton(ribbonQuote_Close_Click);
+            var reloadPackageButton = CreateButton(ribbonQuote_Reload_Package_Click);
 
             mnuCopyOption = CreateMenuItem(ribbonQuote_Copy_Option_Click);
             var addOptionButton = CreateSplitButton(ribbonOption_Add_Click, mnuCopyOption);
@@ -319,7 +333,7 @@ namespace Quoter
             mnuExitLogout = CreateMenuItem(menuLogout_Click);
             ribbonExitButton = CreateSplitButton(ribbonExitButton_Click, mnuExitLogout);
 
-            rbntabQuotes.Items.Add(CreateGroup(ribbonButtonNewQuote, ribbonOpen_Quote, saveButton));
+            rbntabQuotes.Items.Add(CreateGroup(ribbonButtonNewQuote, ribbonOpen_Quote, saveButton, saveFileButton, closeButton, reloadPackageButton));
             rbntabQuotes.Items.Add(CreateGroup(addOptionButton, deleteOptionButton, customProductButton));
             rbntabQuotes.Items.Add(CreateGroup(ribbonGenerate_Quote, ribbonEmail_Quote));
             rbntabQuotes.Items.Add(ribbonGroupCumulus);
@@ -335,7 +349,7 @@ namespace Quoter
 
         private RadRibbonTab CreateAdminTab()
         {
-            rbntabAdmin = new RadRibbonTab();
+            rbntabAdmin = new RadRibbonTab { Tag = "PackageAdminTab" };
 
             ribbonButtonProductAdd = CreateSplitButton(ribbonAdmin_Product_Add_Click,
                 CreateMenuItem(ribbonAdmin_Product_Add_Copy_Click));
@@ -375,7 +389,7 @@ namespace Quoter
             rbntabAdmin.Items.Add(CreateGroup(ribbonButtonProductAdd, ribbonButtonPackageSave, ribbonButtonProductDelete));
             rbntabAdmin.Items.Add(CreateGroup(ribbonAdminSubscriptionButton));
             rbntabAdmin.Items.Add(CreateGroup(ribbonAdminExport, ribbonAdminImport, priceUpdateButton, customPropertyButton));
-            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonPackageEditor, ribbonButtonEditPriceLists, ribbonButtonCalcWorkbooks, setupNotesHost));
+            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonPackageEditor, ribbonButtonEditPriceLists, ribbonButtonCalcWorkbooks, setupNotesHost, CreateButton(ribbonAdmin_OnlineEditor)));
             rbntabAdmin.Items.Add(CreateGroup(
                 CreateVideoItem(tutorialVideoProducts, ribbonPackage_ProductsVideo_Click),
                 CreateVideoItem(tutorialVideoImportExport, ribbonPackage_ImportExportVideo_Click),
@@ -386,7 +400,7 @@ namespace Quoter
 
         private RadRibbonTab CreateClientsTab()
         {
-            rbntabClients = new RadRibbonTab();
+            rbntabClients = new RadRibbonTab { Tag = "ClientsTab" };
 
             ribbonButtonNewClient = new RadRibbonButton();
 
@@ -401,7 +415,7 @@ namespace Quoter
 
         private RadRibbonTab CreateCompanyAdminTab()
         {
-            rbntabCompanyAdmin = new RadRibbonTab();
+            rbntabCompanyAdmin = new RadRibbonTab { Tag = "CompanyAdminTab" };
 
             rbnToggle_CompanyAdmin_ViewCompanyList = CreateToggleButton(ribbonCompanyAdmin_CompanyListView);
             rbnToggle_CompanyAdmin_ViewTargets = CreateToggleButton(ribbonCompanyAdmin_TargetView);
@@ -412,14 +426,19 @@ namespace Quoter
                 rbnToggle_CompanyAdmin_ViewCompanyList,
                 rbnToggle_CompanyAdmin_ViewTargets,
                 rbnToggle_CompanyAdmin_Security,
-                rbnToggle_CompanyAdmin_Teams));
+                rbnToggle_CompanyAdmin_Teams,
+                CreateButton(ribbonCompanyAdmin_OrgChartView)));
+            rbntabCompanyAdmin.Items.Add(CreateGroup(
+                CreateButton(ribbonCompanyAdmin_Refresh),
+                CreateButton(ribbonCompanyAdmin_AddCompany),
+                CreateButton(ribbonCompanyAdmin_ServerSettings)));
 
             return rbntabCompanyAdmin;
         }
 
         private RadRibbonTab CreateReportsTab()
         {
-            rbntabReports = new RadRibbonTab();
+            rbntabReports = new RadRibbonTab { Tag = "ReportsTab" };
 
             ribbonServerEventLog = new RadRibbonButton();
 
@@ -448,8 +467,118 @@ namespace Quoter
                 reportDateFrom,
                 reportDateTo));
             rbntabReports.Items.Add(CreateGroup(CreateButton(ribbonReports_CreateCustom)));
+            rbntabReports.Items.Add(CreateGroup(CreateButton(ribbonReports_Refresh), CreateButton(ribbonReports_Export)));
 
             return rbntabReports;
+        }
+
+        private RadRibbonTab CreateIntegrationsTab()
+        {
+            var integrationsTab = new RadRibbonTab { Tag = "IntegrationsTab" };
+            integrationsTab.Items.Add(CreateGroup(CreateButton(ribbonIntegrations_Export)));
+            return integrationsTab;
+        }
+
+        /// <summary>
+        /// The area under the ribbon. Each ribbon tab's Tag names a view (MainWindowViewManager);
+        /// a view is made the first time its tab is selected and kept, and only the active one is
+        /// shown. MainWindowContentTemplateSelector picks the control for each view name.
+        /// </summary>
+        private System.Windows.Controls.ItemsControl CreateViewHost()
+        {
+            var viewHost = new System.Windows.Controls.ItemsControl
+            {
+                ItemsPanel = new System.Windows.Controls.ItemsPanelTemplate(new FrameworkElementFactory(typeof(System.Windows.Controls.Grid))),
+                ItemTemplateSelector = new MainWindowContentTemplateSelector
+                {
+                    DashboardTemplate = CreateViewTemplate(new FrameworkElementFactory(typeof(Quoter.DashBoard.DashboardContainer)), null),
+                    QuotesTemplate = CreateViewTemplate(CreateProductListPanel(CreateQuoteTabs()), null),
+                    ProductEditTemplate = CreateViewTemplate(CreateProductListPanel(new FrameworkElementFactory(typeof(ProductEditFrame))), null),
+                    ClientsTemplate = CreateViewTemplate(new FrameworkElementFactory(typeof(Quoter.ClientView.ClientViewMain)), null),
+                    CompanyAdminTemplate = CreateViewTemplate(new FrameworkElementFactory(typeof(Quoter.CompanyAdmin.New.Views.CompanyAdminPage)), null),
+                    ReportsTemplate = CreateViewTemplate(new FrameworkElementFactory(typeof(Quoter.Report.ReportFrame)), "ReporFrameVM"),
+                    IntegrationsTemplate = CreateViewTemplate(new FrameworkElementFactory(typeof(Quoter.Plugins.IntegrationsFrame)), "IntegrationsFrameViewModel"),
+                }
+            };
+            viewHost.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding("ViewManager.Views"));
+
+            var viewStyle = new Style(typeof(System.Windows.Controls.ContentPresenter));
+            viewStyle.Setters.Add(new Setter(VisibilityProperty, new System.Windows.Data.Binding("ViewVisibility")));
+            viewStyle.Setters.Add(new Setter(System.Windows.Controls.Panel.ZIndexProperty, new System.Windows.Data.Binding("ZIndex")));
+            viewStyle.Setters.Add(new Setter(OpacityProperty, new System.Windows.Data.Binding("Opacity")));
+            viewHost.ItemContainerStyle = viewStyle;
+            return viewHost;
+        }
+
+        /// <summary>
+        /// A view whose DataContext is the MainWindowViewModel, or the property of it that
+        /// dataContextPath names.
+        /// </summary>
+        private static DataTemplate CreateViewTemplate(FrameworkElementFactory view, string dataContextPath)
+        {
+            view.SetBinding(DataContextProperty, ViewModelBinding(dataContextPath));
+            return new DataTemplate { VisualTree = view };
+        }
+
+        private static System.Windows.Data.Binding ViewModelBinding(string path)
+        {
+            return new System.Windows.Data.Binding(string.IsNullOrEmpty(path) ? "DataContext" : "DataContext." + path)
+            {
+                RelativeSource = new System.Windows.Data.RelativeSource(System.Windows.Data.RelativeSourceMode.FindAncestor, typeof(MainWindow), 1)
+            };
+        }
+
+        /// <summary>
+        /// The package's products (filter, discontinued switch, list) on the left of content. A
+        /// selected product is published to the product editor; a double click adds it to the
+        /// active quote option.
+        /// </summary>
+        private FrameworkElementFactory CreateProductListPanel(FrameworkElementFactory content)
+        {
+            var filter = new FrameworkElementFactory(typeof(System.Windows.Controls.TextBox));
+            filter.SetValue(System.Windows.Controls.DockPanel.DockProperty, System.Windows.Controls.Dock.Top);
+            filter.SetBinding(System.Windows.Controls.TextBox.TextProperty, new System.Windows.Data.Binding("ProductFilter") { Mode = System.Windows.Data.BindingMode.TwoWay, UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged });
+            filter.AddHandler(System.Windows.Controls.TextBox.TextChangedEvent, new System.Windows.Controls.TextChangedEventHandler(txtFilterProducts_TextChanged));
+
+            var discontinued = new FrameworkElementFactory(typeof(System.Windows.Controls.CheckBox));
+            discontinued.SetValue(System.Windows.Controls.DockPanel.DockProperty, System.Windows.Controls.Dock.Top);
+            discontinued.SetValue(System.Windows.Controls.ContentControl.ContentProperty, "Show discontinued");
+            discontinued.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new System.Windows.Data.Binding("ShowDiscontinued") { Mode = System.Windows.Data.BindingMode.OneWay });
+            discontinued.AddHandler(System.Windows.Controls.Primitives.ToggleButton.CheckedEvent, new RoutedEventHandler(checkShowDiscontinued_Checked));
+            discontinued.AddHandler(System.Windows.Controls.Primitives.ToggleButton.UncheckedEvent, new RoutedEventHandler(checkShowDiscontinued_Checked));
+
+            var products = new FrameworkElementFactory(typeof(System.Windows.Controls.ListView));
+            products.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding("ProductListView"));
+            products.SetValue(System.Windows.Controls.ItemsControl.DisplayMemberPathProperty, "ProductName");
+            products.AddHandler(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent, new System.Windows.Controls.SelectionChangedEventHandler(lstProducts_SelectionChanged));
+            products.AddHandler(PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(lstProducts_PreviewMouseLeftButtonDown));
+            products.AddHandler(System.Windows.Controls.Control.MouseDoubleClickEvent, new MouseButtonEventHandler(lstProducts_MouseDoubleClick));
+            products.AddHandler(LoadedEvent, new RoutedEventHandler(OnProductListBox_Loaded));
+
+            var productPanel = new FrameworkElementFactory(typeof(System.Windows.Controls.DockPanel));
+            productPanel.SetValue(System.Windows.Controls.DockPanel.DockProperty, System.Windows.Controls.Dock.Left);
+            productPanel.SetValue(WidthProperty, 280.0);
+            productPanel.AppendChild(filter);
+            productPanel.AppendChild(discontinued);
+            productPanel.AppendChild(products);
+
+            var panel = new FrameworkElementFactory(typeof(System.Windows.Controls.DockPanel));
+            panel.AppendChild(productPanel);
+            panel.AppendChild(content);
+            return panel;
+        }
+
+        /// <summary>
+        /// One tab per open quote (DocumentManager.Quotes); the selected tab is the active quote.
+        /// </summary>
+        private static FrameworkElementFactory CreateQuoteTabs()
+        {
+            var quoteTabs = new FrameworkElementFactory(typeof(System.Windows.Controls.TabControl));
+            quoteTabs.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding("DocManager.Quotes"));
+            quoteTabs.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, new System.Windows.Data.Binding("DocManager.ActiveQuote") { Mode = System.Windows.Data.BindingMode.TwoWay });
+            quoteTabs.SetValue(System.Windows.Controls.ItemsControl.DisplayMemberPathProperty, "QuoteNumber");
+            quoteTabs.SetValue(System.Windows.Controls.TabControl.ContentTemplateProperty, new DataTemplate { VisualTree = new FrameworkElementFactory(typeof(Quoter.QuoteView.QuoteTab)) });
+            return quoteTabs;
         }
 
         private RadRibbonTab CreateThemeTab()

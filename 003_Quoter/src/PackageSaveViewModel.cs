@@ -58,7 +58,7 @@ namespace Quoter
         }
 
         PackageSaveDialog m_dialog;
-        Timer m_timer;
+        System.Timers.Timer m_timer;
 
         public PackageSaveViewModel(bool showDialog)
         {
@@ -72,7 +72,7 @@ namespace Quoter
         {
             // 2 seconds gives an interval of 2000 ms. System.Timers.Timer raises Elapsed on a pool
             // thread, which is why OnTimeElapsed goes through the dispatcher.
-            m_timer = new Timer(TimeSpan.FromSeconds(ShowDelaySeconds).TotalMilliseconds);
+            m_timer = new System.Timers.Timer(TimeSpan.FromSeconds(ShowDelaySeconds).TotalMilliseconds);
             // Fires once, so each Start opens at most one dialog.
             m_timer.AutoReset = false;
             m_timer.Elapsed += OnTimeElapsed;

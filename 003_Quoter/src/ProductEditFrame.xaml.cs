@@ -281,7 +281,7 @@ namespace Quoter
                             p.Description = Extensions.MyExtensions.SafeToString(dr["Description"]);
                         foreach (var l in Global.Package.PriceLists)
                         {
-                            var entry = l.PriceForProduct(p);
+                            var entry = l.PriceForProduct(p, false);
                             if (entry.CostPrice == 0 && !entry.Disabled)
                             {
                                 entry.CostPrice = Extensions.MyExtensions.SafeToDouble(dr["DefaultCostPrice"]);
@@ -1258,7 +1258,7 @@ namespace Quoter
                 args.Cancel = true;
                 return;
             }
-            prod.PriceListPrice = Global.EditPriceList?.PriceForProduct(prod);
+            prod.PriceListPrice = Global.EditPriceList?.PriceForProduct(prod, true);
             prod.PriceToEdit = prod.PriceListPrice;
             args.AllowedEffects = DragDropEffects.All;
 

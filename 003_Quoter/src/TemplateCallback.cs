@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using System.Windows;
 using System.Xml;
-using Siberix.SUI.Controls;
 using Siberix;
 using System.Windows.Resources;
 using QuoterTemplateProcessor;

@@ -42,6 +42,7 @@ namespace Quoter
         private DispatcherTimer zoomOutTimer = new DispatcherTimer();
         private DispatcherTimer zoomInTimer = new DispatcherTimer();
         private DispatcherTimer moveTimer = new DispatcherTimer();
+        private Geolocator geoWatcher;
 
         public GPSDialog()
         {

@@ -36,7 +36,7 @@ namespace Quoter
                 if (this.ID != value)
                 {
                     this.ID = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("idProductFixedProperty");
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace Quoter
                 if (m_Name != value)
                 {
                     m_Name = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("Name");
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace Quoter
                 if (m_DefaultValue != value)
                 {
                     m_DefaultValue = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("DefaultValue");
                 }
             }
         }
@@ -85,7 +85,7 @@ namespace Quoter
                 if (m_Sort != value)
                 {
                     m_Sort = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("Sort");
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace Quoter
                 if (m_Category != value)
                 {
                     m_Category = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("Category");
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace Quoter
                 if (m_HelpText != value)
                 {
                     m_HelpText = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("HelpText");
                 }
             }
         }

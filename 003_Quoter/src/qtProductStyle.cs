@@ -40,7 +40,7 @@ namespace Quoter
                 if (m_Name != value)
                 {
                     m_Name = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("Name");
                 }
             }
         }
@@ -54,7 +54,7 @@ namespace Quoter
                 if (m_BaseStyle != value)
                 {
                     m_BaseStyle = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("BaseStyle");
                 }
             }
         }
@@ -85,7 +85,7 @@ namespace Quoter
                 if (m_DefaultStyle != value)
                 {
                     m_DefaultStyle = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("DefaultStyle");
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace Quoter
                 if (m_UnitLabel != value)
                 {
                     m_UnitLabel = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("UnitLabel");
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace Quoter
                 if (m_XLabel != value)
                 {
                     m_XLabel = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("XLabel");
                 }
             }
         }
@@ -124,7 +124,7 @@ namespace Quoter
                 if (m_YLabel != value)
                 {
                     m_YLabel = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("YLabel");
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace Quoter
                 if (m_ZLabel != value)
                 {
                     m_ZLabel = value;
-                    OnPropertyChanged();
+                    OnPropertyChanged("ZLabel");
                 }
             }
         }

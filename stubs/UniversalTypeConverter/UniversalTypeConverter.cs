@@ -1,6 +1,7 @@
 // Stand-in for UniversalTypeConverter (namespace TB.ComponentModel): converts a value to another
 // type through casts, Convert.ChangeType, enums and TypeConverters, with the current culture unless
-// one is given. Only the extension methods the callers use.
+// one is given; As<T>().OrDefault() gives the type's default where the value does not convert.
+// Only the extension methods the callers use.
 using System.ComponentModel;
 using System.Globalization;
 
@@ -36,6 +37,12 @@ namespace TB.ComponentModel
         public static object To(this object value, Type destinationType) => To(value, destinationType, null);
 
         public static object To(this ReadOnlySpan<char> value, Type destinationType) => To(value.ToString(), destinationType, null);
+
+        public static ConversionResult<T> As<T>(this object value)
+        {
+            bool ok = TryConvert(value, typeof(T), null, out object converted);
+            return new ConversionResult<T>(ok, ok ? (T)converted : default);
+        }
 
         private static object To(object value, Type destinationType, CultureInfo culture)
         {
@@ -109,5 +116,20 @@ namespace TB.ComponentModel
             }
             return false;
         }
+    }
+
+    /// <summary>The outcome of As&lt;T&gt;: the converted value, or the type's default where the value does not convert.</summary>
+    public readonly struct ConversionResult<T>
+    {
+        private readonly bool _success;
+        private readonly T _value;
+
+        public ConversionResult(bool success, T value)
+        {
+            _success = success;
+            _value = value;
+        }
+
+        public T OrDefault() => _success ? _value : default;
     }
 }

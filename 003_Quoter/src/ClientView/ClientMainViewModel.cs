@@ -884,7 +884,7 @@ namespace Quoter.ClientView
                 if (successCount > 0)
                 {
                     Global.Session.AddNotification(new NotificationMessage(title, $"{successCount} client(s) updated")).RemoveAfter(6);
-                    Task.Run(() => Global.IntegrationManager.SQLiteDBCache.BackgroundRefresh(byPassSettingsAndRefreshNow: false, "clients"));
+                    Task.Run(() => Global.IntegrationManager.SQLiteDBCache.BackgroundRefresh(fromFullResync: false, new[] { "clients" }));
                     // LoadClientList clears Loading in its own finally. It is cleared again below
                     // in case the reload was skipped.
                     await LoadClientList();
@@ -1099,7 +1099,7 @@ namespace Quoter.ClientView
                 // Partial refresh of the client cache so saved changes are reflected in it
                 if (saveSuccessCount > 0)
                 {
-                    _ = Task.Run(() => Global.IntegrationManager.SQLiteDBCache.BackgroundRefresh(byPassSettingsAndRefreshNow: false, "clients"));
+                    _ = Task.Run(() => Global.IntegrationManager.SQLiteDBCache.BackgroundRefresh(fromFullResync: false, new[] { "clients" }));
                 }
             }
         }

@@ -1,6 +1,5 @@
 using SytaBex.Models;
 using Microsoft.Win32;
-using Microsoft.Xaml.Behaviors.Core;
 using NLog;
 using Prism.Commands;
 using Prism.Events;

@@ -16,6 +16,26 @@ namespace Quoter.CloudiaAssistant
         private AuthorTypes authorType;
         private ICommand openImageCommand = null;
 
+        public ImageMessageViewModel(ChatMessage message, string authorName, AuthorTypes authorType) :
+            base(new Author(authorName, ChatManager.DefaultAvatar), default)
+        {
+            this.chatMessage = message;
+            this.authorType = authorType;
+
+            if (message is FileMessage fileMessage)
+            {
+                try
+                {
+                    Text = fileMessage.FileName;
+                    ImageSource = HelperFunctions.ImageFromBytes(Convert.FromBase64String(fileMessage.FileContent));
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex, "Failed to load image file");
+                }
+            }
+        }
+
         public AuthorTypes AuthorType
         {
             get => authorType;

@@ -42,7 +42,7 @@ namespace Quoter.Converters
             case "Y":
               switch(style.BaseStyle)
               {
-                case ProductStyleEnum.Length:
+                case ProductStyleEnum.Units:
                   return System.Windows.Visibility.Collapsed;
                 case ProductStyleEnum.Area:
                 case ProductStyleEnum.Volume:
@@ -56,7 +56,7 @@ namespace Quoter.Converters
                 case ProductStyleEnum.Volume:
                   return System.Windows.Visibility.Visible;
                 case ProductStyleEnum.Area:
-                case ProductStyleEnum.Length:
+                case ProductStyleEnum.Units:
                   return System.Windows.Visibility.Collapsed;
               }
               break;

@@ -570,6 +570,13 @@ namespace Quoter.Extensions
                 source.Move(source.IndexOf(item), sortedList.IndexOf(item));
             }
         }
+        public static void AddRange<T>(this ObservableCollection<T> source, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                source.Add(item);
+            }
+        }
         public static void OpenFileInDefaultApp(this string filePath)
         {
             // A missing or empty path does nothing, and any failure to launch is swallowed.

@@ -164,7 +164,7 @@ public partial class ImportDialog : RadWindow
                 var product = Global.ProductList.GetByID(impcprod.ItemID);
                 if (product == null)
                 {
-                    impcprod.ChangeType = ImportChangeProduct.ProductChangeType.AddProduct;
+                    impcprod.ChangeType = (int)ImportChangeItem.ImportChangeType.New;
                     impcprod.ProductName = GetValue<string>("C", data);
                 }
                 else
@@ -172,7 +172,7 @@ public partial class ImportDialog : RadWindow
                     // The catalogue product's PriceListPrice is switched to the selected price
                     // list before CompareValues, so the price columns are compared against that
                     // list.
-                    product.PriceListPrice = pl.PriceForProduct(product);
+                    product.PriceListPrice = pl.PriceForProduct(product, false);
                     impcprod.ProductName = product.ProductName;
                 }
 

@@ -10,10 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Docking;
 using Quoter.UtilityClasses;
-using Telerik.Windows.Documents.Fixed.Functionality;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.Data;
 using System.Windows.Threading;
 

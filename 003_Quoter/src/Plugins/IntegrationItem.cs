@@ -164,8 +164,8 @@ namespace Quoter.Plugins
 
 			// Both commands are async void at the command boundary. Exceptions not caught inside
 			// the awaited methods are not observed by the caller.
-			this.OpenSettingsWindowCommand = new DelegateCommand(async () => await OpenSettingsWindow());
-			this.ToggleActiveCommand = new DelegateCommand(async () => await ToggleActive());
+			this.OpenSettingsWindowCommand = new Prism.Commands.DelegateCommand(async () => await OpenSettingsWindow());
+			this.ToggleActiveCommand = new Prism.Commands.DelegateCommand(async () => await ToggleActive());
 		}
 
 		public IntegrationItem(string name, string description, string longDescription, Guid identifier) : this(name, description, longDescription, identifier, null)
@@ -195,8 +195,8 @@ namespace Quoter.Plugins
 			if (!this.InDesignMode()) _SettingsStorage = new SettingsStorage(this.ClientAPI.Plugins, this.Identifier);
 		}
 
-		public DelegateCommand OpenSettingsWindowCommand { get; private set; }
-		public DelegateCommand ToggleActiveCommand { get; private set; }
+		public Prism.Commands.DelegateCommand OpenSettingsWindowCommand { get; private set; }
+		public Prism.Commands.DelegateCommand ToggleActiveCommand { get; private set; }
 
 		public LogTypeEnum LogLevel
 		{

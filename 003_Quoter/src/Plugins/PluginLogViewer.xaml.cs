@@ -109,7 +109,7 @@ namespace Quoter.Plugins
 
         public ICommand RefreshLogsCommand
         {
-            get => _refreshLogsCommand ??= new DelegateCommand(async () => await RefreshAsync());
+            get => _refreshLogsCommand ??= new Prism.Commands.DelegateCommand(async () => await RefreshAsync());
         }
 
         public string IntegrationId

@@ -18,10 +18,8 @@ using Quoter.DigitalSigning;
 using Quoter.Email;
 using Quoter.Extensions;
 using QuoteTemplateGenerator.Exceptions;
-using Telerik.Documents.Common.Model;
 using Telerik.Documents.Fixed.FormatProviders.Pdf;
 using Telerik.Documents.Fixed.Model;
-using Telerik.Documents.Primitives;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Unity;
@@ -465,7 +463,7 @@ namespace Quoter.QuoteDocumentView
                         // The SMTP settings are checked before anything is written or downloaded.
                         // Each failure is thrown as a message that the catch below shows to the
                         // user.
-                        var smtpSettings = Global.OfflineManager.GetSMTPSettings(Global.User.idUser, Global.Session.UniqueCompanyID);
+                        dynamic smtpSettings = Global.OfflineManager.GetSMTPSettings(Global.User.idUser, Global.Session.UniqueCompanyID);
                         if (smtpSettings._Valid == false)
                         {
                             throw new Exception(@"Please set up your SMTP settings by clicking on the 'User' button in the tool bar.");

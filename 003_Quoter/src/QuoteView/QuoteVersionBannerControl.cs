@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+
 namespace Quoter.QuoteView
 {
     /// <summary>

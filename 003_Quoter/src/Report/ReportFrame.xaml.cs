@@ -7,7 +7,7 @@ using SytaBex.Models;
 using Quoter.Events;
 using Prism.Events;
 using Telerik.Windows.Controls.ChartView;
-using Telerik.Windows.Controls.DataVisualization;
+using Telerik.Charting;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Security.Claims;

@@ -61,7 +61,7 @@ namespace Quoter.ServerQuoteBrowser
             break;
         }
         this.DataContext = _viewModel;
-        _viewModel.StartRefresh();
+        _viewModel.StartRefresh(false);
       }
     }
 
@@ -108,13 +108,13 @@ namespace Quoter.ServerQuoteBrowser
     private void chkDeleted_Checked(object sender, RoutedEventArgs e)
     {
       _viewModel.ShowDeleted = true;
-      _viewModel.StartRefresh();
+      _viewModel.StartRefresh(false);
     }
 
     private void chkDeleted_UnChecked(object sender, RoutedEventArgs e)
     {
       _viewModel.ShowDeleted = false;
-      _viewModel.StartRefresh();
+      _viewModel.StartRefresh(false);
     }
 
     protected override bool OnClosing()

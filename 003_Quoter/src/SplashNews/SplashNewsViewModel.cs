@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
 using Quoter.Events;
+using Quoter.Extensions;
 using Quoter.Properties;
 using Quoter.SplashNews;
 using Telerik.Windows.Controls;

@@ -57,7 +57,7 @@ public class SubscriptionCatalogViewModel : ViewModelBase, IEditableObject
         m_BaseURL = HelperFunctions.GetServerURL().ToLower();
 
         string endpoint = QuoteSession.GetOverrideEndpoint(Global.User?.Email);
-        if (!endpoint.IsNullOrWhiteSpace())
+        if (!string.IsNullOrWhiteSpace(endpoint))
         {
             m_BaseURL = endpoint;
         }

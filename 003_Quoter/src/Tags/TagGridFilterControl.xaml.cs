@@ -34,7 +34,7 @@ public partial class TagGridFilterControl : UserControl, IFilteringControl
     public static readonly DependencyProperty IsActiveProperty =
         DependencyProperty.Register("IsActive", typeof(bool), typeof(TagGridFilterControl), new PropertyMetadata(false));
 
-    public void Prepare(GridViewColumn columnToPrepare)
+    public void Prepare(Telerik.Windows.Controls.GridViewColumn columnToPrepare)
     {
         // The tag load runs on a pool thread and is not awaited, so Prepare returns before Tags is
         // replaced and the column is set without waiting for it.

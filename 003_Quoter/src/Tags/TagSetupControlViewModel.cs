@@ -2,7 +2,6 @@ using SytaBex.ClientAPI;
 using SytaBex.ClientAPI.Exceptions;
 using SytaBex.Models;
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

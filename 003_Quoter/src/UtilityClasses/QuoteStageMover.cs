@@ -133,7 +133,7 @@ namespace Quoter.UtilityClasses
                             // Enum.Parse throws if MainStatus is not a QuoteStatusEnum name. The
                             // outer catch then reports the failure and returns null.
                             Global.DocManager.ActiveQuote.QuoteStatus = Enum.Parse<QuoteStatusEnum>(newStage.MainStatus);
-                            await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, uploadCommandQuote: true);
+                            await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
                         }).Task.Unwrap();
                 }
                 // The stage is moved on the server only after the status change succeeds. If the
@@ -271,7 +271,7 @@ namespace Quoter.UtilityClasses
                         // The chosen index is assumed to be within range of quote.Options.
                         quote.Options[acceptedOptionIndex.Value].OptionAccepted = true;
                         quote.EnsurePaymentOptionSelection();
-                        await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, uploadCommandQuote: true);
+                        await Global.Session.SaveQuoteToServer(Global.DocManager.ActiveQuote, null, true);
                     }).Task.Unwrap();
                 }
                 // This runs even when the user was not asked, so an option accepted earlier still

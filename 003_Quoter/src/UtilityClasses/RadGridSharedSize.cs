@@ -7,6 +7,7 @@ using System.Windows.Markup;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
+using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
 namespace Quoter.UtilityClasses
 {

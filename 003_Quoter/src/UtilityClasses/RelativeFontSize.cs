@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Quoter.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Quoter.Extensions;
 
 

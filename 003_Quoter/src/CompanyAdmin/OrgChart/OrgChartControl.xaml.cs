@@ -10,8 +10,6 @@ using Telerik.Windows.Controls;
 using System.Windows.Input;
 using Quoter.Extensions;
 using System.Linq;
-using Telerik.Windows.Controls.Primitives;
-using static Quoter.CompanyAdmin.OrgChart.OrgChartViewModel.OrgMenuAction;
 using Telerik.Windows.Diagrams.Core;
 
 

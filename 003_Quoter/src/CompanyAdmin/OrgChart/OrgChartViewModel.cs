@@ -70,6 +70,26 @@ namespace Quoter.CompanyAdmin.OrgChart
             return true;
         }
 
+        /// <summary>
+        /// No operation of the server stores an org chart, so a chart can't be saved.
+        /// </summary>
+        private void SaveOrgChart_Execute(object sender)
+        {
+            throw new NotSupportedException("The server holds no operation that stores the org chart.");
+        }
+
+        /// <summary>
+        /// Builds the chart from the company's structure. No operation of the server returns a saved chart, so
+        /// every user the chart does not hold yet is placed under the Disorganized root.
+        /// </summary>
+        internal void DownloadOrgChart()
+        {
+            Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete;
+            Global.Session.GetFullCompanyStructureComplete += Session_GetFullCompanyStructureComplete;
+            IsOrgChartDownloaded = true;
+            Global.Session.GetFullCompanyStructure(true, true, false);
+        }
+
         DelegateCommand _RemoveDivisionCommand = null;
         public DelegateCommand RemoveDivisionCommand
         {

@@ -104,7 +104,7 @@ namespace Quoter.DashBoard.Widgets
 			await task;
 		}
 
-		private void TaskRefreshCurrentTargetValue(SytaBex.Models.Targets.TargetBasedOn iTargetBasedOn, int iUserID)
+		private void TaskRefreshCurrentTargetValue(SytaBex.Models.Targets.TargetBasedOn? iTargetBasedOn, int iUserID)
 		{
 			try
 			{

@@ -191,7 +191,7 @@ namespace Quoter.DashBoard.Widgets
 				},
 				ThreadOption.BackgroundThread,
 				false,
-				type => type == DashboardRefresh.RefreshItem.Refresh || type == DashboardRefresh.RefreshItem.OwnTargets);
+				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.OwnTargets);
 
 			Global.EventAggregator.GetEvent<DashboardRefresh>()
 				.Subscribe(async (r) =>
@@ -200,7 +200,7 @@ namespace Quoter.DashBoard.Widgets
 				},
 				ThreadOption.BackgroundThread,
 				false,
-				type => type == DashboardRefresh.RefreshItem.Refresh || type == DashboardRefresh.RefreshItem.TeamTargets);
+				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.TeamTargets);
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using Prism.Ioc;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
 using System.Windows.Controls.Primitives;

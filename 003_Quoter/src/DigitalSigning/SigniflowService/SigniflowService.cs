@@ -103,7 +103,7 @@ public class SigniflowService : SigningService
 		
 		// The signature count is passed so the generated content can carry one signature area per
 		// signer; with two signers the document is built for two signatures.
-		var documentContent = await GetDocumentContentAsBase64(documentName, countOfSignaturesNeeded, logger);
+		var documentContent = await GetDocumentContentAsBase64(documentName, countOfSignaturesNeeded, logger, null);
 		
 		var newDoc = new NewDocument
 		             {

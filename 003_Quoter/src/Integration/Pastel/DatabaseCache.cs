@@ -58,7 +58,7 @@ namespace Quoter.Integration.Pastel
             Dictionary<string, double> currencyrates = new Dictionary<string, double>();
             // Additions go through _dispatcher so the collection is changed on that dispatcher's
             // thread.
-            Action<qtCurrency> AddToUIThread = new Action<qtCurrency>((qtCurrency newcurrency) => { Quoter.Models.Global.Package.Currencies.Add(newcurrency); });
+            Action<qtCurrency> AddToUIThread = new Action<qtCurrency>((qtCurrency newcurrency) => { Global.Package.Currencies.Add(newcurrency); });
             using (IDataReader DR = GetDefaultReader("currency"))
             {
                 if (DR != null)

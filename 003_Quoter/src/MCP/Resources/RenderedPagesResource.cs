@@ -20,7 +20,7 @@ namespace Quoter.MCP.Resources
         {
             // A registered page whose file has since been deleted is reported as not found, the
             // same as an unknown id.
-            if (!Tools.McpRenderedPageRegistry.TryGetFilePath(id, out string filePath) || !File.Exists(filePath))
+            if (!McpRenderedPageRegistry.TryGetFilePath(id, out string filePath) || !File.Exists(filePath))
                 throw new KeyNotFoundException($"Rendered page '{id}' not found or has been cleaned up.");
 
             byte[] bytes = File.ReadAllBytes(filePath);

@@ -78,7 +78,7 @@ namespace Quoter.MCP.Tools
             if (resource == null)
                 return ResolvedResource.FromError($"Resource '{name}' not found. Use getresourcelist to see available resources.");
 
-            if (resource.Type == Quoter.Models.qtPackageResource.PackageResouceType.Font)
+            if (resource.Type == qtPackageResource.PackageResouceType.Font)
             {
                 if (!string.IsNullOrEmpty(resource.FilePath) && File.Exists(resource.FilePath))
                     return ResolvedResource.FromFont(resource.FilePath, resource.Description);

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using WaitWindow = Quoter.Controls.WaitWindow;
 
 namespace Quoter.Plugins.Generic
 {

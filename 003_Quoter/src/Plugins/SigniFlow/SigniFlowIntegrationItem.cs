@@ -18,8 +18,8 @@ namespace Quoter.Plugins.SigniFlow
         public SigniFlowIntegrationItem() : base(
                 name: "SigniFlow",
                 description: "Send quote and other documents directly to SigniFlow for digital signature",
-                version: "",
-                guid: new Guid("DB7BE4BC-0945-4A42-9327-1F57A3B1C654"))
+                longDescription: "",
+                identifier: new Guid("DB7BE4BC-0945-4A42-9327-1F57A3B1C654"))
         {
             ImageUri = "img/signiflow.jpg".ResourceUriFromPath();
         }

@@ -35,7 +35,7 @@ namespace Quoter.QuoteView.DigitalSigning
         public ObservableCollection<object> Events
         {
             get { return m_Events; }
-            set { SetValueIfChanged(ref m_Events, value, () => this.Events); }
+            set { SetValueIfChanged(ref m_Events, value); }
         }
         public qtQuote Quote
         {
@@ -45,7 +45,7 @@ namespace Quoter.QuoteView.DigitalSigning
             }
             set
             {
-                SetValueIfChanged(ref m_Quote, value, () => this.Quote);
+                SetValueIfChanged(ref m_Quote, value);
             }
         }
         public bool IsBusy
@@ -56,7 +56,7 @@ namespace Quoter.QuoteView.DigitalSigning
             }
             set
             {
-                SetValueIfChanged(ref m_IsBusy, value, () => this.IsBusy);
+                SetValueIfChanged(ref m_IsBusy, value);
             }
         }
 
@@ -65,13 +65,13 @@ namespace Quoter.QuoteView.DigitalSigning
         public string LatestStatus
         {
             get { return m_LatestStatus; }
-            set { SetValueIfChanged(ref m_LatestStatus, value, () => this.LatestStatus); }
+            set { SetValueIfChanged(ref m_LatestStatus, value); }
         }
 
         public int DocumentCount
         {
             get { return m_DocumentCount; }
-            set { SetValueIfChanged(ref m_DocumentCount, value, () => this.DocumentCount); }
+            set { SetValueIfChanged(ref m_DocumentCount, value); }
         }
 
         #endregion
@@ -88,7 +88,7 @@ namespace Quoter.QuoteView.DigitalSigning
                     return _RefreshViewCommand;
 
                 // If doesn't already exist, then create it
-                var commandInstance = new DelegateCommand(RefreshViewCommandExecute, CanExecuteRefreshViewCommand);
+                var commandInstance = new Prism.Commands.DelegateCommand(RefreshViewCommandExecute, CanExecuteRefreshViewCommand);
                 return commandInstance.ObservesProperty(() => IsBusy);
             }
         }
@@ -114,7 +114,7 @@ namespace Quoter.QuoteView.DigitalSigning
                     return _RefreshStatusCommand;
 
                 // If doesn't already exist, then create it
-                var commandInstance = new DelegateCommand(RefreshStatusCommandExecute, IsNotBusy);
+                var commandInstance = new Prism.Commands.DelegateCommand(RefreshStatusCommandExecute, IsNotBusy);
                 return commandInstance.ObservesProperty(() => IsBusy);
             }
         }

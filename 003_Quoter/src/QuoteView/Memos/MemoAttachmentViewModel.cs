@@ -293,7 +293,7 @@ namespace Quoter.QuoteView.Memos
                         await fileStream.CopyToAsync(memStream);
                         // Returns null for non-image content, in which case the file's shell icon
                         // is used instead.
-                        var img = HelperFunctions.ImageFromBytes(memStream.ToArray(), 64);
+                        ImageSource img = HelperFunctions.ImageFromBytes(memStream.ToArray(), 64);
                         if (img == null)
                         {
                             img = HelperFunctions.IconFromFile(_localTempPath, 64, 64);

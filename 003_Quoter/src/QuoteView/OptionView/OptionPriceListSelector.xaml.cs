@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 namespace Quoter.QuoteView.OptionView
 {
     /// <summary>

@@ -416,7 +416,7 @@ namespace Quoter.QuoteView.OptionView
 
                     // Returning here still runs the finally block, so the busy cursor is reset on
                     // cancel too.
-                    if (confirmationAnswer == Quoter.UtilityClasses.QuoteStageMover.ConfirmationAnswer.Cancel)
+                    if (confirmationAnswer == Quoter.UtilityClasses.QuoteStageMover.ConfirmationAnswer.No)
                     {
                         return;
                     }

@@ -113,7 +113,7 @@ namespace Quoter.QuoteView.OptionView
                     // Adds a copy, so edits on the quote do not alter the package's plan. The
                     // summary is then recalculated.
                     editOption.PaymentOptions.Add((PaymentOption)paymentOption.Clone());
-                    editOption.CalcSummary(printModules: false);
+                    editOption.CalcSummary(false);
                 }
             }
 
@@ -149,7 +149,7 @@ namespace Quoter.QuoteView.OptionView
                     // This is the menu-click path and mirrors the TextBlock handler above. It adds
                     // a copy and then recalculates.
                     editOption.PaymentOptions.Add((PaymentOption)paymentOption.Clone());
-                    editOption.CalcSummary(printModules: false);
+                    editOption.CalcSummary(false);
                 }
             }
 
@@ -189,7 +189,7 @@ namespace Quoter.QuoteView.OptionView
             // change the plan in place.
             overrideWindow.ShowDialog();
 
-            (DataContext as qtOption)?.CalcSummary(printModules: false);
+            (DataContext as qtOption)?.CalcSummary(false);
         }
     }
 }

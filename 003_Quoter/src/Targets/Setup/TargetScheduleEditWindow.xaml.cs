@@ -50,6 +50,11 @@ namespace Quoter.Targets.Setup
             this.currentschedule_editor.RecurrenceEditCanceled -= Currentschedule_editor_RecurrenceEditCanceled;
         }
 
+        private void Currentschedule_editor_RecurrenceEditFinished(object sender, EventArgs e)
+        {
+
+        }
+
         private void Currentschedule_editor_RecurrenceEditCanceled(object sender, EventArgs e)
         {
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using System.ComponentModel;
-using Prism.Mvvm;
 using Prism.Commands;
 using System.Collections.ObjectModel;
 using Quoter.Tags;
