@@ -554,6 +554,7 @@ namespace Quoter
             products.AddHandler(PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(lstProducts_PreviewMouseLeftButtonDown));
             products.AddHandler(System.Windows.Controls.Control.MouseDoubleClickEvent, new MouseButtonEventHandler(lstProducts_MouseDoubleClick));
             products.AddHandler(LoadedEvent, new RoutedEventHandler(OnProductListBox_Loaded));
+            products.SetValue(System.Windows.Controls.ItemsControl.GroupStyleSelectorProperty, CreateCategoryGroupStyleSelector());
 
             var productPanel = new FrameworkElementFactory(typeof(System.Windows.Controls.DockPanel));
             productPanel.SetValue(System.Windows.Controls.DockPanel.DockProperty, System.Windows.Controls.Dock.Left);
@@ -566,6 +567,27 @@ namespace Quoter
             panel.AppendChild(productPanel);
             panel.AppendChild(content);
             return panel;
+        }
+
+        /// <summary>
+        /// The product list is grouped by Category (prodView); each group header is the group's
+        /// name, and its context menu renames the category. The menu is shared by every header,
+        /// so it takes its DataContext (the CollectionViewGroup) from the header it opens on.
+        /// </summary>
+        private System.Windows.Controls.GroupStyleSelector CreateCategoryGroupStyleSelector()
+        {
+            var renameItem = new System.Windows.Controls.MenuItem { Header = "Rename" };
+            renameItem.Click += GroupedCategoryContextMenu_Rename_Click;
+            var contextMenu = new System.Windows.Controls.ContextMenu();
+            contextMenu.Items.Add(renameItem);
+            contextMenu.SetBinding(DataContextProperty, new System.Windows.Data.Binding("PlacementTarget.DataContext") { RelativeSource = System.Windows.Data.RelativeSource.Self });
+
+            var header = new FrameworkElementFactory(typeof(System.Windows.Controls.TextBlock));
+            header.SetBinding(System.Windows.Controls.TextBlock.TextProperty, new System.Windows.Data.Binding("Name"));
+            header.SetValue(ContextMenuProperty, contextMenu);
+
+            var groupStyle = new System.Windows.Controls.GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } };
+            return (group, level) => groupStyle;
         }
 
         /// <summary>

@@ -27,12 +27,14 @@ namespace Quoter.DashBoard
 
         private void OnSelf_Checked(object sender, RoutedEventArgs e)
         {
+            radialWidget?.SetViewMode(Widgets.ViewMode.Self);
 
         }
 
 
         private void OnTeam_Checked(object sender, RoutedEventArgs e)
         {
+            radialWidget?.SetViewMode(Widgets.ViewMode.Team);
 
         }
     }

@@ -18,6 +18,10 @@ namespace Quoter.Report.RadReports.GridReport
 
       private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
       {
+         if (e.OldValue is ViewModel oldModel)
+            oldModel.ReportDataRefreshed -= OnRadGridReport_ReportDataRefreshed;
+         if (e.NewValue is ViewModel newModel)
+            newModel.ReportDataRefreshed += OnRadGridReport_ReportDataRefreshed;
       }
 
       private void RadGridReport_ReportDataRefreshed(object sender, EventArgs e)
