@@ -296,8 +296,57 @@ namespace Quoter
       }
     }
 
+    /// <summary>
+    /// Send on Air: the quote is generated to a PDF with the first quote template, as for email,
+    /// and thread_Publish publishes it to the portal and mails the client the link.
+    /// </summary>
     private void ribbonCumulus_Quote_Click(object sender, RoutedEventArgs e)
     {
+      if (Global.CompanyLicenseExpired)
+      {
+        MessageBox.Show("Your company license has expired - quote generation features disabled.", "License Expired", MessageBoxButton.OK, MessageBoxImage.Warning);
+        return;
+      }
+
+      qtQuote quote = Global.DocManager.ActiveQuote;
+      if (quote == null) return;
+      if (quote.FullValidation() > 0) return;
+
+      string sTemplate = "";
+      for (int i = 0; i < Global.Package.Count; i++)
+      {
+        qtPackageResource pack = Global.Package.GetAt(i);
+        if (pack.Type == qtPackageResource.PackageResouceType.QuoteTemplate)
+        {
+          sTemplate = pack.FilePath;
+          break;
+        }
+      }
+
+      quote.CalcSummaries();
+      NotificationMessage msg = new NotificationMessage("Send on Air", "Generating quote...");
+      Global.Session.AddNotification(msg);
+
+      Task.Run(async () =>
+      {
+        var sTempXml = await quote.OutputToXML();
+        var sOutputPDFQuotationPath = $"{Global.QuoteTempFolder}\\{quote.QuoteNumber}.pdf";
+        HelperFunctions.TryDeleteTempFile(sOutputPDFQuotationPath);
+
+        QuoteFileCreator quoteCreator = new QuoteFileCreator();
+        quoteCreator.SetQuote(quote);
+        bool bGenerated;
+        using (var outStream = File.Open(sOutputPDFQuotationPath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+        {
+          bGenerated = await quoteCreator.GenericGenerateQuote(sTempXml, sTemplate, outStream, ".pdf", false, false, 0);
+        }
+        HelperFunctions.TryDeleteTempFile(sTempXml);
+
+        if (bGenerated)
+          new System.Threading.Thread(thread_Publish).Start(Tuple.Create(sOutputPDFQuotationPath, msg));
+        else
+          msg.Detail = "Quote generation failed.";
+      });
     }
   }
 }

@@ -30,7 +30,13 @@ namespace Quoter.CompanyAdmin.New.Views
         private void SelectView(Quoter.CompanyAdmin.New.Models.CompanyAdminViewModel.PageSelection selection)
         {
             if (!Global.Session.OfflineMode)
-                ((CompanyAdminViewModel)DataContext).SelectedPage = selection;    
+            {
+                ((CompanyAdminViewModel)DataContext).SelectedPage = selection;
+                companyAdminView.Visibility = selection == CompanyAdminViewModel.PageSelection.CompanyAdmin ? Visibility.Visible : Visibility.Collapsed;
+                targetFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Targets ? Visibility.Visible : Visibility.Collapsed;
+                securityFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Security ? Visibility.Visible : Visibility.Collapsed;
+                teamsFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Teams ? Visibility.Visible : Visibility.Collapsed;
+            }
         }
 
         /// <summary>
