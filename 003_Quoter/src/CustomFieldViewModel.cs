@@ -33,6 +33,35 @@ namespace Quoter
         {
         }
 
+        /// <summary>
+        /// Attaches the package's custom fields that apply to one kind of record: a field the record
+        /// already holds (by name) keeps its value and takes the package's definition, a new one is
+        /// added. The list ends sorted.
+        /// </summary>
+        internal static void AttachPackageFields(System.Collections.ObjectModel.ObservableCollection<CustomFieldViewModel> fields, CustomFieldAppliesToEnum appliesTo)
+        {
+            foreach (var cf in Global.Package.CustomFields)
+            {
+                if (cf.AppliesTo != appliesTo) continue;
+                var existing = fields.FirstOrDefault(c => c.Name == cf.Name);
+                if (existing == null)
+                {
+                    fields.Add(new CustomFieldViewModel(cf));
+                    continue;
+                }
+                existing.Sort = cf.Sort;
+                existing.Category = cf.Category;
+                existing.HelpText = cf.HelpText;
+                existing.MinValue = cf.MinValue;
+                existing.AddsTo = cf.AddsTo;
+                existing.MaxValue = cf.MaxValue;
+                existing.Protected = cf.Protected;
+                existing.EditableWhileLocked = cf.EditableWhileLocked;
+                existing.Decimals = cf.Decimals;
+            }
+            fields.Sort(c => c.Sort);
+        }
+
         public CustomFieldViewModel(CustomField cf)
         {
             // Manually copy fields

@@ -200,34 +200,7 @@ namespace Quoter
         /// </summary>
         internal void AttachCustomFields()
         {
-            foreach (var cf in Global.Package.CustomFields)
-            {
-                if (cf.AppliesTo == CustomFieldAppliesToEnum.Option)
-                {
-                    bool add = true;
-                    foreach (var cf1 in CustomFields)
-                    {
-                        if (cf1.Name == cf.Name)
-                        {
-                            cf1.Sort = cf.Sort;
-                            cf1.Category = cf.Category;
-                            cf1.HelpText = cf.HelpText;
-                            cf1.MinValue = cf.MinValue;
-                            cf1.AddsTo = cf.AddsTo;
-                            cf1.MaxValue = cf.MaxValue;
-                            cf1.Protected = cf.Protected;
-                            cf1.EditableWhileLocked = cf.EditableWhileLocked;
-                            cf1.Decimals = cf.Decimals;
-                            add = false;
-                            break;
-                        }
-
-                    }
-                    if (add)
-                        CustomFields.Add(new CustomFieldViewModel(cf));
-                }
-            }
-            CustomFields.Sort(c => c.Sort);
+            CustomFieldViewModel.AttachPackageFields(CustomFields, CustomFieldAppliesToEnum.Option);
             foreach (var r in CustomFields)
             {
                 // Removing before adding keeps repeated calls from stacking more than one handler

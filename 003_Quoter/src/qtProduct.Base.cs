@@ -915,26 +915,7 @@ namespace Quoter
         /// </summary>
         internal void AttachCustomFields()
         {
-            foreach (var cf in Global.Package.CustomFields)
-            {
-                if (cf.AppliesTo != CustomFieldAppliesToEnum.Product) continue;
-                var existing = CustomFields.FirstOrDefault(c => c.Name == cf.Name);
-                if (existing != null)
-                {
-                    existing.Sort = cf.Sort;
-                    existing.Category = cf.Category;
-                    existing.HelpText = cf.HelpText;
-                    existing.MinValue = cf.MinValue;
-                    existing.AddsTo = cf.AddsTo;
-                    existing.MaxValue = cf.MaxValue;
-                    existing.Protected = cf.Protected;
-                    existing.EditableWhileLocked = cf.EditableWhileLocked;
-                    existing.Decimals = cf.Decimals;
-                }
-                else
-                    CustomFields.Add(new CustomFieldViewModel(cf));
-            }
-            CustomFields.Sort(c => c.Sort);
+            CustomFieldViewModel.AttachPackageFields(CustomFields, CustomFieldAppliesToEnum.Product);
             foreach (var cf in CustomFields)
             {
                 cf.PropertyChanged -= CustomField_PropertyChanged;
