@@ -392,7 +392,7 @@ namespace Quoter
             Global.Session.UserIsSuperAdmin = Global.User.SuperAdmin.GetValueOrDefault(); // Probable not necessary
         }
 
-        private void companyselect_click(object sender, MouseButtonEventArgs e)
+        private async void companyselect_click(object sender, MouseButtonEventArgs e)
         {
             var img = sender as FrameworkElement;
             if (img != null)
@@ -432,6 +432,21 @@ namespace Quoter
                         Global.OfflineManager.RegisterLoginTime(txtUserName.Text, c.UniqueID);
                     }
 
+                    // The API client is logged in for the picked company; the login event starts the cq:// pipe server and realtime notifications
+                    var userLogin = new SytaBex.Models.UserLogin { UserName = txtUserName.Text, Password = txtPassword.Password, CompanyId = Guid.TryParse(c.UniqueID, out Guid companyGuid) ? companyGuid : null, Client = SytaBex.Models.ClientType.Desktop, ClientVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(), ComputerName = Environment.MachineName };
+                    try
+                    {
+                        if (!Global.Session.OfflineMode)
+                            await Global.APIClient.LoginService.Login(userLogin);
+                    }
+                    catch (Exception exi)
+                    {
+                        Global.Session.RemoteLogTrace(exi);
+                        MessageBox.Show(exi.Message);
+                        Cursor = Cursors.Arrow;
+                        return;
+                    }
+
                     // Store the selected company
                     Global.Session.CompanyID = c.CompanyID;
                     Global.Session.UniqueCompanyID = c.UniqueID;
@@ -441,6 +456,8 @@ namespace Quoter
                     // The session company has to be set before the package file is looked up and
                     // the main window is created.
                     Global.LatestPackageFile = Global.GetLatestPackageFile();
+
+                    Global.EventAggregator.GetEvent<Events.UserLoginEvent>().Publish(userLogin);
 
                     // Load the main window
                     MainWindow mw = new MainWindow();

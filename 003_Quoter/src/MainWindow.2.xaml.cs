@@ -209,6 +209,16 @@ namespace Quoter
                 
             }
 
+            // email through the desktop mail client or through the SMTP editor (ribbonEmail_Quote_Click reads Header and Tag)
+            RadContextMenu email_dropdownmenu = ribbonEmail_Quote.DropDownContent as RadContextMenu;
+            email_dropdownmenu.Items.Clear();
+            foreach (string mailHeader in new[] { sDefaultMailClient, "SMTP" })
+            {
+                RadMenuItem emailMenuItem = new RadMenuItem() { Header = mailHeader, Tag = string.Empty };
+                emailMenuItem.Click += ribbonEmail_Quote_Click;
+                email_dropdownmenu.Items.Add(emailMenuItem);
+            }
+
             // build up the list of available quote templates
             RadContextMenu quotes_dropdownmenu = ribbonGenerate_Quote.DropDownContent as RadContextMenu;
 

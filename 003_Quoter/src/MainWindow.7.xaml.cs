@@ -280,10 +280,11 @@ namespace Quoter
             var deleteOptionButton = CreateButton(ribbonOption_Delete_Click);
             var customProductButton = CreateButton(ribbonAdd_Custom_Product);
 
-            // With no menu items passed, these split buttons get no drop-down content from
-            // CreateSplitButton.
+            // Their drop-down menus are filled from the package's templates in ApplyPackageTheme.
             ribbonGenerate_Quote = CreateSplitButton(ribbonGenerate_Quote_Click);
+            ribbonGenerate_Quote.DropDownContent = new RadContextMenu();
             ribbonEmail_Quote = CreateSplitButton(ribbonEmail_Quote_Click);
+            ribbonEmail_Quote.DropDownContent = new RadContextMenu();
 
             ribbonCumulus_Quote = CreateSplitButton(ribbonCumulus_Quote_Click);
             // Kept in a field, unlike most groups, so the whole group can be reached as one unit.

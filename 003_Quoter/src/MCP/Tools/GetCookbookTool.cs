@@ -5,6 +5,7 @@ using Quoter.MCP.Cookbook;
 
 namespace Quoter.MCP.Tools
 {
+    [McpServerToolType]
     public class GetCookbookTool
     {
         private readonly CookbookProvider _cookbook;

@@ -6,6 +6,7 @@ using Quoter.MCP.Cookbook;
 
 namespace Quoter.MCP.Tools
 {
+    [McpServerToolType]
     public class GetPatternTool
     {
         private readonly CookbookProvider _cookbook;

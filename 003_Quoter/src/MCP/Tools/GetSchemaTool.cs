@@ -3,6 +3,7 @@ using ModelContextProtocol.Server;
 
 namespace Quoter.MCP.Tools
 {
+    [McpServerToolType]
     public class GetSchemaTool
     {
         private readonly CookbookProvider _cookbook;

@@ -3,6 +3,7 @@ using ModelContextProtocol.Server;
 
 namespace Quoter.MCP.Tools
 {
+    [McpServerToolType]
     public class GetTemplatingGuideTool
     {
         private readonly CookbookProvider _cookbook;

@@ -3,6 +3,7 @@ using ModelContextProtocol.Server;
 
 namespace Quoter.MCP.Tools
 {
+    [McpServerToolType]
     public class GetXsltFunctionsTool
     {
         private readonly CookbookProvider _cookbook;
