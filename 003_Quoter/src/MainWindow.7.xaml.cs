@@ -124,6 +124,8 @@ namespace Quoter
             mainWindow = this;
             Resources["VM"] = new MainWindowViewModel();
             mainWindow.Loaded += RibbonWindow_Loaded;
+            // Mouse and key activity in the window keeps the idle logout (App.LogoutIfIdle) from firing.
+            Microsoft.Xaml.Behaviors.Interaction.GetBehaviors(mainWindow).Add(new Quoter.UtilityClasses.UserActivityTrackingBehavior());
 
             var feedbackButton = new System.Windows.Controls.Button();
             feedbackButton.Click += ribbonFeedbackButton_Click;
@@ -149,7 +151,8 @@ namespace Quoter
 
             exceptionViewerControl = new Quoter.ExceptionViewer.ExceptionView();
             notificationGrid = new NotificationGrid();
-            wizardFirstTime = new Quoter.InitialSetup.Wizard();
+            // Hidden until the package has loaded and an admin has not run the first-time setup yet.
+            wizardFirstTime = new Quoter.InitialSetup.Wizard { Visibility = Visibility.Collapsed };
 
             var contentGrid = new System.Windows.Controls.Grid();
             contentGrid.Children.Add(CreateViewHost());
