@@ -81,5 +81,30 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(CurrentAuthor), typeof(Author), typeof(RadChat));
 
         public Author CurrentAuthor { get => (Author)GetValue(CurrentAuthorProperty); set => SetValue(CurrentAuthorProperty, value); }
+
+        public static readonly DependencyProperty DataSourceProperty =
+            DependencyProperty.Register(nameof(DataSource), typeof(System.Collections.IEnumerable), typeof(RadChat));
+
+        public System.Collections.IEnumerable DataSource { get => (System.Collections.IEnumerable)GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
+
+        public static readonly DependencyProperty SendMessageCommandProperty =
+            DependencyProperty.Register(nameof(SendMessageCommand), typeof(System.Windows.Input.ICommand), typeof(RadChat));
+
+        public System.Windows.Input.ICommand SendMessageCommand { get => (System.Windows.Input.ICommand)GetValue(SendMessageCommandProperty); set => SetValue(SendMessageCommandProperty, value); }
+
+        public static readonly DependencyProperty TypingIndicatorTextProperty =
+            DependencyProperty.Register(nameof(TypingIndicatorText), typeof(string), typeof(RadChat));
+
+        public string TypingIndicatorText { get => (string)GetValue(TypingIndicatorTextProperty); set => SetValue(TypingIndicatorTextProperty, value); }
+
+        public static readonly DependencyProperty TypingIndicatorVisibilityProperty =
+            DependencyProperty.Register(nameof(TypingIndicatorVisibility), typeof(Visibility), typeof(RadChat), new PropertyMetadata(Visibility.Collapsed));
+
+        public Visibility TypingIndicatorVisibility { get => (Visibility)GetValue(TypingIndicatorVisibilityProperty); set => SetValue(TypingIndicatorVisibilityProperty, value); }
+
+        public static readonly DependencyProperty MessageTemplateSelectorProperty =
+            DependencyProperty.Register(nameof(MessageTemplateSelector), typeof(DataTemplateSelector), typeof(RadChat));
+
+        public DataTemplateSelector MessageTemplateSelector { get => (DataTemplateSelector)GetValue(MessageTemplateSelectorProperty); set => SetValue(MessageTemplateSelectorProperty, value); }
     }
 }
