@@ -283,7 +283,7 @@ namespace Quoter
 
                                     // Save the company as an offline company
                                     if (Global.Session.OfflineMode == false)
-                                        Global.OfflineManager.SaveUserCompany(Global.User.idUser, c.CompanyID, c.CompanyName, c.Description, p["Logo"] as byte[], c.OfflineProfileExpiryDays, c.UniqueID);
+                                        Global.OfflineManager.SaveUserCompany(dbparam["idUser"].SafeToInt32(), c.CompanyID, c.CompanyName, c.Description, p["Logo"] as byte[], c.OfflineProfileExpiryDays, c.UniqueID);
                                 }
                             }
                         }
@@ -381,7 +381,7 @@ namespace Quoter
                     // null for a reference-type property leaves the property unchanged.
                     if (p.Value == null && i.PropertyType.IsValueType) v = 0;
                     if (v != null)
-                        i.SetValue(Global.User, Convert.ChangeType(v, i.PropertyType), null);
+                        i.SetValue(Global.User, Convert.ChangeType(v, Nullable.GetUnderlyingType(i.PropertyType) ?? i.PropertyType), null);
                 }
             }
 
@@ -428,6 +428,9 @@ namespace Quoter
                     }
                     else
                     {
+                        // Save the offline profile (the user's fields and password hash for this company) for an offline login later
+                        Global.OfflineManager.SaveUser(Newtonsoft.Json.JsonConvert.DeserializeObject<SytaBex.Models.UserFull>(DataObjects.DataObjectBase.GenericObjectToJson(Global.User)), Quoter.OfflineMode.Manager.PasswordHash(txtPassword.Password), c.UniqueID);
+
                         // Register the last date this profile was logged into online, so we can force a new login after a period
                         Global.OfflineManager.RegisterLoginTime(txtUserName.Text, c.UniqueID);
                     }

@@ -127,7 +127,7 @@ namespace Quoter.OfflineMode
             {
                 using (var cmd = new SQLiteCommand("update users set LastOnlineLogin = datetime('now') where lower(Email) = @email and DatabaseUniqueID = @uniqueid", this.sqlCon))
                 {
-                    cmd.Parameters.AddWithValue("@email", sEmail);
+                    cmd.Parameters.AddWithValue("@email", sEmail.ToLower());
                     cmd.Parameters.AddWithValue("@uniqueid", sUniqueID);
                     cmd.ExecuteNonQuery();
                 }
@@ -187,8 +187,8 @@ namespace Quoter.OfflineMode
             {
                 using (var cmd = new SQLiteCommand("select * from users where lower(Email) = @Email", this.sqlCon))
                 {
-                    var companies = new List<CompanyInfo>();
-                    var users = new Dictionary<string, FullUser>();
+                    var iDatabase = 0;
+                    var users = new Dictionary<string, SytaBex.Models.UserFull>();
 
                     cmd.Parameters.AddWithValue("@Email", sEmail);
                     
@@ -196,7 +196,7 @@ namespace Quoter.OfflineMode
                     {
                         while (reader.Read())
                         {
-                            var user = new FullUser();
+                            var user = new SytaBex.Models.UserFull();
                             var props = user.GetType().GetProperties();
                             foreach (var prop in props)
                             {
@@ -230,31 +230,25 @@ namespace Quoter.OfflineMode
                         {
                             if (reader.Read())
                             {
-                                var company = new CompanyInfo
-                                {
-                                    Name = reader["CompanyName"].SafeToString(),
-                                    Description = reader["Description"].SafeToString(),
-                                    Logo = reader["Logo"].SafeTo<byte[]?>(),
-                                    CompanyId = reader["idCompany"].SafeToInt32(),
-                                    UniqueId = reader["UniqueID"].SafeToString(),
-                                    UserData = pair.Value.ToJson()
-                                };
+                                // Same shape as the online LoginUser result: Database1, Database2... each the user's fields plus its CompanyData
+                                var company = new EncodedParam();
+                                company["CompanyName"] = reader["CompanyName"].SafeToString();
+                                company["Description"] = reader["Description"].SafeToString();
+                                company["Logo"] = reader["Logo"].SafeTo<byte[]?>();
+                                company["CompanyID"] = reader["idCompany"].SafeToInt32();
+                                company["UniqueID"] = reader["UniqueID"].SafeToString();
+                                company["OfflineProfileExpiryDays"] = reader["OfflineProfileExpiryDays"].SafeToInt32();
+                                company["LicenseExpires"] = DateTime.Today.AddMonths(2);
 
-                                company.LicenseInfo = new CompanyLicenseInfo() { CurrentUsers = 1, MaxUsers = 2, Expires = DateTime.Today.AddMonths(2)};
+                                var dbparam = new EncodedParam();
+                                foreach (var prop in pair.Value.GetType().GetProperties())
+                                    dbparam[prop.Name] = prop.GetValue(pair.Value);
+                                dbparam["CompanyData"] = new object[] { company };
 
-                                companies.Add(company);
+                                epRet["Database" + (++iDatabase).ToString()] = dbparam;
                             }
                         }
                     }
-
-                    var companyData = new List<string>();
-
-                    foreach (var company in companies)
-                    {
-                        companyData.Add(company.ToJson());
-                    }
-
-                    epRet["Companies"] = companyData.ToArray();
                 }
             }
             catch (Exception ex)
@@ -314,6 +308,15 @@ namespace Quoter.OfflineMode
 
         
         
+        /// <summary>
+        /// The stored form of the offline password: the first four bytes of its SHA-256, the same in every run
+        /// (string.GetHashCode changes per process).
+        /// </summary>
+        internal static int PasswordHash(string sPassword)
+        {
+            return BitConverter.ToInt32(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(sPassword)), 0);
+        }
+
         internal bool ValidateUser(string sEmail, string sPassword)
         {
             bool bReturn = false;
@@ -328,7 +331,7 @@ namespace Quoter.OfflineMode
                     var reader = cmd.ExecuteReader();
                     if (reader.Read())
                     {
-                        if (reader["Password"].SafeToInt32() == sPassword.GetHashCode())
+                        if (reader["Password"].SafeToInt32() == PasswordHash(sPassword))
                         {
                             bReturn = true;
                         }
