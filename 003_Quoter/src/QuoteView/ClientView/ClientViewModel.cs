@@ -48,7 +48,22 @@ namespace Quoter.QuoteView.ClientView
 		public bool IsClientNameEditMode
 		{
 			get => _IsClientNameEditMode;
-			set => SetValueIfChanged(ref _IsClientNameEditMode, value);
+			set
+			{
+				SetValueIfChanged(ref _IsClientNameEditMode, value);
+				RaisePropertyChanged(nameof(ClientInputVisibility));
+				RaisePropertyChanged(nameof(ClientTypeVisibility));
+			}
+		}
+
+		/// <summary>
+		/// The client-name box shows while the name is edited; the client picker shows otherwise.
+		/// </summary>
+		public System.Windows.Visibility ClientInputVisibility => IsClientNameEditMode ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+		public System.Windows.Visibility ClientTypeVisibility
+		{
+			get => IsClientNameEditMode ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+			set => IsClientNameEditMode = value != System.Windows.Visibility.Visible;
 		}
 
 		public TagPalette TagPalette => _TagPalette ?? (_TagPalette = new TagPalette());
@@ -58,7 +73,20 @@ namespace Quoter.QuoteView.ClientView
 
 		private System.Windows.Visibility _TagLabelVisibility = System.Windows.Visibility.Visible;
 		public System.Windows.Visibility TagLabelVisibility { get => _TagLabelVisibility;
-			set => SetValueIfChanged(ref _TagLabelVisibility, value);
+			set
+			{
+				SetValueIfChanged(ref _TagLabelVisibility, value);
+				RaisePropertyChanged(nameof(TagTextBoxVisibility));
+			}
+		}
+
+		/// <summary>
+		/// The new-tag box shows while the tag label is hidden, and the other way round.
+		/// </summary>
+		public System.Windows.Visibility TagTextBoxVisibility
+		{
+			get => TagLabelVisibility == System.Windows.Visibility.Visible ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+			set => TagLabelVisibility = value == System.Windows.Visibility.Visible ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
 		}
 
 		public ObservableCollection<TagViewModel> AvailableTags
