@@ -764,22 +764,39 @@ namespace Quoter.QuoteView.ClientView
 
     private void OnDataContext_Changed(object sender, DependencyPropertyChangedEventArgs e)
     {
+      if (e.OldValue is ClientViewModel oldVm)
+        oldVm.PropertyChanged -= OnViewModel_PropertyChanged;
       ClientViewModel? vm = e.NewValue as ClientViewModel;
       if (vm != null)
       {
-        quote = vm.Quote;
-        // Confirmation state belongs to the previous quote, so it is reset when the view model
-        // changes.
-        _confirmedArchivedClientId = null;
-        _pendingArchivedClientId = null;
-        vm.IsClientNameEditMode = false;
-        SyncClientPickerFromQuote();
-        quote?.Client?.LoadClientLogoFromCacheIfNull();
-        // Contacts are loaded only for an existing client with a positive id.
-        if (quote?.IsNewClient == false && quote?.Client?.ClientID > 0)
-        {
-          LoadContactsForSelectedClient();
-        }
+        vm.PropertyChanged += OnViewModel_PropertyChanged;
+        FollowQuote(vm);
+      }
+    }
+
+    /// <summary>
+    /// One view serves every open quote's tab, so the quote is followed when the view model is
+    /// given another.
+    /// </summary>
+    private void OnViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == nameof(ClientViewModel.Quote) && sender is ClientViewModel vm && vm.Quote != quote)
+        FollowQuote(vm);
+    }
+
+    private void FollowQuote(ClientViewModel vm)
+    {
+      quote = vm.Quote;
+      // Confirmation state belongs to the previous quote, so it is reset when the quote changes.
+      _confirmedArchivedClientId = null;
+      _pendingArchivedClientId = null;
+      vm.IsClientNameEditMode = false;
+      SyncClientPickerFromQuote();
+      quote?.Client?.LoadClientLogoFromCacheIfNull();
+      // Contacts are loaded only for an existing client with a positive id.
+      if (quote?.IsNewClient == false && quote?.Client?.ClientID > 0)
+      {
+        LoadContactsForSelectedClient();
       }
     }
 

@@ -66,6 +66,12 @@ namespace Quoter.QuoteView.ClientView
 			set => IsClientNameEditMode = value != System.Windows.Visibility.Visible;
 		}
 
+		private bool _ClientMode = true;
+		/// <summary>
+		/// The client box's toggle: while off, the buttons that edit and confirm the client name are hidden.
+		/// </summary>
+		public bool ClientMode { get => _ClientMode; set => SetValueIfChanged(ref _ClientMode, value); }
+
 		public TagPalette TagPalette => _TagPalette ?? (_TagPalette = new TagPalette());
 
 		public System.Windows.Media.Color NewTagColour { get => _NewTagColour; set => SetValue(ref _NewTagColour, value); }
