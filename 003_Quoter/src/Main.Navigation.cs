@@ -399,7 +399,8 @@ namespace Quoter
                 // The workflow is picked by the user's default status, not by Active.
                 string startupWorkflow = Global.DocManager.ActiveQuote.FirstWorkflowNameInStatus(Global.User.DefaultQuoteStatus);
                 var manager = new QuoteWorkflowManager();
-                WorkflowStartupPreparation prep = await manager.PrepareStartWorkflow(Global.DocManager.ActiveQuote.idQuote, startupWorkflow);
+                // A quote without a workflow is made Active and saved with none started.
+                WorkflowStartupPreparation prep = string.IsNullOrWhiteSpace(startupWorkflow) ? null : await manager.PrepareStartWorkflow(Global.DocManager.ActiveQuote.idQuote, startupWorkflow);
                 if (prep != null && prep.Success == true)
                 {
                     // When approvals or inputs are still outstanding, the workflow is only
@@ -429,12 +430,10 @@ namespace Quoter
                         Global.DocManager.ActiveQuote.WorkflowOverride = startupWorkflow;
                     }
                 }
-                else
+                else if (prep != null)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        // prep may be null on this branch, and then reading prep.Messages throws
-                        // inside the dispatcher call.
                         MessageBox.Show("Unable to begin the quote workflow:" + System.Environment.NewLine + string.Join(System.Environment.NewLine, prep.Messages), "Cannot start workflow");
                     }));
                 }

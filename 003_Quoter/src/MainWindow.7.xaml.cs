@@ -131,7 +131,6 @@ namespace Quoter
             feedbackButton.Click += ribbonFeedbackButton_Click;
 
             ribbonBar = new RadRibbonView();
-            ribbonBar.SelectionChanged += ribbonBar_SelectionChanged;
             ribbonBar.Items.Add(CreateDashboardTab());
             ribbonBar.Items.Add(CreateQuotesTab());
             ribbonBar.Items.Add(CreateAdminTab());

@@ -2372,7 +2372,9 @@ namespace Quoter
             try
             {
                 qtQuote quote = qtQuote.LoadFromFile(xmlPath, false);
-                quote.ApprovalInfo = approvalInfo;
+                // A quote opened without approval info (an offline copy) keeps the one it was made with.
+                if (approvalInfo != null)
+                    quote.ApprovalInfo = approvalInfo;
 
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     Global.DocManager.Add(quote, true);

@@ -329,7 +329,7 @@ namespace Quoter
             {
                 if (cf.HasErrors)
                 {
-                    errors.AppendLine($"{cf.Name}: {string.Join(", ", cf.GetErrors(nameof(cf.Value)).Cast<object>())}");
+                    errors.AppendLine($"{cf.Name}: {cf.AllErrors}");
                     count++;
                 }
             }
@@ -450,7 +450,9 @@ namespace Quoter
             foreach (var product in products.Where(p => p.idQuoteProduct != 0 && AdvancedCalculation.Configurators.ExternalExcelConfiguration.TempConfigFileExists(p)).ToList())
             {
                 if (message != null) message.Detail = $"Uploading configuration of {product.ProductName}...";
-                var attachment = await Global.APIClient.Attachments.GetConfigWorkbookForProduct(product.idQuoteProduct);
+                Attachment attachment;
+                try { attachment = await Global.APIClient.Attachments.GetConfigWorkbookForProduct(product.idQuoteProduct); }
+                catch (SytaBex.ClientAPI.Exceptions.NotFoundException) { continue; }
                 if (attachment == null) continue;
                 using (var stream = File.OpenRead(AdvancedCalculation.Configurators.ExternalExcelConfiguration.GetTempConfigFilePath(product)))
                     await Global.APIClient.Attachments.Upload(attachment.idAttachment, stream, cancellationToken);

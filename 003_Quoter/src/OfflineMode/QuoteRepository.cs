@@ -191,7 +191,7 @@ namespace Quoter.OfflineMode
                 var response = new DataObjects.Web.Quote.BasicInfo
                 {
                     QuoteXmlLength = fileInfo.Length.SafeToInt32(),
-                    Status = document.SelectSingleNode("Quote/Status").SafeInnerText(),
+                    Status = document.SelectSingleNode("Quote/QuoteStatus").SafeInnerText(),
                     ClientName = document.SelectSingleNode("Quote/Client/ClientName").SafeInnerText(),
                     QuoteNumber = document.SelectSingleNode("Quote/QuoteNumber").SafeInnerText(),
                     QuoteID = document.SelectSingleNode("Quote/idQuote").SafeInnerText().SafeToInt32(),
@@ -199,7 +199,7 @@ namespace Quoter.OfflineMode
                     Modified = fileInfo.LastWriteTime,
                 };
 
-                response.Status = document.SelectSingleNode("Quote/Status").SafeInnerText();
+                response.Status = document.SelectSingleNode("Quote/QuoteStatus").SafeInnerText();
                 response.UserName = document.SelectSingleNode("Quote/User/FullName").SafeInnerText();
 
                 return response;
