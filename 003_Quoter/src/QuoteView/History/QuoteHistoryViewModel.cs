@@ -16,7 +16,17 @@ namespace Quoter.QuoteView.History
 		public qtQuote Quote
 		{
 			get { return _Quote; }
-			set { SetValue(ref _Quote, value); }
+			set
+			{
+				// The tab is shared between quotes: another quote drops this one's history, so the
+				// next visibility change loads its own.
+				if (_Quote != value)
+				{
+					Items.Clear();
+					Loaded = false;
+				}
+				SetValue(ref _Quote, value);
+			}
 		}
 
 		ObservableCollection<QuoteHistoryItemViewModel> _Items = new ObservableCollection<QuoteHistoryItemViewModel>();
