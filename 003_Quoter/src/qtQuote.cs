@@ -636,7 +636,7 @@ namespace Quoter
         private qtOption m_ActiveOption;
         private QuoteApprovalInfo m_ApprovalInfo;
         private IEnumerable<QuoteStage> m_Stages;
-        private ObservableCollection<TagViewModel> m_Tags;
+        private ObservableCollection<TagViewModel> m_Tags = new ObservableCollection<TagViewModel>();
         private ObservableCollection<SignatureParticipant> m_SignatureParticipants = new ObservableCollection<SignatureParticipant>();
         private List<qtFormItem> m_FormItems = new List<qtFormItem>();
         private ObservableCollection<CustomFieldViewModel> m_CustomFields = new ObservableCollection<CustomFieldViewModel>();
