@@ -97,6 +97,7 @@ namespace Quoter.QuoteView.Approval
             RaisePropertyChanged(nameof(RejectedBy));
             RaisePropertyChanged(nameof(RequestedAgo));
             RaisePropertyChanged(nameof(ResponseAgo));
+            RaisePropertyChanged(nameof(CanRespond));
         }
 
         public string UserRequest => m_ApprovalInfo?.ApprovalRequestNotes;
@@ -116,5 +117,57 @@ namespace Quoter.QuoteView.Approval
             m_ApprovalInfo.ApprovalRequested.Value.FuzzyRelativeTime() : "not yet";
         public string ResponseAgo => m_ApprovalInfo?.ApprovalResponse != null ? 
             m_ApprovalInfo.ApprovalResponse.Value.FuzzyRelativeTime() : "not yet";
+
+        /// <summary>
+        /// Approve and Reject show only to an approver of this quote, and only while its request is
+        /// pending.
+        /// </summary>
+        public bool CanRespond => m_Quote?.CanApproveThisQuote == true && Status == ApprovalStatus.Pending;
+
+        DelegateCommand m_ApproveCommand;
+        public DelegateCommand ApproveCommand => m_ApproveCommand ??= new DelegateCommand(() => Respond(true));
+
+        DelegateCommand m_RejectCommand;
+        public DelegateCommand RejectCommand => m_RejectCommand ??= new DelegateCommand(() => Respond(false));
+
+        /// <summary>
+        /// Asks for the approver's note, sends the answer, then reads the quote's approval info back
+        /// from the server so the quote and this view show the outcome.
+        /// </summary>
+        void Respond(bool approve)
+        {
+            var quote = m_Quote;
+            if (quote == null) return;
+
+            var notesWindow = new NotesDialogWindow()
+            {
+                Label = approve ? "Please provide any notes for this approval" : "Please provide the reason for rejecting this quote",
+                HeaderContent = approve ? "Approval Notes" : "Rejection Notes",
+                MaxLength = 256,
+                Owner = Telerik.Windows.Controls.ParentOfTypeExtensions.ParentOfType<Window>(Global.TheMainWindow)
+            };
+            if (notesWindow.ShowDialog() != true) return;
+            var notes = notesWindow.NotesContent;
+
+            Task.Run(async () =>
+            {
+                try
+                {
+                    if (approve)
+                        await Global.Session.ApproveQuote(quote.idQuote, notes, quote.QuoteNumber);
+                    else
+                        await Global.Session.RejectQuote(quote.idQuote, notes, quote.QuoteNumber);
+
+                    Global.Session.GetQuoteXML(quote.idQuote, out var approvalInfo);
+                    if (approvalInfo != null)
+                        Application.Current.Dispatcher.Invoke(() => quote.ApplyApprovalInfo(approvalInfo));
+                }
+                catch (Exception ex)
+                {
+                    Application.Current.Dispatcher.Invoke(() =>
+                        Telerik.Windows.Controls.RadWindow.Alert((approve ? "Unable to approve quote: " : "Unable to reject quote: ") + ex.Message));
+                }
+            });
+        }
     }
 }
