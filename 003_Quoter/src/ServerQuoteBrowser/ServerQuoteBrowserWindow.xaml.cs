@@ -95,7 +95,6 @@ namespace Quoter.ServerQuoteBrowser
 
     private void btnCancel_Click(object sender, RoutedEventArgs e)
     {
-      this.DialogResult = false;
       this.Close();
     }
 
