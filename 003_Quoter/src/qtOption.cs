@@ -1240,9 +1240,26 @@ namespace Quoter
 
         #region Event Handling
         // Properties whose changes do not affect the option totals, so they
-        // don't trigger a recalculation.
+        // don't trigger a recalculation. The values CalcSummary itself computes are among them:
+        // they are raised when the lines resume notifications at its end.
         private static readonly HashSet<string> IgnorePropertiesForRecalc = new HashSet<string>
         {
+            nameof(qtProduct.SalesPrice),
+            nameof(qtProduct.NetSalesPrice),
+            nameof(qtProduct.EffectiveSalesPrice),
+            nameof(qtProduct.EffectiveSalesPriceWithChildren),
+            nameof(qtProduct.BasePriceWithChildren),
+            nameof(qtProduct.SalesPriceWithChildren),
+            nameof(qtProduct.MonthlyWithChildren),
+            nameof(qtProduct.OnceOffWithChildren),
+            nameof(qtProduct.RetailPriceWithChildren),
+            nameof(qtProduct.SourceCostWithChildren),
+            nameof(qtProduct.MonthlyCostWithChildren),
+            nameof(qtProduct.MonthlyRetailWithChildren),
+            nameof(qtProduct.OnceOffCostWithChildren),
+            nameof(qtProduct.OnceOffRetailWithChildren),
+            nameof(qtProduct.TotalQuantity),
+            nameof(qtProduct.IncludeInQuote),
             nameof(qtProduct.ProductName),
             nameof(qtProduct.Description),
             nameof(qtProduct.PartNumber),

@@ -413,7 +413,9 @@ namespace Quoter
 
                 if (price != null)
                 {
-                    PriceListPrice = price;
+                    // A quote line gets its own copy, so changing its prices leaves the package's
+                    // price list as it is.
+                    PriceListPrice = m_ProductOfPackage ? price : price.CloneForNewProduct(this);
                     CopyPricesFrom(price);
                 }
                 else
@@ -1157,11 +1159,19 @@ namespace Quoter
         #region Notification
         /// <summary>
         /// While suppressed (during the option's calculation) values still change and mark the
-        /// record dirty, but no PropertyChanged is raised.
+        /// record dirty, but no PropertyChanged is raised; the properties that changed are raised
+        /// once when it resumes.
         /// </summary>
         internal void SuppressPropertyChange(bool suppress)
         {
             m_SuppressPropertyChange = suppress;
+            if (!suppress)
+            {
+                var changed = m_SuppressedChanges.ToList();
+                m_SuppressedChanges.Clear();
+                foreach (var name in changed)
+                    RaisePropertyChanged(name);
+            }
         }
 
         private void Set<T>(ref T member, T newValue, [CallerMemberName] string name = null)
@@ -1169,7 +1179,10 @@ namespace Quoter
             if (Equals(member, newValue)) return;
             member = newValue;
             if (m_SuppressPropertyChange)
+            {
                 HandlePropertyChanged(this, new PropertyChangedEventArgs(name));
+                m_SuppressedChanges.Add(name);
+            }
             else
                 OnPropertyChanged(name);
         }
@@ -1314,6 +1327,7 @@ namespace Quoter
         private Collection<CalculationMessage> m_CalculationMessages;
         private CalcMessagesViewModel _CalcMessagesVM;
         private bool m_SuppressPropertyChange;
+        private readonly HashSet<string> m_SuppressedChanges = new HashSet<string>();
         #endregion
     }
 }
