@@ -323,7 +323,7 @@ namespace Quoter.AdvancedCalculation
 
 				if( this.WorkbookContent.ValueIsNull() || this.WorkbookContent.Resolved == false)
 				{
-					byte[] byteArray = await this.WorkbookContent.ResolveValueAsync();
+					byte[] byteArray = await this.WorkbookContent.ResolveValueAsync().ConfigureAwait(false);
 					this.WorkbookContent.SetValue( byteArray );  
 				}
 

@@ -44,6 +44,8 @@ namespace Quoter.AdvancedCalculation
 			if (product.IsCalculated && product.CalculationWorkbook != null)
 			{
 				var calcBook = product.CalculationWorkbook;
+				// The package's workbooks are read when first needed.
+				if (calcBook.Workbook == null) calcBook.LoadWorkbook().GetAwaiter().GetResult();
 				// Input fields with no sheet name are skipped; a field with a sheet name that is
 				// not in the workbook is skipped as well.
 				foreach (CalcField field in product.CalcCollection.CalculationFields.Where(f => f.Direction == CalcFieldDirection.Input).Where(f => !string.IsNullOrEmpty(f.Sheet)))
@@ -104,6 +106,8 @@ namespace Quoter.AdvancedCalculation
 			if (product.IsCalculated && product.CalculationWorkbook != null)
 			{
 				var calcBook = product.CalculationWorkbook;
+				// The package's workbooks are read when first needed.
+				if (calcBook.Workbook == null) calcBook.LoadWorkbook().GetAwaiter().GetResult();
 				foreach (CalcField field in product.CalcCollection.CalculationFields.Where(f => f.Direction == CalcFieldDirection.Output))
 				{
 					var sheet = calcBook.Workbook.Worksheets.GetByName(field.Sheet);
