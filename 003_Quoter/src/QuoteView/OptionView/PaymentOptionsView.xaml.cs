@@ -27,6 +27,7 @@ namespace Quoter.QuoteView.OptionView
             try
             {
                 BuildAndShowMenu();
+                paymentOptionsMenu.IsOpen = true;
             }
             catch (Exception e2)
             {
