@@ -748,20 +748,42 @@ namespace Quoter.QuoteView.OptionView
                 cm.DataContext = rowElement.DataContext;
         }
 
+        private void OnLineDiscount_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
+        {
+            qtProduct prod = sender.GetDataContextObject<qtProduct>();
+            if (prod == null) return;
+            LineDiscountWindow window = new LineDiscountWindow();
+            window.Owner = Global.TheMainWindow.ParentOfType<Window>();
+            window.DataContext = prod;
+            window.ShowDialog();
+        }
+
+        private void OnLineMarkup_Click(object sender, Telerik.Windows.RadRoutedEventArgs e)
+        {
+            qtProduct prod = sender.GetDataContextObject<qtProduct>();
+            if (prod == null) return;
+            LineMarkupWindow window = new LineMarkupWindow();
+            window.Owner = Global.TheMainWindow.ParentOfType<Window>();
+            window.DataContext = prod;
+            window.ShowDialog();
+        }
+
         private void OnCustomFieldsClicked(object sender, RoutedEventArgs e)
         {
             qtProduct prod = ((FrameworkElement)sender).GetDataContextObject<qtProduct>();
             if (prod == null) return;
 
             var toggleButton = sender as RadToggleButton;
-            var grid = toggleButton.Tag as RadGridView;
-            GridViewRow row = grid.GetRowForItem(prod);
+            // The row of the grid the product sits in, if it sits in one; a line of the option's
+            // list shows its fields through ShowCustomFields alone.
+            GridViewRow row = toggleButton.ParentOfType<GridViewRow>();
             // Here an indeterminate state counts as unchecked, whereas the notes and accessories
             // toggles treat it as checked.
             prod.ShowCustomFields = toggleButton.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
             // Row details stay open while either custom fields or calculation notes are on, so
             // each toggle recomputes from both flags.
-            row.DetailsVisibility = (prod.ShowCustomFields == Visibility.Visible || prod.ShowCalculationNotes) ? Visibility.Visible : Visibility.Collapsed;
+            if (row != null)
+                row.DetailsVisibility = (prod.ShowCustomFields == Visibility.Visible || prod.ShowCalculationNotes) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void OnAccessoriesClicked(object sender, RoutedEventArgs e)
@@ -802,9 +824,9 @@ namespace Quoter.QuoteView.OptionView
 
             var toggleButton = sender as RadToggleButton;
             prod.ShowCalculationNotes = toggleButton.IsChecked != false;
-            var grid = toggleButton.Tag as RadGridView;
-            GridViewRow row = grid.GetRowForItem(prod);
-            row.DetailsVisibility = (prod.ShowCustomFields == Visibility.Visible || prod.ShowCalculationNotes) ? Visibility.Visible : Visibility.Collapsed;
+            GridViewRow row = toggleButton.ParentOfType<GridViewRow>();
+            if (row != null)
+                row.DetailsVisibility = (prod.ShowCustomFields == Visibility.Visible || prod.ShowCalculationNotes) ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }
