@@ -6,7 +6,7 @@ namespace SytaBex.DocSigningInterface
 {
     public enum DocumentSigningEventType
     {
-        Info, Created, Sent, Signed, Updated, Completed, Error, Abandoned, Pending, Viewed, Declined, Expired, DocumentAvailable, Unknown, Approved, DocumentCC_CarbonCopy
+        Info, Created, Sent, Signed, Updated, Completed, Error, Abandoned, Pending, Viewed, Declined, Expired, DocumentAvailable, Unknown, Approved
     }
 
 

@@ -5,6 +5,6 @@ namespace SytaBex.DocSigningInterface
     /// </summary>
     public enum SignatureParticipantType
     {
-        Signer, Approver, Editor, Observer, Owner, Witness, Notary, Client
+        Signer, Approver, Editor, Observer, Owner, Witness, Notary
     }
 }

@@ -3,7 +3,8 @@
 // audit events (GET envelopes/{id}/audit_events), users (GET/POST users); and the OAuth userinfo call (GET /oauth/userinfo).
 // Loopback, in-memory: it keeps the envelopes and users it is sent and answers from them; the audit trail records
 // what happened to each envelope here. Requests need a bearer token (when started with --AccessToken, that one).
-// Sign-in itself (token issue) is not rebuilt.
+// Sign-in itself (token issue) is not rebuilt: the token stands for the user the server was started with
+// (--AccountId, --UserName, --UserEmail), who is a user of that account and whom userinfo answers with.
 using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -50,6 +51,13 @@ public static class DocuSignStandIn
         var app = builder.Build();
         var store = app.Services.GetRequiredService<DocuSignStore>();
         var requiredToken = app.Configuration["AccessToken"];
+        var startAccountId = app.Configuration["AccountId"];
+        var startUser = new JsonObject { ["userId"] = Guid.NewGuid().ToString(), ["userName"] = app.Configuration["UserName"], ["email"] = app.Configuration["UserEmail"] };
+        if (!string.IsNullOrEmpty(startAccountId))
+        {
+            store.Touch(startAccountId);
+            if (!string.IsNullOrWhiteSpace((string)startUser["email"])) store.Users[startAccountId] = new List<JsonObject> { startUser };
+        }
 
         app.Use(async (context, next) =>
         {
@@ -177,9 +185,13 @@ public static class DocuSignStandIn
             lock (users) return Results.Ok(new { users = users.Select(u => u.DeepClone()).ToList(), resultSetSize = users.Count.ToString() });
         });
 
-        // The accounts this server has been sent anything for; the first one is the default.
+        // The signed-in user and the accounts this server was started with or has been sent anything for; the first
+        // one is the default.
         app.MapGet("/oauth/userinfo", (HttpRequest request) => Results.Ok(new
         {
+            sub = (string)startUser["userId"],
+            name = (string)startUser["userName"],
+            email = (string)startUser["email"],
             accounts = store.Accounts.Select((a, i) => new
             {
                 account_id = a,

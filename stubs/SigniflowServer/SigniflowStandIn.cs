@@ -1,7 +1,9 @@
 // Stand-in for the Signiflow REST API server: Document create (POST /Document), get
 // (GET /Document/{id}), download (GET /Document/Download/{id}) and User get (GET /User/{id}).
 // Loopback, in-memory: it keeps the documents it is sent and answers from them. Every request
-// must carry the X-API-Key it was started with (setting "ApiKey"); others get 401.
+// must carry the X-API-Key it was started with (setting "ApiKey"); others get 401. The key's user, with
+// the names it holds, is started with it (--UserEmail, --UserFirstName, --UserLastName); any other owner
+// email becomes a user with no names.
 using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -16,6 +18,8 @@ public static class SigniflowStandIn
     {
         public long Id { get; init; }
         public string Email { get; init; }
+        public string FirstName { get; init; }
+        public string LastName { get; init; }
     }
 
     public sealed class StoredDocument
@@ -41,6 +45,9 @@ public static class SigniflowStandIn
         var documents = new ConcurrentDictionary<long, StoredDocument>();
         var users = new ConcurrentDictionary<string, StoredUser>(StringComparer.OrdinalIgnoreCase);
         long nextDocumentId = 0, nextUserId = 0, nextParticipantId = 0;
+        var userEmail = app.Configuration["UserEmail"];
+        if (!string.IsNullOrWhiteSpace(userEmail))
+            users[userEmail] = new StoredUser { Id = ++nextUserId, Email = userEmail, FirstName = app.Configuration["UserFirstName"], LastName = app.Configuration["UserLastName"] };
 
         app.Use(async (context, next) =>
         {
@@ -116,7 +123,14 @@ public static class SigniflowStandIn
 
         app.MapGet("/User/{id:long}", (long id) =>
             users.Values.FirstOrDefault(u => u.Id == id) is { } u
-                ? Results.Ok(new { id = u.Id, email = u.Email })
+                ? Results.Ok(new
+                {
+                    id = u.Id,
+                    email = u.Email,
+                    userFirstName = u.FirstName,
+                    userLastName = u.LastName,
+                    userFullName = $"{u.FirstName} {u.LastName}".Trim()
+                })
                 : Results.NotFound(new { title = "Not found", message = $"User {id} does not exist" }));
 
         return app;

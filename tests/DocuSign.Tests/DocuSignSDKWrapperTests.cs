@@ -89,6 +89,18 @@ public class DocuSignSDKWrapperTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task GetUsers_OnAFreshServer_ListsTheAccountAndUserItWasStartedWith()
+    {
+        await using var fresh = DocuSignStandIn.Build(["--urls", "http://127.0.0.1:0", "--AccessToken", "token-1", "--AccountId", "acc-2", "--UserName", "Ann Lee", "--UserEmail", "ann@example.com"]);
+        await fresh.StartAsync();
+        sdk.OAuthBasePath = fresh.Urls.First();
+
+        var users = await sdk.GetUsersAsync(token, CancellationToken.None);
+
+        Assert.Equal("ann@example.com", Assert.Single(users).Email);
+    }
+
+    [Fact]
     public async Task TokenNearExpiryNeedsSignIn_AndUnknownEnvelopeThrows()
     {
         var nearExpiry = new DocuSignTokenSet { AccessToken = "token-1", ExpiresAtUtc = DateTimeOffset.UtcNow.AddMinutes(1).ToString("o") };

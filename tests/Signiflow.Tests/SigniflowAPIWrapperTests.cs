@@ -11,7 +11,7 @@ public class SigniflowAPIWrapperTests : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        server = SigniflowStandIn.Build(["--urls", "http://127.0.0.1:0", "--ApiKey", "key-1"]);
+        server = SigniflowStandIn.Build(["--urls", "http://127.0.0.1:0", "--ApiKey", "key-1", "--UserEmail", "owner@example.com", "--UserFirstName", "Olive", "--UserLastName", "Owen"]);
         await server.StartAsync();
         baseUrl = server.Urls.First();
     }
@@ -42,7 +42,8 @@ public class SigniflowAPIWrapperTests : IAsyncLifetime
         var doc = await api.GetExistingDocumentAsync(created.documentId);
         Assert.Equal("In Progress", doc.status);
         Assert.Equal(["ann@example.com", "bob@example.com"], doc.participants.Select(p => p.email));
-        Assert.Equal("owner@example.com", (await api.GetUser(doc.ownerId)).email);
+        var owner = await api.GetUser(doc.ownerId);
+        Assert.Equal(("owner@example.com", "Olive Owen"), (owner.email, owner.userFullName));
 
         using var stream = await api.DownloadPDF(created.documentId);
         using var copy = new MemoryStream();

@@ -15,8 +15,8 @@ public class RequestSignatureFormViewModel : ViewModel
     }
 
     /// <summary>
-    /// Seeds the participant list from the quote and, when no signatory or no client exists, adds a
-    /// default one from the quote's user or client data.
+    /// Seeds the participant list from the quote and, when no owner or no signer exists, adds the
+    /// quote's user as the owner or the client as the signer.
     /// </summary>
     public RequestSignatureFormViewModel(SigningService signingService, qtQuote quote, string documentName)
     {
@@ -29,25 +29,25 @@ public class RequestSignatureFormViewModel : ViewModel
         // load participants
         this.SigningService.Participants = quote.SignatureParticipants;
 
-        // ensure the signing user is registered
-        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Signer))
+        // ensure the quote's user is registered as the document owner
+        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Owner))
         {
 
-            // add the user to the signers list
+            // add the user as the owner
             SignatureParticipant user = new()
             {
                 Email = quote.User.Email,
                 FirstName = quote.User.FirstName,
                 LastName = quote.User.Surname,
-                ParticipantType = SignatureParticipantType.Signer,
+                ParticipantType = SignatureParticipantType.Owner,
                 Phone = String.IsNullOrWhiteSpace(quote.User.Cellphone) ? quote.User.BusinessPhone : quote.User.Cellphone,
                 SignOrder = 1,
             };
             this.SigningService.Participants.Add(user);
         }
 
-        // ensure the client is registered
-        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Client))
+        // ensure the client is registered as a signer
+        if (!this.SigningService.Participants.Any(p => p.ParticipantType == SignatureParticipantType.Signer))
         {
 
             // convert quote.Client.ContactName to first and last name
@@ -62,14 +62,14 @@ public class RequestSignatureFormViewModel : ViewModel
                 Email = quote.Client.Email,
                 FirstName = firstName,
                 LastName = lastName,
-                ParticipantType = SignatureParticipantType.Client,
+                ParticipantType = SignatureParticipantType.Signer,
                 Phone = String.IsNullOrWhiteSpace(quote.Client.Phone) ? quote.Client.MobileNumber : quote.Client.Phone,
                 SignOrder = 2,
             };
             this.SigningService.Participants.Add(client);
         }
 
-        // Puts the defaults, signatory 1 and client 2, into signing order before the form is
+        // Puts the defaults, owner 1 and client 2, into signing order before the form is
         // shown.
         signingService.OrderParticipants();
     }

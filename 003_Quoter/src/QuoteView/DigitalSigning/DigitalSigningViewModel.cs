@@ -368,9 +368,9 @@ namespace Quoter.QuoteView.DigitalSigning
                     if (events is not null)
                     {
                         Events = new ObservableCollection < object >( events);
-                        // Here the count is the number of carbon-copy events, e.g. 2 CC events
-                        // among 7 events gives 2.
-                        DocumentCount = events.Where(e => e.EventType == DocumentSigningEventType.DocumentCC_CarbonCopy).Count();
+                        // Each service reports one Created event per document it sent, so 2
+                        // documents among 7 events gives 2.
+                        DocumentCount = events.Where(e => e.EventType == DocumentSigningEventType.Created).Count();
                     }
                     else
                     {
