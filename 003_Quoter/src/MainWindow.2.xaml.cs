@@ -514,6 +514,7 @@ namespace Quoter
                 selProd = e.AddedItems[0] as qtProduct;
             }
 
+            VM.SelectedProduct = selProd;
             Global.EventAggregator.GetEvent<ProductListSelectionChanged>().Publish(selProd);
         }
 
@@ -536,6 +537,7 @@ namespace Quoter
             if(listBoxItem != null)
             {
                 var product = listBoxItem.DataContext as qtProduct;
+                VM.SelectedProduct = product;
                 Global.EventAggregator.GetEvent<ProductListSelectionChanged>().Publish(product);
             }
         }

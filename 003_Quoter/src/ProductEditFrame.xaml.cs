@@ -1058,7 +1058,7 @@ namespace Quoter
             if (p == null) return;
 
             p.StockLevelMessage = string.Empty;
-            p.StockNotification.BaseColour = System.Windows.Media.Colors.Red;
+            p.AddStockNotification().BaseColour = System.Windows.Media.Colors.Red;
         }
 
         private void OnRemoveStockNotification_Click(object sender, RoutedEventArgs e)
@@ -1623,7 +1623,7 @@ namespace Quoter
                     return;
                 }
 
-                var old = Global.Package.CalculationWorkbooks.SingleOrDefault(w => w.ID == pContext.fidConfigurationWorkbook);
+                var old = pContext.ConfigurationWorkbook;
                 if (old != null && old.OpenExternal)
                 {
                     Global.Package.CalculationWorkbooks.Remove(old);
@@ -1666,12 +1666,12 @@ namespace Quoter
         {
             qtProduct pContext = base.DataContext as qtProduct;
 
-            var old = Global.Package.CalculationWorkbooks.SingleOrDefault(w => w.ID == pContext.fidConfigurationWorkbook);
+            var old = pContext.ConfigurationWorkbook;
             if (old != null && old.OpenExternal)
             {
+                pContext.ConfigurationWorkbook = null;
                 Global.Package.CalculationWorkbooks.Remove(old);
                 Global.Package.AddRecordForDeletion(old);
-                pContext.CalcWorkbook = 0;
             }
         }
 

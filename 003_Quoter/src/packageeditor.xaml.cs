@@ -1030,7 +1030,7 @@ public partial class PackageEditorWindow
                     return;
                 }
 
-                Quoter.Tags.TagSetupControlViewModel tagsVm = await Application.Current.Dispatcher.InvokeAsync(() => tagsSetupControl.DataContext as Quoter.Tags.TagSetupControlViewModel);
+                Quoter.Tags.TagSetupControlViewModel tagsVm = await Application.Current.Dispatcher.InvokeAsync(() => tagsSetupControl.Resources["VM"] as Quoter.Tags.TagSetupControlViewModel);
                 // A failed tag save brings the Tags tab forward and stops the save.
                 if (!await tagsVm.Save())
                 {

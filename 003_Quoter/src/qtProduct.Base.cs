@@ -127,7 +127,9 @@ namespace Quoter
             m_CalcCollection = null;
             CalculationString = source.CalculationString;
             m_CalcWorkbook = source.m_CalcWorkbook;
+            m_CalculationWorkbook = source.m_CalculationWorkbook;
             m_fidConfigurationWorkbook = source.m_fidConfigurationWorkbook;
+            m_ConfigurationWorkbook = source.m_ConfigurationWorkbook;
             m_ConfigSheet = source.m_ConfigSheet;
             m_ConfigPartColumn = source.m_ConfigPartColumn;
             m_ConfigQuantityColumn = source.m_ConfigQuantityColumn;
@@ -740,9 +742,10 @@ namespace Quoter
         }
 
         // A change below is reported on this product too, so the option that listens to its
-        // lines recalculates.
+        // lines recalculates, and marks it changed, so the package saves it with its accessories.
         private void Child_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            HandlePropertyChanged(this, e);
             if (!m_SuppressPropertyChange)
                 RaisePropertyChanged(e.PropertyName);
         }
@@ -898,6 +901,7 @@ namespace Quoter
         {
             property.Parent = this;
             CustomProperties.Add(property);
+            IsDirty = true;
         }
 
         internal void RemoveCustomProperty(qtCustomProductProperty property)
@@ -985,6 +989,7 @@ namespace Quoter
         {
             image.Parent = this;
             AttachedImages.Add(image);
+            IsDirty = true;
         }
 
         internal void RemoveAttachedImage(qtProductImage image)
@@ -1031,27 +1036,43 @@ namespace Quoter
             }
         }
 
-        /// <summary>The id of the calculation workbook (0 for none).</summary>
+        /// <summary>
+        /// The id of the calculation workbook (0 for none). A linked workbook is kept as an object,
+        /// so one not saved yet gives its id when the product is saved after it.
+        /// </summary>
         [DataMember(Name = "fidCalculationWorkbook")]
-        public int CalcWorkbook { get => m_CalcWorkbook; set { Set(ref m_CalcWorkbook, value); RaisePropertyChanged(nameof(CalculationWorkbook)); } }
+        public int CalcWorkbook { get => m_CalculationWorkbook?.ID ?? m_CalcWorkbook; set { m_CalculationWorkbook = null; Set(ref m_CalcWorkbook, value); RaisePropertyChanged(nameof(CalculationWorkbook)); } }
 
         [XmlIgnore]
         [JsonIgnore]
         public CalculationWorkbook CalculationWorkbook
         {
-            get => m_CalcWorkbook == 0 ? null : Global.Package?.CalculationWorkbooks?.FirstOrDefault(w => w.ID == m_CalcWorkbook);
-            set => CalcWorkbook = value?.ID ?? 0;
+            get => m_CalculationWorkbook ?? (m_CalcWorkbook == 0 ? null : Global.Package?.CalculationWorkbooks?.FirstOrDefault(w => w.ID == m_CalcWorkbook));
+            set
+            {
+                if (value == CalculationWorkbook) return;
+                m_CalculationWorkbook = value;
+                m_CalcWorkbook = value?.ID ?? 0;
+                OnPropertyChanged(nameof(CalculationWorkbook));
+            }
         }
 
+        /// <summary>Same as CalcWorkbook, for the configuration workbook.</summary>
         [DataMember]
-        public int fidConfigurationWorkbook { get => m_fidConfigurationWorkbook; set { Set(ref m_fidConfigurationWorkbook, value); RaisePropertyChanged(nameof(ConfigurationWorkbook)); } }
+        public int fidConfigurationWorkbook { get => m_ConfigurationWorkbook?.ID ?? m_fidConfigurationWorkbook; set { m_ConfigurationWorkbook = null; Set(ref m_fidConfigurationWorkbook, value); RaisePropertyChanged(nameof(ConfigurationWorkbook)); } }
 
         [XmlIgnore]
         [JsonIgnore]
         public CalculationWorkbook ConfigurationWorkbook
         {
-            get => m_fidConfigurationWorkbook == 0 ? null : Global.Package?.CalculationWorkbooks?.FirstOrDefault(w => w.ID == m_fidConfigurationWorkbook);
-            set => fidConfigurationWorkbook = value?.ID ?? 0;
+            get => m_ConfigurationWorkbook ?? (m_fidConfigurationWorkbook == 0 ? null : Global.Package?.CalculationWorkbooks?.FirstOrDefault(w => w.ID == m_fidConfigurationWorkbook));
+            set
+            {
+                if (value == ConfigurationWorkbook) return;
+                m_ConfigurationWorkbook = value;
+                m_fidConfigurationWorkbook = value?.ID ?? 0;
+                OnPropertyChanged(nameof(ConfigurationWorkbook));
+            }
         }
 
         [DataMember] public string ConfigSheet { get => m_ConfigSheet; set => Set(ref m_ConfigSheet, value); }
@@ -1292,7 +1313,9 @@ namespace Quoter
         private CalcCollection m_CalcCollection;
         private string m_CalculationString;
         private int m_CalcWorkbook;
+        private CalculationWorkbook m_CalculationWorkbook;
         private int m_fidConfigurationWorkbook;
+        private CalculationWorkbook m_ConfigurationWorkbook;
         private string m_ConfigSheet;
         private string m_ConfigPartColumn;
         private string m_ConfigQuantityColumn;

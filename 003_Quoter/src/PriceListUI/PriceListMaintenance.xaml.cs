@@ -33,14 +33,16 @@ namespace Quoter.PriceListUI
             // The grid has to generate a row for the item just added before IndexOf and selection
             // can find it.
             this.UpdateLayout(); // Force layout update to make sure the new item is rendered
-            var rowIndex = radGrid.Items.IndexOf(e.NewItem);
+            // The grid's rows are the list view models, so the row is the one holding the new list.
+            var newRow = radGrid.Items.OfType<PriceListItemViewModel>().FirstOrDefault(p => p.PriceList == e.NewItem);
+            var rowIndex = radGrid.Items.IndexOf(newRow);
             // IndexOf returns -1 when the grid does not hold the item. In that case nothing is
             // selected or put into edit mode.
             if (rowIndex != -1)
             {
                 // Ensure the grid is focused and the new row is visible
                 radGrid.IsSynchronizedWithCurrentItem = true;
-                radGrid.SelectedItem = e.NewItem;
+                radGrid.SelectedItem = newRow;
 
                 radGrid.BeginEdit(); // Switch to edit mode for the new row
             }

@@ -131,6 +131,9 @@ namespace Quoter.Tags
         {
             this.IsValid = true;
 
+            // The tags load when their tab is first shown; never loaded, there is nothing to save.
+            if (_InitialList == null) return true;
+
             // Renumbering here keeps Sort in step with the grid even when no collection change
             // fired.
             this.ApplySortIndicies();

@@ -52,6 +52,8 @@ namespace Quoter.AdvancedCalculation.UI
 				// A product counts as calculated only while at least one field has a direction
 				// other than None.
 				ctx.IsCalculated = ctx.CalcCollection.CalculationFields.Any(f => f.Direction != CalcFieldDirection.None);
+				// The fields are stored in CalculationString, which raises no change of its own.
+				ctx.IsDirty = true;
 			}
 		}
 
@@ -70,13 +72,16 @@ namespace Quoter.AdvancedCalculation.UI
 			selectionField = sender.GetDataContextObject<CalcField>();
 		}
 
-		private void OnWorkbook_Changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+		/// <summary>
+		/// The chosen workbook's content is read (once) before the spreadsheet shows it.
+		/// </summary>
+		private async void OnWorkbook_Changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
-			if (e.AddedItems != null && e.AddedItems.Count > 0)
+			if (e.AddedItems != null && e.AddedItems.Count > 0 && e.AddedItems[0] is CalculationWorkbook cw)
 			{
-				var book = (e.AddedItems[0] as CalculationWorkbook)?.Workbook;
-				if (book != null)
-					radSpreadsheet.Workbook = (e.AddedItems[0] as CalculationWorkbook).Workbook;
+				await cw.LoadWorkbook();
+				if (cw.Workbook != null)
+					radSpreadsheet.Workbook = cw.Workbook;
 			}
 		}
 
@@ -146,6 +151,8 @@ namespace Quoter.AdvancedCalculation.UI
 		{
 			selectionField.Sheet = radSpreadsheet.ActiveWorksheet.Name;
 			selectionField.Cell = NameConverter.ConvertCellIndexToName(editor.Selection.ActiveCellIndex);
+			if (DataContext is qtProduct product)
+				product.IsDirty = true;
 
 			if (resetSelectionMode)
 			{

@@ -22,8 +22,18 @@ namespace Quoter.AdvancedCalculation.UI
         public WorkbookManagerWindow()
         {
             InitializeComponent();
+            DataContext = Global.Package;
 
             workbookEditor.WorkbookContextChanged += Editor_WorkbookChanged;
+        }
+
+        /// <summary>
+        /// A workbook's content is read when it is first selected; the editor shows it once loaded.
+        /// </summary>
+        private async void OnWorkbook_SelectionChanged(object sender, SelectionChangeEventArgs e)
+        {
+            if (workbookGrid.SelectedItem is CalculationWorkbook cw)
+                await cw.LoadWorkbook();
         }
 
         /// <summary>
@@ -51,7 +61,7 @@ namespace Quoter.AdvancedCalculation.UI
 
         private void OnAdd_Click(object sender, RoutedEventArgs e)
         {
-            var wb = new CalculationWorkbook();
+            var wb = new CalculationWorkbook() { Workbook = new Workbook() };
             Global.Package.CalculationWorkbooks.Add(wb);
             m_addedWorksheets.Add(wb);
         }
@@ -92,14 +102,15 @@ namespace Quoter.AdvancedCalculation.UI
         }
 
         /// <summary>
-        /// Every workbook still in the package is written to XML, while deleted ones are only
-        /// recorded for deletion.
+        /// Every workbook loaded in this window is written to XML and marked for the next package
+        /// save, while deleted ones are only recorded for deletion.
         /// </summary>
         private void OnOK_Click(object sender, RoutedEventArgs e)
         {
-            foreach (var wb in Global.Package.CalculationWorkbooks)
+            foreach (var wb in Global.Package.CalculationWorkbooks.Where(w => w.Workbook != null))
             {
                 wb.SaveWorkbookToXml();
+                wb.IsDirty = true;
             }
             Global.Package.AddRecordsForDeletion(m_removedWorksheets);
 

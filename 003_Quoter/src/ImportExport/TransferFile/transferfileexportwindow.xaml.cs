@@ -30,12 +30,10 @@ namespace Quoter.ImportExport.TransferFile
             DataContext = this;
             InitializeComponent();
 
-            _ = Task.Factory.StartNew(() =>
-            {
-                // Every product starts ticked for export.
-                foreach (var item in Global.ProductList)
-                    Rows.Add(new TransferProduct { ExportThis = true, ProductId = item.idProduct, PartNumber = item.PartNumber, ProductName = item.ProductName, Category = item.Category });
-            });
+            // Every product starts ticked for export. Rows is bound by the grid, so it is filled
+            // here on the UI thread.
+            foreach (var item in Global.ProductList)
+                Rows.Add(new TransferProduct { ExportThis = true, ProductId = item.idProduct, PartNumber = item.PartNumber, ProductName = item.ProductName, Category = item.Category });
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
