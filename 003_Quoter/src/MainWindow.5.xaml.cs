@@ -194,6 +194,7 @@ namespace Quoter
 
         private void ribbonCompanyAdmin_OrgChartView(object sender, RoutedEventArgs e)
         {
+            Global.EventAggregator.GetEvent<CompanyAdminViewSelect>().Publish(CompanyAdminViewModel.PageSelection.OrgChart);
             rbnToggle_CompanyAdmin_ViewCompanyList.IsChecked = false;
             rbnToggle_CompanyAdmin_ViewTargets.IsChecked = false;
             rbnToggle_CompanyAdmin_Security.IsChecked = false;

@@ -178,16 +178,20 @@ namespace Quoter.Security
                     try
                     {
                         IsLoading = true;
-                        Items.Clear();
+                        // Items feeds the grid, so it is changed on the UI thread.
+                        Application.Current.Dispatcher.Invoke(() => Items.Clear());
                         // The response pairs lists by index: Item1 holds the security rows and
                         // Item2 their display names. Item2 must be at least as long as Item1.
                         var resp = Global.Session.GetSecurity(0);
                         if (resp != null)
                         {
-                            for (int ix = 0; ix < resp.Item1.Count; ix++)
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
-                                Items.Add(new SecurityViewItem(resp.Item1[ix]) { Name = resp.Item2[ix] });
-                            }
+                                for (int ix = 0; ix < resp.Item1.Count; ix++)
+                                {
+                                    Items.Add(new SecurityViewItem(resp.Item1[ix]) { Name = resp.Item2[ix] });
+                                }
+                            });
                         }
                         // This is set only after a full load, so a failed call leaves it false and
                         // the next call retries.

@@ -38,8 +38,8 @@ namespace Quoter.Plugins.Generic
         private DelegateCommand<PluginEventSelection>? _showModelExampleCommand;
 
         /// <summary>
-        /// The parameterless constructor leaves Plugin unset, so only the non-timer event list is
-        /// built and every entry starts unselected.
+        /// The parameterless constructor keeps the empty plugin the base creates, so only the
+        /// non-timer event list is built and every entry starts unselected.
         /// </summary>
         public GenericIntegrationItem()
             : base("Generic Integration", "Custom integration which can be manually configured", "", Guid.Empty)
@@ -56,7 +56,7 @@ namespace Quoter.Plugins.Generic
             : base(plugin.Name , "Custom integration", plugin.Description, Guid.Parse(plugin.Identifier))
         {
             ImageUri = MyExtensions.ResourceUriFromPath("Plugins/Generic/generic-integration-icon.png");
-            Plugin = plugin;
+            ActualPlugin = plugin;
             IsActive = plugin.Active;
             BuildEventList();
             BuildTimerEventList();
@@ -112,7 +112,7 @@ namespace Quoter.Plugins.Generic
                 {
                     try
                     {
-                        await Global.APIClient.Plugins.TriggerTimerEvent(Plugin.Identifier, timerEvent.TimerName);
+                        await Global.APIClient.Plugins.TriggerTimerEvent(ActualPlugin.Identifier, timerEvent.TimerName);
                         // Back on UI thread to show message
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
@@ -319,11 +319,11 @@ namespace Quoter.Plugins.Generic
         {
             get
             {
-                return Plugin.Name;
+                return ActualPlugin.Name;
             }
             set
             {
-                SetValueIfChanged(Plugin.Name, value, (n) => Plugin.Name = n);
+                SetValueIfChanged(ActualPlugin.Name, value, (n) => ActualPlugin.Name = n);
             }
         }
 
@@ -331,11 +331,11 @@ namespace Quoter.Plugins.Generic
         {
             get
             {
-                return Plugin.Description;
+                return ActualPlugin.Description;
             }
             set
             {
-                SetValueIfChanged(Plugin.Description, value, (d) => Plugin.Description = d);
+                SetValueIfChanged(ActualPlugin.Description, value, (d) => ActualPlugin.Description = d);
             }
         }
 
@@ -343,29 +343,23 @@ namespace Quoter.Plugins.Generic
         {
             get
             {
-                return Plugin.Identifier;
+                return ActualPlugin.Identifier;
             }
             set
             {
-                SetValueIfChanged(Plugin.Identifier, value, (i) => Plugin.Identifier = i);
+                SetValueIfChanged(ActualPlugin.Identifier, value, (i) => ActualPlugin.Identifier = i);
             }
         }
-
-        /// <summary>
-        /// Hides the base Plugin property with the richer PluginWithEvents type that this panel
-        /// edits.
-        /// </summary>
-        public new PluginWithEvents Plugin { get; set; }
 
         public Plugin.PluginDeliveryMethod DeliveryMethod
         {
             get
             {
-                return Plugin.DeliveryMethod;
+                return ActualPlugin.DeliveryMethod;
             }
             set
             {
-                SetValueIfChanged(Plugin.DeliveryMethod, value, (d) => Plugin.DeliveryMethod = d);
+                SetValueIfChanged(ActualPlugin.DeliveryMethod, value, (d) => ActualPlugin.DeliveryMethod = d);
             }
         }
         /// <summary>

@@ -33,10 +33,21 @@ namespace Quoter.CompanyAdmin.New.Models
                 Task.Run(LoadCompany);
             }
 
+            // The ribbon's Refresh reloads the company.
+            Global.EventAggregator.GetEvent<Events.CompanyAdminRefresh>().Subscribe(OnCompanyAdminRefresh);
+
             // Offline, SelectedPage stays None unless in the designer.
             if ((Global.Session != null && !Global.Session.OfflineMode) || new FrameworkElement().IsInDesignMode())
             {
                 this.SelectedPage = PageSelection.CompanyAdmin;
+            }
+        }
+
+        private void OnCompanyAdminRefresh()
+        {
+            if (Global.CurrentSecurity != null && Global.CurrentSecurity.ManageUsers)
+            {
+                Task.Run(LoadCompany);
             }
         }
 
@@ -64,7 +75,7 @@ namespace Quoter.CompanyAdmin.New.Models
 
         public enum PageSelection
         {
-            None,CompanyAdmin, Targets, Security, Teams
+            None,CompanyAdmin, Targets, Security, Teams, OrgChart
         }
         
         public PageSelection SelectedPage

@@ -36,6 +36,7 @@ namespace Quoter.CompanyAdmin.New.Views
                 targetFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Targets ? Visibility.Visible : Visibility.Collapsed;
                 securityFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Security ? Visibility.Visible : Visibility.Collapsed;
                 teamsFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.Teams ? Visibility.Visible : Visibility.Collapsed;
+                orgChartFrame.Visibility = selection == CompanyAdminViewModel.PageSelection.OrgChart ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
