@@ -454,6 +454,9 @@ namespace Quoter
                     Global.Session.CompanyID = c.CompanyID;
                     Global.Session.UniqueCompanyID = c.UniqueID;
                     Global.Session.CompanyName = c.CompanyName;
+                    // Read as the company tile reads it (ExpiryTooltip): under one whole day left
+                    // counts as expired. Generating, emailing and publishing check this flag.
+                    Global.CompanyLicenseExpired = c.Expires.Subtract(DateTime.Now).Days <= 0;
 
                     Global.User.UserProfileImage.ID = Global.Session.UserID;
                     // The session company has to be set before the package file is looked up and

@@ -305,9 +305,10 @@ namespace Quoter
             {
                 // Only windows owned by this window's host are closed; independent windows stay
                 // open.
+                Window host = Window.GetWindow(this);
                 foreach (Window win in Application.Current.Windows)
                 {
-                    if (win.Owner == this.ParentOfType<Window>()) win.Close();
+                    if (win.Owner == host) win.Close();
                 }
                 // Session state is cleared before the logout event is published, so subscribers
                 // see an empty session.
@@ -406,9 +407,8 @@ namespace Quoter
             if (canClose)
             {
                 Global.EventAggregator.GetEvent<UserLogoutEvent>().Publish();
-                // The aggregator is cleared after the final publish; anything using
-                // Global.EventAggregator afterwards will find it null.
-                Global.EventAggregator = null;
+                // The aggregator is kept: the subscriptions made once at start (cq:// pipe,
+                // realtime bridge, document manager) must still work after the next login.
                 return base.OnClosing();
             }
             return canClose;

@@ -149,7 +149,8 @@ namespace Quoter
             bannerPanel.Children.Add(bannerTopCenter);
             bannerPanel.Children.Add(bannerTopRight);
 
-            exceptionViewerControl = new Quoter.ExceptionViewer.ExceptionView();
+            // Hidden until the Dev group's exception button shows it.
+            exceptionViewerControl = new Quoter.ExceptionViewer.ExceptionView { Visibility = Visibility.Collapsed };
             notificationGrid = new NotificationGrid();
             // Hidden until the package has loaded and an admin has not run the first-time setup yet.
             wizardFirstTime = new Quoter.InitialSetup.Wizard { Visibility = Visibility.Collapsed };
@@ -445,19 +446,22 @@ namespace Quoter
             rbntabReports = new RadRibbonTab { Tag = "ReportsTab" };
 
             ribbonServerEventLog = new RadRibbonButton();
+            ribbonServerEventLog.SetBinding(RadRibbonButton.CommandProperty, new System.Windows.Data.Binding("ReporFrameVM.ServerEventLogCommand"));
 
-            // All seven radio buttons share one click handler, which can only tell them apart by
-            // sender.
-            dtFilterToday = CreateDateFilter();
-            dtFilter7Days = CreateDateFilter();
-            dtFilter14Days = CreateDateFilter();
-            dtFilterLastMonth = CreateDateFilter();
-            dtFilterPreviousMonth = CreateDateFilter();
-            dtFilterThisYear = CreateDateFilter();
-            dtFilterLastYear = CreateDateFilter();
+            // All seven radio buttons share one click handler, which tells them apart by the
+            // caption (ReportFrameViewModel.DateFilterRadioChanged).
+            dtFilterToday = CreateDateFilter("Today");
+            dtFilter7Days = CreateDateFilter("Past 7 Days");
+            dtFilter14Days = CreateDateFilter("Past 14 Days");
+            dtFilterLastMonth = CreateDateFilter("Past Month");
+            dtFilterPreviousMonth = CreateDateFilter("Previous Month");
+            dtFilterThisYear = CreateDateFilter("This Year");
+            dtFilterLastYear = CreateDateFilter("Past Year");
 
             reportDateFrom = new RadDatePicker();
+            reportDateFrom.SetBinding(RadDatePicker.SelectedDateProperty, new System.Windows.Data.Binding("ReporFrameVM.DateFrom") { Mode = System.Windows.Data.BindingMode.TwoWay });
             reportDateTo = new RadDatePicker();
+            reportDateTo.SetBinding(RadDatePicker.SelectedDateProperty, new System.Windows.Data.Binding("ReporFrameVM.DateTo") { Mode = System.Windows.Data.BindingMode.TwoWay });
 
             rbntabReports.Items.Add(CreateGroup(ribbonServerEventLog));
             rbntabReports.Items.Add(CreateGroup(
@@ -611,16 +615,15 @@ namespace Quoter
         {
             var themeTab = new RadRibbonTab();
 
-            // Seven buttons share one handler and are built identically here. The handler sees
-            // only the sender to know which was clicked.
+            // Seven buttons share one handler, which picks the theme by the button's caption.
             themeTab.Items.Add(CreateGroup(
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle),
-                CreateButton(ribbonTheme_Toggle)));
+                CreateThemeButton("Windows 7"),
+                CreateThemeButton("Windows 8"),
+                CreateThemeButton("Windows 8 Touch"),
+                CreateThemeButton("Office 2016"),
+                CreateThemeButton("Office 2016 Touch"),
+                CreateThemeButton("Fluent"),
+                CreateThemeButton("Crystal")));
             themeTab.Items.Add(CreateGroup(CreateButton(ribbonDev_Org)));
 
             return themeTab;
@@ -629,9 +632,9 @@ namespace Quoter
         /// <summary>
         /// Each call returns a new radio button already wired to reportDateFilterRadio_Click.
         /// </summary>
-        private System.Windows.Controls.RadioButton CreateDateFilter()
+        private System.Windows.Controls.RadioButton CreateDateFilter(string caption)
         {
-            var radio = new System.Windows.Controls.RadioButton();
+            var radio = new System.Windows.Controls.RadioButton { Content = caption };
             radio.Click += reportDateFilterRadio_Click;
             return radio;
         }
@@ -654,6 +657,13 @@ namespace Quoter
         {
             var button = new RadRibbonButton();
             button.Click += handler;
+            return button;
+        }
+
+        private RadRibbonButton CreateThemeButton(string caption)
+        {
+            var button = CreateButton(ribbonTheme_Toggle);
+            button.Content = caption;
             return button;
         }
 

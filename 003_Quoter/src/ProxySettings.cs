@@ -144,9 +144,10 @@ namespace Quoter
                     proxy.Credentials = new NetworkCredential(boxUsername.Text, boxPassword.Password, "");
                 }
 
-                // This replaces the default proxy for every later WebRequest in the process, not
-                // just this window's.
+                // This replaces the default proxy for every later WebRequest and HttpClient in the
+                // process, not just this window's.
                 WebRequest.DefaultWebProxy = proxy;
+                System.Net.Http.HttpClient.DefaultProxy = proxy;
             }
             else
             {
@@ -155,6 +156,7 @@ namespace Quoter
                 {
                     // A WebProxy with no address sends requests directly.
                     WebRequest.DefaultWebProxy = new WebProxy();
+                    System.Net.Http.HttpClient.DefaultProxy = new WebProxy();
                 }
                 quoterSettings.UseProxyServer = false;
             }

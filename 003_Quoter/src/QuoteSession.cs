@@ -193,6 +193,7 @@ namespace Quoter
                             }
 
                             WebRequest.DefaultWebProxy = theProxy;
+                            System.Net.Http.HttpClient.DefaultProxy = theProxy;
                             Logger.Debug("Using Proxy Server={0} Port={1} User={2}", proxyServer, proxyPort, Quoter.Properties.QuoterSettings.Settings.ProxyUsername);
                         }
                     }

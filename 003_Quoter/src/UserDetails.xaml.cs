@@ -59,7 +59,7 @@ namespace Quoter
                 return;
             }
 
-            var vm = tagsGrid.DataContext as TagSetupControlViewModel;
+            var vm = tagsGrid.Resources["VM"] as TagSetupControlViewModel;
             // Tags are saved first and must succeed; if Save returns false the dialog stays open
             // and no SMTP or reminder settings are written.
             var result = Task.Run(async () => await vm.Save()).Result;

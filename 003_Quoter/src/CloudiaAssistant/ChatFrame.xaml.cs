@@ -93,6 +93,17 @@ namespace Quoter.CloudiaAssistant
             }
         }
 
+        /// <summary>
+        /// RadChat raises SendMessage when the user sends; the session's command takes its
+        /// arguments. The event is left unhandled, so RadChat still adds the message to the chat.
+        /// </summary>
+        private void radChat_SendMessage(object sender, SendMessageEventArgs e)
+        {
+            var command = (DataContext as ChatSessionViewModel)?.Session?.SendMessageCommand;
+            if (command != null && command.CanExecute(e))
+                command.Execute(e);
+        }
+
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // An empty or null report name leaves the previous CurrentReportName in place.

@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Security.Claims;
 using System.Windows.Media.Animation;
 using Quoter.CloudiaAssistant;
+using Quoter.Report.RadReports.CustomReport;
 
 namespace Quoter.Report
 {
@@ -106,6 +107,62 @@ namespace Quoter.Report
 
 		private void ReportListItem_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
+		}
+
+		/// <summary>
+		/// Edits a custom report in the same dialog that creates one; after the server has saved it,
+		/// the report list is told through CustomReportAction.
+		/// </summary>
+		private async void EditCustomReport_Click(object sender, RoutedEventArgs e)
+		{
+			if ((sender as FrameworkElement)?.DataContext is not ReportListItem { Report: CustomReportViewModel report } || report.Definition?.Id is not int reportId)
+				return;
+
+			SytaBex.Models.Reports.ReportEditDefinition reportObject;
+			try
+			{
+				reportObject = await Global.APIClient.Reports.GetForEditing(reportId);
+			}
+			catch (Exception ex)
+			{
+				Global.Session.AddNotification(new NotificationMessage("Unable to load custom report", ex.Message, 10));
+				return;
+			}
+
+			CreateEditCustomReport dlg = new CreateEditCustomReport();
+			dlg.Owner = Global.TheMainWindow.ParentOfType<Window>();
+			dlg.DataContext = reportObject;
+			dlg.SaveAsync = async () =>
+			{
+				report.Definition = await Global.APIClient.Reports.Update(reportId, new SytaBex.Models.Reports.ReportUpdateRequest
+				{
+					Name = reportObject.Name,
+					Description = reportObject.Description,
+					Query = reportObject.Query
+				});
+				report.NeedsRefresh = true;
+				Global.EventAggregator.GetEvent<CustomReportAction>().Publish(new CustomReportAction(CustomReportAction.ActionType.Updated, report));
+				return true;
+			};
+			dlg.ShowDialog();
+		}
+
+		private async void DeleteCustomReport_Click(object sender, RoutedEventArgs e)
+		{
+			if ((sender as FrameworkElement)?.DataContext is not ReportListItem { Report: CustomReportViewModel report } || report.Definition?.Id is not int reportId)
+				return;
+			if (MessageBox.Show($"Are you sure you want to delete the report \"{report.Name}\"?", "Delete Report", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+				return;
+
+			try
+			{
+				await Global.APIClient.Reports.Delete(reportId);
+				Global.EventAggregator.GetEvent<CustomReportAction>().Publish(new CustomReportAction(CustomReportAction.ActionType.Removed, report));
+			}
+			catch (Exception ex)
+			{
+				Global.Session.AddNotification(new NotificationMessage("Unable to delete custom report", ex.Message, 10));
+			}
 		}
 
 		private void ReportDragHandle_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

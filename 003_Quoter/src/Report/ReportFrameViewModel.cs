@@ -69,6 +69,21 @@ public class ReportFrameViewModel : ViewModel
       .GetEvent<CustomReportAction>()
       .Subscribe(a => UpdateReport(a.Report), ThreadOption.UIThread,
         false, a => a.Type == CustomReportAction.ActionType.Updated);
+
+    // The ribbon's Export and Refresh buttons.
+    Global.EventAggregator
+      .GetEvent<ReportExportRequest>()
+      .Subscribe(format => (format == ReportExportRequest.ReportExportFormat.Excel ? ExportToExcelCommand : ExportToCSVCommand).Execute(null),
+        ThreadOption.UIThread);
+
+    Global.EventAggregator
+      .GetEvent<RefreshReport>()
+      .Subscribe(RefreshReport, ThreadOption.UIThread);
+
+    // The package may have finished loading before this view model was created, so its Completed
+    // event has already gone by.
+    if (Global.Package.IsLoaded)
+      OnPackageFullyLoaded();
   }
 
   private void OnPackageLoadStarted()

@@ -87,10 +87,8 @@ namespace Telerik.Windows.Controls
 
         public System.Collections.IEnumerable DataSource { get => (System.Collections.IEnumerable)GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
 
-        public static readonly DependencyProperty SendMessageCommandProperty =
-            DependencyProperty.Register(nameof(SendMessageCommand), typeof(System.Windows.Input.ICommand), typeof(RadChat));
-
-        public System.Windows.Input.ICommand SendMessageCommand { get => (System.Windows.Input.ICommand)GetValue(SendMessageCommandProperty); set => SetValue(SendMessageCommandProperty, value); }
+        /// <summary>Raised when the user sends a message (the stand-in has no input box, so it never raises it).</summary>
+        public event EventHandler<SendMessageEventArgs> SendMessage;
 
         public static readonly DependencyProperty TypingIndicatorTextProperty =
             DependencyProperty.Register(nameof(TypingIndicatorText), typeof(string), typeof(RadChat));
