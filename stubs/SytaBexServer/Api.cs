@@ -231,6 +231,11 @@ public static class Api
             ChangeQuote(c, store, store.Quotes.Get(id), QuoteChangeEventType.Saved, q => q.ExpectedClosureDate = closureDate));
         api.MapPost("quotes/{id:int}/closurepercent", (HttpContext c, int id, int closurePercent) =>
             ChangeQuote(c, store, store.Quotes.Get(id), QuoteChangeEventType.Saved, q => q.ClosurePercentage = closurePercent));
+        api.MapGet("quotes/pipeline/{from:datetime}/to/{to:datetime}", (HttpContext c, DateTime from, DateTime to) => J(store.Quotes.All
+            .Where(q => q.fidUser == Me(c).idUser && !q.Archived && !store.DeletedQuotes.ContainsKey(q.idQuote)
+                && q.Status != nameof(QuoteStatusEnum.Accepted) && q.Status != nameof(QuoteStatusEnum.Rejected)
+                && q.Modified?.Date >= from.Date && q.Modified?.Date <= to.Date)
+            .Select(q => Pipeline(store, q)).ToList()));
         api.MapGet("quotes/approvals", (HttpContext c, CancellationToken _) => J(store.Quotes.All
             .Where(q => q.ApprovalStatus == ApprovalStatus.Pending && Approvers(store, q.fidUser).Contains(Me(c).idUser))));
         api.MapPost("quotes/{id:int}/requestapproval", async (HttpContext c, int id) =>
@@ -289,6 +294,25 @@ public static class Api
         });
     }
 
+    /// <summary>A quote as the pipeline lists it: its client's name and its contact's details.</summary>
+    private static PipelineQuote Pipeline(SytaBexStore store, Quote q)
+    {
+        var row = JObject.FromObject(q);
+        row.Remove("Client");
+        var pipeline = row.ToObject<PipelineQuote>();
+        pipeline.Client = q.ClientName;
+        pipeline.OptionCount = q.Options?.Count ?? 0;
+        if (store.Contacts.Get(q.fidClientContact ?? 0) is { } contact)
+        {
+            pipeline.ContactName = $"{contact.ContactFirstName} {contact.ContactLastName}".Trim();
+            pipeline.ContactNumber = contact.Phone;
+            pipeline.Salutation = contact.Salutation;
+            pipeline.ContactPosition = contact.ContactPosition;
+            pipeline.Email = contact.Email;
+        }
+        return pipeline;
+    }
+
     /// <summary>Leaders of the owner's teams who may authorise quotes.</summary>
     private static HashSet<int> Approvers(SytaBexStore store, int ownerId) =>
         store.Teams.All.Where(t => t.Members?.Any(m => m.fidUser == ownerId) == true)
@@ -320,6 +344,39 @@ public static class Api
         api.MapPost("clients/{id:int}/archive", (int id) => Flip(store.Clients.Get(id), cl => cl.Archived = true));
         api.MapPost("clients/{id:int}/restore", (int id) => Flip(store.Clients.Get(id), cl => { cl.Archived = false; cl.Deleted = false; }));
         api.MapGet("clients/{id:int}/tags", (int id) => J(TagsFor(store, "client", id)));
+        api.MapGet("clients/logos", (string clientIds) => J(clientIds.Split(',').Select(int.Parse)
+            .Where(id => store.Clients.Get(id)?.Logo != null).ToDictionary(id => id, id => store.Clients.Get(id).Logo)));
+        api.MapGet("clients/{id:int}/history", (int id) => J(
+            store.Quotes.All.Where(q => q.Client?.idClient == id).Select(q => new Event
+            {
+                EventType = EventTypeEnum.CreateQuote, QuoteID = q.idQuote, QuoteNumber = q.QuoteNumber, Version = q.Version,
+                Timestamp = q.Created ?? DateTime.UtcNow, UserID = q.fidUser, UserName = q.UserName
+            }).Concat(store.Memos.All.Where(m => m.fidClient == id).Select(m => new Event
+            {
+                EventType = EventTypeEnum.Memo, Memo = m, Title = m.Title, Notes = m.Notes,
+                Timestamp = m.Created ?? DateTime.UtcNow, UserID = m.fidCreatedBy ?? 0
+            })).OrderBy(e => e.Timestamp).ToList()));
+        api.MapPost("clients/{id:int}/merge", async (HttpContext c, int id) =>
+        {
+            var merge = await Body<ClientMerge>(c);
+            if (store.Clients.Get(id) is not { } master) return Error(404, "Client not found");
+            var result = new MergeClientResultSet { MasterClientId = id, AllClientsMerged = true };
+            foreach (var mergedId in merge?.MergeClientIds ?? Array.Empty<int>())
+            {
+                if (mergedId == id || store.Clients.Get(mergedId) is not { } merged)
+                {
+                    result.AddError(mergedId, "Client not found");
+                    continue;
+                }
+                foreach (var q in store.Quotes.All.Where(q => q.Client?.idClient == mergedId)) { q.Client = master; q.ClientName = master.ClientName; }
+                foreach (var ct in store.Contacts.All.Where(ct => ct.fidClient == mergedId)) { ct.fidClient = id; ct.IsPrimary = false; ct.IsAlternate = false; }
+                foreach (var m in store.Memos.All.Where(m => m.fidClient == mergedId)) m.fidClient = id;
+                foreach (var child in store.Clients.All.Where(cl => cl.ParentClientId == mergedId)) child.ParentClientId = id;
+                merged.Deleted = true;
+                result.AddSuccess(mergedId);
+            }
+            return J(result);
+        });
 
         api.MapGet("clients/{id:int}/contacts", (int id, bool includeInactive) =>
             J(store.Contacts.All.Where(ct => ct.fidClient == id && (includeInactive || ct.IsActive))));
@@ -367,7 +424,15 @@ public static class Api
         api.MapPost("leads/{id:int}", async (HttpContext c, int id) =>
         {
             var lead = await Body<Lead>(c);
+            if (store.Leads.Get(id) is not { } existing) return Error(404, "Lead not found");
+            // Who created, assigned or deleted the lead is set by the server's own routes.
             lead.idLead = id;
+            lead.CreatedByUser = existing.CreatedByUser;
+            lead.AssignedToUser = existing.AssignedToUser;
+            lead.AssignedByUser = existing.AssignedByUser;
+            lead.Assigned = existing.Assigned;
+            lead.Deleted = existing.Deleted;
+            lead.DeletedByUser = existing.DeletedByUser;
             return J(store.Leads.Save(lead).idLead);
         });
         api.MapGet("leads/{id:int}", (int id) => store.Leads.Get(id) is { } l ? J(l) : Error(404, "Lead not found"));
@@ -412,7 +477,10 @@ public static class Api
         api.MapPost("memos/{id:int}", async (HttpContext c, int id) =>
         {
             var memo = await Body<Memo>(c);
+            if (store.Memos.Get(id) is not { } existing) return Error(404, "Memo not found");
             memo.idMemo = id;
+            memo.fidCreatedBy = existing.fidCreatedBy;
+            memo.RecordCreated = existing.RecordCreated;
             return J(store.Memos.Save(memo).idMemo);
         });
         api.MapGet("memos/{id:int}", (int id) => store.Memos.Get(id) is { } m ? J(m) : Error(404, "Memo not found"));
@@ -420,6 +488,8 @@ public static class Api
         api.MapGet("memos/client/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidClient == id)));
         api.MapGet("memos/lead/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidLead == id)));
         api.MapGet("memos/user/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidUser == id)));
+        api.MapGet("memos/user/reminders/all", (HttpContext c) =>
+            J(store.Memos.All.Where(m => m.MemoType == MemoType.Reminder && m.fidUser == Me(c).idUser)));
         api.MapGet("memos/quote/{quoteNumber}", (string quoteNumber) =>
             J(store.Memos.All.Where(m => m.QuoteNumber == quoteNumber || (m.fidQuote.HasValue && store.Quotes.Get(m.fidQuote.Value)?.QuoteNumber == quoteNumber))));
 
@@ -866,6 +936,9 @@ public static class Api
             }
             return J(bulk);
         });
+
+        // Nothing the client calls takes a catalogue lock, so every catalogue reads as unlocked.
+        api.MapGet("subscriptions/catalogs/{identifier}/lock", (string identifier) => J(new DesignerCatalogLockInfo { IsLocked = false }));
 
         api.MapPost("webhooks", async (HttpContext c, CancellationToken _) => J(store.Webhooks.Save(await Body<Webhook>(c))));
         api.MapGet("webhooks", () => J(store.Webhooks.All));

@@ -133,6 +133,63 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task MemosAndLeads_UpdateKeepsWhoCreatedThem()
+    {
+        var api = await server.LoggedIn();
+        var me = api.Session.User.UserID;
+        var memo = await api.Memos.Create(new Memo { fidClient = 43, Title = "Visit" });
+        memo.Notes = "Booked";
+        await api.Memos.Update(memo);
+        var saved = await api.Memos.Get(memo.idMemo);
+        Assert.Equal(((int?)me, "Booked"), (saved.fidCreatedBy, saved.Notes));
+
+        var lead = await api.Leads.Create(new Lead { ClientName = "Kept Co", Created = DateTime.UtcNow });
+        lead.Phone = "555";
+        await api.Leads.Update(lead);
+        var stored = await api.Leads.Get(lead.idLead);
+        Assert.Equal((me, "555"), (stored.CreatedByUser.UserID, stored.Phone));
+    }
+
+    [Fact]
+    public async Task Dashboard_PipelineListsOpenQuotesWithContact_RemindersAreTheUsers()
+    {
+        var api = await server.LoggedIn();
+        var me = api.Session.User.UserID;
+        var client = (await api.Clients.CreateBulk(new[] { new ModelClient { ClientName = "Pipe Co" } }))[0];
+        var contact = await api.Clients.CreateContact(client.idClient, new ClientContact { ContactFirstName = "Di", ContactLastName = "Ng", Phone = "021", IsActive = true });
+        var open = server.Store.AddQuote(new Quote { QuoteNumber = "Q-400", fidUser = me, ClientName = "Pipe Co", Status = "Active", fidClientContact = contact.idClientContact });
+        var won = server.Store.AddQuote(new Quote { QuoteNumber = "Q-401", fidUser = me, ClientName = "Pipe Co", Status = "Accepted" });
+
+        var pipeline = await api.Quotes.Pipeline(DateTime.Today.AddDays(-7), DateTime.Today);
+        var row = pipeline.Single(q => q.idQuote == open.idQuote);
+        Assert.Equal(("Pipe Co", "Di Ng", "021"), (row.Client, row.ContactName, row.ContactNumber));
+        Assert.DoesNotContain(pipeline, q => q.idQuote == won.idQuote);
+
+        var reminder = await api.Memos.Create(new Memo { fidUser = me, MemoType = MemoType.Reminder, ReminderType = ReminderType.Call, Title = "Ring Di" });
+        var note = await api.Memos.Create(new Memo { fidUser = me, MemoType = MemoType.Note, Title = "Met Di" });
+        var reminders = await api.Memos.GetAllRemindersForCurrentUser();
+        Assert.Contains(reminders, m => m.idMemo == reminder.idMemo);
+        Assert.DoesNotContain(reminders, m => m.idMemo == note.idMemo);
+    }
+
+    [Fact]
+    public async Task Clients_MergeMovesQuotesAndContacts_HistoryAndLogosFollow()
+    {
+        var api = await server.LoggedIn();
+        var created = await api.Clients.CreateBulk(new[] { new ModelClient { ClientName = "Keep", Logo = new byte[] { 1, 2 } }, new ModelClient { ClientName = "Gone" } });
+        int keep = created[0].idClient, gone = created[1].idClient;
+        server.Store.AddQuote(new Quote { QuoteNumber = "Q-500", ClientName = "Gone", Client = new ModelClient { idClient = gone } });
+        await api.Clients.CreateContact(gone, new ClientContact { ContactFirstName = "Ed", IsActive = true });
+
+        var result = await api.Clients.MergeClients(keep, new[] { gone, 99999 });
+        Assert.Equal((false, true), (result.AllClientsMerged, result.Results.Single(r => r.idClient == gone).MergeSuccess));
+        Assert.Equal("Ed", (await api.Clients.GetContacts(keep)).Single().ContactFirstName);
+        Assert.Equal("Q-500", (await api.Clients.GetHistory(keep)).Single().QuoteNumber);
+        Assert.True((await api.Clients.Get(gone)).Deleted);
+        Assert.Equal(new byte[] { 1, 2 }, (await api.Clients.GetLogos(new[] { keep, gone }, CancellationToken.None)).Single().Value);
+    }
+
+    [Fact]
     public async Task Tags_ApplyAndRemoveOnQuotesAndClients()
     {
         var api = await server.LoggedIn();
