@@ -23,7 +23,14 @@ namespace Telerik.Documents.Spreadsheet.FormatProviders
     /// </summary>
     public static class WorkbookFormatProvidersManager
     {
-        static readonly List<IWorkbookFormatProvider> Providers = new List<IWorkbookFormatProvider>();
+        /// <summary>
+        /// The CSV and TXT providers are registered from the start; others are registered by the program.
+        /// </summary>
+        static readonly List<IWorkbookFormatProvider> Providers = new List<IWorkbookFormatProvider>
+        {
+            new TextBased.Csv.CsvFormatProvider(),
+            new TextBased.Txt.TxtFormatProvider()
+        };
 
         /// <summary>
         /// A provider of a type already registered replaces the earlier one.

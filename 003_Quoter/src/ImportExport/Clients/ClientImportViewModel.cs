@@ -284,7 +284,7 @@ namespace Quoter.ImportExport.Clients
                 {
                     // A row with idClient 0 never matches, so it always becomes a new client.
                     // SingleOrDefault throws if two clients share the same ID.
-                    var existingClient = clientsMainViewmodel.Clients.SingleOrDefault(c => client.idClient != 0 && c.idClient == client.idClient);
+                    var existingClient = clientsMainViewmodel.GetAllClientsFlat().SingleOrDefault(c => client.idClient != 0 && c.idClient == client.idClient);
                     if (existingClient == null)
                     {
                         existingClient = clientsMainViewmodel.AddNewClient(clientsMainViewmodel.Clients, null, false);

@@ -240,7 +240,7 @@ namespace Quoter.ImportExport.Contacts
                 foreach (var clientGroup in grouped)
                 {
                     int clientId = clientGroup.Key;
-                    var clientVM = clientView.Clients.FirstOrDefault(c => c.idClient == clientId);
+                    var clientVM = clientView.GetAllClientsFlat().FirstOrDefault(c => c.idClient == clientId);
                     if (clientVM == null)
                     {
                         errors.Add($"ClientID {clientId}: not found in loaded clients — {clientGroup.Count()} row(s) skipped");
