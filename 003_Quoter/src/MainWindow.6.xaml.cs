@@ -148,6 +148,11 @@ namespace Quoter
             }
         }
 
+        private void ribbonClient_New(object sender, RoutedEventArgs e)
+        {
+            ClientMainViewModel.Instance?.NewClientCommand.Execute(null);
+        }
+
         private void ribbonClient_Merge(object sender, RoutedEventArgs e)
         {
             ClientMainViewModel.Instance?.ShowMergeWindow();

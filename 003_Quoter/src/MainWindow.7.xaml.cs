@@ -406,7 +406,7 @@ namespace Quoter
         {
             rbntabClients = new RadRibbonTab { Tag = "ClientsTab" };
 
-            ribbonButtonNewClient = new RadRibbonButton();
+            ribbonButtonNewClient = CreateButton(ribbonClient_New);
 
             rbntabClients.Items.Add(CreateGroup(
                 ribbonButtonNewClient,

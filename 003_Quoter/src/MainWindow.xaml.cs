@@ -223,11 +223,13 @@ public partial class MainWindow : RadWindow
             Global.Session.RemoteLogTrace(Ex);
         }
 
-        // Quotes saved while offline are uploaded only when this session is online.
+        // Quotes saved while offline are uploaded, and the lead pool is kept, only when this
+        // session is online.
         if (!Global.Session.OfflineMode)
         {
             Logger.Trace("Starting offline mode upload task");
             new QuoteRepository().StartUploadTask();
+            Global.LeadPoolManager = new Leads.LeadPoolManager();
         }
 
         Logger.Trace("Main window construction complete");

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Quoter
@@ -15,5 +16,10 @@ namespace Quoter
         }
 
         public ObservableCollection<NotificationMessage> Messages { get; } = new ObservableCollection<NotificationMessage>();
+
+        private void OnClose_Click(object sender, RoutedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.DataContext as NotificationMessage)?.Remove();
+        }
     }
 }

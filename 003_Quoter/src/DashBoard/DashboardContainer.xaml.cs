@@ -12,7 +12,17 @@ namespace Quoter.DashBoard
         public DashboardContainer()
         {
             InitializeComponent();
+            // Held weakly, so the subscription ends with this dashboard.
+            Global.EventAggregator.GetEvent<Events.DashboardLayoutReset>().Subscribe(OnLayoutReset);
+        }
 
+        /// <summary>
+        /// The widgets stand in fixed places, so a reset drops the saved layout and the default one
+        /// stays in force.
+        /// </summary>
+        private void OnLayoutReset(bool reset)
+        {
+            Properties.QuoterSettings.Settings.DashboardLayout = string.Empty;
         }
 
         /// <summary>

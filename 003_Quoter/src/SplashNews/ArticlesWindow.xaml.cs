@@ -133,8 +133,12 @@ namespace Quoter.SplashNews
 				uri.Scheme == Uri.UriSchemeMailto;
 		}
 
+		/// <summary>
+		/// CloseCommand saves the newest article read, so those articles do not open again.
+		/// </summary>
 		private void OKButton_Click(object sender, RoutedEventArgs e)
 		{
+			(DataContext as SplashNewsViewModel)?.CloseCommand.Execute(null);
 			Close();
 		}
 

@@ -74,6 +74,18 @@ namespace Quoter.DashBoard.Widgets
 			newPop.IsOpen = true;
 		}
 
+		/// <summary>
+		/// A double-clicked quote row opens the quote; a lead row turns the lead into a new quote.
+		/// </summary>
+		private void OnGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+			object item = (e.OriginalSource as FrameworkElement)?.DataContext;
+			if (item is PipelineLeadViewModel lead)
+				lead.OpenLeadCommand.Execute(null);
+			else if (item is PipelineQuoteViewModel quote)
+				quote.OpenQuoteCommand.Execute(null);
+		}
+
 		private void Pop_Opened(object sender, EventArgs e)
 		{
 			(sender as Popup).Closed += Pop_Closed;

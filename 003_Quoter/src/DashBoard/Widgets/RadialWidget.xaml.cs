@@ -98,17 +98,12 @@ namespace Quoter.DashBoard.Widgets
         }
 
         /// <summary>
-        /// Only records the mode and passes it on. It does not start a refresh; the next UserID
-        /// change or target update does.
+        /// Records the mode, passes it on and reloads the gauges for it, as a new UserID does.
         /// </summary>
         internal void SetViewMode(ViewMode mode)
         {
             this.GraphViewMode = mode;
-            TargetWidgetViewModelCollection? vm = Resources["ViewModel"] as TargetWidgetViewModelCollection;
-            if (vm != null)
-            {
-                vm.ViewMode = mode;
-            }
+            OnNewUserID();
         }
 
         private void Session_SalesTargetsUpdated(object sender, QuoteSession.SessionEventArgs e)

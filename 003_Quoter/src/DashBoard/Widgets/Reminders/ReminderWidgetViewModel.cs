@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using NLog;
+using Prism.Events;
 using SytaBex.Models;
 
 namespace Quoter.DashBoard.Widgets.Reminders
@@ -32,6 +33,11 @@ namespace Quoter.DashBoard.Widgets.Reminders
         public ReminderWidgetViewModel()
         {
             _ = LoadReminders();
+            // Passing false keeps only a weak reference, so the subscription does not hold the
+            // widget alive.
+            Global.EventAggregator.GetEvent<Events.DashboardRefresh>().Subscribe(async r => await LoadReminders(),
+                ThreadOption.BackgroundThread, false,
+                r => r == Events.DashboardRefresh.RefreshItem.All || r == Events.DashboardRefresh.RefreshItem.Reminders);
         }
 
         internal async Task LoadReminders()

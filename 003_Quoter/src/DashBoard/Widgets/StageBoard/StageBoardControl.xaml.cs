@@ -212,8 +212,15 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             };
         }
 
+        /// <summary>
+        /// The binding has already stored and sent the new closure percentage; the filter runs again so a closure
+        /// percent filter takes the card out or keeps it. A change from no rating is the card being filled, not an
+        /// edit, and is skipped.
+        /// </summary>
         private void OnRating_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double?> e)
         {
+            if (e.OldValue != null)
+                (DataContext as StageBoardViewModel)?.Filter.Refresh();
         }
 
         private void EditClosureDate_Click(object sender, RoutedEventArgs e)

@@ -10,8 +10,8 @@ namespace Quoter.DashBoard.Widgets.StageBoard
     public partial class StageBoardFilterControl : UserControl
     {
         /// <summary>
-        /// The filter items are shown by binding ItemsSource to the DataContext itself, so that
-        /// DataContext is expected to be a StageBoardFilter.
+        /// The DataContext is expected to be a StageBoardFilter: its Filters are listed and its add
+        /// commands are bound.
         /// </summary>
         public StageBoardFilterControl()
         {
