@@ -193,6 +193,7 @@ namespace Quoter
                             bool success = await quoteGenerator.GenerateQuoteUsingFile(sTempXml, templateFile, memStream);
                             if (success)
                             {
+                                memStream.Seek(0, SeekOrigin.Begin);
                                 // Set to null first so the viewer sees a change and reloads even
                                 // if it would treat the new stream as the same source.
                                 DesignerLivePDFViewWindow.Model.PDFSource = null;

@@ -278,9 +278,9 @@ namespace Quoter
           finally
           {
             // The cursor was set to AppStarting before generation began. It is restored here on
-            // every exit path.
-            System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            // every exit path, on the UI thread, after the busy flag is cleared.
             quote.BusyGeneratingQuote = false;
+            this.Dispatcher.Invoke(() => System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow);
           }
         });
       }
