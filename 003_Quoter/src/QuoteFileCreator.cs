@@ -127,9 +127,28 @@ namespace Quoter
                     bReturn = await XSLTGenerateQuote(sXmlFile, sTemplate, outputStream, signingParticipantCount);
                     break;
                 }
-                // Type 1 templates generate nothing here, so this returns false.
                 case 1:
                 {
+                    // A Word-style template (011): merged with the quote XML and saved to a temp
+                    // file in the requested format, which is then copied to the output stream. The
+                    // template processor builds rich-text boxes, so it runs on the UI thread.
+                    string sOutputFile = Path.GetTempFileName();
+                    bReturn = Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        TemplateCallback callback = new TemplateCallback();
+                        callback.SetQuote(m_quote);
+                        QuoterTemplateProcessor.TemplateProcessor processor = new QuoterTemplateProcessor.TemplateProcessor(QuoterTemplateProcessor.TemplateDocModel.LoadFromFile(sTemplate))
+                        {
+                            MergeCallBack = callback
+                        };
+                        processor.ProcessDocument(File.ReadAllText(sXmlFile));
+                        return processor.SaveDocument(ref sOutputFile, sExtension);
+                    });
+                    using (FileStream fs = File.OpenRead(sOutputFile))
+                    {
+                        fs.CopyTo(outputStream);
+                    }
+                    HelperFunctions.TryDeleteTempFile(sOutputFile);
                     break;
                 }
             }

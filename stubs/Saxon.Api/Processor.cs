@@ -1,10 +1,13 @@
 // Stand-in for Saxon.Api (Saxonica's .NET XSLT 2/3 and XPath 3.1 processor): the processor, document
 // builder, XSLT and XPath entry points and their errors. Documents are parsed with System.Xml;
-// XPath hands on to System.Xml.XPath (XPath 1.0 subset); running an XSLT 2/3 stylesheet is not
-// available in this stand-in and throws NotSupportedException.
+// XPath hands on to System.Xml.XPath (XPath 1.0 subset); stylesheets are compiled and run by .NET's
+// XslCompiledTransform, which runs XSLT 1.0 (a 2.0/3.0 stylesheet in forwards-compatible mode).
+// The extension functions registered with the processor are not bridged to the transform: a
+// stylesheet that calls one fails to run with the transform's error naming it.
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using System.Xml.Xsl;
 
 namespace Saxon.Api
 {
@@ -114,9 +117,9 @@ namespace Saxon.Api
         public IList<StaticError> GetErrorList() => ErrorList;
 
         /// <summary>
-        /// Reads the stylesheet; text that is not well-formed XML, or whose root is neither an
-        /// xsl:stylesheet/xsl:transform nor a simplified stylesheet (xsl:version on the root),
-        /// gives a StaticError that is also kept in ErrorList.
+        /// Compiles the stylesheet with XslCompiledTransform; text that is not well-formed XML or
+        /// does not compile gives a StaticError, with its line and column, that is also kept in
+        /// ErrorList.
         /// </summary>
         public XsltExecutable Compile(TextReader reader)
         {
@@ -124,13 +127,14 @@ namespace Saxon.Api
             StaticError error;
             try
             {
-                XDocument stylesheet = XDocument.Load(reader, LoadOptions.SetLineInfo);
-                XNamespace xsl = "http://www.w3.org/1999/XSL/Transform";
-                XElement root = stylesheet.Root;
-                if (root.Name == xsl + "stylesheet" || root.Name == xsl + "transform" || root.Attribute(xsl + "version") != null)
-                    return new XsltExecutable(_processor, stylesheet);
-                var lineInfo = (IXmlLineInfo)root;
-                error = new StaticError("The root element is not a stylesheet", lineInfo.LineNumber, lineInfo.LinePosition);
+                var transform = new XslCompiledTransform();
+                using (XmlReader stylesheet = XmlReader.Create(reader))
+                    transform.Load(stylesheet);
+                return new XsltExecutable(_processor, transform);
+            }
+            catch (XsltException ex)
+            {
+                error = new StaticError(ex.Message, ex.LineNumber, ex.LinePosition, ex);
             }
             catch (XmlException ex)
             {
@@ -146,13 +150,13 @@ namespace Saxon.Api
     {
         private readonly Processor _processor;
 
-        internal XsltExecutable(Processor processor, XDocument stylesheet)
+        internal XsltExecutable(Processor processor, XslCompiledTransform transform)
         {
             _processor = processor;
-            Stylesheet = stylesheet;
+            Transform = transform;
         }
 
-        internal XDocument Stylesheet { get; }
+        internal XslCompiledTransform Transform { get; }
 
         public XsltTransformer Load() => new XsltTransformer(_processor, this);
     }
@@ -173,9 +177,23 @@ namespace Saxon.Api
 
         public void SetParameter(QName name, XdmValue value) => _parameters[name] = value;
 
+        /// <summary>
+        /// Transforms InitialContextNode with the parameters set, writing the result to the
+        /// serializer's output stream; an error while running becomes a DynamicError.
+        /// </summary>
         public void Run(XmlDestination destination)
         {
-            throw new NotSupportedException("The Saxon.Api stand-in does not run XSLT 2.0/3.0 stylesheets.");
+            var arguments = new XsltArgumentList();
+            foreach (var parameter in _parameters)
+                arguments.AddParam(parameter.Key.LocalName, parameter.Key.Uri, parameter.Value is XdmAtomicValue atomic ? atomic.Value : parameter.Value.ToString());
+            try
+            {
+                _executable.Transform.Transform(InitialContextNode.Node.CreateNavigator(), arguments, ((Serializer)destination).OutputStream);
+            }
+            catch (XsltException ex)
+            {
+                throw new DynamicError(ex.Message, ex.LineNumber, ex);
+            }
         }
     }
 

@@ -1,7 +1,13 @@
 // Stand-in for Siberix.Report (the Siberix Report Writer, which lays out report XML and publishes
-// it as PDF): a plain stand-in. Load reads the report XML; the layout renderer is not rebuilt, so
-// Publish throws NotSupportedException.
+// it as PDF): a plain stand-in. Load reads the report XML; the layout renderer is not rebuilt:
+// Publish writes a PDF (through PdfPig) holding the report's Text items in document order, a line
+// each, with no layout, a new page when one is full, in a standard font (a character it lacks is
+// written as '?'). A "=Callback.name" content is the merge code the Callback answers.
 using System.Xml.Linq;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
 
 namespace Siberix.Report
 {
@@ -32,7 +38,51 @@ namespace Siberix.Report
         {
             if (Document == null)
                 throw new InvalidOperationException("No report has been loaded");
-            throw new NotSupportedException("The Siberix.Report stand-in does not render reports to " + format);
+
+            const double margin = 50, fontSize = 11, lineHeight = 14;
+            var builder = new PdfDocumentBuilder();
+            builder.DocumentInformation.Title = Info.Title;
+            PdfDocumentBuilder.AddedFont font = builder.AddStandard14Font(Standard14Font.Helvetica);
+            PdfPageBuilder page = builder.AddPage(PageSize.A4);
+            double y = page.PageSize.Height - margin;
+            foreach (string line in TextItems().SelectMany(t => t.Split('\n')))
+            {
+                if (y < margin)
+                {
+                    page = builder.AddPage(PageSize.A4);
+                    y = page.PageSize.Height - margin;
+                }
+                string writable = new string(line.TrimEnd('\r').Select(c => CanWrite(page, font, c) ? c : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
+                page.AddText(writable, fontSize, new PdfPoint(margin, y), font);
+                y -= lineHeight;
+            }
+            byte[] pdf = builder.Build();
+            stream.Write(pdf, 0, pdf.Length);
+        }
+
+        private static bool CanWrite(PdfPageBuilder page, PdfDocumentBuilder.AddedFont font, char c)
+        {
+            try
+            {
+                page.MeasureText(c.ToString(), 1, new PdfPoint(0, 0), font);
+                return true;
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>The content of each Text element that is not inside another, in document order.</summary>
+        private IEnumerable<string> TextItems()
+        {
+            foreach (XElement text in Document.Descendants().Where(e => e.Name.LocalName == "Text" && !e.Ancestors().Any(a => a.Name.LocalName == "Text")))
+            {
+                string content = (string)text.Attribute("Content") ?? text.Value;
+                if (content.StartsWith("=Callback.") && Callback != null)
+                    content = Callback.OnMergeCode(content.Substring("=Callback.".Length)) ?? string.Empty;
+                yield return content;
+            }
         }
     }
 
