@@ -1,6 +1,8 @@
 // Stand-in for Telerik Document Processing's WPF-flavour PDF model (Telerik.Windows.Documents.Fixed.*):
 // a plain in-memory document model of pages, content elements, annotations and AcroForm fields, with
-// only the members the callers use. Reading and writing PDF files is not available in this stand-in.
+// only the members the callers use. Import keeps the PDF's bytes and one page per PDF page (counted
+// with PdfPig), with no content read from them; Export writes those bytes back, so the fields the code
+// adds stay in the model and are not drawn.
 using System.Collections;
 using System.Windows;
 using System.Windows.Media;
@@ -13,14 +15,25 @@ namespace Telerik.Windows.Documents.Fixed.FormatProviders.Pdf
 {
     public class PdfFormatProvider
     {
+        /// <summary>Reads the whole PDF, from its start, whatever the stream's position.</summary>
         public Model.RadFixedDocument Import(System.IO.Stream input)
         {
-            throw new NotSupportedException("The Telerik.Windows.Documents.Fixed stand-in does not read PDF files.");
+            using var copy = new System.IO.MemoryStream();
+            if (input.CanSeek)
+                input.Position = 0;
+            input.CopyTo(copy);
+            var document = new Model.RadFixedDocument { PdfBytes = copy.ToArray() };
+            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(document.PdfBytes))
+            {
+                for (int i = 0; i < pdf.NumberOfPages; i++)
+                    document.Pages.Add(new Model.RadFixedPage());
+            }
+            return document;
         }
 
         public void Export(Model.RadFixedDocument document, System.IO.Stream output)
         {
-            throw new NotSupportedException("The Telerik.Windows.Documents.Fixed stand-in does not write PDF files.");
+            output.Write(document.PdfBytes, 0, document.PdfBytes.Length);
         }
     }
 }
@@ -32,6 +45,9 @@ namespace Telerik.Windows.Documents.Fixed.Model
         public List<RadFixedPage> Pages { get; } = new List<RadFixedPage>();
 
         public AcroForm AcroForm { get; } = new AcroForm();
+
+        /// <summary>The imported PDF.</summary>
+        internal byte[] PdfBytes { get; set; }
     }
 
     public class RadFixedPage : IContentRootElement

@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for WPF's RadPdfViewer (Telerik.Windows.Controls.FixedDocumentViewers): a plain control
 // that imports the PDF of its DocumentSource (through the Telerik.Documents.Fixed stand-in), counts its pages and
-// keeps the page, zoom and scroll position it is given. It draws no pages and cannot print.
+// keeps the page, zoom and scroll position it is given. It draws no pages; Print returns without printing (a
+// printer is a device).
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Documents.Fixed.FormatProviders.Pdf;
@@ -55,7 +56,6 @@ namespace Telerik.Windows.Controls
 
         public void Print(PrintSettings settings)
         {
-            throw new NotSupportedException("The RadPdfViewer stand-in draws no pages, so it cannot print.");
         }
     }
 }

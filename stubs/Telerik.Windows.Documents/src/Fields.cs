@@ -21,6 +21,11 @@ namespace Telerik.Windows.Documents.Model
             return this.CreateFragmentFromText(string.Empty);
         }
 
+        internal DocumentFragment GetResult()
+        {
+            return this.GetResultFragment();
+        }
+
         protected DocumentFragment CreateFragmentFromText(string text)
         {
             var paragraph = new Paragraph();

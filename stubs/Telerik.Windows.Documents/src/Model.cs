@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for WPF: the rich-text document tree of Telerik.Windows.Documents.Model
-// (RadDocument, sections, paragraphs, spans, images, tables, fields). The tree holds its data;
-// layout and editing need Telerik's engine and are not rebuilt.
+// (RadDocument, sections, paragraphs, spans, images, tables, fields). The tree holds its data; there
+// is no layout (measuring leaves the document as it is), and the editor edits the tree plainly at
+// the caret.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -236,12 +237,10 @@ namespace Telerik.Windows.Documents.Model
 
         public void Measure(Size availableSize)
         {
-            throw StandIn.NotAvailable("RadDocument.Measure");
         }
 
         public void MeasureAndArrangeInDefaultSize()
         {
-            throw StandIn.NotAvailable("RadDocument.MeasureAndArrangeInDefaultSize");
         }
     }
 
@@ -526,7 +525,12 @@ namespace Telerik.Windows.Documents.Model
         }
     }
 
-    /// <summary>Edits a document at its caret; the editing engine is not rebuilt.</summary>
+    /// <summary>
+    /// Edits a document at its caret, plainly: text goes into the caret's span, an inline into the
+    /// caret's paragraph, and blocks (a fragment, a table, a line break's new paragraph) between the
+    /// two halves of the paragraph cut at the caret, or after the last block at the end of the
+    /// document.
+    /// </summary>
     public class RadDocumentEditor
     {
         public RadDocumentEditor(RadDocument document)
@@ -536,39 +540,196 @@ namespace Telerik.Windows.Documents.Model
 
         public RadDocument Document { get; private set; }
 
+        private DocumentPosition Caret
+        {
+            get { return this.Document.CaretPosition; }
+        }
+
+        private bool CaretAtDocumentEnd
+        {
+            get { return this.Caret.Inline == null && this.Caret.ParagraphEnd == null; }
+        }
+
         public void MoveSelection(DocumentPosition position, bool moveToNextIfOutOfBox)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.MoveSelection");
+            this.Caret.MoveToPosition(position);
+            this.Document.Selection.Clear();
         }
 
         public void Insert(string text)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.Insert");
+            if (this.Caret.Inline is Span span)
+            {
+                span.Text = (span.Text ?? string.Empty).Insert(this.Caret.Offset, text);
+                this.Caret.Set(span, this.Caret.Offset + text.Length, null);
+                return;
+            }
+
+            bool atEnd = this.CaretAtDocumentEnd;
+            var (paragraph, index) = this.CutAtCaret();
+            var newSpan = new Span(text);
+            paragraph.Children.Insert(index, newSpan);
+            if (!atEnd)
+            {
+                this.Caret.Set(newSpan, text.Length, null);
+            }
         }
 
         public void InsertFragment(DocumentFragment fragment)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.InsertFragment");
+            this.InsertBlocks(fragment.Blocks.Select(b => b.CreateDeepCopy()).ToList());
         }
 
         public void InsertInline(Inline inline)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.InsertInline");
+            bool atEnd = this.CaretAtDocumentEnd;
+            var (paragraph, index) = this.CutAtCaret();
+            paragraph.Children.Insert(index, inline);
+            if (!atEnd)
+            {
+                this.Caret.Set(inline, inline is Span span ? (span.Text ?? string.Empty).Length : 1, null);
+            }
         }
 
+        /// <summary>Ends the paragraph at the caret; what follows the caret goes on in a new paragraph.</summary>
         public void InsertLineBreak()
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.InsertLineBreak");
+            if (this.CaretAtDocumentEnd)
+            {
+                this.LastSection().Children.Add(new Paragraph());
+                return;
+            }
+
+            var (paragraph, index) = this.CutAtCaret();
+            Paragraph rest = SplitParagraph(paragraph, index);
+            if (rest.Inlines.First != null)
+            {
+                this.Caret.Set(rest.Inlines.First, 0, null);
+            }
+            else
+            {
+                this.Caret.Set(null, 0, rest);
+            }
         }
 
         public void InsertTable(Table table)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.InsertTable");
+            this.InsertBlocks(new DocumentElement[] { table });
         }
 
+        /// <summary>Deletes the selected text (each range lies within one span, as the text search gives) and leaves the caret at its start.</summary>
         public void Delete(bool deletePreviousIfSelectionIsEmpty)
         {
-            throw StandIn.NotAvailable("RadDocumentEditor.Delete");
+            foreach (var range in this.Document.Selection.Ranges.ToList())
+            {
+                if (range.Item1.Inline is Span span && range.Item2.Inline == span)
+                {
+                    span.Text = span.Text.Remove(range.Item1.Offset, range.Item2.Offset - range.Item1.Offset);
+                    this.Caret.MoveToPosition(range.Item1);
+                }
+            }
+            this.Document.Selection.Clear();
+        }
+
+        /// <summary>
+        /// The paragraph and the index among its inlines where the caret is, cutting the caret's
+        /// span in two when the caret is inside it. At the end of the document that is the end of
+        /// the last paragraph, which is added when the document does not end in one.
+        /// </summary>
+        private (Paragraph, int) CutAtCaret()
+        {
+            DocumentPosition caret = this.Caret;
+            if (caret.Inline == null)
+            {
+                Paragraph paragraph = caret.ParagraphEnd;
+                if (paragraph == null)
+                {
+                    DocumentElement section = this.LastSection();
+                    paragraph = section.Children.Last as Paragraph;
+                    if (paragraph == null)
+                    {
+                        paragraph = new Paragraph();
+                        section.Children.Add(paragraph);
+                    }
+                }
+                return (paragraph, paragraph.Children.Count);
+            }
+
+            var parent = (Paragraph)caret.Inline.Parent;
+            int index = parent.Children.IndexOf(caret.Inline);
+            if (caret.Offset == 0)
+            {
+                return (parent, index);
+            }
+            if (caret.Inline is Span span && caret.Offset < (span.Text ?? string.Empty).Length)
+            {
+                var tail = (Span)span.CreateDeepCopy();
+                tail.Text = span.Text.Substring(caret.Offset);
+                span.Text = span.Text.Substring(0, caret.Offset);
+                parent.Children.Insert(index + 1, tail);
+                caret.Set(tail, 0, null);
+            }
+            return (parent, index + 1);
+        }
+
+        /// <summary>
+        /// Puts the blocks at the caret: after the last block at the end of the document, otherwise
+        /// between the part of the caret's paragraph before the caret and a new paragraph holding
+        /// the part after it (before the paragraph when the caret is at its start).
+        /// </summary>
+        private void InsertBlocks(IList<DocumentElement> blocks)
+        {
+            DocumentElement container;
+            int at;
+            if (this.CaretAtDocumentEnd)
+            {
+                container = this.LastSection();
+                at = container.Children.Count;
+            }
+            else
+            {
+                var (paragraph, index) = this.CutAtCaret();
+                container = paragraph.Parent;
+                at = container.Children.IndexOf(paragraph);
+                if (index > 0)
+                {
+                    at++;
+                    if (index < paragraph.Children.Count)
+                    {
+                        SplitParagraph(paragraph, index);
+                    }
+                }
+            }
+
+            foreach (var block in blocks)
+            {
+                container.Children.Insert(at++, block);
+            }
+        }
+
+        /// <summary>Moves the paragraph's inlines from index on into a new paragraph put right after it.</summary>
+        private static Paragraph SplitParagraph(Paragraph paragraph, int index)
+        {
+            var rest = (Paragraph)paragraph.CreateDeepCopy();
+            rest.Children.Clear();
+            while (paragraph.Children.Count > index)
+            {
+                DocumentElement inline = paragraph.Children[index];
+                paragraph.Children.RemoveAt(index);
+                rest.Children.Add(inline);
+            }
+            DocumentElementCollection blocks = paragraph.Parent.Children;
+            blocks.Insert(blocks.IndexOf(paragraph) + 1, rest);
+            return rest;
+        }
+
+        private DocumentElement LastSection()
+        {
+            if (this.Document.Sections.Last == null)
+            {
+                this.Document.Children.Add(new Section());
+            }
+            return this.Document.Sections.Last;
         }
     }
 

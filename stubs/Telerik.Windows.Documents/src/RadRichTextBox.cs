@@ -1,9 +1,11 @@
 // Stand-in for Telerik UI for WPF: RadRichTextBox (Telerik.Windows.Controls), its XAML data
 // provider (Telerik.Windows.Documents.FormatProviders.Xaml.XamlDataProvider) and its ribbon
 // (Telerik.Windows.Controls.RichTextBoxUI.RadRichTextBoxRibbonUI). Plain WPF shapes: they draw
-// nothing and do not edit.
+// nothing; the box inserts text and merges its document plainly, and the data provider loads its
+// XAML into the box.
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Documents;
@@ -38,16 +40,33 @@ namespace Telerik.Windows.Controls
 
         public event EventHandler<StreamFromUriResolvingEventArgs> StreamFromUriResolving;
 
-        /// <summary>Returns a new document with the fields merged against the current record.</summary>
+        /// <summary>
+        /// Returns a new document with each merge field replaced by the inlines of the result its
+        /// field gives for the current record of this document's data source.
+        /// </summary>
         public RadDocument MailMergeCurrentRecord()
         {
-            throw StandIn.NotAvailable("RadRichTextBox.MailMergeCurrentRecord");
+            var merged = (RadDocument)this.document.CreateDeepCopy();
+            foreach (var fieldStart in merged.EnumerateDescendants().OfType<FieldRangeStart>().Where(f => f.Field is MergeField).ToList())
+            {
+                fieldStart.Field.Document = this.document;
+                DocumentFragment result = fieldStart.Field.GetResult();
+                DocumentElementCollection siblings = fieldStart.Parent.Children;
+                int index = siblings.IndexOf(fieldStart);
+                siblings.RemoveAt(index);
+                foreach (var inline in (result?.Blocks ?? Enumerable.Empty<DocumentElement>()).SelectMany(b => b.Children).ToList())
+                {
+                    siblings.Insert(index++, inline.CreateDeepCopy());
+                }
+            }
+            return merged;
         }
 
         /// <summary>Inserts text at the caret.</summary>
         public void Insert(string text)
         {
-            throw StandIn.NotAvailable("RadRichTextBox.Insert");
+            new RadDocumentEditor(this.document).Insert(text);
+            this.DocumentContentChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -65,15 +84,16 @@ namespace Telerik.Windows.Controls
 
 namespace Telerik.Windows.Documents.FormatProviders.Xaml
 {
-    /// <summary>Binds the XAML text of a document to a rich-text box.</summary>
+    /// <summary>Binds the XAML text of a document to a rich-text box: the XAML is imported into the box's document.</summary>
     public class XamlDataProvider : FrameworkElement
     {
         public static readonly DependencyProperty RichTextBoxProperty =
-            DependencyProperty.Register(nameof(RichTextBox), typeof(Telerik.Windows.Controls.RadRichTextBox), typeof(XamlDataProvider));
+            DependencyProperty.Register(nameof(RichTextBox), typeof(Telerik.Windows.Controls.RadRichTextBox), typeof(XamlDataProvider),
+                new PropertyMetadata(null, (d, e) => ((XamlDataProvider)d).Load()));
 
         public static readonly DependencyProperty XamlProperty =
             DependencyProperty.Register(nameof(Xaml), typeof(string), typeof(XamlDataProvider),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((XamlDataProvider)d).Load()));
 
         public Telerik.Windows.Controls.RadRichTextBox RichTextBox
         {
@@ -85,6 +105,14 @@ namespace Telerik.Windows.Documents.FormatProviders.Xaml
         {
             get { return (string)this.GetValue(XamlProperty); }
             set { this.SetValue(XamlProperty, value); }
+        }
+
+        private void Load()
+        {
+            if (this.RichTextBox != null && !string.IsNullOrEmpty(this.Xaml))
+            {
+                this.RichTextBox.Document = new XamlFormatProvider().Import(this.Xaml);
+            }
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Telerik UI for WPF's rich-text engine: members that need Telerik's layout, caret,
-// mail-merge or import/export engine are not rebuilt and throw this.
+// Stand-in for Telerik UI for WPF's rich-text engine: the import and export a format provider does
+// not rebuild (DOCX, and the ones no caller uses) throw this.
 using System;
 
 namespace Telerik.Windows.Documents
