@@ -102,11 +102,12 @@ namespace Quoter.QuoteView.Memos
 
                 IsBusy = true;
                 // Only memos already saved (idMemo not 0) are dropped and reloaded. Unsaved ones
-                // stay in the list.
+                // stay in the list. SetQuote runs this on a thread-pool thread, so the bound
+                // collection is changed through the dispatcher.
                 var removeMemos = Memos.Where(m => m.Memo.idMemo != 0).ToArray();
                 foreach (var memo in removeMemos)
                 {
-                    Memos.Remove(memo);
+                    Application.Current.Dispatcher.Invoke(() => Memos.Remove(memo));
                 }
                 if (Quote == null)
                     return;
@@ -117,7 +118,7 @@ namespace Quoter.QuoteView.Memos
                 {
                     foreach (var memo in Quote.Memos)
                     {
-                        Memos.Add(memo);
+                        Application.Current.Dispatcher.Invoke(() => Memos.Add(memo));
                     }
                 }
                 else
@@ -129,7 +130,7 @@ namespace Quoter.QuoteView.Memos
                         mvm.QuoteContext = Quote;
                         // Loaded records start with no pending changes.
                         mvm.ClearChangedTracking();
-                        Memos.Add(mvm);
+                        Application.Current.Dispatcher.Invoke(() => Memos.Add(mvm));
                     }
 
                     // Quote.Memos is replaced with the same instances shown in Memos, including
