@@ -146,6 +146,8 @@ namespace Quoter.QuoteView.OptionView
             _quote = quote;
             Client!.Quote = quote;
             HistoryViewModel!.Quote = quote;
+            // A history tab already showing gets no visibility change, so it loads the new quote's here.
+            if (SelectedTabObject == HistoryViewModel) _ = HistoryViewModel.LoadQuoteHistory();
             ApprovalViewModel!.Quote = quote;
             MemosViewModel!.Quote = quote; 
             // Memos load on a thread-pool thread without being awaited, so this method returns
