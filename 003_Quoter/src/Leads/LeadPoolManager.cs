@@ -80,7 +80,8 @@ namespace Quoter.Leads
 
         public LeadPoolManager()
         {
-            Global.EventAggregator.GetEvent<LeadDeleted>().Subscribe(OnLeadDeleted);
+            // A rejection publishes from a pool thread, and Leads feeds the pool window's grid.
+            Global.EventAggregator.GetEvent<LeadDeleted>().Subscribe(OnLeadDeleted, Prism.Events.ThreadOption.UIThread);
 
             Leads = new ObservableCollection<LeadItemViewModel>();
             // Timer ticks use these settings: the shared list, unassigned leads, no forced update.
