@@ -318,7 +318,7 @@ namespace Quoter.CompanyAdmin.Teams
                 {
                 }
 
-            });
+            }).Unwrap();
         }
 
         /// <summary>
