@@ -27,11 +27,9 @@ namespace Quoter.PackageEditor.PaymentOptions
             _originalPaymentOptions = paymentOptions.ToList();
             m_Rows = new ObservableCollection<object>();
 
-            // Loading runs on the thread pool, so the constructor returns before Rows is filled.
-            Task.Run(async () =>
-            {
-                await Load(paymentOptions);
-            });
+            // The package editor's grid binds Rows, so they are filled here on the calling (UI)
+            // thread; only the team lookup runs on the thread pool.
+            _ = Load(paymentOptions);
         }
 
         private async Task Load(IEnumerable<PaymentOption> paymentOptions)
@@ -79,7 +77,7 @@ namespace Quoter.PackageEditor.PaymentOptions
                 }
             }
 
-            IList<PaymentOptionTeamLink> teamsList = await ResolveAvailableTeams();
+            IList<PaymentOptionTeamLink> teamsList = await Task.Run(ResolveAvailableTeams);
 
             // A null list means team lookup failed. Options then keep whatever AvailableTeamLinks
             // they had, and no selection is applied.
