@@ -78,8 +78,8 @@ namespace Quoter.ServerQuoteBrowser
         public bool ShowDeleted
         {
             get { return _showDeleted; }
-            // Only switching a filter on triggers a full reload. Switching it off changes nothing
-            // until the next refresh.
+            // Live, archived and deleted are one choice (radio buttons), so only the one switched
+            // on reloads.
             set => SetValueIfChanged(_showDeleted, value, v =>
             {
                 _showDeleted = v;
@@ -489,8 +489,9 @@ namespace Quoter.ServerQuoteBrowser
                 }
                 else
                 {
-                    // If QuotesView already exists, refresh it to reflect any changes in Quotes
-                    QuotesView.Refresh();
+                    // If QuotesView already exists, refresh it to reflect any changes in Quotes.
+                    // The grid is bound to it, so this runs on the UI thread.
+                    Application.Current.Dispatcher.Invoke(() => QuotesView.Refresh());
                 }
 
                 // Marks every item, including those kept from earlier appends.
