@@ -436,7 +436,14 @@ namespace Quoter.ServerQuoteBrowser
                 var teamId = null as int?;
                 if (_teamUsers)
                     teamId = Global.APIClient.Session.TeamMember?.fidTeam;
-                IEnumerable<SytaBex.Models.QuoteHeader> fetchedQuotes = await client.GetWithFilter(
+                // Offline, the list holds the quotes saved on this machine (opened by number),
+                // within the same dates the server would use.
+                IEnumerable<SytaBex.Models.QuoteHeader> fetchedQuotes = IsOfflineMode
+                    ? new Quoter.OfflineMode.QuoteRepository().Quotes
+                        .Where(q => !(q.Modified < fromDate) && !(q.Modified > toDate))
+                        .Select(q => new SytaBex.Models.QuoteHeader { idQuote = q.QuoteID, QuoteNumber = q.QuoteNumber, ClientName = q.ClientName, Status = q.Status, UserName = q.UserName, Created = q.Created, Modified = q.Modified })
+                        .ToList()
+                    : await client.GetWithFilter(
                     fromDate, toDate, null, null, includeLive, includeDeleted,
                     userId: userId, teamId: teamId,
                     cancellationToken: cancellationToken);
