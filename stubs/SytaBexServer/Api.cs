@@ -160,6 +160,8 @@ public static class Api
         quotes = quotes.Where(q => Flag(c, "deleted") == store.DeletedQuotes.ContainsKey(q.idQuote));
         if (c.Request.Query.ContainsKey("archived")) quotes = quotes.Where(q => q.Archived == Flag(c, "archived"));
         if (int.TryParse(c.Request.Query["userId"], out var userId)) quotes = quotes.Where(q => q.fidUser == userId);
+        if (int.TryParse(c.Request.Query["teamId"], out var teamId))
+            quotes = quotes.Where(q => store.Teams.Get(teamId)?.Members?.Any(m => m.fidUser == q.fidUser) == true);
         quotes = ODataFilter(c, quotes);
         return Flag(c, "includeTags") ? J(quotes.Select(q => WithTags(store, q)).ToList()) : J(quotes.ToList());
     }

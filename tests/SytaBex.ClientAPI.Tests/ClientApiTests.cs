@@ -69,6 +69,20 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Quotes_TeamFilterListsOnlyTheTeamMembersQuotes()
+    {
+        var api = await server.LoggedIn();
+        var mate = server.Store.AddUser("mate@example.com", "x");
+        var team = await api.Teams.Create(new Team { TeamName = "North", Members = new() { new TeamMember { fidUser = mate.idUser } } });
+        var theirs = server.Store.AddQuote(new Quote { QuoteNumber = "Q-600", fidUser = mate.idUser });
+        var other = server.Store.AddQuote(new Quote { QuoteNumber = "Q-601", fidUser = api.Session.User.UserID });
+
+        var listed = await api.Quotes.GetWithFilter(teamId: team.idTeam);
+        Assert.Contains(listed, q => q.idQuote == theirs.idQuote);
+        Assert.DoesNotContain(listed, q => q.idQuote == other.idQuote);
+    }
+
+    [Fact]
     public async Task Clients_WithContacts_CreateUpdatePageAndArchive()
     {
         var api = await server.LoggedIn();
