@@ -104,6 +104,18 @@ namespace Quoter.ServerQuoteBrowser
         this.btnOpen_Click(this, new RoutedEventArgs());
     }
 
+    private void chkDeleted_Checked(object sender, RoutedEventArgs e)
+    {
+      _viewModel.ShowDeleted = true;
+      _viewModel.StartRefresh(false);
+    }
+
+    private void chkDeleted_UnChecked(object sender, RoutedEventArgs e)
+    {
+      _viewModel.ShowDeleted = false;
+      _viewModel.StartRefresh(false);
+    }
+
     protected override bool OnClosing()
     {
       return base.OnClosing();
