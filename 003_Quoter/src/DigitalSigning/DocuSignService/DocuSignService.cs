@@ -297,7 +297,7 @@ namespace Quoter.DigitalSigning.DocuSignService
 				return new DocumentSignatureRequestResponse
 				{
 					IntegrationId = IntegrationId,
-					ResponseStatus = DocumentSignatureRequestResponseStatus.AwaitingSignature,
+					ResponseStatus = DocumentSignatureRequestResponseStatus.Success,
 					DocumentId = summary?.EnvelopeId,
 					DocumentName = documentName,
 					Status = summary?.Status,
