@@ -45,6 +45,13 @@ namespace Quoter.QuoteView.DigitalSigning
             }
             set
             {
+                // Another quote shows none of the last quote's status, events or count until its own load.
+                if (m_Quote != value)
+                {
+                    LatestStatus = null;
+                    Events = new ObservableCollection<object>();
+                    DocumentCount = 0;
+                }
                 SetValueIfChanged(ref m_Quote, value);
             }
         }
