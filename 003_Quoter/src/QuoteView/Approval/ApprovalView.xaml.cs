@@ -105,9 +105,9 @@ namespace Quoter.QuoteView.Approval
         public DateTime? Requested => m_ApprovalInfo?.ApprovalRequested;
         public DateTime? ApprovalResponse => m_ApprovalInfo?.ApprovalResponse;
         /// <summary>
-        /// With no approval info at all, the status reads as Pending.
+        /// With no approval info at all, no approval was asked for, so the status reads as NotRequired.
         /// </summary>
-        public ApprovalStatus Status => m_ApprovalInfo?.Status ?? ApprovalStatus.Pending;
+        public ApprovalStatus Status => m_ApprovalInfo?.Status ?? ApprovalStatus.NotRequired;
         public string ApprovedBy => m_ApprovalInfo?.ApprovedBy;
         public string RejectedBy => m_ApprovalInfo?.RejectedBy;
         /// <summary>
