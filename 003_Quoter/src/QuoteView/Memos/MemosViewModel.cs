@@ -101,14 +101,10 @@ namespace Quoter.QuoteView.Memos
                     return;
 
                 IsBusy = true;
-                // Only memos already saved (idMemo not 0) are dropped and reloaded. Unsaved ones
-                // stay in the list. SetQuote runs this on a thread-pool thread, so the bound
-                // collection is changed through the dispatcher.
-                var removeMemos = Memos.Where(m => m.Memo.idMemo != 0).ToArray();
-                foreach (var memo in removeMemos)
-                {
-                    Application.Current.Dispatcher.Invoke(() => Memos.Remove(memo));
-                }
+                // The list is rebuilt from this quote alone, so no memo of the last quote stays.
+                // SetQuote runs this on a thread-pool thread, so the bound collection is changed
+                // through the dispatcher.
+                Application.Current.Dispatcher.Invoke(() => Memos.Clear());
                 if (Quote == null)
                     return;
 
@@ -123,6 +119,11 @@ namespace Quoter.QuoteView.Memos
                 }
                 else
                 {
+                    // This quote's memos not yet saved (idMemo 0) stay with it, ahead of the loaded ones.
+                    foreach (var memo in Quote.Memos.Where(m => m.Memo.idMemo == 0).ToArray())
+                    {
+                        Application.Current.Dispatcher.Invoke(() => Memos.Add(memo));
+                    }
                     var memoRecords = await Global.APIClient.Memos.GetMemosForQuote(Quote.QuoteNumber);
                     foreach (var memo in memoRecords)
                     {
@@ -134,7 +135,7 @@ namespace Quoter.QuoteView.Memos
                     }
 
                     // Quote.Memos is replaced with the same instances shown in Memos, including
-                    // the unsaved ones that were kept.
+                    // its unsaved ones that were kept.
                     Quote.Memos.Clear();
                     Quote.Memos.AddRange(Memos);
                 }
