@@ -332,8 +332,9 @@ namespace Quoter
                 bool moved = await quote.MoveToStage(new QuoteStage(){Stage = firstStage},confirmationAnswer == QuoteStageMover.ConfirmationAnswer.Yes);
                 if (moved)
                 {
-                    // schedule async save
-                    await Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
+                    // Saves on the UI thread and waits for the save itself, so the caller's later save
+                    // starts only after this one has finished.
+                    await Application.Current.Dispatcher.InvokeAsync(async () =>
                     {
                         quote.QuoteStatus = mainStatus;
 
@@ -341,7 +342,7 @@ namespace Quoter
 
                         await Global.Session.SaveQuoteToServer(quote, null, true);
                         UpdateStatusChecks();
-                    }));
+                    }).Task.Unwrap();
                 }
                 else
                 {
