@@ -304,8 +304,9 @@ namespace Quoter.DashBoard.Widgets
                     type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.Approvals);
 
             // Subscribe to events
+            // PipelineLeadRemoved is published from a pool thread, and Leads is bound.
             _pipelineLeadRemovedSubscriptionToken = _eventAggregator.GetEvent<PipelineLeadRemoved>()
-                .Subscribe(l => RemoveLeadItem(l));
+                .Subscribe(l => RemoveLeadItem(l), ThreadOption.UIThread);
 
             // LeadDeleted carries an object, so only payloads that are lead view models of this
             // list are removed.
@@ -668,7 +669,8 @@ namespace Quoter.DashBoard.Widgets
 
         /// <summary>
         /// A quote whose status changes leaves the pipeline list, and its value is taken off the
-        /// matching total.
+        /// matching total. The event is raised on the pool thread of the status move, and Quotes
+        /// is bound, so the work runs on the dispatcher thread.
         /// </summary>
         void OnQuoteStatusChanged(object sender, EventArgs e)
         {
@@ -676,10 +678,13 @@ namespace Quoter.DashBoard.Widgets
             {
                 PipelineQuoteViewModel qvm = sender as PipelineQuoteViewModel;
 
-                if (qvm.Status == "Active") TotalActive -= qvm.SalesValue.Value;
-                else if (qvm.Status == "Draft") TotalDraft -= qvm.SalesValue.Value;
+                m_dispatcher.Invoke(() =>
+                {
+                    if (qvm.Status == "Active") TotalActive -= qvm.SalesValue.Value;
+                    else if (qvm.Status == "Draft") TotalDraft -= qvm.SalesValue.Value;
 
-                Quotes.Remove(qvm);
+                    Quotes.Remove(qvm);
+                });
             }
         }
 
