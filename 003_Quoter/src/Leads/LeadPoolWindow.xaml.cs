@@ -48,6 +48,9 @@ namespace Quoter.Leads
             // UIThread delivery is needed because the handler reads the combo and changes the
             // grid.
             m_leadAssignedToken = Global.EventAggregator.GetEvent<LeadAssigned>().Subscribe(OnLeadAssigned, ThreadOption.UIThread);
+            // A rejected lead leaves the shared list through LeadPoolManager; the other views are
+            // fetched again so they drop it too.
+            m_leadDeletedToken = Global.EventAggregator.GetEvent<LeadDeleted>().Subscribe(OnLeadDeleted, ThreadOption.UIThread);
 
             comboViewAssignedTo.ItemsSource = m_viewFilterList;
             // Setting the index raises SelectionChanged, which runs the first refresh.
@@ -59,11 +62,18 @@ namespace Quoter.Leads
             StartRefresh();
         }
 
+        private void OnLeadDeleted(LeadItemViewModel model)
+        {
+            StartRefresh();
+        }
+
         Prism.Events.SubscriptionToken m_leadAssignedToken = null;
+        Prism.Events.SubscriptionToken m_leadDeletedToken = null;
         protected override void OnClosed(EventArgs e)
         {
-            // Unsubscribing keeps LeadAssigned from refreshing a closed window.
+            // Unsubscribing keeps LeadAssigned and LeadDeleted from refreshing a closed window.
             Global.EventAggregator.GetEvent<LeadAssigned>().Unsubscribe(m_leadAssignedToken);
+            Global.EventAggregator.GetEvent<LeadDeleted>().Unsubscribe(m_leadDeletedToken);
 
             base.OnClosed(e);
 
