@@ -13,6 +13,13 @@ namespace Quoter.StagesSetup
 			InitializeComponent();
 		}
 
+		private void OnAddStage_Click(object sender, RoutedEventArgs e)
+		{
+			// A new stage takes StageViewModel()'s defaults; its unassigned status must be changed
+			// before the package editor saves.
+			(DataContext as StageSetupViewModel)?.Stages.Add(new StageViewModel());
+		}
+
 		private void OnGroupRowIsExpandedChanging(object sender, GroupRowCancelEventArgs e)
 		{
 			// Group rows always stay expanded.
