@@ -1050,7 +1050,7 @@ namespace Quoter
 
         /// <summary>
         /// Adding stores an empty message rather than null, with a red base colour. Removing sets
-        /// both message and colour back to null.
+        /// both message and colour back to null and drops the notification Add created.
         /// </summary>
         private void OnAddStockNotification_Click(object sender, RoutedEventArgs e)
         {
@@ -1068,6 +1068,7 @@ namespace Quoter
 
             p.StockLevelMessage = null;
             p.StockLevelColour = null;
+            p.StockNotification = null;
         }
 
         /// <summary>
