@@ -41,10 +41,10 @@ namespace Telerik.Windows.Controls
 
     public static class RadContextMenuExtensions
     {
-        /// <summary>The element of the given type under the mouse pointer.</summary>
+        /// <summary>The element of the given type that was under the mouse pointer when the menu opened.</summary>
         public static T GetClickedElement<T>(this RadContextMenu menu) where T : FrameworkElement
         {
-            var element = Mouse.DirectlyOver as DependencyObject;
+            var element = menu.ClickedElement;
             return element as T ?? element?.ParentOfType<T>();
         }
     }

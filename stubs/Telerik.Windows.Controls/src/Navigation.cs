@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls
 {
-    /// <summary>A menu item whose Click is raised as a RadRoutedEvent.</summary>
+    /// <summary>A menu item whose Click is raised as a RadRoutedEvent; a leaf item then raises its menu's ItemClick.</summary>
     public class RadMenuItem : MenuItem
     {
         public static readonly new RoutedEvent ClickEvent =
@@ -20,13 +20,33 @@ namespace Telerik.Windows.Controls
         {
             base.OnClick();
             RaiseEvent(new RadRoutedEventArgs(ClickEvent, this));
+            if (!HasItems) RaiseEvent(new RadRoutedEventArgs(RadContextMenu.ItemClickEvent, this));
         }
     }
 
+    /// <summary>
+    /// A context menu set on an element through the attached ContextMenu property becomes that element's context menu.
+    /// Opening is raised as it opens (handling it closes the menu again), after the element under the mouse is kept for
+    /// GetClickedElement.
+    /// </summary>
     public class RadContextMenu : ContextMenu
     {
         public static readonly new DependencyProperty ContextMenuProperty =
-            DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu));
+            DependencyProperty.RegisterAttached("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu),
+                new PropertyMetadata((d, e) => { if (d is FrameworkElement element) element.ContextMenu = (RadContextMenu)e.NewValue; }));
+
+        /// <summary>The element under the mouse in the menu's target when the menu opened.</summary>
+        internal DependencyObject ClickedElement { get; private set; }
+
+        protected override void OnOpened(RoutedEventArgs e)
+        {
+            var target = PlacementTarget;
+            ClickedElement = target?.InputHitTest(System.Windows.Input.Mouse.GetPosition(target)) as DependencyObject;
+            var opening = new RadRoutedEventArgs(OpeningEvent, this);
+            RaiseEvent(opening);
+            if (opening.Handled) { IsOpen = false; return; }
+            base.OnOpened(e);
+        }
 
         public static RadContextMenu GetContextMenu(DependencyObject obj) => (RadContextMenu)obj.GetValue(ContextMenuProperty);
         public static void SetContextMenu(DependencyObject obj, RadContextMenu value) => obj.SetValue(ContextMenuProperty, value);
