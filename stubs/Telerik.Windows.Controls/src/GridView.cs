@@ -249,6 +249,23 @@ namespace Telerik.Windows.Controls
 
         public GridViewCell CurrentCell { get; set; }
 
+        public static readonly DependencyProperty CurrentItemProperty =
+            DependencyProperty.Register(nameof(CurrentItem), typeof(object), typeof(GridViewDataControl));
+
+        /// <summary>The item of the row last clicked; it need not be the selected one.</summary>
+        public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
+
+        /// <summary>Each item is shown in a GridViewRow whose DataContext is the item.</summary>
+        protected override DependencyObject GetContainerForItemOverride() => new GridViewRow();
+
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is GridViewRow;
+
+        protected override void OnPreviewMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            if (e.OriginalSource is DependencyObject source && ContainerFromElement(source) is GridViewRow row) CurrentItem = row.Item;
+        }
+
         /// <summary>The row being edited, or null.</summary>
         public GridViewRow RowInEditMode { get; set; }
 

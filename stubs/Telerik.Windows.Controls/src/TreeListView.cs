@@ -72,6 +72,8 @@ namespace Telerik.Windows.Controls
         public bool IsDragTooltipEnabled { get; set; }
         public bool IsDropPreviewLineEnabled { get; set; }
 
+        protected override DependencyObject GetContainerForItemOverride() => new TreeListView.TreeListViewRow();
+
         public void ExpandHierarchyItem(object item) { }
         public void ExpandAllHierarchyItems() { }
     }
