@@ -170,6 +170,7 @@ namespace Quoter
             SuppressCalculation(false);
 
             CalcSummary();
+            m_RefreshPricingCommand?.InvalidateCanExecute();
             ProductAdded?.Invoke(p, null);
         }
 
@@ -181,6 +182,7 @@ namespace Quoter
             Products.Remove(p);
             p.Option = null;
             CalcSummary();
+            m_RefreshPricingCommand?.InvalidateCanExecute();
         }
 
         internal void AttachEvent(qtProduct p)
