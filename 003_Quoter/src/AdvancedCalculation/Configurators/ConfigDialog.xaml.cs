@@ -68,6 +68,9 @@ namespace Quoter.AdvancedCalculation.Configurators
         internal void SetProduct(qtProduct p)
         {
             m_Product = p;
+            // The product's configuration workbook is read when first needed, as the calculation reads its own.
+            var configurationWorkbook = m_Product.ConfigurationWorkbook;
+            if (configurationWorkbook != null && configurationWorkbook.Workbook == null) configurationWorkbook.LoadWorkbook().GetAwaiter().GetResult();
             // A product with its own configuration workbook is shown as-is. Its sheet and columns
             // come from the product's settings, so the mapping controls are hidden.
             if (ProductWorkbookExists())
