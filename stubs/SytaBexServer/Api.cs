@@ -5,10 +5,14 @@ using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SytaBex.Models;
 using SytaBex.Models.AI;
+using SytaBex.Models.DocumentSigning;
+using SytaBex.Models.Integration.Payloads;
 using SytaBex.Models.News;
 using SytaBex.Models.Plugins;
 using SytaBex.Models.Reports;
@@ -63,6 +67,7 @@ public static class Api
         MapLeadsMemosAttachments(api, store);
         MapTagsStagesTeams(api, store);
         MapPriceLists(api, store);
+        MapProducts(api, store);
         MapPlugins(api, store);
         MapDocumentsReportsNews(api, store);
         MapSmallResources(api, store);
@@ -185,6 +190,9 @@ public static class Api
         api.MapGet("quotes/{quoteNumber}/tags", (string quoteNumber) => J(TagsFor(store, "quote", QuoteByNumber(store, quoteNumber)?.idQuote ?? 0)));
         api.MapGet("quotes/{quoteNumber}/stages", (string quoteNumber) =>
             J(store.QuoteStages.TryGetValue(QuoteByNumber(store, quoteNumber)?.idQuote ?? 0, out var stages) ? stages : new List<QuoteStage>()));
+        api.MapGet("quotes/{id:int}/xml", (int id) => store.Quotes.Get(id) is { } q ? Results.Bytes(QuoteXml(q), "application/xml") : Error(404, "Quote not found"));
+        api.MapGet("quotes/{quoteNumber}/history", (string quoteNumber) => J(store.Quotes.All.Where(q => q.QuoteNumber == quoteNumber)
+            .SelectMany(q => store.QuoteHistory.TryGetValue(q.idQuote, out var events) ? events : new List<Event>()).OrderBy(e => e.Timestamp).ToList()));
         api.MapGet("quotes/{id:int}/canbeopenedby/{userId:int}", (int id, int userId) =>
             J(store.Quotes.Get(id) is { } q && (q.fidUser == userId || q.AttachedUsers?.Any(u => u.UserID == userId) == true)));
 
@@ -270,6 +278,23 @@ public static class Api
                 return result;
             });
         }
+        api.MapPost("quotes/{id:int}/requestsignature", async (HttpContext c, int id) =>
+        {
+            var request = await Body<ClientDocumentSignatureRequest>(c);
+            if (store.Quotes.Get(id) is not { } quote) return Error(404, "Quote not found");
+            var plugin = store.Plugins.All.FirstOrDefault(p => p.Active && p.Events?.Any(e => e.EventType == PluginEventType.DocumentSignatureRequest) == true
+                && (string.IsNullOrEmpty(request.IntegrationId) || p.Identifier == request.IntegrationId));
+            var response = new DocumentSignatureRequestResponse { IntegrationId = plugin?.Identifier, DocumentName = request.DocumentName, RequestType = request.RequestType };
+            if (plugin == null)
+                return J(Set(response, r => { r.ResponseStatus = DocumentSignatureRequestResponseStatus.NotRegistered; r.Message = "No signing service is registered for signature requests."; }));
+
+            // Handed on to the plugin as the signature request event it subscribed to.
+            var handedOn = JObject.FromObject(request).ToObject<DocumentSignatureRequest>();
+            handedOn.QuoteDocument = new QuoteDocumentGenerated { Quote = quote, DocumentName = request.DocumentName };
+            var requests = store.SignatureRequests.GetOrAdd(plugin.Identifier, _ => new List<DocumentSignatureRequest>());
+            lock (requests) requests.Add(handedOn);
+            return J(Set(response, r => { r.Success = true; r.ResponseStatus = DocumentSignatureRequestResponseStatus.Success; r.Status = "Sent"; r.Message = $"Sent to {plugin.Name}."; }));
+        });
         api.MapPost("quotes/{quoteNumber}/assign/{userId:int}", (HttpContext c, string quoteNumber, int userId) =>
         {
             var user = store.Users.Get(userId)?.User;
@@ -292,6 +317,15 @@ public static class Api
                 if (action == "attach") q.AttachedUsers.Add(user);
             }, q => WithTags(store, q));
         });
+    }
+
+    /// <summary>The quote record written as XML (its own element names, lists as nested elements).</summary>
+    private static byte[] QuoteXml(Quote quote)
+    {
+        using var buffer = new MemoryStream();
+        using (var writer = XmlWriter.Create(buffer, new XmlWriterSettings { Encoding = new UTF8Encoding(false), Indent = true }))
+            new XmlSerializer(typeof(Quote)).Serialize(writer, quote);
+        return buffer.ToArray();
     }
 
     /// <summary>A quote as the pipeline lists it: its client's name and its contact's details.</summary>
@@ -377,6 +411,15 @@ public static class Api
             }
             return J(result);
         });
+
+        api.MapGet("clients/{id:int}/children", (int id) => J(store.Clients.All.Where(cl => cl.ParentClientId == id && !cl.Deleted)));
+        api.MapPost("clients/{id:int}/parent/{parentId:int}", (int id, int parentId) =>
+        {
+            if (store.Clients.Get(parentId) is not { } parent) return Error(404, "Parent client not found");
+            if (parentId == id) return Error(400, "A client cannot be its own parent.");
+            return Flip(store.Clients.Get(id), cl => { cl.ParentClientId = parentId; cl.ParentClientName = parent.ClientName; });
+        });
+        api.MapDelete("clients/{id:int}/parent", (int id) => Flip(store.Clients.Get(id), cl => { cl.ParentClientId = null; cl.ParentClientName = null; }));
 
         api.MapGet("clients/{id:int}/contacts", (int id, bool includeInactive) =>
             J(store.Contacts.All.Where(ct => ct.fidClient == id && (includeInactive || ct.IsActive))));
@@ -488,6 +531,8 @@ public static class Api
         api.MapGet("memos/client/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidClient == id)));
         api.MapGet("memos/lead/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidLead == id)));
         api.MapGet("memos/user/{id:int}", (int id) => J(store.Memos.All.Where(m => m.fidUser == id)));
+        api.MapGet("memos/user/reminders", (HttpContext c) =>
+            J(store.Memos.All.Where(m => m.MemoType == MemoType.Reminder && m.ReminderDone == null && m.fidUser == Me(c).idUser)));
         api.MapGet("memos/user/reminders/all", (HttpContext c) =>
             J(store.Memos.All.Where(m => m.MemoType == MemoType.Reminder && m.fidUser == Me(c).idUser)));
         api.MapGet("memos/quote/{quoteNumber}", (string quoteNumber) =>
@@ -503,6 +548,7 @@ public static class Api
             attachment.Hash = existing.Hash;
             return J(store.Attachments.Save(attachment));
         });
+        api.MapGet("attachments/{id:int}", (int id) => store.Attachments.Get(id) is { } a ? J(a) : Error(404, "Attachment not found"));
         api.MapDelete("attachments/{id:int}", (int id) =>
         {
             store.AttachmentFiles.TryRemove(id, out _);
@@ -610,6 +656,34 @@ public static class Api
             }
             return Results.Ok();
         });
+        api.MapPost("pricelists/{id:int}/prices/update/parts", async (HttpContext c, int id) =>
+        {
+            if (store.PriceLists.Get(id) == null) return Error(404, "Price list not found");
+            var updates = (await Body<PriceListUpdateItem[]>(c)).Select(u => (u, products: store.Products.All.Where(p =>
+                (!string.IsNullOrEmpty(u.PartNumber) && p.PartNumber == u.PartNumber) || (!string.IsNullOrEmpty(u.ItemCode) && p.ItemCode == u.ItemCode)).ToList())).ToList();
+            if (updates.FirstOrDefault(x => x.products.Count == 0).u is { } unknown)
+                return Error(400, $"No product has part number \"{unknown.PartNumber}\" or item code \"{unknown.ItemCode}\".");
+            // Only the values an item gives change the price; BasePrice is the product's cost price.
+            foreach (var (u, products) in updates)
+            {
+                foreach (var product in products)
+                {
+                    var price = store.Prices.All.FirstOrDefault(p => p.fidPriceList == id && p.fidProduct == product.idProduct)
+                        ?? new PriceListPrice { fidPriceList = id, fidProduct = product.idProduct };
+                    price.CostPrice = (decimal?)u.BasePrice ?? price.CostPrice;
+                    price.Monthly = (decimal?)u.Monthly ?? price.Monthly;
+                    price.OnceOff = (decimal?)u.OnceOff ?? price.OnceOff;
+                    price.SourceCost = (decimal?)u.SourceCost ?? price.SourceCost;
+                    price.RetailPrice = (decimal?)u.RetailPrice ?? price.RetailPrice;
+                    price.MonthlyCost = (decimal?)u.MonthlyCost ?? price.MonthlyCost;
+                    price.OnceOffCost = (decimal?)u.OnceOffCost ?? price.OnceOffCost;
+                    price.MonthlyRetail = (decimal?)u.MonthlyRetail ?? price.MonthlyRetail;
+                    price.OnceOffRetail = (decimal?)u.OnceOffRetail ?? price.OnceOffRetail;
+                    store.Prices.Save(price);
+                }
+            }
+            return Results.Ok();
+        });
         api.MapGet("pricelists/{id:int}/assignments", (int id) =>
             J(store.PriceListUsers.TryGetValue(id, out var users) ? users : new List<PriceListUser>()));
         api.MapPost("pricelists/{id:int}/assign", async (HttpContext c, int id) =>
@@ -627,6 +701,24 @@ public static class Api
         }
         api.MapGet("pricelists/foruser/{userId:int}", (int userId) => J(forUser(userId)));
         api.MapGet("pricelists/foruser/{userId:int}/ids", (int userId) => J(forUser(userId).Select(p => p.idPriceList)));
+    }
+
+    /// <summary>
+    /// Products from the store's rows: the lists hold main products (no ParentID), "expand" and a
+    /// single product add each one's child tree, "flat" lists every row; $top/$skip page the lists.
+    /// </summary>
+    private static void MapProducts(RouteGroupBuilder api, SytaBexStore store)
+    {
+        T shape<T>(ProductRow row) => JObject.FromObject(row).ToObject<T>();
+        IEnumerable<ProductRow> children(int id) => store.Products.All.Where(p => p.ParentID == id);
+        ProductChild child(ProductRow row) => Set(shape<ProductChild>(row), c => c.Children = children(row.idProduct).Select(child).ToList());
+        T expanded<T>(ProductRow row) where T : ProductMain => Set(shape<T>(row), m => m.Children = children(row.idProduct).Select(child).ToList());
+        IEnumerable<ProductRow> mains() => store.Products.All.Where(p => p.ParentID == null);
+
+        api.MapGet("products", (HttpContext c) => J(Page(c, mains().Select(shape<ProductMain>).Select(m => Set(m, x => { x.Children = null; x.Properties = null; x.Images = null; }))).ToList()));
+        api.MapGet("products/expand", (HttpContext c) => J(Page(c, mains().Select(expanded<ProductMain>)).ToList()));
+        api.MapGet("products/flat", (HttpContext c) => J(Page(c, store.Products.All.Select(shape<Product>)).ToList()));
+        api.MapGet("products/{id:int}", (int id) => store.Products.Get(id) is { } p ? J(expanded<ProductFull>(p)) : Error(404, "Product not found"));
     }
 
     private static void MapPlugins(RouteGroupBuilder api, SytaBexStore store)
@@ -936,6 +1028,8 @@ public static class Api
             }
             return J(bulk);
         });
+
+        api.MapGet("areas", () => { lock (store.Areas) return J(store.Areas.ToList()); });
 
         // Nothing the client calls takes a catalogue lock, so every catalogue reads as unlocked.
         api.MapGet("subscriptions/catalogs/{identifier}/lock", (string identifier) => J(new DesignerCatalogLockInfo { IsLocked = false }));

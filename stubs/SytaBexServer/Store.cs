@@ -3,6 +3,7 @@
 using System.Collections.Concurrent;
 using SytaBex.Models;
 using SytaBex.Models.AI;
+using SytaBex.Models.DocumentSigning;
 using SytaBex.Models.News;
 using SytaBex.Models.Plugins;
 using SytaBex.Models.Reports;
@@ -51,6 +52,17 @@ public class UserAccount
     public byte[] ProfileImage { get; set; }
 }
 
+/// <summary>
+/// A product row, main or child (a child's ParentID names its parent), with the flags a child
+/// product carries.
+/// </summary>
+public class ProductRow : ProductFull
+{
+    public sbyte? Mandatory { get; set; }
+    public sbyte? NoModifyUnits { get; set; }
+    public sbyte? ShowOnQuote { get; set; }
+}
+
 public class SytaBexStore
 {
     private int nextKey;
@@ -78,6 +90,12 @@ public class SytaBexStore
     public ConcurrentDictionary<(int, string, int), bool> TagLinks { get; } = new();
     public Table<Stage> Stages { get; } = new(s => s.idStage, (s, id) => s.idStage = id);
     public Table<Team> Teams { get; } = new(t => t.idTeam, (t, id) => t.idTeam = id);
+    /// <summary>
+    /// Products and areas, which no API call writes (the desktop program sends its package through
+    /// its SOAP service, which has no stand-in); the tests add them here.
+    /// </summary>
+    public Table<ProductRow> Products { get; } = new(p => p.idProduct, (p, id) => p.idProduct = id);
+    public List<Area> Areas { get; } = new();
     public Table<PriceList> PriceLists { get; } = new(p => p.idPriceList, (p, id) => p.idPriceList = id);
     public Table<PriceListPrice> Prices { get; } = new(p => p.idPriceListPrice, (p, id) => p.idPriceListPrice = id);
     public ConcurrentDictionary<int, List<PriceListUser>> PriceListUsers { get; } = new();
@@ -100,6 +118,8 @@ public class SytaBexStore
     public Table<TargetSchedule> TargetSchedules { get; } = new(t => t.idTargetSchedule, (t, id) => t.idTargetSchedule = id);
     public List<Target> Targets { get; } = new();
     public Table<Webhook> Webhooks { get; } = new(w => w.idWebhook, (w, id) => w.idWebhook = id);
+    /// <summary>The signature requests handed on to each signing plugin, by its identifier.</summary>
+    public ConcurrentDictionary<string, List<DocumentSignatureRequest>> SignatureRequests { get; } = new();
     public Table<AuditLog> Audit { get; } = new(a => a.idAudit, (a, id) => a.idAudit = id);
     public Table<Usage> AssistantUsage { get; } = new(u => u.idAIUsage, (u, id) => u.idAIUsage = id);
 

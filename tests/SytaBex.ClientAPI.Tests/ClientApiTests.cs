@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text;
+using System.Xml.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using SytaBex.ClientAPI.Caches;
 using SytaBex.ClientAPI.Exceptions;
@@ -8,6 +9,7 @@ using SytaBex.ClientAPI.Repositories;
 using SytaBex.ClientAPI.Services;
 using SytaBex.ClientAPI.Utility;
 using SytaBex.Models;
+using SytaBex.Models.DocumentSigning;
 using SytaBex.Models.News;
 using SytaBex.Models.Plugins;
 using SytaBex.Models.Reports;
@@ -124,6 +126,7 @@ public class ClientApiTests(ServerFixture server)
         Assert.Equal((bytes.Length, (long?)bytes.Length), (reported, attachment.Length));
         using (var download = new StreamReader(await api.Attachments.Download(attachment.idAttachment)))
             Assert.Equal("attachment body", await download.ReadToEndAsync());
+        Assert.Equal("a.txt", (await api.Attachments.Get(attachment.idAttachment)).FileName);
         Assert.Equal(attachment.idAttachment, (await api.Attachments.GetConfigWorkbookForProduct(9)).idAttachment);
 
         await api.Attachments.Delete(attachment.idAttachment);
@@ -170,6 +173,11 @@ public class ClientApiTests(ServerFixture server)
         var reminders = await api.Memos.GetAllRemindersForCurrentUser();
         Assert.Contains(reminders, m => m.idMemo == reminder.idMemo);
         Assert.DoesNotContain(reminders, m => m.idMemo == note.idMemo);
+
+        var done = await api.Memos.Create(new Memo { fidUser = me, MemoType = MemoType.Reminder, Title = "Rang Di", ReminderDone = DateTime.Now });
+        var active = await api.Memos.GetActiveRemindersForCurrentUser();
+        Assert.Contains(active, m => m.idMemo == reminder.idMemo);
+        Assert.DoesNotContain(active, m => m.idMemo == done.idMemo || m.idMemo == note.idMemo);
     }
 
     [Fact]
@@ -187,6 +195,71 @@ public class ClientApiTests(ServerFixture server)
         Assert.Equal("Q-500", (await api.Clients.GetHistory(keep)).Single().QuoteNumber);
         Assert.True((await api.Clients.Get(gone)).Deleted);
         Assert.Equal(new byte[] { 1, 2 }, (await api.Clients.GetLogos(new[] { keep, gone }, CancellationToken.None)).Single().Value);
+    }
+
+    [Fact]
+    public async Task Clients_ParentListsChildrenUntilRemoved()
+    {
+        var api = await server.LoggedIn();
+        var created = await api.Clients.CreateBulk(new[] { new ModelClient { ClientName = "Group" }, new ModelClient { ClientName = "Branch" } });
+        int group = created[0].idClient, branch = created[1].idClient;
+        await api.Clients.SetParent(branch, group);
+        Assert.Equal("Group", (await api.Clients.Get(branch)).ParentClientName);
+        Assert.Equal(branch, (await api.Clients.GetChildren(group)).Single().idClient);
+
+        await api.Clients.RemoveParent(branch);
+        Assert.Empty(await api.Clients.GetChildren(group));
+        Assert.Null((await api.Clients.Get(branch)).ParentClientId);
+    }
+
+    [Fact]
+    public async Task Products_ListOneExpandedFlat_PricePartsMatchByPartOrItemCode()
+    {
+        var api = await server.LoggedIn();
+        var main = server.Store.Products.Save(new SytaBexServer.ProductRow { ProductName = "Router", PartNumber = "RT-1" });
+        var child = server.Store.Products.Save(new SytaBexServer.ProductRow { ProductName = "Antenna", ItemCode = "AN-2", ParentID = main.idProduct, Mandatory = 1 });
+
+        var mains = await api.Products.GetProducts();
+        Assert.Contains(mains, p => p.idProduct == main.idProduct && p.Children == null);
+        Assert.DoesNotContain(mains, p => p.idProduct == child.idProduct);
+        var antenna = (await api.Products.GetProductsExpanded()).Single(p => p.idProduct == main.idProduct).Children.Single();
+        Assert.Equal(("Antenna", (sbyte?)1), (antenna.ProductName, antenna.Mandatory));
+        Assert.Equal("Router", (await api.Products.GetProduct(main.idProduct)).ProductName);
+        Assert.Contains(await api.Products.GetProductsFlattened(), p => p.idProduct == child.idProduct && p.ParentID == main.idProduct);
+
+        var list = await api.PriceLists.Create(new PriceList { Name = "Parts" });
+        await api.PriceLists.UpdatePrices(list.idPriceList, new[] { new PriceListUpdateItem { PartNumber = "RT-1", BasePrice = 100, OnceOff = 150 }, new PriceListUpdateItem { ItemCode = "AN-2", Monthly = 9 } });
+        var prices = await api.PriceLists.GetPrices(list.idPriceList);
+        Assert.Equal((100m, 150m), (prices.Single(p => p.fidProduct == main.idProduct).CostPrice, prices.Single(p => p.fidProduct == main.idProduct).OnceOff));
+        Assert.Equal(9m, prices.Single(p => p.fidProduct == child.idProduct).Monthly);
+    }
+
+    [Fact]
+    public async Task Quotes_XmlHistoryAndSignatureRequest()
+    {
+        var api = await server.LoggedIn();
+        var quote = server.Store.AddQuote(new Quote { QuoteNumber = "Q-600", ClientName = "Sig Co" });
+        Assert.Equal("Sig Co", XDocument.Parse(await api.Quotes.GetQuoteXml(quote.idQuote)).Root.Element("ClientName").Value);
+        server.Store.QuoteHistory[quote.idQuote] = new() { new Event { EventType = EventTypeEnum.SavePDF, QuoteID = quote.idQuote, QuoteNumber = "Q-600" } };
+        Assert.Equal("saved a PDF of quote Q-600", (await api.Quotes.GetHistory("Q-600")).Single().Story);
+
+        var request = new ClientDocumentSignatureRequest { DocumentName = "Q-600.pdf", RequestType = SignatureRequestType.Send, Participants = new() { new SignatureParticipant { Email = "cy@example.com" } } };
+        Assert.Equal(DocumentSignatureRequestResponseStatus.NotRegistered, (await api.Quotes.RequestDocumentSignature(quote.idQuote, request)).ResponseStatus);
+        var signer = new PluginWithEvents { Identifier = "signer", Name = "Signer" };
+        signer.AddEvents(PluginEventType.DocumentSignatureRequest);
+        await api.Plugins.RegisterPlugin(signer);
+        await api.Plugins.ActivatePlugin("signer");
+        var sent = await api.Quotes.RequestDocumentSignature(quote.idQuote, request);
+        Assert.Equal((true, "signer"), (sent.Success, sent.IntegrationId));
+        Assert.Equal("cy@example.com", server.Store.SignatureRequests["signer"].Single().Participants.Single().Email);
+    }
+
+    [Fact]
+    public async Task Areas_ListTheCompanysAreas()
+    {
+        var api = await server.LoggedIn();
+        lock (server.Store.Areas) server.Store.Areas.Add(new Area { AreaName = "North", AreaType = AreaType.Region });
+        Assert.Equal(AreaType.Region, (await api.Areas.Get()).Single(a => a.AreaName == "North").AreaType);
     }
 
     [Fact]
