@@ -886,7 +886,7 @@ public static class Api
             Id = r.Id, Name = r.Name, Description = r.Description, IsBuiltIn = false,
             Parameters = Regex.Matches(r.Query ?? "", @"@(\w+)").Select(m => new ReportParameterDefinition { Name = m.Groups[1].Value, Required = true }).ToList()
         };
-        api.MapGet("reports", () => J(store.Reports.All.Select(definition)));
+        api.MapGet("reports", () => J(store.Reports.All.Select(definition).Append(ServerEventLog)));
         api.MapPost("reports", async (HttpContext c, CancellationToken _) =>
         {
             var request = await Body<ReportCreateRequest>(c);
@@ -904,8 +904,10 @@ public static class Api
         {
             var request = await Body<ReportExecutionRequest>(c);
             var report = store.Reports.All.FirstOrDefault(r => r.Name == request.Name);
-            if (report == null) return Error(404, "Report not found");
-            return RunReport(store, report, request.Parameters ?? new Dictionary<string, string>());
+            if (report != null) return RunReport(store, report, request.Parameters ?? new Dictionary<string, string>());
+            if (string.Equals(request.Name?.Trim(), ServerEventLog.Name, StringComparison.OrdinalIgnoreCase))
+                return RunServerEventLog(store, request.Parameters ?? new Dictionary<string, string>());
+            return Error(404, "Report not found");
         });
 
         api.MapGet("news/types", () => J(Enum.GetValues<NewsItemType>().Select(t => new NewsFeedTypeDefinition { id = (int)t, name = t.ToString(), type = t })));
@@ -959,6 +961,30 @@ public static class Api
         {
             lock (n) { n.comments?.RemoveAll(x => x.id == commentId); n.comment_count = n.comments?.Count ?? 0; n.updated = DateTime.UtcNow; }
         }));
+    }
+
+    /// <summary>The built-in report the server holds besides the stored ones; a stored report of the same name runs instead.</summary>
+    private static readonly ReportDefinition ServerEventLog = new()
+    {
+        Name = "Server Event Log", Description = "The audit entries recorded from DateFrom to DateTo.", IsBuiltIn = true,
+        Parameters = new[] { new ReportParameterDefinition { Name = "DateFrom", Required = true }, new ReportParameterDefinition { Name = "DateTo", Required = true } }
+    };
+
+    /// <summary>The store's audit entries stamped from DateFrom to DateTo, oldest first, a row each.</summary>
+    private static IResult RunServerEventLog(SytaBexStore store, IDictionary<string, string> parameters)
+    {
+        var bounds = new List<DateTime>();
+        foreach (var name in new[] { "DateFrom", "DateTo" })
+        {
+            if (!parameters.TryGetValue(name, out var value)) return Error(400, $"Parameter {name} is required.");
+            if (!DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var bound)) return Error(400, $"Parameter {name} is not a date.");
+            bounds.Add(bound);
+        }
+        return J(store.Audit.All.Where(a => a.Timestamp >= bounds[0] && a.Timestamp <= bounds[1]).OrderBy(a => a.Timestamp).Select(a => new Dictionary<string, object>
+        {
+            ["idAudit"] = a.idAudit, ["Timestamp"] = a.Timestamp, ["ActionType"] = a.ActionType.ToString(), ["Description"] = a.Description,
+            ["DataKey"] = a.DataKey, ["User"] = store.Users.Get(a.fidUser ?? 0)?.User is { } u ? $"{u.FirstName} {u.Surname}".Trim() : null
+        }).ToList());
     }
 
     /// <summary>
