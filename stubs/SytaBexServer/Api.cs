@@ -27,12 +27,12 @@ namespace SytaBexServer;
 /// </summary>
 public static class Api
 {
-    private static IResult J(object value, int status = 200) =>
+    internal static IResult J(object value, int status = 200) =>
         Results.Content(JsonConvert.SerializeObject(value), "application/json", null, status);
 
-    private static IResult Error(int status, string message) => J(new { Message = message }, status);
+    internal static IResult Error(int status, string message) => J(new { Message = message }, status);
 
-    private static async Task<T> Body<T>(HttpContext context)
+    internal static async Task<T> Body<T>(HttpContext context)
     {
         using var reader = new StreamReader(context.Request.Body);
         var text = await reader.ReadToEndAsync();
@@ -106,6 +106,8 @@ public static class Api
             account.Password = change.NewPassword;
             return Results.Ok();
         });
+
+        api.MapGet("server/azurekeys", (HttpContext c) => J(Assistant.Keys(c, store)));
 
         api.MapGet("company", () => J(store.Company));
         api.MapGet("company/all", () => J(new[] { store.Company }));

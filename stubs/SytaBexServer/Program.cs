@@ -1,6 +1,7 @@
 // Stands in for the SytaBex server: host setup. Start with
 //   dotnet run --project stubs/SytaBexServer -- --urls http://127.0.0.1:5080 --user me@example.com --password secret
-// The API answers under /quoterweb/api, the SignalR 2 hub under /quoterweb/signalr.
+// The API answers under /quoterweb/api, the SignalR 2 hub under /quoterweb/signalr, the Cloudia
+// assistant stand-in under /assistant.
 using Microsoft.AspNetCore.ResponseCompression;
 
 namespace SytaBexServer;
@@ -49,6 +50,7 @@ public static class SytaBexServerApp
 
         Api.Map(app.MapGroup("/quoterweb/api"), store);
         NotificationHub.Map(app, store);
+        Assistant.Map(app, store);
         return app;
     }
 

@@ -122,6 +122,14 @@ public class SytaBexStore
     public ConcurrentDictionary<string, List<DocumentSignatureRequest>> SignatureRequests { get; } = new();
     public Table<AuditLog> Audit { get; } = new(a => a.idAudit, (a, id) => a.idAudit = id);
     public Table<Usage> AssistantUsage { get; } = new(u => u.idAIUsage, (u, id) => u.idAIUsage = id);
+    /// <summary>The assistant stand-in's key for each function (its address is the server's own) and its threads.</summary>
+    public AssistantKeys AssistantKeys { get; } = new()
+    {
+        OpenSession = NewKey(), SendChatMessage = NewKey(), SendFileMessage = NewKey(), GetMessages = NewKey(),
+        ClearThread = NewKey(), CancelRun = NewKey(), SubmitToolResult = NewKey()
+    };
+    public ConcurrentDictionary<string, AssistantThread> AssistantThreads { get; } = new();
+    private static string NewKey() => Guid.NewGuid().ToString("N");
 
     /// <summary>Raised for every quote change the REST endpoints make; the hub pushes it.</summary>
     public event Action<QuoteChangeNotification> QuoteChanged;
