@@ -2,8 +2,8 @@
 // builder, XSLT and XPath entry points and their errors. Documents are parsed with System.Xml;
 // XPath hands on to System.Xml.XPath (XPath 1.0 subset); stylesheets are compiled and run by .NET's
 // XslCompiledTransform, which runs XSLT 1.0 (a 2.0/3.0 stylesheet in forwards-compatible mode).
-// The extension functions registered with the processor are not bridged to the transform: a
-// stylesheet that calls one fails to run with the transform's error naming it.
+// The extension functions registered with the processor reach the transform as extension objects
+// (ExtensionObjects, Extensions.cs).
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -178,21 +178,25 @@ namespace Saxon.Api
         public void SetParameter(QName name, XdmValue value) => _parameters[name] = value;
 
         /// <summary>
-        /// Transforms InitialContextNode with the parameters set, writing the result to the
-        /// serializer's output stream; an error while running becomes a DynamicError.
+        /// Transforms InitialContextNode with the parameters set and the processor's extension
+        /// functions, writing the result to the serializer's output stream; an error while running
+        /// becomes a DynamicError.
         /// </summary>
         public void Run(XmlDestination destination)
         {
             var arguments = new XsltArgumentList();
             foreach (var parameter in _parameters)
                 arguments.AddParam(parameter.Key.LocalName, parameter.Key.Uri, parameter.Value is XdmAtomicValue atomic ? atomic.Value : parameter.Value.ToString());
+            ExtensionObjects.Add(arguments, _processor.ExtensionFunctions.Values);
             try
             {
                 _executable.Transform.Transform(InitialContextNode.Node.CreateNavigator(), arguments, ((Serializer)destination).OutputStream);
             }
             catch (XsltException ex)
             {
-                throw new DynamicError(ex.Message, ex.LineNumber, ex);
+                // A failing extension function reaches here wrapped by the transform; its own
+                // message is the one reported.
+                throw new DynamicError(ex.InnerException?.Message ?? ex.Message, ex.LineNumber, ex);
             }
         }
     }
@@ -255,7 +259,7 @@ namespace Saxon.Api
             };
         }
 
-        private static XdmItem ToItem(XPathNavigator navigator) => navigator.UnderlyingObject switch
+        internal static XdmItem ToItem(XPathNavigator navigator) => navigator.UnderlyingObject switch
         {
             XNode node => XdmNode.Wrap(node),
             XAttribute attribute => new XdmAtomicValue(attribute.Value),
