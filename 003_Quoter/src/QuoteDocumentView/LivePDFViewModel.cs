@@ -638,7 +638,7 @@ namespace Quoter.QuoteDocumentView
                             // Outlook, so the audit records that a mail was prepared, not
                             // delivered.
                             mail.GetInspector.Activate();
-                        }));
+                        })).Task.Unwrap();
 
                         await Global.Session.WriteAuditAsync(new AuditLog()
                         {
