@@ -21,7 +21,7 @@ namespace Quoter
   public partial class MainWindow : RadWindow
   {
     // MAIN WINDOW STUFF
-    private void ribbonEmail_Quote_Click(object sender, RoutedEventArgs e)
+    private async void ribbonEmail_Quote_Click(object sender, RoutedEventArgs e)
     {
       string sTemplate;
       Telerik.Windows.Controls.RadRibbonSplitButton button = e.OriginalSource as RadRibbonSplitButton;
@@ -129,10 +129,10 @@ namespace Quoter
       // Summaries are recalculated before the XML is produced, so the PDF shows current totals.
       Global.DocManager.ActiveQuote.CalcSummaries();
 
-      // generate the quote
+      // generate the quote; a failure comes back here, on the UI thread, to the catches below
       try
       {
-        Task.Run(async () =>
+        await Task.Run(async () =>
         {
           qtQuote quote = Global.DocManager.ActiveQuote;
           try
