@@ -1,11 +1,14 @@
 // Stand-in for Siberix.Report (the Siberix Report Writer, which lays out report XML and publishes
 // it as PDF): a plain stand-in. Load reads the report XML; the layout renderer is not rebuilt:
 // Publish writes a PDF (through PdfPig) holding the report's Text items in document order, a line
-// each, with no layout, a new page when one is full, in a standard font (a character it lacks is
-// written as '?'). A "=Callback.name" content is the merge code the Callback answers.
+// each, with no layout, a new page when one is full, in a standard font (a character its
+// StandardEncoding lacks is written as '?'). A "=Callback.name" content is the merge code the
+// Callback answers.
 using System.Xml.Linq;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts;
+using UglyToad.PdfPig.Fonts.Encodings;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
 
@@ -52,7 +55,7 @@ namespace Siberix.Report
                     page = builder.AddPage(PageSize.A4);
                     y = page.PageSize.Height - margin;
                 }
-                string writable = new string(line.TrimEnd('\r').Select(c => CanWrite(page, font, c) ? c : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
+                string writable = new string(line.TrimEnd('\r').Select(c => StandardCodes.TryGetValue(c, out char code) ? code : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
                 page.AddText(writable, fontSize, new PdfPoint(margin, y), font);
                 y -= lineHeight;
             }
@@ -60,18 +63,12 @@ namespace Siberix.Report
             stream.Write(pdf, 0, pdf.Length);
         }
 
-        private static bool CanWrite(PdfPageBuilder page, PdfDocumentBuilder.AddedFont font, char c)
-        {
-            try
-            {
-                page.MeasureText(c.ToString(), 1, new PdfPoint(0, 0), font);
-                return true;
-            }
-            catch (InvalidOperationException)
-            {
-                return false;
-            }
-        }
+        /// <summary>
+        /// Each character the standard font's StandardEncoding holds, with the code it is written
+        /// at (PdfPig writes a character's value as its code: "é" would show as the "Ø" at 0xE9).
+        /// </summary>
+        private static readonly Dictionary<char, char> StandardCodes = StandardEncoding.Instance.CodeToNameMap
+            .ToDictionary(p => GlyphList.AdobeGlyphList.NameToUnicode(p.Value)[0], p => (char)p.Key);
 
         /// <summary>The content of each Text element that is not inside another, in document order.</summary>
         private IEnumerable<string> TextItems()

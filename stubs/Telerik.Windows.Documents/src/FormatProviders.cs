@@ -213,6 +213,8 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
 {
     using UglyToad.PdfPig.Content;
     using UglyToad.PdfPig.Core;
+    using UglyToad.PdfPig.Fonts;
+    using UglyToad.PdfPig.Fonts.Encodings;
     using UglyToad.PdfPig.Fonts.Standard14Fonts;
     using UglyToad.PdfPig.Writer;
 
@@ -248,7 +250,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
 
         public PdfExportSettings ExportSettings { get; set; } = new PdfExportSettings();
 
-        /// <summary>Each paragraph's text as a line, in a standard font (a character it lacks is written as '?'), a new page when one is full.</summary>
+        /// <summary>Each paragraph's text as a line, in a standard font (a character its StandardEncoding lacks is written as '?'), a new page when one is full.</summary>
         public override void Export(RadDocument document, Stream output)
         {
             const double margin = 50, fontSize = 11, lineHeight = 14;
@@ -264,7 +266,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
                     y = page.PageSize.Height - margin;
                 }
                 string text = string.Concat(paragraph.Inlines.OfType<Span>().Select(s => s.Text));
-                string writable = new string(text.Select(c => CanWrite(page, font, c) ? c : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
+                string writable = new string(text.Select(c => StandardCodes.TryGetValue(c, out char code) ? code : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
                 page.AddText(writable, fontSize, new PdfPoint(margin, y), font);
                 y -= lineHeight;
             }
@@ -272,18 +274,12 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
             output.Write(pdf, 0, pdf.Length);
         }
 
-        private static bool CanWrite(PdfPageBuilder page, PdfDocumentBuilder.AddedFont font, char c)
-        {
-            try
-            {
-                page.MeasureText(c.ToString(), 1, new PdfPoint(0, 0), font);
-                return true;
-            }
-            catch (InvalidOperationException)
-            {
-                return false;
-            }
-        }
+        /// <summary>
+        /// Each character the standard font's StandardEncoding holds, with the code it is written
+        /// at (PdfPig writes a character's value as its code: "é" would show as the "Ø" at 0xE9).
+        /// </summary>
+        private static readonly Dictionary<char, char> StandardCodes = StandardEncoding.Instance.CodeToNameMap
+            .ToDictionary(p => GlyphList.AdobeGlyphList.NameToUnicode(p.Value)[0], p => (char)p.Key);
     }
 }
 
