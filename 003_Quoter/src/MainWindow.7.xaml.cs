@@ -186,61 +186,61 @@ namespace Quoter
         /// </summary>
         private RadRibbonTab CreateDashboardTab()
         {
-            rbntabDashboard = new RadRibbonTab { Tag = "DashboardTab" };
+            rbntabDashboard = new RadRibbonTab { Header = "Dashboard", Tag = "DashboardTab" };
 
             // The copy menu items are not kept in fields, so they can't be reached after
             // construction.
-            ribbonDashboardButtonNewQuote = CreateSplitButton(ribbonQuote_New_Click,
-                CreateMenuItem(ribbonQuote_Copy_CurrentQuote),
-                CreateMenuItem(ribbonQuote_Copy_CurrentOption));
+            ribbonDashboardButtonNewQuote = CreateSplitButton("New Quote", ribbonQuote_New_Click,
+                CreateMenuItem("Copy Current Quote", ribbonQuote_Copy_CurrentQuote),
+                CreateMenuItem("Copy Current Option", ribbonQuote_Copy_CurrentOption));
 
-            mnuDashboardOpenServerMyQuotes = CreateMenuItem(ribbonQuote_Open_Server);
-            mnuDashboardOpenServerAll = CreateMenuItem(ribbonQuote_Open_Server_All);
-            mnuDashboardOpenServerTeam = CreateMenuItem(ribbonQuote_Open_Server_Team);
-            mnuDashboardOpenLocal = CreateMenuItem(ribbonQuote_Open_Click);
+            mnuDashboardOpenServerMyQuotes = CreateMenuItem("My Quotes", ribbonQuote_Open_Server);
+            mnuDashboardOpenServerAll = CreateMenuItem("All Quotes", ribbonQuote_Open_Server_All);
+            mnuDashboardOpenServerTeam = CreateMenuItem("Team Quotes", ribbonQuote_Open_Server_Team);
+            mnuDashboardOpenLocal = CreateMenuItem("Open from File", ribbonQuote_Open_Click);
             // The button face and the "my quotes" item both call ribbonQuote_Open_Server.
-            ribbonDashboardOpen_Quote = CreateSplitButton(ribbonQuote_Open_Server,
+            ribbonDashboardOpen_Quote = CreateSplitButton("Open Quote", ribbonQuote_Open_Server,
                 mnuDashboardOpenServerMyQuotes,
                 mnuDashboardOpenServerAll,
                 mnuDashboardOpenServerTeam,
                 mnuDashboardOpenLocal);
 
-            ribbontBtn_RefreshDashboard = CreateButton(ribbontBtn_RefreshDashboard_Click);
-            ribbontBtn_ResetDashboard = CreateButton(ribbontBtn_ResetDashboard_Click);
+            ribbontBtn_RefreshDashboard = CreateButton("Refresh Dashboard", ribbontBtn_RefreshDashboard_Click);
+            ribbontBtn_ResetDashboard = CreateButton("Reset Dashboard", ribbontBtn_ResetDashboard_Click);
 
-            mnuDashboardIntegrationPastel_Refresh = CreateMenuItem(mnuIntegrationPastel_Partial_Refresh_Click);
-            mnuDashboardIntegrationPastel_Full_Refresh = CreateMenuItem(mnuIntegrationPastel_Full_Refresh_Click);
+            mnuDashboardIntegrationPastel_Refresh = CreateMenuItem("Refresh", mnuIntegrationPastel_Partial_Refresh_Click);
+            mnuDashboardIntegrationPastel_Full_Refresh = CreateMenuItem("Full Refresh", mnuIntegrationPastel_Full_Refresh_Click);
             // Three different handlers: one for the button face, a partial refresh item and a full
             // refresh item.
-            ribbonDashboardIntegrationPastel = CreateSplitButton(mnuIntegrationPastel_Refresh_Click,
+            ribbonDashboardIntegrationPastel = CreateSplitButton("Pastel Refresh", mnuIntegrationPastel_Refresh_Click,
                 mnuDashboardIntegrationPastel_Refresh,
                 mnuDashboardIntegrationPastel_Full_Refresh);
 
-            ribbonDashboardLeadsNewButton = CreateButton(ribbonLeads_New_Click);
-            ribbonDashboardLeadsPoolButton = CreateButton(ribbonLeads_Pool_Click);
+            ribbonDashboardLeadsNewButton = CreateButton("New Lead", ribbonLeads_New_Click);
+            ribbonDashboardLeadsPoolButton = CreateButton("Lead Pool", ribbonLeads_Pool_Click);
 
             dashboardCreatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
             dashboardDashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
             dashboardLeadsVideoButton = new Quoter.Controls.TutorialVideoButton();
-            var helpVideosButton = CreateVideoSplitButton(ribbonDashboardHelp_Video_Splitbutton_Click,
+            var helpVideosButton = CreateVideoSplitButton("Help Videos", ribbonDashboardHelp_Video_Splitbutton_Click,
                 CreateVideoItem(dashboardCreatingQuoteButton, ribbonDashboardHelp_CreatingQuote_Click),
                 CreateVideoItem(dashboardDashboardVideoButton, ribbonDashboardHelp_DashboardVideo_Click),
                 CreateVideoItem(dashboardLeadsVideoButton, ribbonDashboardHelp_LeadsVideo_Click));
 
-            var newsButton = CreateButton(ribbonHelp_News);
-            var tutorialsButton = CreateSplitButton(ribbonHelp_UserManual,
-                CreateMenuItem(ribbonHelp_UserManual),
-                CreateMenuItem(ribbonHelp_Tutorials_CreateAProduct),
-                CreateMenuItem(ribbonHelp_Tutorials_CreateAQuote),
-                CreateMenuItem(ribbonHelp_Tutorials_QuoteOptions),
-                CreateMenuItem(ribbonHelp_Tutorials_Dashboard),
-                CreateMenuItem(ribbonHelp_Tutorials_Leads),
-                CreateMenuItem(ribbonHelp_Tutorials_Reports),
-                CreateMenuItem(ribbonHelp_Tutorials_Targets));
+            var newsButton = CreateButton("News", ribbonHelp_News);
+            var tutorialsButton = CreateSplitButton("User Manual", ribbonHelp_UserManual,
+                CreateMenuItem("User Manual", ribbonHelp_UserManual),
+                CreateMenuItem("Tutorial: Create a Product", ribbonHelp_Tutorials_CreateAProduct),
+                CreateMenuItem("Tutorial: Create a Quote", ribbonHelp_Tutorials_CreateAQuote),
+                CreateMenuItem("Tutorial: Quote Options", ribbonHelp_Tutorials_QuoteOptions),
+                CreateMenuItem("Tutorial: Dashboard", ribbonHelp_Tutorials_Dashboard),
+                CreateMenuItem("Tutorial: Leads", ribbonHelp_Tutorials_Leads),
+                CreateMenuItem("Tutorial: Reports", ribbonHelp_Tutorials_Reports),
+                CreateMenuItem("Tutorial: Targets", ribbonHelp_Tutorials_Targets));
 
             // The button face runs the exit handler, and only the menu item runs logout.
-            mnuDashboardExitLogout = CreateMenuItem(menuLogout_Click);
-            ribbonDashboardExitButton = CreateSplitButton(ribbonExitButton_Click, mnuDashboardExitLogout);
+            mnuDashboardExitLogout = CreateMenuItem("Log Out", menuLogout_Click);
+            ribbonDashboardExitButton = CreateSplitButton("Exit", ribbonExitButton_Click, mnuDashboardExitLogout);
 
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardButtonNewQuote, ribbonDashboardOpen_Quote, ribbontBtn_RefreshDashboard, ribbontBtn_ResetDashboard));
             rbntabDashboard.Items.Add(CreateGroup(ribbonDashboardIntegrationPastel));
@@ -257,85 +257,85 @@ namespace Quoter
         /// </summary>
         private RadRibbonTab CreateQuotesTab()
         {
-            rbntabQuotes = new RadRibbonTab { Tag = "QuotesTab" };
+            rbntabQuotes = new RadRibbonTab { Header = "Quotes", Tag = "QuotesTab" };
 
-            ribbonButtonNewQuote = CreateSplitButton(ribbonQuote_New_Click,
-                CreateMenuItem(ribbonQuote_Copy_CurrentQuote),
-                CreateMenuItem(ribbonQuote_Copy_CurrentOption));
+            ribbonButtonNewQuote = CreateSplitButton("New Quote", ribbonQuote_New_Click,
+                CreateMenuItem("Copy Current Quote", ribbonQuote_Copy_CurrentQuote),
+                CreateMenuItem("Copy Current Option", ribbonQuote_Copy_CurrentOption));
 
-            mnuOpenServerMyQuotes = CreateMenuItem(ribbonQuote_Open_Server);
-            mnuOpenServerAll = CreateMenuItem(ribbonQuote_Open_Server_All);
-            mnuOpenServerTeam = CreateMenuItem(ribbonQuote_Open_Server_Team);
-            mnuOpenLocal = CreateMenuItem(ribbonQuote_Open_Click);
-            ribbonOpen_Quote = CreateSplitButton(ribbonQuote_Open_Server,
+            mnuOpenServerMyQuotes = CreateMenuItem("My Quotes", ribbonQuote_Open_Server);
+            mnuOpenServerAll = CreateMenuItem("All Quotes", ribbonQuote_Open_Server_All);
+            mnuOpenServerTeam = CreateMenuItem("Team Quotes", ribbonQuote_Open_Server_Team);
+            mnuOpenLocal = CreateMenuItem("Open from File", ribbonQuote_Open_Click);
+            ribbonOpen_Quote = CreateSplitButton("Open Quote", ribbonQuote_Open_Server,
                 mnuOpenServerMyQuotes,
                 mnuOpenServerAll,
                 mnuOpenServerTeam,
                 mnuOpenLocal);
 
-            var saveButton = CreateButton(ribbonQuote_Save_Server);
-            var saveFileButton = CreateButton(ribbonQuote_Save_Click);
-            var closeButton = CreateButton(ribbonQuote_Close_Click);
-            var reloadPackageButton = CreateButton(ribbonQuote_Reload_Package_Click);
+            var saveButton = CreateButton("Save to Server", ribbonQuote_Save_Server);
+            var saveFileButton = CreateButton("Save to File", ribbonQuote_Save_Click);
+            var closeButton = CreateButton("Close Quote", ribbonQuote_Close_Click);
+            var reloadPackageButton = CreateButton("Reload Package", ribbonQuote_Reload_Package_Click);
 
-            mnuCopyOption = CreateMenuItem(ribbonQuote_Copy_Option_Click);
-            var addOptionButton = CreateSplitButton(ribbonOption_Add_Click, mnuCopyOption);
-            var deleteOptionButton = CreateButton(ribbonOption_Delete_Click);
-            var customProductButton = CreateButton(ribbonAdd_Custom_Product);
+            mnuCopyOption = CreateMenuItem("Copy Option", ribbonQuote_Copy_Option_Click);
+            var addOptionButton = CreateSplitButton("Add Option", ribbonOption_Add_Click, mnuCopyOption);
+            var deleteOptionButton = CreateButton("Delete Option", ribbonOption_Delete_Click);
+            var customProductButton = CreateButton("Add Custom Product", ribbonAdd_Custom_Product);
 
             // Their drop-down menus are filled from the package's templates in ApplyPackageTheme.
-            ribbonGenerate_Quote = CreateSplitButton(ribbonGenerate_Quote_Click);
+            ribbonGenerate_Quote = CreateSplitButton("Generate Quote", ribbonGenerate_Quote_Click);
             ribbonGenerate_Quote.DropDownContent = new RadContextMenu();
-            ribbonEmail_Quote = CreateSplitButton(ribbonEmail_Quote_Click);
+            ribbonEmail_Quote = CreateSplitButton("Email Quote", ribbonEmail_Quote_Click);
             ribbonEmail_Quote.DropDownContent = new RadContextMenu();
 
-            ribbonCumulus_Quote = CreateSplitButton(ribbonCumulus_Quote_Click);
+            ribbonCumulus_Quote = CreateSplitButton("Cumulus", ribbonCumulus_Quote_Click);
             // Kept in a field, unlike most groups, so the whole group can be reached as one unit.
             // ribbonDev_Group below is kept the same way.
             ribbonGroupCumulus = CreateGroup(ribbonCumulus_Quote);
 
-            ribbonLeadsNewButton = CreateButton(ribbonLeads_New_Click);
-            ribbonLeadsPoolButton = CreateButton(ribbonLeads_Pool_Click);
-            var userButton = CreateButton(ribbonUser_Click);
+            ribbonLeadsNewButton = CreateButton("New Lead", ribbonLeads_New_Click);
+            ribbonLeadsPoolButton = CreateButton("Lead Pool", ribbonLeads_Pool_Click);
+            var userButton = CreateButton("My Profile", ribbonUser_Click);
 
-            ribbonStatusDraftButton = CreateToggleButton(ribbonStatus_Draft_Click);
-            ribbonStatusActiveButton = CreateToggleButton(ribbonStatus_Active_Click);
-            ribbonStatusRejectedButton = CreateToggleButton(ribbonStatus_Rejected_Click);
-            ribbonStatusAcceptedButton = CreateToggleButton(ribbonStatus_Accepted_Click);
+            ribbonStatusDraftButton = CreateToggleButton("Draft", ribbonStatus_Draft_Click);
+            ribbonStatusActiveButton = CreateToggleButton("Active", ribbonStatus_Active_Click);
+            ribbonStatusRejectedButton = CreateToggleButton("Rejected", ribbonStatus_Rejected_Click);
+            ribbonStatusAcceptedButton = CreateToggleButton("Accepted", ribbonStatus_Accepted_Click);
 
             ribbonCombo_Dev_QuoteTemplate = new System.Windows.Controls.TextBox();
-            ribbontBtn_Dev_Browse = CreateButton(ribbontBtn_Dev_Browse_Click);
-            ribbonGenerate_Quote_Dev = CreateButton(ribbonGenerate_Quote_Dev_Click);
-            ribbonDev_StartMcpServer = CreateButton(ribbonDev_StartMcpServer_Click);
+            ribbontBtn_Dev_Browse = CreateButton("Browse Template", ribbontBtn_Dev_Browse_Click);
+            ribbonGenerate_Quote_Dev = CreateButton("Generate (Dev)", ribbonGenerate_Quote_Dev_Click);
+            ribbonDev_StartMcpServer = CreateButton("Start MCP Server", ribbonDev_StartMcpServer_Click);
             ribbonDev_Group = CreateGroup(
                 ribbonCombo_Dev_QuoteTemplate,
                 ribbontBtn_Dev_Browse,
                 ribbonGenerate_Quote_Dev,
-                CreateButton(ribbonDev_GenerateXML),
-                CreateButton(ribbonDev_Show_Merged_XML),
-                CreateButton(ribbonDev_ToggleExceptions),
+                CreateButton("Generate XML", ribbonDev_GenerateXML),
+                CreateButton("Show Merged XML", ribbonDev_Show_Merged_XML),
+                CreateButton("Show Exceptions", ribbonDev_ToggleExceptions),
                 ribbonDev_StartMcpServer);
 
             // Despite its name, this field is wired to the partial refresh handler. The button
             // face uses mnuIntegrationPastel_Refresh_Click.
-            mnuIntegrationPastel_Refresh = CreateMenuItem(mnuIntegrationPastel_Partial_Refresh_Click);
-            mnuIntegrationPastel_Full_Refresh = CreateMenuItem(mnuIntegrationPastel_Full_Refresh_Click);
-            ribbonIntegrationPastel = CreateSplitButton(mnuIntegrationPastel_Refresh_Click,
+            mnuIntegrationPastel_Refresh = CreateMenuItem("Refresh", mnuIntegrationPastel_Partial_Refresh_Click);
+            mnuIntegrationPastel_Full_Refresh = CreateMenuItem("Full Refresh", mnuIntegrationPastel_Full_Refresh_Click);
+            ribbonIntegrationPastel = CreateSplitButton("Pastel Refresh", mnuIntegrationPastel_Refresh_Click,
                 mnuIntegrationPastel_Refresh,
                 mnuIntegrationPastel_Full_Refresh);
 
             creatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
             dashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
             leadsVideoButton = new Quoter.Controls.TutorialVideoButton();
-            var helpVideosButton = CreateVideoSplitButton(ribbonHelp_Video_Splitbutton_Click,
+            var helpVideosButton = CreateVideoSplitButton("Help Videos", ribbonHelp_Video_Splitbutton_Click,
                 CreateVideoItem(creatingQuoteButton, ribbonHelp_CreatingQuote_Click),
                 CreateVideoItem(dashboardVideoButton, ribbonHelp_DashboardVideo_Click),
                 CreateVideoItem(leadsVideoButton, ribbonHelp_LeadsVideo_Click));
 
-            var newsButton = CreateButton(ribbonHelp_News);
+            var newsButton = CreateButton("News", ribbonHelp_News);
 
-            mnuExitLogout = CreateMenuItem(menuLogout_Click);
-            ribbonExitButton = CreateSplitButton(ribbonExitButton_Click, mnuExitLogout);
+            mnuExitLogout = CreateMenuItem("Log Out", menuLogout_Click);
+            ribbonExitButton = CreateSplitButton("Exit", ribbonExitButton_Click, mnuExitLogout);
 
             rbntabQuotes.Items.Add(CreateGroup(ribbonButtonNewQuote, ribbonOpen_Quote, saveButton, saveFileButton, closeButton, reloadPackageButton));
             rbntabQuotes.Items.Add(CreateGroup(addOptionButton, deleteOptionButton, customProductButton));
@@ -353,32 +353,32 @@ namespace Quoter
 
         private RadRibbonTab CreateAdminTab()
         {
-            rbntabAdmin = new RadRibbonTab { Tag = "PackageAdminTab" };
+            rbntabAdmin = new RadRibbonTab { Header = "Admin", Tag = "PackageAdminTab" };
 
-            ribbonButtonProductAdd = CreateSplitButton(ribbonAdmin_Product_Add_Click,
-                CreateMenuItem(ribbonAdmin_Product_Add_Copy_Click));
-            ribbonButtonPackageSave = CreateButton(ribbonAdmin_Product_Save_Click);
-            ribbonButtonProductDelete = CreateButton(ribbonAdmin_Product_Delete_Click);
+            ribbonButtonProductAdd = CreateSplitButton("Add Product", ribbonAdmin_Product_Add_Click,
+                CreateMenuItem("Copy Product", ribbonAdmin_Product_Add_Copy_Click));
+            ribbonButtonPackageSave = CreateButton("Save Package", ribbonAdmin_Product_Save_Click);
+            ribbonButtonProductDelete = CreateButton("Delete Product", ribbonAdmin_Product_Delete_Click);
 
-            ribbonAdminSubscriptionButton = CreateSplitButton(ribbonAdmin_Subscription_Click);
+            ribbonAdminSubscriptionButton = CreateSplitButton("Subscriptions", ribbonAdmin_Subscription_Click);
 
             // The button face and the first menu item both call ribbonAdmin_ExportCSV. Import
             // below follows the same pattern with ribbonAdmin_Import.
-            ribbonAdminExport = CreateSplitButton(ribbonAdmin_ExportCSV,
-                CreateMenuItem(ribbonAdmin_ExportCSV),
-                CreateMenuItem(ribbonAdmin_ExportExcel),
-                CreateMenuItem(ribbonAdmin_Export_To_Dump));
-            ribbonAdminImport = CreateSplitButton(ribbonAdmin_Import,
-                CreateMenuItem(ribbonAdmin_Import),
-                CreateMenuItem(ribbonAdmin_Import_From_Dump));
+            ribbonAdminExport = CreateSplitButton("Export", ribbonAdmin_ExportCSV,
+                CreateMenuItem("Export to CSV", ribbonAdmin_ExportCSV),
+                CreateMenuItem("Export to Excel", ribbonAdmin_ExportExcel),
+                CreateMenuItem("Export to Dump", ribbonAdmin_Export_To_Dump));
+            ribbonAdminImport = CreateSplitButton("Import", ribbonAdmin_Import,
+                CreateMenuItem("Import", ribbonAdmin_Import),
+                CreateMenuItem("Import from Dump", ribbonAdmin_Import_From_Dump));
 
-            var priceUpdateButton = CreateButton(ribbonAdmin_PriceUpdate);
-            var customPropertyButton = CreateButton(ribbonAdmin_CustomPropertyEditor);
+            var priceUpdateButton = CreateButton("Price Update", ribbonAdmin_PriceUpdate);
+            var customPropertyButton = CreateButton("Custom Properties", ribbonAdmin_CustomPropertyEditor);
 
-            ribbonButtonPackageEditor = CreateButton(ribbonAdmin_PackageEditor);
-            ribbonButtonEditPriceLists = CreateButton(ribbonAdmin_EditPriceLists);
-            ribbonButtonCalcWorkbooks = CreateButton(ribbonAdmin_EditWorkbooks);
-            ribbonButtonSetupNotes = CreateButton(ribbonAdmin_SetupNotes);
+            ribbonButtonPackageEditor = CreateButton("Package Editor", ribbonAdmin_PackageEditor);
+            ribbonButtonEditPriceLists = CreateButton("Edit Price Lists", ribbonAdmin_EditPriceLists);
+            ribbonButtonCalcWorkbooks = CreateButton("Calculation Workbooks", ribbonAdmin_EditWorkbooks);
+            ribbonButtonSetupNotes = CreateButton("Setup Notes", ribbonAdmin_SetupNotes);
             badgeSetupNotes = new RadBadge();
             // The badge is added after the button in the same Grid cell, so it is drawn over the
             // button.
@@ -393,7 +393,7 @@ namespace Quoter
             rbntabAdmin.Items.Add(CreateGroup(ribbonButtonProductAdd, ribbonButtonPackageSave, ribbonButtonProductDelete));
             rbntabAdmin.Items.Add(CreateGroup(ribbonAdminSubscriptionButton));
             rbntabAdmin.Items.Add(CreateGroup(ribbonAdminExport, ribbonAdminImport, priceUpdateButton, customPropertyButton));
-            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonPackageEditor, ribbonButtonEditPriceLists, ribbonButtonCalcWorkbooks, setupNotesHost, CreateButton(ribbonAdmin_OnlineEditor)));
+            rbntabAdmin.Items.Add(CreateGroup(ribbonButtonPackageEditor, ribbonButtonEditPriceLists, ribbonButtonCalcWorkbooks, setupNotesHost, CreateButton("Online Editor", ribbonAdmin_OnlineEditor)));
             rbntabAdmin.Items.Add(CreateGroup(
                 CreateVideoItem(tutorialVideoProducts, ribbonPackage_ProductsVideo_Click),
                 CreateVideoItem(tutorialVideoImportExport, ribbonPackage_ImportExportVideo_Click),
@@ -404,47 +404,47 @@ namespace Quoter
 
         private RadRibbonTab CreateClientsTab()
         {
-            rbntabClients = new RadRibbonTab { Tag = "ClientsTab" };
+            rbntabClients = new RadRibbonTab { Header = "Clients", Tag = "ClientsTab" };
 
-            ribbonButtonNewClient = CreateButton(ribbonClient_New);
+            ribbonButtonNewClient = CreateButton("New Client", ribbonClient_New);
 
             rbntabClients.Items.Add(CreateGroup(
                 ribbonButtonNewClient,
-                CreateButton(ribbonClient_Merge),
-                CreateButton(ribbonClient_Import),
-                CreateButton(ribbonContact_Import)));
+                CreateButton("Merge Clients", ribbonClient_Merge),
+                CreateButton("Import Clients", ribbonClient_Import),
+                CreateButton("Import Contacts", ribbonContact_Import)));
 
             return rbntabClients;
         }
 
         private RadRibbonTab CreateCompanyAdminTab()
         {
-            rbntabCompanyAdmin = new RadRibbonTab { Tag = "CompanyAdminTab" };
+            rbntabCompanyAdmin = new RadRibbonTab { Header = "Company Admin", Tag = "CompanyAdminTab" };
 
-            rbnToggle_CompanyAdmin_ViewCompanyList = CreateToggleButton(ribbonCompanyAdmin_CompanyListView);
-            rbnToggle_CompanyAdmin_ViewTargets = CreateToggleButton(ribbonCompanyAdmin_TargetView);
-            rbnToggle_CompanyAdmin_Security = CreateToggleButton(ribbonCompanyAdmin_SecurityView);
-            rbnToggle_CompanyAdmin_Teams = CreateToggleButton(ribbonCompanyAdmin_TeamsView);
+            rbnToggle_CompanyAdmin_ViewCompanyList = CreateToggleButton("Company List", ribbonCompanyAdmin_CompanyListView);
+            rbnToggle_CompanyAdmin_ViewTargets = CreateToggleButton("Targets", ribbonCompanyAdmin_TargetView);
+            rbnToggle_CompanyAdmin_Security = CreateToggleButton("Security", ribbonCompanyAdmin_SecurityView);
+            rbnToggle_CompanyAdmin_Teams = CreateToggleButton("Teams", ribbonCompanyAdmin_TeamsView);
 
             rbntabCompanyAdmin.Items.Add(CreateGroup(
                 rbnToggle_CompanyAdmin_ViewCompanyList,
                 rbnToggle_CompanyAdmin_ViewTargets,
                 rbnToggle_CompanyAdmin_Security,
                 rbnToggle_CompanyAdmin_Teams,
-                CreateButton(ribbonCompanyAdmin_OrgChartView)));
+                CreateButton("Org Chart", ribbonCompanyAdmin_OrgChartView)));
             rbntabCompanyAdmin.Items.Add(CreateGroup(
-                CreateButton(ribbonCompanyAdmin_Refresh),
-                CreateButton(ribbonCompanyAdmin_AddCompany),
-                CreateButton(ribbonCompanyAdmin_ServerSettings)));
+                CreateButton("Refresh", ribbonCompanyAdmin_Refresh),
+                CreateButton("Add Company", ribbonCompanyAdmin_AddCompany),
+                CreateButton("Server Settings", ribbonCompanyAdmin_ServerSettings)));
 
             return rbntabCompanyAdmin;
         }
 
         private RadRibbonTab CreateReportsTab()
         {
-            rbntabReports = new RadRibbonTab { Tag = "ReportsTab" };
+            rbntabReports = new RadRibbonTab { Header = "Reports", Tag = "ReportsTab" };
 
-            ribbonServerEventLog = new RadRibbonButton();
+            ribbonServerEventLog = new RadRibbonButton { Content = "Server Event Log" };
             ribbonServerEventLog.SetBinding(RadRibbonButton.CommandProperty, new System.Windows.Data.Binding("ReporFrameVM.ServerEventLogCommand"));
 
             // All seven radio buttons share one click handler, which tells them apart by the
@@ -473,16 +473,16 @@ namespace Quoter
                 dtFilterLastYear,
                 reportDateFrom,
                 reportDateTo));
-            rbntabReports.Items.Add(CreateGroup(CreateButton(ribbonReports_CreateCustom)));
-            rbntabReports.Items.Add(CreateGroup(CreateButton(ribbonReports_Refresh), CreateButton(ribbonReports_Export)));
+            rbntabReports.Items.Add(CreateGroup(CreateButton("Create Custom Report", ribbonReports_CreateCustom)));
+            rbntabReports.Items.Add(CreateGroup(CreateButton("Refresh", ribbonReports_Refresh), CreateButton("Export", ribbonReports_Export)));
 
             return rbntabReports;
         }
 
         private RadRibbonTab CreateIntegrationsTab()
         {
-            var integrationsTab = new RadRibbonTab { Tag = "IntegrationsTab" };
-            integrationsTab.Items.Add(CreateGroup(CreateButton(ribbonIntegrations_Export)));
+            var integrationsTab = new RadRibbonTab { Header = "Integrations", Tag = "IntegrationsTab" };
+            integrationsTab.Items.Add(CreateGroup(CreateButton("Export", ribbonIntegrations_Export)));
             return integrationsTab;
         }
 
@@ -612,7 +612,7 @@ namespace Quoter
 
         private RadRibbonTab CreateThemeTab()
         {
-            var themeTab = new RadRibbonTab();
+            var themeTab = new RadRibbonTab { Header = "Theme" };
 
             // Seven buttons share one handler, which picks the theme by the button's caption.
             themeTab.Items.Add(CreateGroup(
@@ -623,7 +623,7 @@ namespace Quoter
                 CreateThemeButton("Office 2016 Touch"),
                 CreateThemeButton("Fluent"),
                 CreateThemeButton("Crystal")));
-            themeTab.Items.Add(CreateGroup(CreateButton(ribbonDev_Org)));
+            themeTab.Items.Add(CreateGroup(CreateButton("Test Chart", ribbonDev_Org)));
 
             return themeTab;
         }
@@ -652,23 +652,21 @@ namespace Quoter
             return group;
         }
 
-        private static RadRibbonButton CreateButton(RoutedEventHandler handler)
+        private static RadRibbonButton CreateButton(string caption, RoutedEventHandler handler)
         {
-            var button = new RadRibbonButton();
+            var button = new RadRibbonButton { Content = caption };
             button.Click += handler;
             return button;
         }
 
         private RadRibbonButton CreateThemeButton(string caption)
         {
-            var button = CreateButton(ribbonTheme_Toggle);
-            button.Content = caption;
-            return button;
+            return CreateButton(caption, ribbonTheme_Toggle);
         }
 
-        private static RadRibbonToggleButton CreateToggleButton(RoutedEventHandler handler)
+        private static RadRibbonToggleButton CreateToggleButton(string caption, RoutedEventHandler handler)
         {
-            var button = new RadRibbonToggleButton();
+            var button = new RadRibbonToggleButton { Content = caption };
             button.Click += handler;
             return button;
         }
@@ -677,9 +675,9 @@ namespace Quoter
         /// Telerik menu items raise Click as RadRoutedEventHandler, not the WPF RoutedEventHandler
         /// used by the buttons.
         /// </summary>
-        private static RadMenuItem CreateMenuItem(RadRoutedEventHandler handler)
+        private static RadMenuItem CreateMenuItem(string header, RadRoutedEventHandler handler)
         {
-            var item = new RadMenuItem();
+            var item = new RadMenuItem { Header = header };
             item.Click += handler;
             return item;
         }
@@ -688,9 +686,9 @@ namespace Quoter
         /// The context menu is created only when at least one item is passed. With none,
         /// DropDownContent keeps its default.
         /// </summary>
-        private static RadRibbonSplitButton CreateSplitButton(RoutedEventHandler handler, params RadMenuItem[] items)
+        private static RadRibbonSplitButton CreateSplitButton(string caption, RoutedEventHandler handler, params RadMenuItem[] items)
         {
-            var button = new RadRibbonSplitButton();
+            var button = new RadRibbonSplitButton { Content = caption };
             button.Click += handler;
             if (items.Length > 0)
             {
@@ -708,9 +706,9 @@ namespace Quoter
         /// Unlike CreateSplitButton, this always sets DropDownContent, even when no items are
         /// passed (an empty StackPanel).
         /// </summary>
-        private static RadRibbonSplitButton CreateVideoSplitButton(RoutedEventHandler handler, params UIElement[] items)
+        private static RadRibbonSplitButton CreateVideoSplitButton(string caption, RoutedEventHandler handler, params UIElement[] items)
         {
-            var button = new RadRibbonSplitButton();
+            var button = new RadRibbonSplitButton { Content = caption };
             button.Click += handler;
             var panel = new System.Windows.Controls.StackPanel();
             foreach (var item in items)
