@@ -408,7 +408,12 @@ namespace Quoter
             {
                 Global.EventAggregator.GetEvent<UserLogoutEvent>().Publish();
                 // The aggregator is kept: the subscriptions made once at start (cq:// pipe,
-                // realtime bridge, document manager) must still work after the next login.
+                // realtime bridge, document manager) must still work after the next login. This
+                // window's own handlers on the globals are dropped.
+                Global.DocManager.ActiveDocChanged -= OnActiveDocChange;
+                Global.Package.SavePackageFailed -= OnSavePackageFailed;
+                foreach (var token in _subscriptionTokens) token.Dispose();
+                _subscriptionTokens.Clear();
                 return base.OnClosing();
             }
             return canClose;

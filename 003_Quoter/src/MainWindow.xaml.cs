@@ -45,6 +45,8 @@ public partial class MainWindow : RadWindow
 
     private bool bPackageLoaded = false;
     private readonly List<NotificationMessage> _packageLoadFullResyncNotifications = new List<NotificationMessage>();
+    // Dropped when the window closes, so a closed window's handlers don't run after the next login.
+    private readonly List<SubscriptionToken> _subscriptionTokens = new List<SubscriptionToken>();
 
     public static TemplateOutputWindow TemplateDebugWindow;
     public static TemplateDebugging.LivePDFView DesignerLivePDFViewWindow;
@@ -203,16 +205,11 @@ public partial class MainWindow : RadWindow
             SubscribeToResyncEvents();
             SubscribeToStageChangedEvent();
 
-            Global.Package.SavePackageFailed += (s, args) =>
-            {
-                Logger.Trace($"SavePackageFailed: {args.Error.Message}");
-                Global.Session.AddNotification(new NotificationMessage("Failed saving package", args.Error.Message));
-                Global.Session.RemoteLogTrace(args.Error);
-            };
+            Global.Package.SavePackageFailed += OnSavePackageFailed;
 
             // Saving a quote and changing its stage both refresh the status checks, always on the
             // UI thread.
-            Global.EventAggregator.GetEvent<Events.QuoteSaved>().Subscribe(details => UpdateStatusChecks(), ThreadOption.UIThread);
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.QuoteSaved>().Subscribe(details => UpdateStatusChecks(), ThreadOption.UIThread));
 
             if (Global.IntegrationManager.IntegrationStyle == IntegrationType.Pastel) LoadPastelIntegration();
 
@@ -236,16 +233,23 @@ public partial class MainWindow : RadWindow
 
     }
 
+    private void OnSavePackageFailed(object s, qtPackage.SavePackageEventArgs args)
+    {
+        Logger.Trace($"SavePackageFailed: {args.Error.Message}");
+        Global.Session.AddNotification(new NotificationMessage("Failed saving package", args.Error.Message));
+        Global.Session.RemoteLogTrace(args.Error);
+    }
+
     private void SubscribeToStageChangedEvent()
     {
-        Global.EventAggregator.GetEvent<Events.QuoteStageChanged>().Subscribe(s => UpdateStatusChecks(), ThreadOption.UIThread);
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.QuoteStageChanged>().Subscribe(s => UpdateStatusChecks(), ThreadOption.UIThread));
     }
 
     private void SubscribeToResyncEvents()
     {
         //Subscribe to indicate that a resync has started
 
-        Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
             t =>
             {
                 Logger.Trace("ResyncStarting");
@@ -261,10 +265,10 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.EventType == ResyncEvent.ResyncEventType.Started);
+            , state => state.EventType == ResyncEvent.ResyncEventType.Started));
 
         //Subscribe to indicate that a resync has ended badly!
-        Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
             t =>
             {
                 Logger.Trace("ResyncFailed");
@@ -281,10 +285,10 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.EventType == ResyncEvent.ResyncEventType.Failed);
+            , state => state.EventType == ResyncEvent.ResyncEventType.Failed));
 
         //Subscribe to indicate that a resync has ended successfully!
-        Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.ResyncEvent>().Subscribe(
             t =>
             {
                 Logger.Trace("ResyncCompleted");
@@ -292,7 +296,7 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.EventType == ResyncEvent.ResyncEventType.Completed);
+            , state => state.EventType == ResyncEvent.ResyncEventType.Completed));
 
     }
 
@@ -320,7 +324,7 @@ public partial class MainWindow : RadWindow
     private void SubscribeToPackageLoadEvents()
     {
         //Subscribe to indicate that all downstream functionality can't work until we're done
-        Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
             
             a =>
             {
@@ -355,10 +359,10 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.State == PackageLoadEvent.PackageLoadState.Start);
+            , state => state.State == PackageLoadEvent.PackageLoadState.Start));
 
         //Subscribe to resource loading and allow dashboard functionality
-        Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
             a =>
             {
                 Logger.Trace("PackageResourcesLoaded");
@@ -392,21 +396,21 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.State == PackageLoadEvent.PackageLoadState.ResourcesLoaded);
+            , state => state.State == PackageLoadEvent.PackageLoadState.ResourcesLoaded));
 
         //Subscribe to specific tables loading
-        Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
             a =>
             {
                 Logger.Trace("PackageTablesLoaded");
             }
             , ThreadOption.UIThread
             , false
-            , state => state.State == PackageLoadEvent.PackageLoadState.SpecificTablesLoaded);
+            , state => state.State == PackageLoadEvent.PackageLoadState.SpecificTablesLoaded));
 
         
         //Subscribe to full package load functionality - allow buttons!
-        Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
             a =>
             {
                 Logger.Trace("PackageFullyLoaded");
@@ -463,9 +467,9 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.State == PackageLoadEvent.PackageLoadState.Completed);
+            , state => state.State == PackageLoadEvent.PackageLoadState.Completed));
 
-        Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
+        _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.PackageLoadEvent>().Subscribe(
             a =>
             {
                 Logger.Trace("PackageLoadFailed");
@@ -498,7 +502,7 @@ public partial class MainWindow : RadWindow
             }
             , ThreadOption.UIThread
             , false
-            , state => state.State == PackageLoadEvent.PackageLoadState.Failed);
+            , state => state.State == PackageLoadEvent.PackageLoadState.Failed));
     }
 
     private void NavigateToSelectedRibbonView()

@@ -220,8 +220,6 @@ namespace Quoter
 
             // inform the server that we've logged out as to reap any auth token sessions
             Global.APIClient?.LoginService?.Logout();
-
-            Global.EventAggregator.GetEvent<UserLogoutEvent>().Unsubscribe(OnUserLogout);
         }
 
         internal static string GetOverrideEndpoint(string userEmail = null)

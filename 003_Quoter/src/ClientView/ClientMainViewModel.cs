@@ -50,6 +50,8 @@ namespace Quoter.ClientView
         private string _LoadingMessage = "Loading";
         private ObservableCollection<ClientViewModel> _Clients = new ObservableCollection<ClientViewModel>();
         internal static ClientMainViewModel Instance;
+        // Dropped at logout, with Instance, so the next login's ribbon doesn't reach this list.
+        private readonly List<SubscriptionToken> _subscriptionTokens = new List<SubscriptionToken>();
         internal Action SuspendTreeUpdates;
         internal Action ResumeTreeUpdates;
         internal Action RefreshTreeSearchFilter;
@@ -470,7 +472,15 @@ namespace Quoter.ClientView
 
         public ClientMainViewModel()
         {
-            Global.EventAggregator.GetEvent<ClientMergeComplete>().Subscribe(RemoveSuccessfullyMergedClients);
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<ClientMergeComplete>().Subscribe(RemoveSuccessfullyMergedClients));
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<UserLogoutEvent>().Subscribe(OnUserLogout));
+        }
+
+        private void OnUserLogout()
+        {
+            foreach (var token in _subscriptionTokens) token.Dispose();
+            _subscriptionTokens.Clear();
+            if (Instance == this) Instance = null;
         }
 
         public ICommand _IsVisibleChanged;

@@ -38,6 +38,8 @@ public class ReportFrameViewModel : ViewModel
   private ICommand? _ExportToExcelCommand;
   private DelegateCommand? _ServerEventLogCommand;
   private ICommand? _RefreshReportCommand;
+  // Dropped at logout: this view model lives as long as its main window, which closes then.
+  private readonly List<SubscriptionToken> _subscriptionTokens = [];
 
   public ObservableCollection<object> Reports { get; } = [];
   public ObservableCollection<ReportListItem> VisibleReports { get; } = [];
@@ -49,41 +51,51 @@ public class ReportFrameViewModel : ViewModel
     CreateReports();
     DateFilterRadioChanged("Past Month");
 
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<PackageLoadEvent>()
       .Subscribe(_ => OnPackageLoadStarted(),
         ThreadOption.UIThread,
-        false, a => a.State == PackageLoadEvent.PackageLoadState.Start);
+        false, a => a.State == PackageLoadEvent.PackageLoadState.Start));
 
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<PackageLoadEvent>()
       .Subscribe(_ => OnPackageFullyLoaded(), ThreadOption.UIThread,
-        false, a => a.State == PackageLoadEvent.PackageLoadState.Completed);
+        false, a => a.State == PackageLoadEvent.PackageLoadState.Completed));
 
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<CustomReportAction>()
       .Subscribe(a => RemoveReport(a.Report), ThreadOption.UIThread,
-        false, a => a.Type == CustomReportAction.ActionType.Removed);
+        false, a => a.Type == CustomReportAction.ActionType.Removed));
 
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<CustomReportAction>()
       .Subscribe(a => UpdateReport(a.Report), ThreadOption.UIThread,
-        false, a => a.Type == CustomReportAction.ActionType.Updated);
+        false, a => a.Type == CustomReportAction.ActionType.Updated));
 
     // The ribbon's Export and Refresh buttons.
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<ReportExportRequest>()
       .Subscribe(format => (format == ReportExportRequest.ReportExportFormat.Excel ? ExportToExcelCommand : ExportToCSVCommand).Execute(null),
-        ThreadOption.UIThread);
+        ThreadOption.UIThread));
 
-    Global.EventAggregator
+    _subscriptionTokens.Add(Global.EventAggregator
       .GetEvent<RefreshReport>()
-      .Subscribe(RefreshReport, ThreadOption.UIThread);
+      .Subscribe(RefreshReport, ThreadOption.UIThread));
+
+    _subscriptionTokens.Add(Global.EventAggregator
+      .GetEvent<UserLogoutEvent>()
+      .Subscribe(OnUserLogout));
 
     // The package may have finished loading before this view model was created, so its Completed
     // event has already gone by.
     if (Global.Package.IsLoaded)
       OnPackageFullyLoaded();
+  }
+
+  private void OnUserLogout()
+  {
+    foreach (var token in _subscriptionTokens) token.Dispose();
+    _subscriptionTokens.Clear();
   }
 
   private void OnPackageLoadStarted()

@@ -108,6 +108,10 @@ namespace Quoter.DashBoard.Widgets
 
 		internal int UserID;
 
+		// Dropped at logout with the session handlers, so this dashboard's gauges stop refreshing
+		// once its window has closed.
+		private readonly List<SubscriptionToken> _subscriptionTokens = new List<SubscriptionToken>();
+
 		public TargetWidgetViewModelCollection()
 		{
 			// Design mode gets sample gauges and returns before any session or event subscription
@@ -171,7 +175,7 @@ namespace Quoter.DashBoard.Widgets
 			Quoter.Global.Session.SetQuoteDeletionSuccess += new QuoteSession.SessionEventHandler(Session_OnTargetsChanged);
 
 			// Subscribe to quote stage changes to update target progress.
-			Global.EventAggregator.GetEvent<QuoteStageChanged>()
+			_subscriptionTokens.Add(Global.EventAggregator.GetEvent<QuoteStageChanged>()
 				.Subscribe(async (r) =>
 				{
 					await RefreshAllValues();
@@ -179,28 +183,39 @@ namespace Quoter.DashBoard.Widgets
 				ThreadOption.BackgroundThread,
 				false,
 				// Only refresh for quotes being accepted..
-				(t) => t.QuoteStage?.Stage?.MainStatus == "Accepted");
+				(t) => t.QuoteStage?.Stage?.MainStatus == "Accepted"));
 
 			// A plain Refresh reaches this subscription and the one below; OwnTargets and
 			// TeamTargets each reach only one. Passing false makes Prism hold only a weak
 			// reference to the handler.
-			Global.EventAggregator.GetEvent<DashboardRefresh>()
+			_subscriptionTokens.Add(Global.EventAggregator.GetEvent<DashboardRefresh>()
 				.Subscribe(async (r) =>
 				{
 					await RefreshOwnTargetValues();
 				},
 				ThreadOption.BackgroundThread,
 				false,
-				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.OwnTargets);
+				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.OwnTargets));
 
-			Global.EventAggregator.GetEvent<DashboardRefresh>()
+			_subscriptionTokens.Add(Global.EventAggregator.GetEvent<DashboardRefresh>()
 				.Subscribe(async (r) =>
 				{
 					await RefreshTeamTargetValues();
 				},
 				ThreadOption.BackgroundThread,
 				false,
-				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.TeamTargets);
+				type => type == DashboardRefresh.RefreshItem.All || type == DashboardRefresh.RefreshItem.TeamTargets));
+
+			_subscriptionTokens.Add(Global.EventAggregator.GetEvent<UserLogoutEvent>().Subscribe(OnUserLogout));
+		}
+
+		private void OnUserLogout()
+		{
+			Quoter.Global.Session.SaveQuoteToServerSuccess -= Session_OnTargetsChanged;
+			Quoter.Global.Session.SetQuoteStatusOnServerSuccess -= Session_OnTargetsChanged;
+			Quoter.Global.Session.SetQuoteDeletionSuccess -= Session_OnTargetsChanged;
+			foreach (var token in _subscriptionTokens) token.Dispose();
+			_subscriptionTokens.Clear();
 		}
 
 		/// <summary>

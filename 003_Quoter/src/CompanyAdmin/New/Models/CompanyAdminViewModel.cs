@@ -21,6 +21,8 @@ namespace Quoter.CompanyAdmin.New.Models
         CompanyViewModel m_CurrentCompany;
         string m_ErrorMessage;
         private Dictionary<string, CompanyViewModel> m_dictCompanyViewModels = new Dictionary<string, CompanyViewModel>();
+        // Dropped at logout, so a closed window's company page reloads nothing.
+        private readonly List<Prism.Events.SubscriptionToken> _subscriptionTokens = new List<Prism.Events.SubscriptionToken>();
 
         public CompanyAdminViewModel()
         {
@@ -34,13 +36,20 @@ namespace Quoter.CompanyAdmin.New.Models
             }
 
             // The ribbon's Refresh reloads the company.
-            Global.EventAggregator.GetEvent<Events.CompanyAdminRefresh>().Subscribe(OnCompanyAdminRefresh);
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.CompanyAdminRefresh>().Subscribe(OnCompanyAdminRefresh));
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.UserLogoutEvent>().Subscribe(OnUserLogout));
 
             // Offline, SelectedPage stays None unless in the designer.
             if ((Global.Session != null && !Global.Session.OfflineMode) || new FrameworkElement().IsInDesignMode())
             {
                 this.SelectedPage = PageSelection.CompanyAdmin;
             }
+        }
+
+        private void OnUserLogout()
+        {
+            foreach (var token in _subscriptionTokens) token.Dispose();
+            _subscriptionTokens.Clear();
         }
 
         private void OnCompanyAdminRefresh()

@@ -22,6 +22,8 @@ namespace Quoter.DashBoard.Widgets.Reminders
         private List<ReminderViewModel> _allReminders = new List<ReminderViewModel>();
         private HashSet<ReminderType> _typeFilter = new HashSet<ReminderType>();
         private ReminderRangeFilterItem _dateFilter;
+        // Dropped at logout, so a closed dashboard's widget loads no more reminders.
+        private readonly List<SubscriptionToken> _subscriptionTokens = new List<SubscriptionToken>();
 
         private ObservableCollection<ReminderViewModel> _Reminders = new ObservableCollection<ReminderViewModel>();
         public ObservableCollection<ReminderViewModel> Reminders
@@ -35,9 +37,16 @@ namespace Quoter.DashBoard.Widgets.Reminders
             _ = LoadReminders();
             // Passing false keeps only a weak reference, so the subscription does not hold the
             // widget alive.
-            Global.EventAggregator.GetEvent<Events.DashboardRefresh>().Subscribe(async r => await LoadReminders(),
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.DashboardRefresh>().Subscribe(async r => await LoadReminders(),
                 ThreadOption.BackgroundThread, false,
-                r => r == Events.DashboardRefresh.RefreshItem.All || r == Events.DashboardRefresh.RefreshItem.Reminders);
+                r => r == Events.DashboardRefresh.RefreshItem.All || r == Events.DashboardRefresh.RefreshItem.Reminders));
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.UserLogoutEvent>().Subscribe(OnUserLogout));
+        }
+
+        private void OnUserLogout()
+        {
+            foreach (var token in _subscriptionTokens) token.Dispose();
+            _subscriptionTokens.Clear();
         }
 
         internal async Task LoadReminders()

@@ -158,17 +158,27 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             }
         }
 
+        // Dropped at logout, so a closed stage board reloads no more option lists.
+        private readonly List<SubscriptionToken> _subscriptionTokens = new List<SubscriptionToken>();
+
         public StageBoardFilter()
         {
             Filters.CollectionChanged += Filters_CollectionChanged;
             // Option lists reload on a background thread whenever the dashboard refreshes
             // everything or just the stage board. The subscription is passed false for
             // keepSubscriberReferenceAlive, so it holds only a weak reference to this instance.
-            Global.EventAggregator.GetEvent<DashboardRefresh>().Subscribe(async r => await RefreshOptions(), ThreadOption.BackgroundThread, false, ri => ri == DashboardRefresh.RefreshItem.All || ri == DashboardRefresh.RefreshItem.StageBoard);
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<DashboardRefresh>().Subscribe(async r => await RefreshOptions(), ThreadOption.BackgroundThread, false, ri => ri == DashboardRefresh.RefreshItem.All || ri == DashboardRefresh.RefreshItem.StageBoard));
+            _subscriptionTokens.Add(Global.EventAggregator.GetEvent<UserLogoutEvent>().Subscribe(OnUserLogout));
             // Runs off the UI thread so the constructor returns at once. Filters are restored only
             // after the option lists load, because team, tag and user filters are looked up by id
             // in those lists.
             Task.Run(InitialiseFilterOptions);
+        }
+
+        private void OnUserLogout()
+        {
+            foreach (var token in _subscriptionTokens) token.Dispose();
+            _subscriptionTokens.Clear();
         }
 
         private async Task InitialiseFilterOptions()
