@@ -339,9 +339,8 @@ namespace Quoter.Targets.Setup
         {
             var schedule = commandObject as TargetRecurrenceSchedule;
             if (schedule == null) return;
-            // SelectedUsers is only set by binding, so a null value here throws. The Any() check
-            // below is already covered by this Count check.
-            if (SelectedUsers.Count() == 0) return;
+            // SelectedUsers stays null until a user row has been picked; no selection adds nothing.
+            if (SelectedUsers == null || !SelectedUsers.Any()) return;
             var itemz = new List<TargetUserViewModel>();
             if(SelectedUsers.Any())
             {
