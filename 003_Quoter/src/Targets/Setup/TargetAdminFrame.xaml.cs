@@ -55,10 +55,27 @@ namespace Quoter.Targets.Setup
         /// </summary>
         private void OnDataContext_Changed(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is TargetSetupViewModel oldVM)
+                oldVM.PropertyChanged -= OnVM_PropertyChanged;
             //This frame lazy-loads viewmodel, so update screen contents when vm arrives...
             if ((m_VM = e.NewValue as TargetSetupViewModel) != null)
             {
+                m_VM.PropertyChanged += OnVM_PropertyChanged;
                 m_VM.RefreshTargetInfoFromServer();
+            }
+        }
+
+        /// <summary>
+        /// The editor popup holds both editors: the configurator for a new schedule, the edit
+        /// control (bound to CurrentEditSchedule) for an existing one.
+        /// </summary>
+        private void OnVM_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "EditMode")
+            {
+                bool existing = m_VM.EditMode == TargetSetupViewModel.ScheduleEditMode.Existing;
+                currentschedule_editor.Visibility = existing ? Visibility.Visible : Visibility.Collapsed;
+                newschedule_configurator.Visibility = existing ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
