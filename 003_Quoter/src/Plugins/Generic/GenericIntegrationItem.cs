@@ -289,8 +289,9 @@ namespace Quoter.Plugins.Generic
         }
 
         /// <summary>
-        /// The first read returns an empty collection at once and fills it in the background, so
-        /// bindings see the items arrive later. Design mode skips the server fetch.
+        /// The first read returns an empty collection at once; the settings are fetched in the
+        /// background and added on the UI thread, so bindings see the items arrive later. Design
+        /// mode skips the server fetch.
         /// </summary>
         public ObservableCollection<Setting> PluginSettings
         {
@@ -445,19 +446,24 @@ namespace Quoter.Plugins.Generic
         /// </summary>
         private async Task BuildSettingsList()
         {
-            if (_pluginSettings is null)
-            {
-                _pluginSettings = new ObservableCollection<Setting>();
-            }
-            else
-            {
-                _pluginSettings.Clear();
-            }
             var settings = await _SettingsStorage.FetchSettings();
-            foreach (var setting in settings)
+            // The list is bound to the settings grid, and both the getter's first read and
+            // LoadSettings get here on a pool thread, so it is filled on the UI thread.
+            await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                _pluginSettings.Add(setting);
-            }
+                if (_pluginSettings is null)
+                {
+                    _pluginSettings = new ObservableCollection<Setting>();
+                }
+                else
+                {
+                    _pluginSettings.Clear();
+                }
+                foreach (var setting in settings)
+                {
+                    _pluginSettings.Add(setting);
+                }
+            });
         }
     }
 }
