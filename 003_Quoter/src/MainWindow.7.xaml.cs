@@ -127,7 +127,7 @@ namespace Quoter
             // Mouse and key activity in the window keeps the idle logout (App.LogoutIfIdle) from firing.
             Microsoft.Xaml.Behaviors.Interaction.GetBehaviors(mainWindow).Add(new Quoter.UtilityClasses.UserActivityTrackingBehavior());
 
-            var feedbackButton = new System.Windows.Controls.Button();
+            var feedbackButton = new System.Windows.Controls.Button { Content = "Feedback" };
             feedbackButton.Click += ribbonFeedbackButton_Click;
 
             ribbonBar = new RadRibbonView();
@@ -219,9 +219,9 @@ namespace Quoter
             ribbonDashboardLeadsNewButton = CreateButton("New Lead", ribbonLeads_New_Click);
             ribbonDashboardLeadsPoolButton = CreateButton("Lead Pool", ribbonLeads_Pool_Click);
 
-            dashboardCreatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
-            dashboardDashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
-            dashboardLeadsVideoButton = new Quoter.Controls.TutorialVideoButton();
+            dashboardCreatingQuoteButton = new Quoter.Controls.TutorialVideoButton { Content = "Creating a Quote" };
+            dashboardDashboardVideoButton = new Quoter.Controls.TutorialVideoButton { Content = "Dashboard" };
+            dashboardLeadsVideoButton = new Quoter.Controls.TutorialVideoButton { Content = "Leads" };
             var helpVideosButton = CreateVideoSplitButton("Help Videos", ribbonDashboardHelp_Video_Splitbutton_Click,
                 CreateVideoItem(dashboardCreatingQuoteButton, ribbonDashboardHelp_CreatingQuote_Click),
                 CreateVideoItem(dashboardDashboardVideoButton, ribbonDashboardHelp_DashboardVideo_Click),
@@ -324,9 +324,9 @@ namespace Quoter
                 mnuIntegrationPastel_Refresh,
                 mnuIntegrationPastel_Full_Refresh);
 
-            creatingQuoteButton = new Quoter.Controls.TutorialVideoButton();
-            dashboardVideoButton = new Quoter.Controls.TutorialVideoButton();
-            leadsVideoButton = new Quoter.Controls.TutorialVideoButton();
+            creatingQuoteButton = new Quoter.Controls.TutorialVideoButton { Content = "Creating a Quote" };
+            dashboardVideoButton = new Quoter.Controls.TutorialVideoButton { Content = "Dashboard" };
+            leadsVideoButton = new Quoter.Controls.TutorialVideoButton { Content = "Leads" };
             var helpVideosButton = CreateVideoSplitButton("Help Videos", ribbonHelp_Video_Splitbutton_Click,
                 CreateVideoItem(creatingQuoteButton, ribbonHelp_CreatingQuote_Click),
                 CreateVideoItem(dashboardVideoButton, ribbonHelp_DashboardVideo_Click),
@@ -386,9 +386,9 @@ namespace Quoter
             setupNotesHost.Children.Add(ribbonButtonSetupNotes);
             setupNotesHost.Children.Add(badgeSetupNotes);
 
-            tutorialVideoProducts = new Quoter.Controls.TutorialVideoButton();
-            tutorialVideoImportExport = new Quoter.Controls.TutorialVideoButton();
-            tutorialVideoPriceUpdates = new Quoter.Controls.TutorialVideoButton();
+            tutorialVideoProducts = new Quoter.Controls.TutorialVideoButton { Content = "Products" };
+            tutorialVideoImportExport = new Quoter.Controls.TutorialVideoButton { Content = "Import / Export" };
+            tutorialVideoPriceUpdates = new Quoter.Controls.TutorialVideoButton { Content = "Price Updates" };
 
             rbntabAdmin.Items.Add(CreateGroup(ribbonButtonProductAdd, ribbonButtonPackageSave, ribbonButtonProductDelete));
             rbntabAdmin.Items.Add(CreateGroup(ribbonAdminSubscriptionButton));

@@ -86,6 +86,8 @@ namespace Quoter.CompanyAdmin.OrgChart
         {
             Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete;
             Global.Session.GetFullCompanyStructureComplete += Session_GetFullCompanyStructureComplete;
+            // The session outlives this window, so its handler goes at logout.
+            Global.EventAggregator.GetEvent<Quoter.Events.UserLogoutEvent>().Subscribe(() => Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete);
             IsOrgChartDownloaded = true;
             Global.Session.GetFullCompanyStructure(true, true, false);
         }

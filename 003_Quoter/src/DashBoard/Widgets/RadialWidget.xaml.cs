@@ -77,6 +77,8 @@ namespace Quoter.DashBoard.Widgets
             if (!this.InDesignMode())
             {
                 Global.Session.SalesTargetsUpdated += Session_SalesTargetsUpdated;
+                // The session outlives this window, so its handler goes at logout.
+                Global.EventAggregator.GetEvent<Quoter.Events.UserLogoutEvent>().Subscribe(() => Global.Session.SalesTargetsUpdated -= Session_SalesTargetsUpdated);
                 TargetWidgetViewModelCollection vm=Resources["ViewModel"] as TargetWidgetViewModelCollection;
                 if(vm!=null)
                 {

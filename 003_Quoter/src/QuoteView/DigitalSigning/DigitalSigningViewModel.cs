@@ -332,8 +332,11 @@ namespace Quoter.QuoteView.DigitalSigning
             IsBusy = true;
             try
             {
-                var count = await m_SigningService.GetDocumentSendCount(m_Quote.QuoteNumber, m_Quote.idQuote);
-                DocumentCount = count;
+                var quote = m_Quote;
+                var count = await m_SigningService.GetDocumentSendCount(quote.QuoteNumber, quote.idQuote);
+                // A count that arrives after the tab moved to another quote is not that quote's.
+                if (quote == m_Quote)
+                    DocumentCount = count;
             }
             finally
             {
@@ -368,10 +371,13 @@ namespace Quoter.QuoteView.DigitalSigning
                 IsBusy = true;
                 if (m_SigningService is not null)
                 {
-                    DocumentSignatureRequestResponseStatus statusResponse = await m_SigningService.GetStatus(m_Quote.QuoteNumber, m_Quote.idQuote);
+                    // Results that arrive after the tab moved to another quote are dropped.
+                    var quote = m_Quote;
+                    DocumentSignatureRequestResponseStatus statusResponse = await m_SigningService.GetStatus(quote.QuoteNumber, quote.idQuote);
+                    var events = await m_SigningService.GetEvents(quote.QuoteNumber, quote.idQuote);
+                    if (quote != m_Quote)
+                        return;
                     LatestStatus = statusResponse.ToString();
-
-                    var events = await m_SigningService.GetEvents(m_Quote.QuoteNumber, m_Quote.idQuote);
                     if (events is not null)
                     {
                         Events = new ObservableCollection < object >( events);
@@ -386,7 +392,7 @@ namespace Quoter.QuoteView.DigitalSigning
                     }
                     // Set only after both calls succeed, so a thrown exception leaves the quote
                     // unmarked and the next call tries again.
-                    _isLoadedForQuote = Quote;
+                    _isLoadedForQuote = quote;
                 }
             }
             finally

@@ -124,7 +124,11 @@ namespace Quoter.QuoteView.Memos
                     {
                         Application.Current.Dispatcher.Invoke(() => Memos.Add(memo));
                     }
-                    var memoRecords = await Global.APIClient.Memos.GetMemosForQuote(Quote.QuoteNumber);
+                    var quote = Quote;
+                    var memoRecords = await Global.APIClient.Memos.GetMemosForQuote(quote.QuoteNumber);
+                    // Moved to another quote during the load: that quote's own load fills the list.
+                    if (quote != Quote)
+                        return;
                     foreach (var memo in memoRecords)
                     {
                         var mvm = new MemoViewModel(memo);
