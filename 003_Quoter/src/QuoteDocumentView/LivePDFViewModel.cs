@@ -831,7 +831,7 @@ namespace Quoter.QuoteDocumentView
                                 var doc = DocumentFromCommandObject(o);
                                 await SavePDFFormFieldsToQuote(doc, true);
                                 m_SigningService.ShowSignatureForm(QuoteContext, this);
-                            }));
+                            })).Task.Unwrap();
                     }
                     else
                     {

@@ -103,7 +103,9 @@ namespace Quoter.QuoteView.Memos
                 IsBusy = true;
                 // The list is rebuilt from this quote alone, so no memo of the last quote stays.
                 // SetQuote runs this on a thread-pool thread, so the bound collection is changed
-                // through the dispatcher.
+                // through the dispatcher. The emptied list holds no quote's memos, so a later call
+                // for the quote last loaded loads it again.
+                _isLoadedForQuote = null;
                 Application.Current.Dispatcher.Invoke(() => Memos.Clear());
                 if (Quote == null)
                     return;
