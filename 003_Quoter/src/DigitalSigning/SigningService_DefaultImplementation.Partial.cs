@@ -159,7 +159,7 @@ namespace Quoter.DigitalSigning
                     var doc = new XmlDocument();
                     doc.LoadXml(template.Text);
                     var nsmgr = new XmlNamespaceManager(doc.NameTable);
-                    nsmgr.AddNamespace("cq", "http://app.quotes.example");
+                    nsmgr.AddNamespace("cq", QuoteTemplateGenerator.XsltFunctions.ExtensionRegistration.Namespace);
                     // Looks anywhere in the document for the first docsigning element in the cq
                     // namespace; an element without that namespace is not matched.
                     var docSigningNode = doc.SelectSingleNode("//cq:docsigning", nsmgr);

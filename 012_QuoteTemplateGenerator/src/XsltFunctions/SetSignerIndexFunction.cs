@@ -56,7 +56,7 @@ namespace QuoteTemplateGenerator.XsltFunctions
         {
             _settings = settings ?? throw new ArgumentNullException(nameof(settings));
         }
-        public override QName FunctionName => new QName("http://app.templatefunctions.example", "set-signer-index");
+        public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "set-signer-index");
 
         public override int MinimumNumberOfArguments => 1;
         public override int MaximumNumberOfArguments => 1;

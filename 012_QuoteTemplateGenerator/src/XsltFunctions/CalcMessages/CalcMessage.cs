@@ -27,7 +27,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
             return new CalcMessageCall(_calcMessageService);
         }
 
-        public override QName FunctionName => new QName("http://app.quatero.com", "message");
+        public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "message");
 
         public override int MaximumNumberOfArguments => 6;
 

@@ -32,7 +32,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new ClearAllMessagesCall(_calcMessageService);
 		}
 
-		public override QName FunctionName => new QName("http://app.quotes.example", "clear-all-messages");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "clear-all-messages");
 
 		public override int MaximumNumberOfArguments => 0;
 

@@ -27,7 +27,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new ClearMessagesCall(_calcMessageService);
 		}
 
-		public override QName FunctionName => new QName("http://app.quotes.example", "clear-messages");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "clear-messages");
 
 		/// <summary>
 		/// Must stay aligned with ClearMessagesCall, which reads argument 1 only when more than one

@@ -27,7 +27,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new DetailMessageCall(_calcMessageService);
 		}
 
-		public override QName FunctionName => new QName("http://app.quotes.example", "detail-message");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "detail-message");
 
 		/// <summary>
 		/// Five allows both the help page and the group id; a template cannot pass a group id

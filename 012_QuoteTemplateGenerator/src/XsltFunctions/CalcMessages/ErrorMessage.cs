@@ -26,7 +26,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new ErrorMessageCall(_calcMessageService);
 		}
 		
-		public override QName FunctionName => new QName("http://app.quotes.example", "error-message");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "error-message");
 
 		/// <summary>
 		/// Must match the highest index read in ErrorMessageCall (4); raising this without reading

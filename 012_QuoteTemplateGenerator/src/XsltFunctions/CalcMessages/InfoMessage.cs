@@ -26,7 +26,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new InfoMessageCall(_calcMessageService);
 		}
 
-		public override QName FunctionName => new QName("http://app.quotes.example", "info-message");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "info-message");
 
 		/// <summary>
 		/// The optional arguments are positional, so a group id can only be passed together with a

@@ -26,7 +26,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
 			return new WarningMessageCall(_calcMessageService);
 		}
 
-		public override QName FunctionName => new QName("http://app.quotes.example", "warning-message");
+		public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "warning-message");
 
 		/// <summary>
 		/// Must match the highest index read in WarningMessageCall (4).

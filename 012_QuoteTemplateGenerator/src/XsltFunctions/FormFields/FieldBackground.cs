@@ -18,7 +18,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
             _settings = settings;
         }
 
-        public override QName FunctionName => new QName("http://app.quatero.com", "field-background");
+        public override QName FunctionName => new QName(ExtensionRegistration.Namespace, "field-background");
 
         public override int MinimumNumberOfArguments => 1;
 

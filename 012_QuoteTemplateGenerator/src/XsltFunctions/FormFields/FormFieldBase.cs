@@ -61,7 +61,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.FormFields
         {
             get
             {
-                return new QName("http://app.quatero.com", _functionName);
+                return new QName(ExtensionRegistration.Namespace, _functionName);
             }
         }
 
