@@ -55,7 +55,7 @@ namespace Siberix.Report
                     page = builder.AddPage(PageSize.A4);
                     y = page.PageSize.Height - margin;
                 }
-                string writable = new string(line.TrimEnd('\r').Select(c => StandardCodes.TryGetValue(c, out char code) ? code : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
+                string writable = new string(line.TrimEnd('\r').Select(c => StandardCharacters.Contains(c) ? c : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
                 page.AddText(writable, fontSize, new PdfPoint(margin, y), font);
                 y -= lineHeight;
             }
@@ -64,11 +64,12 @@ namespace Siberix.Report
         }
 
         /// <summary>
-        /// Each character the standard font's StandardEncoding holds, with the code it is written
-        /// at (PdfPig writes a character's value as its code: "é" would show as the "Ø" at 0xE9).
+        /// Each character the standard font's StandardEncoding holds: PdfPig writes these, passed as
+        /// themselves, at their code; any other comes out as another glyph ("é" as the "Ø" at 0xE9)
+        /// or is refused.
         /// </summary>
-        private static readonly Dictionary<char, char> StandardCodes = StandardEncoding.Instance.CodeToNameMap
-            .ToDictionary(p => GlyphList.AdobeGlyphList.NameToUnicode(p.Value)[0], p => (char)p.Key);
+        private static readonly HashSet<char> StandardCharacters = StandardEncoding.Instance.CodeToNameMap.Values
+            .Select(n => GlyphList.AdobeGlyphList.NameToUnicode(n)[0]).ToHashSet();
 
         /// <summary>The content of each Text element that is not inside another, in document order.</summary>
         private IEnumerable<string> TextItems()

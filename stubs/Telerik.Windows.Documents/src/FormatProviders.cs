@@ -266,7 +266,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
                     y = page.PageSize.Height - margin;
                 }
                 string text = string.Concat(paragraph.Inlines.OfType<Span>().Select(s => s.Text));
-                string writable = new string(text.Select(c => StandardCodes.TryGetValue(c, out char code) ? code : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
+                string writable = new string(text.Select(c => StandardCharacters.Contains(c) ? c : char.IsWhiteSpace(c) ? ' ' : '?').ToArray());
                 page.AddText(writable, fontSize, new PdfPoint(margin, y), font);
                 y -= lineHeight;
             }
@@ -275,11 +275,12 @@ namespace Telerik.Windows.Documents.FormatProviders.Pdf
         }
 
         /// <summary>
-        /// Each character the standard font's StandardEncoding holds, with the code it is written
-        /// at (PdfPig writes a character's value as its code: "é" would show as the "Ø" at 0xE9).
+        /// Each character the standard font's StandardEncoding holds: PdfPig writes these, passed as
+        /// themselves, at their code; any other comes out as another glyph ("é" as the "Ø" at 0xE9)
+        /// or is refused.
         /// </summary>
-        private static readonly Dictionary<char, char> StandardCodes = StandardEncoding.Instance.CodeToNameMap
-            .ToDictionary(p => GlyphList.AdobeGlyphList.NameToUnicode(p.Value)[0], p => (char)p.Key);
+        private static readonly HashSet<char> StandardCharacters = StandardEncoding.Instance.CodeToNameMap.Values
+            .Select(n => GlyphList.AdobeGlyphList.NameToUnicode(n)[0]).ToHashSet();
     }
 }
 
