@@ -441,6 +441,8 @@ namespace Quoter
                     {
                         if (!Global.Session.OfflineMode)
                             await Global.APIClient.LoginService.Login(userLogin);
+                        else
+                            Global.APIClient.Session.User = new SytaBex.Models.UserBasic { UserID = Global.User.idUser, Email = Global.User.Email, FirstName = Global.User.FirstName, Surname = Global.User.Surname };
                     }
                     catch (Exception exi)
                     {
@@ -457,6 +459,23 @@ namespace Quoter
                     // Read as the company tile reads it (ExpiryTooltip): under one whole day left
                     // counts as expired. Generating, emailing and publishing check this flag.
                     Global.CompanyLicenseExpired = c.Expires.Subtract(DateTime.Now).Days <= 0;
+
+                    // Rights and team for this company, before the login event and the main window read them (the server
+                    // calls need the company stored above). Online they are kept for a later offline login. No team (0) is null.
+                    int teamId;
+                    if (!Global.Session.OfflineMode)
+                    {
+                        Global.CurrentSecurity = await Task.Run(() => Global.Session.GetCurrentUserSecurity());
+                        Global.OfflineManager.SaveSecurity(Global.Session.UserID, c.UniqueID, Global.CurrentSecurity);
+                        teamId = await Task.Run(() => Global.Session.GetUserTeamID(Global.Session.UserID));
+                        Global.OfflineManager.SetUserTeam(Global.Session.UserID, c.CompanyID, c.UniqueID, teamId);
+                    }
+                    else
+                    {
+                        Global.CurrentSecurity = Global.OfflineManager.LoadSecurity(Global.Session.UserID, c.UniqueID, Global.Session.UserIsAdmin);
+                        teamId = Global.OfflineManager.GetUserTeam(Global.Session.UserID, c.UniqueID);
+                    }
+                    Global.TeamID = teamId == 0 ? null : teamId;
 
                     Global.User.UserProfileImage.ID = Global.Session.UserID;
                     // The session company has to be set before the package file is looked up and

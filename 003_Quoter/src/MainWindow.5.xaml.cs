@@ -314,6 +314,7 @@ namespace Quoter
                 // see an empty session.
                 Global.DocManager.Quotes.Clear();
                 Global.CurrentSecurity = null;
+                Global.TeamID = null;
                 Global.IntegrationManager.SQLiteDBCache.CancelRefresh();
                 if (Global.LeadPoolManager != null)
                 {
