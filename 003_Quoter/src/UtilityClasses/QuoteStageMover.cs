@@ -120,7 +120,7 @@ namespace Quoter.UtilityClasses
                     //If we have changed status because we are changing stages *and* the quote is being actively edited,
                     //We might need to also update the quote itself to remove its "Accepted" status.
                     //(In other cases, we do this in the AcceptQuote method.)
-                    if (response && currentStage?.MainStatus != newStage.MainStatus && Global.DocManager.ActiveQuote != null)
+                    if (response && currentStage?.MainStatus != newStage.MainStatus && Global.DocManager.ActiveQuote?.QuoteNumber == quoteNumber)
                         await Application.Current.Dispatcher.InvokeAsync(async () =>
                         {
                             // Any status that reaches this branch is neither Accepted nor
