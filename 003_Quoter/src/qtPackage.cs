@@ -63,6 +63,8 @@ namespace Quoter
         private TagCache _Tags = new TagCache();
         private Quoter.UtilityClasses.StageCache _Stages = new Quoter.UtilityClasses.StageCache();
 
+        private SubscriptionToken m_resyncSubscriptionToken;
+
         internal qtPackage()
       	{
             IsLoaded = false;
@@ -73,7 +75,8 @@ namespace Quoter
         {
             // The handler runs on a background thread and only for TablesRefreshed events,
             // reloading just the tables the event names.
-            Global.EventAggregator.GetEvent<ResyncEvent>().Subscribe(t =>
+            if (m_resyncSubscriptionToken != null) Global.EventAggregator.GetEvent<ResyncEvent>().Unsubscribe(m_resyncSubscriptionToken);
+            m_resyncSubscriptionToken = Global.EventAggregator.GetEvent<ResyncEvent>().Subscribe(t =>
             {
                 Load(t.SpecificTablesLoaded);
             }, ThreadOption.BackgroundThread, false, t => t.EventType == ResyncEvent.ResyncEventType.TablesRefreshed);
@@ -1269,9 +1272,9 @@ namespace Quoter
                         Global.EditPriceList = currentList;
                     }
 
-                    // Which price lists the user may use comes from the server API, not the cache,
-                    // so this load step needs to reach the server.
-                    int[] availablePriceLists = await Global.APIClient.PriceLists.GetPriceListIDsForUser(Global.Session.UserID);
+                    // Which price lists the user may use comes from the server API, not the cache;
+                    // offline the server can't be asked, so every list counts as available.
+                    int[] availablePriceLists = Global.Session.OfflineMode ? PriceLists.Select(pl => pl.idPriceList).ToArray() : await Global.APIClient.PriceLists.GetPriceListIDsForUser(Global.Session.UserID);
                     foreach (var pl in PriceLists)
                     {
                         pl.AvailableToUser = availablePriceLists.Contains(pl.idPriceList);
