@@ -474,6 +474,8 @@ namespace Quoter
                     {
                         Global.CurrentSecurity = Global.OfflineManager.LoadSecurity(Global.Session.UserID, c.UniqueID, Global.Session.UserIsAdmin);
                         teamId = Global.OfflineManager.GetUserTeam(Global.Session.UserID, c.UniqueID);
+                        Global.APIClient.Session.Team = teamId == 0 ? null : new SytaBex.Models.Team { idTeam = teamId };
+                        Global.APIClient.Session.TeamMember = teamId == 0 ? null : new SytaBex.Models.TeamMember { fidTeam = teamId, fidUser = Global.Session.UserID };
                     }
                     Global.TeamID = teamId == 0 ? null : teamId;
 

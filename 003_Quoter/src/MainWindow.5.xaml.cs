@@ -292,7 +292,7 @@ namespace Quoter
 
         internal void menuLogout_Click(object sender, RoutedEventArgs e)
         {
-            DoLogout(true, true);
+            DoLogout(true, false);
         }
 
         /// <summary>
