@@ -41,6 +41,7 @@ namespace SytaBex.ClientAPI
         internal async Task PopulateDetails(IClient apiClient, string email, AuthTokens tokens)
         {
             Company = await apiClient.Companies.Get();
+            PremiumEnabled = Company.MaxPremiumUsers > 0;
             var userBasic = await apiClient.Users.Get(email, CacheOption.None);
             User = new UserBasic { Email = userBasic.Email, FirstName = userBasic.FirstName, Surname = userBasic.Surname, UserID = userBasic.idUser };
             Team = await apiClient.Teams.GetOwnTeam();

@@ -324,6 +324,15 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Login_PremiumFollowsTheCompanysPremiumSeats()
+    {
+        Assert.False((await server.LoggedIn()).Session.PremiumEnabled);
+        server.Store.Company.MaxPremiumUsers = 2;
+        try { Assert.True((await server.LoggedIn()).Session.PremiumEnabled); }
+        finally { server.Store.Company.MaxPremiumUsers = null; }
+    }
+
+    [Fact]
     public async Task PriceLists_PricesCopiesAndAssignments()
     {
         var api = await server.LoggedIn();
