@@ -225,15 +225,14 @@ namespace XSLFormFieldProcessor
         }
 
         /// <summary>
-        /// Only prefixed declarations on the document's second child node are read; a default xmlns
+        /// Only prefixed declarations on the document's root element are read; a default xmlns
         /// with no colon is ignored.
         /// </summary>
         private XmlNamespaceManager GetNamespaceManagerFromDocument(XmlDocument xDoc)
         {
             XmlNamespaceManager xmlManager = new XmlNamespaceManager(xDoc.NameTable);
-            // Index 1 assumes an XML declaration comes first, so the root element must be the
-            // second child.
-            foreach (XmlAttribute att in xDoc.ChildNodes[1].Attributes)
+            // The root element is used whether or not an XML declaration comes first.
+            foreach (XmlAttribute att in xDoc.DocumentElement.Attributes)
             {
                 if (att.Name.StartsWith("xmlns") && att.Name.Contains(":"))
                 {

@@ -66,6 +66,13 @@ public class ProcessorTests
     }
 
     [Fact]
+    public void ReadsFormWithoutXmlDeclaration()
+    {
+        var p = new Processor(new StringReader(Xslt[Xslt.IndexOf("<xsl:stylesheet")..]));
+        Assert.Equal(new[] { "ContactName", "ProposalFooter", "DeliveryDate", "Colour" }, p.Fields.Select(f => f.Name));
+    }
+
+    [Fact]
     public void BadTemplates()
     {
         string Form(string fields) => Xslt.Replace(Xslt[Xslt.IndexOf("<qform:fields>")..(Xslt.IndexOf("</qform:fields>") + 15)], $"<qform:fields>{fields}</qform:fields>");
