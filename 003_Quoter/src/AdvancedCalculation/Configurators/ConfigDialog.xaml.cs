@@ -451,12 +451,13 @@ namespace Quoter.AdvancedCalculation.Configurators
                 // Without allowBlankNames, a row can only be recognised by its name or
                 // description, so at least one of those must be mapped.
                 if (!allowBlankNames && nameColumn == -1 && descColumn == -1) throw new Exception("You need to provide at least one of the Name or Description columns (they can't both be blank).");
-                // Scanning stops after 300 rows in a row with blank name and description. Any row
-                // with text resets the count, so gaps shorter than 300 rows are skipped, not
-                // treated as the end.
+                // Scanning stops after 300 rows in a row with blank name and description (and
+                // blank part number when blank names are allowed). Any row with text resets the
+                // count, so gaps shorter than 300 rows are skipped, not treated as the end.
                 for (int rowIdx = startRow; rowIdx < sheet.Cells.RowCount && blanks < 300; rowIdx++)
                 {
-                    if (CellValue(sheet, rowIdx, nameColumn).IsNullOrWhiteSpace() && CellValue(sheet, rowIdx, descColumn).IsNullOrWhiteSpace())
+                    if (CellValue(sheet, rowIdx, nameColumn).IsNullOrWhiteSpace() && CellValue(sheet, rowIdx, descColumn).IsNullOrWhiteSpace()
+                        && (!allowBlankNames || CellValue(sheet, rowIdx, partColumn).IsNullOrWhiteSpace()))
                     {
                         blanks++;
                     }
