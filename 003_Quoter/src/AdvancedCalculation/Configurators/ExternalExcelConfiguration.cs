@@ -160,11 +160,14 @@ namespace Quoter.AdvancedCalculation.Configurators
                     try
                     {
                         Stream remoteFile = await Global.APIClient.Attachments.Download(onlineAttachment.idAttachment);
+                        var downloaded = new MemoryStream();
+                        await remoteFile.CopyToAsync(downloaded);
+                        downloaded.Position = 0;
                         // FileMode.Create truncates any existing local copy before the download is
                         // written.
                         using (outputStream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.None)) //can never lock file since I'll overwrite always
                         {
-                            await remoteFile.CopyToAsync(outputStream);
+                            await downloaded.CopyToAsync(outputStream);
                             await outputStream.FlushAsync();
                             outputStream.Close();
                         }
