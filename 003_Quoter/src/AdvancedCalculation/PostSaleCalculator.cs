@@ -158,7 +158,7 @@ namespace Quoter.AdvancedCalculation
 		}
 
 		/// <summary>
-		/// Returns the displayed value formatted with the cell's own format, or an empty string
+		/// Returns the cell's result value without the cell's display format, or an empty string
 		/// when the address cannot be read.
 		/// </summary>
 		internal static string GetCellValue(Worksheet sheet, string cellAddress)
@@ -168,8 +168,7 @@ namespace Quoter.AdvancedCalculation
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
 				var a1 = sheet.Cells[rowIndex, columnIndex];
-				var format = a1.GetFormat().Value;
-				result = a1.GetValue().Value.GetResultValueAsString(format);
+				result = a1.GetValue().Value.GetResultValueAsString(new CellValueFormat(""));
 			}
 			catch (Exception) { return string.Empty; }
 			return result;
