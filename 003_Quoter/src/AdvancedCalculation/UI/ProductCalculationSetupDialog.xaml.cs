@@ -65,8 +65,11 @@ namespace Quoter.AdvancedCalculation.UI
 		{
 			Cursor = Cursors.Hand;
 			radSpreadsheet.Cursor = Cursors.Hand;
-			editor.Cursor = Cursors.Hand;
-			editor.ForceCursor = true;
+			if (editor != null)
+			{
+				editor.Cursor = Cursors.Hand;
+				editor.ForceCursor = true;
+			}
 
 			selectionMode = true;
 			selectionField = sender.GetDataContextObject<CalcField>();
