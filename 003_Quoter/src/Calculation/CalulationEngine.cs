@@ -80,6 +80,10 @@ namespace Quoter.Calculation
                         {
                             try
                             {
+                                bCalcedOk = false;
+                                po.IsError = true;
+                                po.ErrorTooltip = "Calc error: Excel file not found";
+                                po.DisplayDescription = po.ErrorTooltip;
                                 qtPackageResource rExcel = Global.Package.GetResource("Excel", qtPackageResource.PackageResouceType.File);
                                 if (rExcel != null)
                                 {
@@ -102,14 +106,19 @@ namespace Quoter.Calculation
                                             // sales price, unlike the table branch, which stores
                                             // the looked-up factor itself.
                                             po.BankFactor = po.Installment / option.Summary.SalesPrice;
+                                            po.InstallmentExTax = po.Installment * option.Summary.SalesPrice / option.Summary.Total;
+                                            bCalcedOk = true;
+                                            po.IsError = false;
+                                            po.ErrorTooltip = null;
 
                                         }
                                         else
                                         {
                                             // Open failure leaves the values untouched and
-                                            // bCalcedOk true, so the old figures still get the
-                                            // currency rate applied below.
+                                            // bCalcedOk false, so the currency rate is not
+                                            // applied to the old figures below.
                                             po.ErrorTooltip = CalcEngineCache.ErrorMsg;
+                                            po.DisplayDescription = po.ErrorTooltip;
                                         }
                                         exCalc = null;
 
