@@ -68,7 +68,7 @@ namespace Quoter.ClientView
                         // A fresh token source is made per run, because a token cancelled at
                         // logout would stop the new loop at once.
                         _cancellationTokenSource = new CancellationTokenSource();
-                        _processingTask = Task.Factory.StartNew(ProcessQueueAsync);
+                        _processingTask = Task.Factory.StartNew(ProcessQueueAsync).Unwrap();
                     }
                 }
             }
