@@ -68,14 +68,18 @@ namespace Quoter.ClientView
         public ObservableCollection<ClientViewModel> Clients
         {
             get => _Clients;
-            private set => SetValue(ref _Clients, value);
+            private set
+            {
+                SetValue(ref _Clients, value);
+                QueryableClientView = null;
+            }
         }
 
         private QueryableCollectionView _QueryableClientView;
         public QueryableCollectionView QueryableClientView
         {
             // Created on first read over the Clients collection as it is at that moment. Replacing
-            // Clients later does not rewrap it.
+            // Clients drops it, so the next read wraps the new collection.
             get => _QueryableClientView ?? (_QueryableClientView = new QueryableCollectionView(Clients ?? Enumerable.Empty<ClientViewModel>()));
             set => SetValue(ref _QueryableClientView, value);
         }
@@ -370,7 +374,7 @@ namespace Quoter.ClientView
             }
             // The duplicate check ignores case and surrounding spaces, so "Vip " clashes with
             // "VIP".
-            if (AvailableTags.Any(t => t.Name.Trim().ToLower() == NewTagName.Trim().ToLower()))
+            if (AvailableTags?.Any(t => t.Name.Trim().ToLower() == NewTagName.Trim().ToLower()) == true)
             {
                 MessageBox.Show(NewTagName + " already exists");
                 return;
@@ -390,7 +394,7 @@ namespace Quoter.ClientView
                 };
                 var newTag = await tagService.Create(t);
                 var newTagModel = new TagViewModel(newTag);
-                AvailableTags.Add(newTagModel);
+                AvailableTags?.Add(newTagModel);
                 // The new tag is applied to the client the command was raised for.
                 await Client.ToggleTagCommandExecute(newTagModel);
             }
