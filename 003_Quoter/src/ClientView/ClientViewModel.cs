@@ -591,9 +591,9 @@ namespace Quoter.ClientView
                     return true;
                 if (AssignedToCurrentUser)
                     return true;
-                // Otherwise only unassigned clients, unless they may only be seen but not quoted
+                // Otherwise only unassigned clients, which may be seen even when they may not be quoted
                 if (Unassigned)
-                    return Global.RuntimeSettings?.SeeButNotQuoteUnassignedClients == false;
+                    return true;
                 return false;
             }
         }
@@ -644,7 +644,7 @@ namespace Quoter.ClientView
                 if (_assignedToResolved)
                     return _resolvedAssignedToName;
 
-                _resolvedAssignedToName ??= ResolveAssignedTo();
+                _resolvedAssignedToName = ResolveAssignedTo();
                 return _resolvedAssignedToName;
             }
             set
@@ -1350,10 +1350,10 @@ namespace Quoter.ClientView
             System.Text.StringBuilder sb = new();
             foreach (object obj in ExportFields())
             {
-                // Strings are wrapped in quotes and other values are not. Embedded quotes are not
-                // escaped, and every field, including the last, is followed by a comma.
-                if (obj is string)
-                    sb.AppendFormat("\"{0}\",", obj);
+                // Strings are wrapped in quotes, with embedded quotes doubled, and other values are
+                // not. Every field, including the last, is followed by a comma.
+                if (obj is string s)
+                    sb.AppendFormat("\"{0}\",", s.Replace("\"", "\"\""));
                 else
                     sb.AppendFormat("{0},", obj);
             }
