@@ -56,15 +56,16 @@ namespace Quoter.ClientView
             // This is a deferred query, so the filter below reads the current Selected flags each
             // time it runs.
             IEnumerable<string> selectedNames = Tags.Where(t => t.Selected).Select(t => t.Name);
+            if (this.filterDescriptor != null)
+                this.column.DataControl.FilterDescriptors.Remove(this.filterDescriptor);
             this.filterDescriptor = new FilterDescriptor<ClientViewModel>();
             // With no tags selected, every client passes. Otherwise a client must carry every
             // selected tag, matched by name.
             this.filterDescriptor.FilteringExpression =
                 e => (!selectedNames.Any()) || selectedNames.All(tag => e.Tags.Any(ct => ct.Name == tag));
 
-            // Reset empties the grid's whole descriptor collection before this one is added, so
-            // repeated refreshes never stack filters.
-            this.column.DataControl.FilterDescriptors.Reset();
+            // The previous descriptor from this control is removed before this one is added, so
+            // repeated refreshes never stack filters and other columns' filters stay.
             this.column.DataControl.FilterDescriptors.Add(this.filterDescriptor);
             this.IsActive = Tags.Any(t => t.Selected);
         }
