@@ -80,8 +80,8 @@ namespace Quoter.CloudiaAssistant
         /// <returns></returns>
         internal async Task<ChatAPI> GetChatAPI()
         {
-            // A cached instance is reused for every later session; once keys load they are never
-            // fetched again, even if they change on the server.
+            // A cached instance is reused for every later session; once keys load they are not
+            // fetched again until the manager is disposed, even if they change on the server.
             if (chatAPI != null)
             {
                 return chatAPI;
@@ -126,6 +126,7 @@ namespace Quoter.CloudiaAssistant
             // Clearing after disposal lets the manager keep working after logout, since sessions
             // created later go into the same list.
             chatSessions.Clear();
+            chatAPI = null;
         }
     }
 }
