@@ -372,6 +372,10 @@ namespace Quoter.CloudiaAssistant
                             IncrimentMessageCount();
                             StartNewWaitTask(thisRunId);
                         }
+                        else
+                        {
+                            IsBusy = false;
+                        }
                     }
                 }
                 catch (ChatAPIException ex)
@@ -379,8 +383,11 @@ namespace Quoter.CloudiaAssistant
                     await AddErrorMessageFromAssistant(ex.Message);
                     IsBusy = false;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    logger.Error(ex, "Failed to send message");
+                    await AddErrorMessageFromAssistant("I'm sorry - the message could not be sent. Please try again later.");
+                    IsBusy = false;
                 }
                 finally
                 {
@@ -463,11 +470,13 @@ namespace Quoter.CloudiaAssistant
             catch (ChatAPIException)
             {
                 // ChatAPIException is passed on so the caller can show its message. Other failures
-                // fall through and return the current IsOpen.
+                // are logged and return false.
                 throw;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error(ex, "Failed to start session");
+                return false;
             }
 
             return IsOpen;
@@ -577,8 +586,8 @@ namespace Quoter.CloudiaAssistant
         }
         private async Task CancelRun()
         {
-            // If no run has ever started, the field is still null and this throws.
-            cancellationTokenSource.Cancel();
+            // If no run has ever started, the field is still null and there is nothing to cancel.
+            cancellationTokenSource?.Cancel();
             StopTypingMessageRotation();
 
             try
@@ -641,7 +650,14 @@ namespace Quoter.CloudiaAssistant
             {
                 // Wait before checking for messages
                 // Use a shorter interval for the first poll to catch quick responses
-                await Task.Delay(isFirstPoll ? FirstPollInterval : PollInterval, cancellationToken);
+                try
+                {
+                    await Task.Delay(isFirstPoll ? FirstPollInterval : PollInterval, cancellationToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
                 isFirstPoll = false;
 
                 if (cancellationToken.IsCancellationRequested)
