@@ -21,7 +21,8 @@ namespace Quoter.CloudiaAssistant
             {
                 Text = fileMessage.FileName;
                 //generate a temporary file path for the file to be saved to
-                _tempFilePath = Path.GetTempFileName().Replace('.', '_') + Path.GetFileName(_fileName);
+                string tempFile = Path.GetTempFileName();
+                _tempFilePath = Path.Combine(Path.GetDirectoryName(tempFile), Path.GetFileName(tempFile).Replace('.', '_') + Path.GetFileName(_fileName));
                 byte[] fileBytes = Convert.FromBase64String(fileMessage.FileContent);
 
                 // Bytes come from base64. Any failure leaves no icon and the exception is
