@@ -445,6 +445,7 @@ namespace Quoter.CompanyAdmin
                     qtUser thisUser = company.Users.SingleOrDefault(u => u.idUser == userid);
                     if (thisUser != null)
                     {
+                        m_CurrentCompany = company;
                         LoadUserIntoEditFrame(thisUser);
                     }
                 }
