@@ -76,7 +76,7 @@ namespace Quoter.CompanyAdmin.New.Models
             }
             catch (Exception ex)
             {
-                // RefreshTask swallows its own failures, so this catches errors after it, such as
+                // Catches failures passed on by RefreshTask and errors after it, such as
                 // building the CompanyViewModel.
                 this.ErrorMessage = "Error loading company data: " + ex.Message;
             }

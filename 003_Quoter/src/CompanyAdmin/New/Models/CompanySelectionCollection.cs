@@ -62,7 +62,7 @@ namespace Quoter.CompanyAdmin.New.Models
         internal bool Loaded { get; set; }
 
         /// <summary>
-        /// The started task is not awaited. Failures are swallowed inside RefreshTask.
+        /// The started task is not awaited. Failures from RefreshTask stay on that unobserved task.
         /// </summary>
         private void RefreshListCommand_Execute(object commandParameter)
         {
@@ -107,6 +107,7 @@ namespace Quoter.CompanyAdmin.New.Models
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
