@@ -26,13 +26,17 @@ public sealed class CurrentCultureDoubleConverter : IValueConverter
     {
         double doubleValue;
         // The current culture is tried first so local decimal separators win; invariant parsing
-        // then accepts a "." entry.
-        if (Double.TryParse(value as string, NumberStyles.Number,
+        // then accepts a "." entry, and the current culture's group separators are accepted last.
+        if (Double.TryParse(value as string, NumberStyles.Float,
                 CultureInfo.CurrentCulture, out doubleValue))
             return doubleValue;
 
         if (Double.TryParse(value as string, NumberStyles.Number,
                 CultureInfo.InvariantCulture, out doubleValue))
+            return doubleValue;
+
+        if (Double.TryParse(value as string, NumberStyles.Number,
+                CultureInfo.CurrentCulture, out doubleValue))
             return doubleValue;
 
         // Throwing here lets the binding report the text as a validation error instead of writing
