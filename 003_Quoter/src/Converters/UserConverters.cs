@@ -80,6 +80,9 @@ namespace Quoter.Converters
   /// </summary>
   public class CurrencyConverter : IMultiValueConverter
   {
+    // Rate applied by the most recent Convert, used to turn an edited value back into base currency.
+    private double lastRate = 1;
+
     public object Convert(object[] values, System.Type targetType, object parameter,
         System.Globalization.CultureInfo culture)
     {
@@ -90,6 +93,7 @@ namespace Quoter.Converters
       {
         // Example: 100 at rate 1.5 with symbol "€" shows "€ 150.00" under the current culture's
         // number format.
+        lastRate = quoteCurrency.Rate;
         val = val * quoteCurrency.Rate;
         return string.Format("{0} {1:n}", quoteCurrency.Symbol, val);
       }
@@ -97,14 +101,16 @@ namespace Quoter.Converters
       {
         // Without a quote currency the amount is shown unscaled in the culture's own currency
         // format.
+        lastRate = 1;
         return string.Format("{0:C}", val); ;
       }
     }
     //used to edit back to base currency value for grid
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
     {
-      // The edited value is returned as is, without dividing by the rate.
+      // The edited value is divided by the rate last used for display to give the base amount.
       double val = value.SafeToDouble();
+      if (lastRate != 0) val = val / lastRate;
       return new object[] { val };
     }
   }
