@@ -503,7 +503,8 @@ namespace Quoter
         }
 
         /// <summary>
-        /// Copies every public property that exists by name on the target and is writable,
+        /// Copies every public property, other than the views derived from Default, that exists by
+        /// name on the target and is writable,
         /// including computed ones such as DateTimeValue and NumericValue, so setter side effects
         /// run in property order and later properties can overwrite earlier ones.
         /// </summary>
@@ -514,6 +515,8 @@ namespace Quoter
             
             foreach (PropertyInfo pi1 in t1.GetProperties())
             {
+                if (pi1.Name == nameof(DefaultNumericValue) || pi1.Name == nameof(DefaultBooleanValue))
+                    continue;
                 PropertyInfo pi2 = t2.GetProperty(pi1.Name);
                 if (pi2 != null && pi2.CanWrite)
                 {
