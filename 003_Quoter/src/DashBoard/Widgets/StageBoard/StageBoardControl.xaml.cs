@@ -268,6 +268,8 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                                 // Schedule closure back on the UI thread
                                 await Application.Current.Dispatcher.BeginInvoke(() =>
                                 {
+                                    if (datePickerPopup == null || datePicker == null)
+                                        return;
 
                                     // Always close UI resources
                                     datePickerPopup.IsOpen = false;
