@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
@@ -47,6 +48,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
 
         CombinedDragState _currentCombinedState = new CombinedDragState();
         bool _cancelDrop = false;
+        readonly AsyncLocal<CombinedDragState> _commitState = new AsyncLocal<CombinedDragState>();
 
         /// <summary>
         /// Runs on the dispatcher because the commit runs on a thread-pool task and the items
@@ -55,17 +57,18 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         /// </summary>
         private void ReverseOperation()
         {
+            CombinedDragState combined = this._commitState.Value ?? this._currentCombinedState;
             _ = Application.Current.Dispatcher.BeginInvoke(() =>
             {
-                foreach (object item in this._currentCombinedState.DestinationState.DraggedItems)
-                    this._currentCombinedState.DestinationState.DestinationItemsSource.Remove(item);
+                foreach (object item in combined.DestinationState.DraggedItems)
+                    combined.DestinationState.DestinationItemsSource.Remove(item);
 
                 // Cards go back at index 0 of the source column, not at their former positions.
                 // With several dragged items, each insert at 0 puts them in reverse order.
-                foreach (object item in this._currentCombinedState.SourceState.DraggedItems)
-                    this._currentCombinedState.SourceState.SourceItemsSource.Insert(0,item);
+                foreach (object item in combined.SourceState.DraggedItems)
+                    combined.SourceState.SourceItemsSource.Insert(0,item);
 
-                this._currentCombinedState.Clear();
+                combined.Clear();
             });
         }
 
@@ -78,13 +81,18 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         {
             TaskBoardColumnDragDropState taskBoardState = (TaskBoardColumnDragDropState)state;
             // Stored before base.Drop so a later reversal knows which column received the cards.
+            this._currentCombinedState = new CombinedDragState();
             this._currentCombinedState.DestinationState = taskBoardState;
             base.Drop(state);
 
             // The commit runs only for drops onto another control. The base drop has already moved
             // the cards, and the commit is not awaited, so the board shows the move before the
             // server confirms it.
-            if (!state.IsSameControl) _ = Task.Run(async () => await TryCommitDrop(taskBoardState));
+            if (!state.IsSameControl)
+            {
+                CombinedDragState combined = this._currentCombinedState;
+                _ = Task.Run(async () => { this._commitState.Value = combined; await TryCommitDrop(taskBoardState); });
+            }
         }
 
         private async Task TryCommitDrop(TaskBoardColumnDragDropState taskBoardState)
@@ -102,7 +110,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                     {
                         // Moves happen one quote at a time and stop at the first failure.
                         // ReverseOperation restores every dragged card on the board, but this
-                        // branch does not set _cancelDrop.
+                        // branch does not set MustCancel.
                         if (await quote.TryMoveToNewStage(destinationStage) == false)
                         {
                             ReverseOperation();
@@ -117,7 +125,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                     Global.Session.AddNotification(new NotificationMessage("No Access", "You do not have access to change the deal stage of this quote."));
                     // When this flag is set, DragDropCompleted skips the base completion for this
                     // drag.
-                    _cancelDrop = true;
+                    this._commitState.Value.MustCancel = true;
                     ReverseOperation();
                     return;
                 }
@@ -125,7 +133,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             catch (Exception ex)
             {
                 Global.Session.AddNotification(new NotificationMessage("Error", $"Unable to change deal stages: {ex.Message}", 5));
-                _cancelDrop = true;
+                this._commitState.Value.MustCancel = true;
                 ReverseOperation();
                 return;
             }
@@ -146,7 +154,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             this._currentCombinedState.SourceState = state as TaskBoardColumnDragDropState;
 
             // The flag is reset after each completion, so it only affects one drag.
-            if (!_cancelDrop) base.DragDropCompleted(state);
+            if (!_cancelDrop && !this._currentCombinedState.MustCancel) base.DragDropCompleted(state);
             _cancelDrop = false;
         }
 
@@ -155,7 +163,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             // Resets both the flag and the stored states so the next drag starts without leftovers
             // from this one.
             _cancelDrop = false;
-            _currentCombinedState.Clear();
+            _currentCombinedState = new CombinedDragState();
             base.DragDropCanceled(state);
         }
 
