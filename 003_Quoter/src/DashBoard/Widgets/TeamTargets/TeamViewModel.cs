@@ -170,24 +170,27 @@ namespace Quoter.DashBoard.Widgets.TeamTargets
 					if (_currentValueObject == null)
 						return;
 
-					if (Members == null)
-						Members = new ObservableCollection<TeamMemberTarget>();
-
-					Members.Clear();
-
-					if (_currentValueObject.Members != null)
+					Application.Current.Dispatcher.Invoke(() =>
 					{
-						// Members with a zero value are left out, and the rest are listed in
-						// ascending order of value.
-						foreach (var member in _currentValueObject.Members.Where(m => m.Value != 0).OrderBy(m => m.Value))
+						if (Members == null)
+							Members = new ObservableCollection<TeamMemberTarget>();
+
+						Members.Clear();
+
+						if (_currentValueObject.Members != null)
 						{
-							Members.Add(new TeamMemberTarget()
+							// Members with a zero value are left out, and the rest are listed in
+							// ascending order of value.
+							foreach (var member in _currentValueObject.Members.Where(m => m.Value != 0).OrderBy(m => m.Value))
 							{
-								Name = member.UserName,
-								Value = member.Value
-							});
+								Members.Add(new TeamMemberTarget()
+								{
+									Name = member.UserName,
+									Value = member.Value
+								});
+							}
 						}
-					}
+					});
 
 					TotalQuotes = _currentValueObject.NumberOfQuotes;
 					AcceptedQuotes = _currentValueObject.AcceptedQuotes;
