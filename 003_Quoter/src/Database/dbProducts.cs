@@ -324,7 +324,7 @@ namespace Quoter.Database
             {
                 SQLiteCommand command = sl_connection.CreateCommand();
                 command.CommandText = "select * from Products where ProductID = " + iProductID.ToString();
-                SQLiteDataReader reader = command.ExecuteReader();
+                using SQLiteDataReader reader = command.ExecuteReader();
                 if (reader.Read())
                 {
                     // Enum.Parse throws on an unknown or empty UIType. The outer catch records the
@@ -386,7 +386,7 @@ namespace Quoter.Database
                     //  Get Custom Properties
                     SQLiteCommand custCommand = sl_connection.CreateCommand();
                     custCommand.CommandText = "select * from CustomProperties where ProductID = " + reader["ProductID"].ToString();
-                    SQLiteDataReader custReader = custCommand.ExecuteReader();
+                    using SQLiteDataReader custReader = custCommand.ExecuteReader();
                     while (custReader.Read())
                     {
                         qtCustomProductProperty prop = new qtCustomProductProperty(custReader["Name"].SafeToString(), custReader["FriendlyName"].SafeToString(), custReader["Value"]);
@@ -395,7 +395,7 @@ namespace Quoter.Database
 
                     SQLiteCommand childCommand = sl_connection.CreateCommand();
                     childCommand.CommandText = "select ProductID from Products where ParentID = " + newProduct.DatabaseID.ToString(); // S3-330 - added where clause so only children are loaded
-                    SQLiteDataReader childReader = childCommand.ExecuteReader();
+                    using SQLiteDataReader childReader = childCommand.ExecuteReader();
                     while (childReader.Read())
                     {
                         // Child order follows the order the query returns rows, not
@@ -412,7 +412,7 @@ namespace Quoter.Database
                     using (SQLiteCommand imagesCommand = sl_connection.CreateCommand())
                     {
                         imagesCommand.CommandText = "select * from ProductImages where ProductID = " + reader["ProductID"].ToString();
-                        SQLiteDataReader imagesReader = imagesCommand.ExecuteReader();
+                        using SQLiteDataReader imagesReader = imagesCommand.ExecuteReader();
                         while (imagesReader.Read())
                         {
                             qtProductImage productImage = new();
@@ -526,7 +526,7 @@ namespace Quoter.Database
                 int lProductID = command.ExecuteScalar().SafeToInt32();
                 if (lProductID != 0)
                 {
-                    command.CommandText = "update Products SET Name = @Name, ParentID = @ParentID, PreviousSiblingID = @PreviousSiblingID, Description = @Description, Price = @Price, PartNumber = @PartNumber, Quantity = @Quantity, Selected = @Selected, UIType = @UIType, Mandatory = @Mandatory, Image = @Image, Category = @Category, TreeCategory = @TreeCategory, NoModifyUnits = @NoModifyUnits, ShowOnQuote = @ShowOnQuote, Tags = @Tags Warehouse = @Warehouse, IntegrationProductID = @IntegrationProductID StyleID = @StyleID where ProductID = " + lProductID.ToString();
+                    command.CommandText = "update Products SET Name = @Name, ParentID = @ParentID, PreviousSiblingID = @PreviousSiblingID, Description = @Description, Price = @Price, PartNumber = @PartNumber, Quantity = @Quantity, Selected = @Selected, UIType = @UIType, Mandatory = @Mandatory, Image = @Image, Category = @Category, TreeCategory = @TreeCategory, NoModifyUnits = @NoModifyUnits, ShowOnQuote = @ShowOnQuote, Tags = @Tags, Warehouse = @Warehouse, IntegrationProductID = @IntegrationProductID, StyleID = @StyleID where ProductID = " + lProductID.ToString();
                 }
                 else
                 {
@@ -570,7 +570,7 @@ namespace Quoter.Database
                 int iPrevious = 0;
                 foreach (qtProduct childProduct in product.Children)
                 {
-                    AddProductToDatabase(childProduct, con, iPrevious);
+                    if (!AddProductToDatabase(childProduct, con, iPrevious)) return false;
                     iPrevious = childProduct.DatabaseID;
                 }
 
