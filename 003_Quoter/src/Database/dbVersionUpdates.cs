@@ -236,7 +236,9 @@ namespace Quoter.Database
                 Updates.Add(item);
 
                 item = new dbUpdateItem(13);
-                item.sNeeded = "select count(*) from security";
+                // The composite primary key creates sqlite_autoindex_security_1; the older
+                // INTEGER PRIMARY KEY table has no such index, so this probe fails only there.
+                item.sNeeded = "select idUser from security indexed by sqlite_autoindex_security_1 where idUser = 0";
                 item.sUpdateScript =    "DROP TABLE [security];\r\n" +
                                         "CREATE TABLE [security] (\r\n" +
                                         "[idUser] INTEGER NULL,\r\n" +
