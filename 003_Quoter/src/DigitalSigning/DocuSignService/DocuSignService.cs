@@ -147,7 +147,7 @@ namespace Quoter.DigitalSigning.DocuSignService
                 PDFFormField.PDFFieldType.Email => DocuSignFieldType.Email,
                 PDFFormField.PDFFieldType.Company => DocuSignFieldType.Company,
                 PDFFormField.PDFFieldType.Title => DocuSignFieldType.Title,
-                PDFFormField.PDFFieldType.DateTime => DocuSignFieldType.SignerAttachment,
+                PDFFormField.PDFFieldType.DateTime => DocuSignFieldType.Date,
                 PDFFormField.PDFFieldType.DateSigned => DocuSignFieldType.DateSigned,
                 _ => DocuSignFieldType.Text
             };
