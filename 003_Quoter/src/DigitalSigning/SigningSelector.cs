@@ -74,7 +74,7 @@ public class SigningSelector
 
         await this.DetermineActiveDocSigningPlugin();
 
-        SigningSelector.Initialized = true;
+        SigningSelector.Initialized = NoActivePlugins || ActiveIntegrationId.Length > 0;
     }
 
     /// <summary>
@@ -105,9 +105,13 @@ public class SigningSelector
                     return;
             }
         }
-        catch { }
+        catch
+        {
+            // A failed lookup records nothing, so the lookup is tried again on a later call.
+            return;
+        }
 
-        // Reached when no supported plugin matched, or when the lookup failed or returned nothing.
+        // Reached when no supported plugin matched, or when the lookup returned nothing.
         NoActivePlugins = true;
         SigningSelector.Initialized = true;
 
