@@ -108,7 +108,9 @@ namespace Quoter.Email
         {
             // The search text is treated as a regular expression, so dots in names like
             // "Client.Name" are escaped to match literally.
-            string textTestTextEscaped = Regex.Escape(searchText);
+            // A match must not be followed by a word character, so a shorter name does not match
+            // inside a longer one.
+            string textTestTextEscaped = Regex.Escape(searchText) + @"(?!\w)";
 
             RadDocumentEditor editor = new RadDocumentEditor(_doc);
             DocumentTextSearch textSearch = new DocumentTextSearch(_doc);
