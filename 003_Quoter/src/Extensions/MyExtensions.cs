@@ -124,8 +124,9 @@ namespace Quoter.Extensions
             object result;
             if (o.IsConvertibleTo(destinationType, out result)) return result;
             if (o.IsConvertibleTo(destinationType, out result, CultureInfo.InvariantCulture)) return result;
-            // When both conversions fail, this falls back to null for void and reference types,
-            // and to the zero-initialised value for value types.
+            if (defaultValue != null) return defaultValue;
+            // When both conversions fail and no default is given, this falls back to null for
+            // void and reference types, and to the zero-initialised value for value types.
             if (destinationType == typeof(void))
             {
                 return null;
@@ -306,7 +307,7 @@ namespace Quoter.Extensions
 
         public static string SafeAttribute(this XmlNode x, String name)
         {
-            return (x != null) ? x.Attributes[name].SafeToString() : string.Empty;
+            return (x != null) ? (x.Attributes[name]?.Value).SafeToString() : string.Empty;
         }
 
         public static bool IsValidXmlString(this string text)
@@ -935,7 +936,7 @@ namespace Quoter.Extensions
                 {
                     continue;
                 }
-                if ((targetProperty.GetSetMethod().Attributes & MethodAttributes.Static) != 0)
+                if (targetProperty.GetSetMethod() == null || (targetProperty.GetSetMethod().Attributes & MethodAttributes.Static) != 0)
                 {
                     continue;
                 }
