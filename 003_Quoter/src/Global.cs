@@ -299,7 +299,6 @@ public static class Global
                         packageFileName = packageFileName.Substring(0, packageFileName.IndexOf('.'));   // remove anything after the extension
                         int packageVersion = 0;
                         int.TryParse(packageFileName, out packageVersion);
-                        maxPackageVersion = Math.Max(packageVersion, maxPackageVersion);
 
                         // this set the default package file in case no other file matches the version or the date
                         defaultPackageFile = thisPackageFile;
@@ -307,6 +306,7 @@ public static class Global
                         if (startDate <= DateTime.Today && expiryDate >= DateTime.Today)
                         {
                             Session.PackageExpired = false; // if a subsequent file has a later date than todays, then we will mark the package as not expired
+                            maxPackageVersion = Math.Max(packageVersion, maxPackageVersion);
                             if (packageVersion == maxPackageVersion)
                             {
                                 Session.PackageVersion = packageVersion;
