@@ -19,6 +19,7 @@ internal class BackgroundCheckForNewIncidents
     private bool m_bJustCount = false;
 
     private List<HelpDeskIncident> m_RetrievedIncidents = default;
+    private readonly object m_IncidentsLock = new object();
     private NotificationMessage m_notification = default;
     public int MinEscalationLevel { get { return m_iMinEscalationLevel; } set { m_iMinEscalationLevel = value; } }
     public int SpecificIncident { get { return m_iSpecificIncident; } set { m_iSpecificIncident = value; } }
@@ -33,7 +34,7 @@ internal class BackgroundCheckForNewIncidents
     {
         get
         {
-            lock (m_RetrievedIncidents)
+            lock (m_IncidentsLock)
             {
                 return m_RetrievedIncidents;
             }
