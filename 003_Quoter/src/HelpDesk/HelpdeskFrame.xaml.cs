@@ -23,6 +23,7 @@ namespace Quoter.HelpDesk
         private DateTime m_dtTo = DateTime.MaxValue;
         private DateTime m_dtModifiedSince = DateTime.MinValue;
         private HelpDeskIncidentStatus m_Status;
+        private BackgroundWorker? m_CurrentWorker;
         public HelpdeskFrame()
         {
             InitializeComponent();
@@ -73,6 +74,7 @@ namespace Quoter.HelpDesk
             BackgroundCheckForNewIncidents checker = new BackgroundCheckForNewIncidents(m_iMinEscalationLevel, m_iSpecificIncident, m_dtFrom, m_dtTo, m_dtModifiedSince, m_Status, showClosed: false);
             checker.Notification = notification;
             BackgroundWorker worker = new BackgroundWorker();
+            m_CurrentWorker = worker;
             worker.DoWork += checker.DoBackgroundCheck;
             // The completed handler runs on the thread that called RunWorkerAsync. Here that is
             // the UI thread, so it can add to the bound collection.
@@ -89,6 +91,11 @@ namespace Quoter.HelpDesk
                 var checker = e.Result as BackgroundCheckForNewIncidents;
                 if (checker != null)
                 {
+                    if (!ReferenceEquals(sender, m_CurrentWorker))
+                    {
+                        Global.Session.RemoveNotification(checker.Notification);
+                        return;
+                    }
                     var t = checker.Incidents;
                     foreach (var item in t)
                     {
