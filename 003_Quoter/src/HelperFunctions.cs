@@ -165,6 +165,7 @@ internal static class HelperFunctions
                 // More conservative settings
                 img.CacheOption = BitmapCacheOption.OnLoad;
                 img.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
+                stream.Position = 0;
                 img.StreamSource = stream;
                 img.EndInit();
             }
@@ -466,12 +467,12 @@ internal static class HelperFunctions
     }
 
     /// <summary>
-    /// The file check uses AbsolutePath, which is URI-escaped, so a path containing characters such
-    /// as spaces may fail the check.
+    /// The file check uses LocalPath, the unescaped file system path, so paths containing spaces
+    /// are found.
     /// </summary>
     public static BitmapImage? TryGetBrandingImage(Uri imageuri)
     {
-        if (File.Exists(imageuri.AbsolutePath))
+        if (File.Exists(imageuri.LocalPath))
         {
             var bmi = new BitmapImage(imageuri);
             if (bmi.CanFreeze)
