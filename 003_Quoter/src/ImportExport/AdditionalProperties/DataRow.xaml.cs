@@ -118,7 +118,7 @@ public class DataRow : DynamicObject, INotifyPropertyChanged
                 if (prop is not null)
                 {
                     // The product is marked dirty only when the value differs in string form.
-                    if (!Equals(prop.Value, kvp.Value?.ToString()))
+                    if (!string.Equals(prop.Value?.ToString() ?? string.Empty, kvp.Value?.ToString() ?? string.Empty))
                     {
                         prop.Value = kvp.Value;
                         this.product.IsDirty = true;
