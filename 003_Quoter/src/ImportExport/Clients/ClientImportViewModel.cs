@@ -348,6 +348,7 @@ namespace Quoter.ImportExport.Clients
             using var workbook = LoadSourceFile(fileName);
             if (workbook == null) return;
             SheetNames = workbook.Worksheets.Select(s => s.Name).ToArray();
+            _SelectedSheet = null;
             SelectedSheet = SheetNames.FirstOrDefault();
             RaisePropertyChanged(nameof(SheetNames));
             RaisePropertyChanged(nameof(SelectedSheet));
