@@ -45,7 +45,7 @@ internal static class ContactExportImportHelper
             // A null string field matches none of the type tests, so it is written unquoted as an
             // empty value. Every field, including the last, is followed by a comma.
             if (field is string s)
-                sb.AppendFormat("\"{0}\",", s);
+                sb.AppendFormat("\"{0}\",", s.Replace("\"", "\"\""));
             else if (field is bool b)
                 sb.AppendFormat("{0},", b ? "TRUE" : "FALSE");
             else
