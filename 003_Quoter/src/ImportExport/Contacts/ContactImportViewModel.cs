@@ -307,11 +307,14 @@ namespace Quoter.ImportExport.Contacts
                     ContactSelectionHelper.AutoSelectNewAlternate(contactsCollection);
 
                     // Sync the corrected flags back onto the live objects and refresh.
+                    var activeModels = clientVM.ClientModel.Contacts.Where(c => c.IsActive).ToList();
+                    int position = 0;
                     foreach (var corrected in contactsCollection)
                     {
-                        // Matching is by idClientContact, so with several new contacts at ID 0
-                        // every corrected flag lands on the first one found.
-                        var apiModel = clientVM.ClientModel.Contacts.FirstOrDefault(c => c.idClientContact == corrected.idClientContact);
+                        // Matching is by position, since contactsCollection was built from the
+                        // active contacts in the same order.
+                        var apiModel = position < activeModels.Count ? activeModels[position] : null;
+                        position++;
                         if (apiModel != null)
                         {
                             apiModel.IsPrimary = corrected.IsPrimary;
