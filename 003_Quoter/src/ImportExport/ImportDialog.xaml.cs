@@ -162,6 +162,7 @@ public partial class ImportDialog : RadWindow
                 };
 
                 var product = Global.ProductList.GetByID(impcprod.ItemID);
+                var previousPrice = product?.PriceListPrice;
                 if (product == null)
                 {
                     impcprod.ChangeType = (int)ImportChangeItem.ImportChangeType.New;
@@ -171,7 +172,7 @@ public partial class ImportDialog : RadWindow
                 {
                     // The catalogue product's PriceListPrice is switched to the selected price
                     // list before CompareValues, so the price columns are compared against that
-                    // list.
+                    // list, and is restored afterwards.
                     product.PriceListPrice = pl.PriceForProduct(product, false);
                     impcprod.ProductName = product.ProductName;
                 }
@@ -192,7 +193,15 @@ public partial class ImportDialog : RadWindow
                     changeproducts.Add(impcprod);
                 }
 
-                CompareValues(product, data, impcprod);
+                try
+                {
+                    CompareValues(product, data, impcprod);
+                }
+                finally
+                {
+                    if (product != null)
+                        product.PriceListPrice = previousPrice;
+                }
                 impcprod.ValidateType(level);
             }
 
