@@ -146,7 +146,7 @@ namespace Quoter.InitialSetup
 
         /// <summary>
         /// Runs on the UI thread, where formData and the control can be used. If any step throws,
-        /// the control stays visible and nothing is reported.
+        /// the control stays visible, the waiting indicator is hidden and the user is told.
         /// </summary>
         private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -166,9 +166,10 @@ namespace Quoter.InitialSetup
                 this.Visibility = Visibility.Collapsed;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                stackWaiting.Visibility = Visibility.Collapsed;
+                MessageBox.Show("The setup details could not be saved. " + ex.Message, "First Time Setup", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
