@@ -142,24 +142,29 @@ namespace Quoter.Integration
                 _errorNotifications.Clear();
         }
 
+        private readonly object _errorNotificationsLock = new object();
+
         private void AddMessageToErrorNotification(string message, string detail)
         {
-            if (_errorNotifications == null)
-                _errorNotifications = new Dictionary<string, NotificationMessage>();
+            lock (_errorNotificationsLock)
+            {
+                if (_errorNotifications == null)
+                    _errorNotifications = new Dictionary<string, NotificationMessage>();
 
-            NotificationMessage notification = null;
-            if (!_errorNotifications.ContainsKey(message))
-            {
-                notification = new NotificationMessage(message, detail);
-                Global.Session.AddNotification(notification);
-                _errorNotifications[message] = notification;
-            }
-            else
-            {
-                notification = _errorNotifications[message];
-                // Repeated errors with the same message append their detail to one notification
-                // instead of adding new ones.
-                notification.Detail = notification.Detail = notification.Detail + ", " + detail;
+                NotificationMessage notification = null;
+                if (!_errorNotifications.ContainsKey(message))
+                {
+                    notification = new NotificationMessage(message, detail);
+                    Global.Session.AddNotification(notification);
+                    _errorNotifications[message] = notification;
+                }
+                else
+                {
+                    notification = _errorNotifications[message];
+                    // Repeated errors with the same message append their detail to one notification
+                    // instead of adding new ones.
+                    notification.Detail = notification.Detail = notification.Detail + ", " + detail;
+                }
             }
         }
         #endregion
@@ -594,6 +599,7 @@ namespace Quoter.Integration
         #region Utils
         private int GetBatchSizeForTable(string tableName, int defaultSize)
         {
+            _sqliteWriteLock.Wait();
             try
             {
                 using(var cmd = _con.CreateCommand())
@@ -612,6 +618,10 @@ namespace Quoter.Integration
             catch(Exception ex)
             {
                 Logger.Warn(ex, "No batch custom size saved for {0}", tableName);
+            }
+            finally
+            {
+                _sqliteWriteLock.Release();
             }
             return defaultSize;
         }
@@ -668,7 +678,7 @@ namespace Quoter.Integration
         internal void WriteToSQLLite(DataTable dt, List<String> listRemovedHashes)
         {
             //only ok if a single thread is called - dont use in multiples
-            SQLiteTransaction transaction = _con.BeginTransaction();
+            using SQLiteTransaction transaction = _con.BeginTransaction();
 
             // First, determine if we need to create/recreate the table
             if (!TableExists(dt.TableName, transaction))
@@ -987,9 +997,9 @@ namespace Quoter.Integration
                     return match;
             }
 
-            // This fetch passes cached=true, so the full array result is cached under its own
-            // "array" key as well.
-            var rows = GetRowsMatching(sTableName, sFilter,null,true);
+            // This fetch passes the same cached flag, so when cached the full array result is
+            // cached under its own "array" key as well.
+            var rows = GetRowsMatching(sTableName, sFilter,null,cached);
             
             if (rows != null && rows.Length > 0)
             {
