@@ -171,8 +171,11 @@ namespace Quoter.Integration.Pastel
                     {
                         sQuery = "Code = '" + product["ItemGroup"].ToString().Replace("'", "''") + "'";
                         DataRow GrpRow = Global.IntegrationManager.SQLiteDBCache.GetSingleRowMatching("productgroup", sQuery);
-                        sQuery = "iVD = '" + iVolDiscount.ToString() + "' AND iItemGroup = " + GrpRow["iItemGroup"].ToString();
-                        VolDiscountLineRows = Global.IntegrationManager.SQLiteDBCache.GetRowsMatching("VolumeDiscountLine", sQuery);
+                        if (GrpRow != null)
+                        {
+                            sQuery = "iVD = '" + iVolDiscount.ToString() + "' AND iItemGroup = " + GrpRow["iItemGroup"].ToString();
+                            VolDiscountLineRows = Global.IntegrationManager.SQLiteDBCache.GetRowsMatching("VolumeDiscountLine", sQuery);
+                        }
                     }
                     if (VolDiscountLineRows == null || VolDiscountLineRows.Length == 0)
                     {//Neither found, then just find the rules that effect all the items
@@ -350,6 +353,7 @@ namespace Quoter.Integration.Pastel
                     }
                 }
             }
+            if (customer != null && customer["bTaxable"].ToString() != "1") dSalesPriceIncl = dSalesPriceExcl;
             return true;
         }
     }
