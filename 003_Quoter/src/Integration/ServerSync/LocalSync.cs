@@ -214,6 +214,9 @@ namespace Quoter.Integration.ServerSync
                 {
                     // Returns at the first child row that is missing, so later children of the
                     // same record are left untouched.
+                    if (!deferUpdate && !TransactionID.HasValue)
+                        foreach (var updateTable in updateTables)
+                            m_cache.CommitTransactionForTable(updateTable);
                     return false;
                 }
             }
@@ -235,7 +238,7 @@ namespace Quoter.Integration.ServerSync
         }
 
         /// <summary>
-        /// Defers each delete and then flushes every cached table at once, returning true even if
+        /// Defers each delete and then flushes every cached table at once, returning false if
         /// something failed.
         /// </summary>
         public bool DeleteRecords(IEnumerable<SyncedRecord> records)
@@ -262,6 +265,7 @@ namespace Quoter.Integration.ServerSync
                  // is left to AbortTransaction.
                  if (!TransactionID.HasValue)
                     m_cache.AbortAll();
+                 return false;
             }
             return true;
         }
