@@ -118,9 +118,9 @@ namespace Quoter.Integration.ServerSync
 		/// <param name="hash">serverside hash</param>
 		internal virtual void PersistedWith(int id, string hash)
 		{
-			// Only the first result applies: once Persisted is set, later calls leave ID and Hash
-			// as they are.
-			if (!this.Persisted)
+			// Only the first result of a save applies: once the transport id placeholder in Hash
+			// has been replaced, later calls leave ID and Hash as they are.
+			if (!this.Persisted || this.Hash == this.TransportID.ToString())
 			{
 				this.ID = id;
 				this.Hash = hash;
