@@ -359,6 +359,9 @@ namespace Quoter.Leads
             {
                 // The whole Lead is replaced by the server's copy.
                 Lead = await Global.APIClient.Leads.AssignTo(leadId, assignTo);
+
+                // A null property name refreshes every binding that reads through the replaced Lead.
+                Application.Current.Dispatcher.Invoke(() => RaisePropertyChanged(null));
             }
             catch (APICommunicationException ex)
             {
