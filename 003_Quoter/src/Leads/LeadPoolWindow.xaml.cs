@@ -154,11 +154,9 @@ namespace Quoter.Leads
             }
             else
             {
-                // One collection is reused. Clearing it empties the grid until the fetch fills it.
-                if(m_alternateLeadsCollection == null)
-                    m_alternateLeadsCollection = new ObservableCollection<LeadItemViewModel>();
-                else
-                    m_alternateLeadsCollection.Clear();
+                // Each fetch gets its own collection, so an earlier fetch cannot fill the one
+                // shown. The grid stays empty until the fetch fills it.
+                m_alternateLeadsCollection = new ObservableCollection<LeadItemViewModel>();
 
                 leadsGrid.ItemsSource = m_alternateLeadsCollection;
 
