@@ -36,7 +36,7 @@ namespace Quoter
 		/// editor and save buttons.
 		/// </summary>
 		private void PackageSpecificTablesLoaded(PackageLoadEvent args) {
-			Logger.Trace($"PackageSpecificTablesLoaded: {string.Join(", ", args.TablesLoaded)} ");
+			Logger.Trace($"PackageSpecificTablesLoaded: {(args.TablesLoaded == null ? "" : string.Join(", ", args.TablesLoaded))} ");
 			// enable package dependent buttons
 			ribbonButtonEditPriceLists.IsEnabled = true;
 			ribbonButtonCalcWorkbooks.IsEnabled = true;
