@@ -20,10 +20,10 @@ namespace Quoter.Maps
         {
             // The machine's ISO country code is passed as the region bias, for example "us".
             string currentLocation = GeoLocationHelper.GetMachineCurrentLocation();
-            // Spaces become "+" before URL encoding, so they reach the service as "%2B" and not as
-            // "+".
-            searchString = searchString.Replace(" ", "+");
+            // Spaces become "+" during URL encoding and are then sent as "%20", so they reach the
+            // service as spaces.
             searchString = HttpUtility.UrlEncode(searchString);
+            searchString = searchString.Replace("+", "%20");
 
             string formatted = string.Format(GoogleMapsApi, searchString, currentLocation);
 
