@@ -341,10 +341,17 @@ namespace Quoter.NewsFeed.Controls
             {
                 if (sender is RadWatermarkTextBox radBox && !string.IsNullOrWhiteSpace(radBox.Text))
                 {
-                    // The text is cleared only when the result is positive.
-                    if (await m_NewsFeedManager.ShoutAsync(radBox.Text.Trim()) > 0)
+                    try
                     {
-                        radBox.Text = string.Empty;
+                        // The text is cleared only when the result is positive.
+                        if (await m_NewsFeedManager.ShoutAsync(radBox.Text.Trim()) > 0)
+                        {
+                            radBox.Text = string.Empty;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionViewManager.AddException(ex);
                     }
                 }
             }
