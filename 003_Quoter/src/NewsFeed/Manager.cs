@@ -212,7 +212,6 @@ namespace Quoter.NewsFeed
                     // The new item is added locally so it shows at once; the next update fetch
                     // matches it by id and refreshes it in place.
                     _oldestItemId = _oldestItemId is null || itemId < _oldestItemId.Value ? itemId : _oldestItemId;
-                    _updatedCursor = now > _updatedCursor ? now : _updatedCursor;
                     RaiseBadgeCount();
                 });
 
