@@ -209,7 +209,7 @@ namespace Quoter.NewsFeedService {
             }
         }
         
-        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified, Order=17)]
         public bool bCanLike {
             get {
                 return this.bCanLikeField;
@@ -304,7 +304,7 @@ namespace Quoter.NewsFeedService {
             }
         }
         
-        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified, Order=14)]
         public int nLikes {
             get {
                 return this.nLikesField;
