@@ -374,12 +374,9 @@ namespace Quoter.PackageEditor.PaymentOptions
                             // the file.
                             foreach (var po in importedPaymentOptions) po.idPaymentOption = 0;
 
-                            // Rows are cleared synchronously, but refilling happens in the
-                            // background after the dialog code returns.
-                            Task.Run(async () =>
-                            {
-                                await Load(importedPaymentOptions);
-                            });
+                            // Rows are cleared and refilled here on the UI thread; team links
+                            // are applied once the teams have been resolved.
+                            _ = Load(importedPaymentOptions);
                         }
                         else
                         {
@@ -453,8 +450,11 @@ namespace Quoter.PackageEditor.PaymentOptions
                         var importedRows = await excelExport.Import(fileOpenDialog.FileName, this);
 
                         // The imported rows replace all current rows, headers included.
-                        Rows.Clear();
-                        foreach (var row in importedRows) Rows.Add(row);
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            Rows.Clear();
+                            foreach (var row in importedRows) Rows.Add(row);
+                        });
 
                         Application.Current.Dispatcher.Invoke(() =>
                         {
@@ -485,12 +485,9 @@ namespace Quoter.PackageEditor.PaymentOptions
         }
         private void RevertCommand_Execute(object data)
         {
-            Task.Run(async () =>
-            {
-                // Reverts to the list captured at construction. Any imports or edits in between
-                // are discarded.
-                await Load(_originalPaymentOptions);
-            });
+            // Reverts to the list captured at construction. Any imports or edits in between
+            // are discarded.
+            _ = Load(_originalPaymentOptions);
         }
 
         #endregion
