@@ -268,8 +268,7 @@ namespace Quoter.PriceListUI
             // Loop through each price list
             IServerSync[] syncs = ServerSyncFactory.GetSyncs();
             // This expects the lists to have been loaded already. It saves only lists with dirty
-            // prices, to every target. A failure skips the remaining targets for that list only,
-            // and nothing is reported.
+            // prices, to every target. A failure is logged remotely and passed to the caller.
             foreach (var list in m_priceLists!)
             {
                 // Only process if there are changed prices
@@ -282,8 +281,11 @@ namespace Quoter.PriceListUI
                             list.Save(sync);
                         }
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception ex)
+                    {
+                        Global.Session.RemoteLogTrace(ex);
+                        throw;
+                    }
                 }
             }
         }
