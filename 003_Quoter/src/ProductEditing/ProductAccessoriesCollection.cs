@@ -144,6 +144,10 @@ namespace Quoter.ProductEditing
             while (newParentCandidate.ParentCount >= newParent)
                 newParentCandidate = newParentCandidate.Parent;
 
+            // A first child has no sibling above it to move under, so it stays where it is.
+            if (newParentCandidate == item.Parent)
+                return;
+
             // Detach before attach so the item never has two parents.
             item.Parent.RemoveChild(item);
             newParentCandidate.AddChild(item);
