@@ -76,7 +76,7 @@ namespace Quoter
                     App.Current.Dispatcher.Invoke(() =>
                     {
                         var bi = HelperFunctions.TryGetBrandingImage("Menu_Icon_2024.png");
-                        bi.Freeze();
+                        bi?.Freeze();
                         ApplicationUserImage = bi;
                     });
                 }
