@@ -60,10 +60,9 @@ namespace Quoter
             }
 
             var quoterSettings = QuoterSettings.Settings;
-            quoterSettings.AlternativeServer = altServerURL;
-
             // An unchecked or indeterminate box counts as off.
-            quoterSettings.UseAlternativeServer = checkUseAlternateServer.IsChecked == true;
+            if (checkUseAlternateServer.IsChecked != true)
+                quoterSettings.UseAlternativeServer = false;
 
             if (checkUseAlternateServer.IsChecked == true)
             {
@@ -78,6 +77,7 @@ namespace Quoter
                 }
 
                 quoterSettings.AlternativeServer = SelectedAltServer;
+                quoterSettings.UseAlternativeServer = true;
 
                 // A missing stored list is treated as empty.
                 var existingAlternateServerList = (quoterSettings.AlternativeServerList ?? new string[0]).ToList();
@@ -100,7 +100,7 @@ namespace Quoter
                     return;
                 }
 
-                if (iPort == 0)
+                if (iPort <= IPEndPoint.MinPort || iPort > IPEndPoint.MaxPort)
                 {
                     MessageBox.Show("Please enter a valid number for the proxy port", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
