@@ -1063,7 +1063,7 @@ namespace Quoter.QuoteDocumentView
                             // cannot regenerate or export a quote that is still being locked.
                             this.IsBusy = true; //make sure current quote cannot be updated until save is finished.
                             // The outcome of the save becomes the result. A thrown exception
-                            // leaves canLock true from the confirmation.
+                            // makes the result false.
                             canLock = await Global.Session.SaveQuoteToServerTaskAsync(NextQuoteContext, null);
                             if (canLock == false)
                             {
@@ -1071,8 +1071,12 @@ namespace Quoter.QuoteDocumentView
                                 MessageBox.Show("Unable to save quote to the server. Please try again.", $"Error Saving {NextQuoteContext.QuoteNumber}", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Logger.Error(ex, "Unable to save quote {0} to the server when locking the version", NextQuoteContext.QuoteNumber);
+                            canLock = false;
+                            Messages = "Unable to save quote to the server. Please try again.";
+                            MessageBox.Show("Unable to save quote to the server. Please try again.", $"Error Saving {NextQuoteContext.QuoteNumber}", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         finally
                         {
