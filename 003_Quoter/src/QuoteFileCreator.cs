@@ -188,7 +188,8 @@ namespace Quoter
                             {
                                 endCodeLocation = endCodeLocation + "</PreMergeCode>".Length;
                             }
-                            int nNextPreMergeCodeBlock = sXmlFileContents.IndexOf("/>", nLocation) + 2;
+                            int nSelfClosingTag = sXmlFileContents.IndexOf("/>", nLocation);
+                            int nNextPreMergeCodeBlock = nSelfClosingTag == -1 ? int.MaxValue : nSelfClosingTag + 2;
 
                             // A self-closing tag ends at "/>" and a paired tag ends after
                             // "</PreMergeCode>". Taking the nearer end keeps a later tag's end
