@@ -250,10 +250,12 @@ namespace Quoter
 
                 if (!string.IsNullOrWhiteSpace(userEmail))
                 {
-                    var endpoint = doc.SelectNodes("//User")
+                    var userNode = doc.SelectNodes("//User")
                         .Cast<XmlNode>()
-                        .FirstOrDefault(n => n.SelectNodes("Email").Cast<XmlNode>().Any(e => e.InnerText == userEmail))
-                        .SafeInnerText();
+                        .FirstOrDefault(n => n.SelectNodes("Email").Cast<XmlNode>().Any(e => e.InnerText == userEmail));
+                    var endpoint = userNode == null ? string.Empty : string.Concat(userNode.ChildNodes.Cast<XmlNode>()
+                        .Where(c => c.Name != "Email")
+                        .Select(c => c.InnerText)).Trim();
                     defaultEndpoint = endpoint.IsNullOrWhiteSpace() ? defaultEndpoint : endpoint;
                 }
 
@@ -416,7 +418,11 @@ namespace Quoter
         {
             NotificationMessage msg = e.UserState as NotificationMessage;
             string errorMessage = null;
-            var resultList = ProcessGetFullStructureReturn(e.Result, out errorMessage);
+            List<DataObjects.Web.CompanyInfo> resultList = null;
+            if (e.Error == null && !e.Cancelled)
+                resultList = ProcessGetFullStructureReturn(e.Result, out errorMessage);
+            else
+                errorMessage = e.Error?.Message;
             if (resultList == null)
             {
                 msg.Detail = errorMessage;
@@ -618,7 +624,7 @@ namespace Quoter
                                     {
                                         var table = new DataTable();
                                         table.ReadXml(xmlReader);
-                                        downloadedSizeLocal = response.Content.Headers.ContentLength ?? downloadStream.Length;
+                                        downloadedSizeLocal = response.Content.Headers.ContentLength ?? progressStream.Position;
                                         dtTable = table;
                                     }
                                 }
@@ -2808,7 +2814,10 @@ namespace Quoter
             }
             else
             {
-                throw e.Error;
+                if (ChangePasswordComplete != null)
+                {
+                    ChangePasswordComplete(this, new SessionEventArgs(false, e.Error.Message));
+                }
             }
         }
         #endregion
