@@ -43,6 +43,7 @@ namespace Quoter.QuoteView.Approval
         {
             m_Quote = quote;
             m_ApprovalInfo = quote.ApprovalInfo;
+            m_Quote.PropertyChanged += Quote_PropertyChanged;
         }
         
         public ApprovalViewModel(qtQuote quote, QuoteApprovalInfo info) 
