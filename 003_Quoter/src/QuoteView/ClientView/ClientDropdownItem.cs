@@ -83,11 +83,11 @@ namespace Quoter.QuoteView.ClientView
             var rows = Global.IntegrationManager.SQLiteDBCache.GetRowsMatching("clients", string.Empty, "CompanyName", false);
             if (rows == null || rows.Length == 0) return new();
 
-            var seeAll    = Global.RuntimeSettings.SeeButNotQuoteUnassignedClients;
+            var seeAll    = Global.RuntimeSettings.SeeButNotQuoteUnassignedClients || Global.CurrentSecurity.ManageClients;
             var userId    = Global.APIClient.Session.User.UserID;
             var teamId    = Global.APIClient.Session.Team?.idTeam;
 
-            // A row is kept when the see-but-not-quote setting is ON, or when it is
+            // A row is kept when the see-but-not-quote setting is ON or the user can manage clients, or when it is
             // not assigned to anyone, assigned to me, or assigned to my team.
             //
             // Deleted rows always drop out, regardless of the setting or
