@@ -36,6 +36,8 @@ namespace Quoter.QuoteView.ClientView
                 // this view and re-assigning the same quote doesn't attach twice.
                 if (_Quote?.Client?.Contacts != null)
                     _Quote.Client.Contacts.CollectionChanged -= OnQuoteContactsChanged;
+                if (!ReferenceEquals(_Quote, value))
+                    System.Threading.Interlocked.Increment(ref _contactLoadSequence);
                 _Quote = value;
                 if (_Quote?.Client?.Contacts != null)
                     _Quote.Client.Contacts.CollectionChanged += OnQuoteContactsChanged;
@@ -170,7 +172,7 @@ namespace Quoter.QuoteView.ClientView
 			}
 
 			// Names are compared trimmed and case-insensitively, so " Urgent" matches "urgent".
-			if (AvailableTags.Any(t => t.Name.Trim().ToLower() == NewTagName.Trim().ToLower()))
+			if (AvailableTags?.Any(t => t.Name.Trim().ToLower() == NewTagName.Trim().ToLower()) == true)
 			{
 				System.Windows.MessageBox.Show($"{NewTagName} already exists");
 				return;
@@ -188,7 +190,7 @@ namespace Quoter.QuoteView.ClientView
 				};
 				var newTag = await tagsRepo.Create(tag);
 				var newTagModel = new TagViewModel(newTag);
-				AvailableTags.Add(newTagModel);
+				AvailableTags?.Add(newTagModel);
 				// The new tag is applied to the current quote straight away.
 				await ToggleTagCommandExecute(newTagModel);
             }
