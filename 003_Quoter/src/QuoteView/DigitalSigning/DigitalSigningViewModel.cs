@@ -398,9 +398,15 @@ namespace Quoter.QuoteView.DigitalSigning
             finally
             {
                 // The semaphore is released only after the log flush finishes.
-                await m_SigningService?.FlushLogs();
-                semaphoreSlim.Release();
-                IsBusy = false;
+                try
+                {
+                    await m_SigningService?.FlushLogs();
+                }
+                finally
+                {
+                    semaphoreSlim.Release();
+                    IsBusy = false;
+                }
             }
         }
     }
