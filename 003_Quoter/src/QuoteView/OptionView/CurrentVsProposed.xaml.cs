@@ -125,7 +125,7 @@ namespace Quoter.QuoteView.OptionView
                             {
                                 Column = key,
                                 Value = dict[key].ToString(),
-                                ColumnHeader = map.HeaderMap[key],
+                                ColumnHeader = map.HeaderMap.ContainsKey(key) ? map.HeaderMap[key] : key,
                             });
                         }
                     }
