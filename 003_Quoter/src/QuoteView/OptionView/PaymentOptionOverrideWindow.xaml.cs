@@ -11,6 +11,7 @@ namespace Quoter.QuoteView.OptionView
         private PaymentOption _originalPaymentOption;      // Original PaymentOption object from the main view model
         private PaymentOption _dataContextPaymentOption;   // View's Datacontext instance, cloned from the original
         private decimal _salesPriceExTax;
+        private bool _isSyncingInstallment;
 
         public PaymentOption PaymentOption => _dataContextPaymentOption;
 
@@ -71,10 +72,18 @@ namespace Quoter.QuoteView.OptionView
                     // branches from re-triggering each other endlessly.
                     if (installment != _dataContextPaymentOption.InstallmentExTax)
                     {
-                        _dataContextPaymentOption.InstallmentExTax = installment;
+                        _isSyncingInstallment = true;
+                        try
+                        {
+                            _dataContextPaymentOption.InstallmentExTax = installment;
+                        }
+                        finally
+                        {
+                            _isSyncingInstallment = false;
+                        }
                     }
                 }
-                else if (e.PropertyName == nameof(_dataContextPaymentOption.InstallmentExTax))
+                else if (e.PropertyName == nameof(_dataContextPaymentOption.InstallmentExTax) && !_isSyncingInstallment)
                 {
                     // This is the reverse direction. Typing 300 against a price of 10,000 gives a
                     // factor of 0.03.
