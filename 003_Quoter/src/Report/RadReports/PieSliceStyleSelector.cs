@@ -55,11 +55,13 @@ namespace Quoter.Report.RadReports
             PieDataPoint d = item as PieDataPoint;
             StyleObservableCollection col = Application.Current.Resources["RadPieSliceStyleCollection"] as StyleObservableCollection;
             var s = col[ValidIndex(d.Index, col.Count)];
-            // The styles are shared application resources, so the setter is added once per style
-            // and reused by every slice drawn with it.
-            if (!s.Setters.Contains(AnimationBindingSetter))
-                s.Setters.Add(AnimationBindingSetter);
-            return s;
+            if (AnimationBindingSetter == null)
+                return s;
+            // The styles are shared application resources, so each slice gets a derived style
+            // that carries this selector's setter and leaves the shared style untouched.
+            var styled = new Style(s.TargetType) { BasedOn = s };
+            styled.Setters.Add(AnimationBindingSetter);
+            return styled;
         }
     }
 }
