@@ -141,7 +141,7 @@ namespace Quoter.Report.RadReports
         private void On_PieChartRightMouseDown(object sender, EventArgs e)
         {
             // Steps back one level; a point with no parent leaves the context unchanged.
-            if ((sender as FrameworkElement)?.DataContext is HierarchicalDataPoint d && d.Parent != null)
+            if (CurrentContext is HierarchicalDataPoint d && d.Parent != null)
                 CurrentContext = d.Parent;
         }
         private void On_PieChartSelectionChanged(object sender, ChartSelectionChangedEventArgs e)
