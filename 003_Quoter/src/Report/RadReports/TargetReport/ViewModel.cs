@@ -169,6 +169,7 @@ namespace Quoter.Report.RadReports.TargetReport
                         // The bound collections are changed only through the UI dispatcher.
                         Application.Current.Dispatcher.Invoke(() => ClearReportData());
                         Status = "No data retrieved.";
+                        ReportDataRefreshed?.Invoke(this, null);
                     }
                     else
                     {
@@ -190,6 +191,7 @@ namespace Quoter.Report.RadReports.TargetReport
                 {
                     Application.Current.Dispatcher.Invoke(() => ClearReportData());
                     Status = "No data retrieved.";
+                    ReportDataRefreshed?.Invoke(this, null);
                 }
             }
             catch (Exception e)
@@ -197,6 +199,7 @@ namespace Quoter.Report.RadReports.TargetReport
                 // A failure forces the next Refresh to fetch the data again.
                 NeedsRefresh = true;
                 Status = "There was an error generating the report. " + e.Message;
+                ReportDataRefreshed?.Invoke(this, null);
             }
             finally
             {
