@@ -140,8 +140,7 @@ namespace Quoter.Report
                     // catch clears the chart.
                     var jsonrows = rows.Select(JObject.Parse).Cast<object>().ToArray();
                     m_RawData = jsonrows;
-                    CurrentLevel = 0;
-                    ApplyLevels();
+                    GotoLevel(0, null);
                     NotifyReportDataRefreshed();
                 }
                 else
