@@ -755,7 +755,8 @@ public class ReportFrameViewModel : ViewModel
                 }
                 else if ((reader.TokenType != Newtonsoft.Json.JsonToken.PropertyName) && (reader.TokenType != Newtonsoft.Json.JsonToken.StartObject))
                 {
-                  details.Append(reader.Value?.ToString() ?? string.Empty);
+                  string value = reader.Value?.ToString() ?? string.Empty;
+                  details.Append(value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value);
                   details.Append(',');
                 }
               }
