@@ -153,7 +153,7 @@ namespace Quoter.ServerQuoteBrowser
         // Working-area pixels are divided by the scale to get WPF units, e.g. 2880 px at 1.5 gives
         // 1920, minus 2×10 padding gives 1900.
         this.Width = (screen.WorkingArea.Width / scalingFactor) - (padding * 2);
-        this.Left = screen.WorkingArea.Left + padding;
+        this.Left = (screen.WorkingArea.Left / scalingFactor) + padding;
       }
 
     }
