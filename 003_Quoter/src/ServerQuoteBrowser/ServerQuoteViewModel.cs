@@ -82,6 +82,10 @@ namespace Quoter.ServerQuoteBrowser
             }
             catch (Exception ex)
             {
+              Application.Current.Dispatcher.Invoke(() =>
+              {
+                MessageBox.Show($"Unable to set the expected closure date: {ex.Message}");
+              });
             }
           });
         }
