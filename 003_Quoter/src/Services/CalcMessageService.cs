@@ -247,8 +247,8 @@ namespace Quoter.Services
         }
 
         /// <summary>
-        /// Reaches the quote, options, payment options and each option's top-level products. Child
-        /// products are not visited here.
+        /// Reaches the quote, options, payment options, each option's top-level products and their
+        /// FlattenedChildren.
         /// </summary>
         private void ApplyClearAllMessages()
         {
@@ -286,6 +286,15 @@ namespace Quoter.Services
                     {
                         if (product != null)
                             RemoveMessagesMatchingGroup(product, null);
+
+                        if (product?.FlattenedChildren == null)
+                            continue;
+
+                        foreach (var child in product.FlattenedChildren)
+                        {
+                            if (child != null)
+                                RemoveMessagesMatchingGroup(child, null);
+                        }
                     }
                 }
             }
