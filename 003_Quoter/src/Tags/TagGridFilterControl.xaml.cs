@@ -37,16 +37,22 @@ public partial class TagGridFilterControl : UserControl, IFilteringControl
     public void Prepare(Telerik.Windows.Controls.GridViewColumn columnToPrepare)
     {
         // The tag load runs on a pool thread and is not awaited, so Prepare returns before Tags is
-        // replaced and the column is set without waiting for it.
+        // filled and the column is set without waiting for it.
         Task.Run(async () =>
         {
             TagCache tagCache = new();
 
             IEnumerable<TagViewModel> tagVms = await tagCache.GetTagViewModelsAsync();
 
-            // Tags is replaced rather than filled, so anything bound to the old collection keeps
-            // the old, empty one.
-            this.Tags = new ObservableCollection<TagViewModel>(tagVms);
+            // Tags is filled in place on the UI thread, so anything bound to it sees the new items.
+            this.Dispatcher.Invoke(() =>
+            {
+                this.Tags.Clear();
+                foreach (TagViewModel tagVm in tagVms)
+                {
+                    this.Tags.Add(tagVm);
+                }
+            });
         });
         column = columnToPrepare as GridViewBoundColumnBase;
     }
