@@ -128,14 +128,20 @@ namespace Quoter.Targets.Setup
 
         #region Add Or Save New...
         /// <summary>
-        /// A name is required and is stored trimmed. The start-date cast requires the picker to
-        /// hold a date, and throws on null.
+        /// A name is required and is stored trimmed. A start date is also required; without one
+        /// the user is prompted and nothing is added.
         /// </summary>
         private void Add_Click(object sender, RoutedEventArgs e)
         {
             if (String.IsNullOrWhiteSpace(this.textName.Text))
             {
                 MessageBox.Show("Please provide a name for this Target Schedule", "No Name Provided");
+                return;
+            }
+
+            if (this.startdate.SelectedDate == null)
+            {
+                MessageBox.Show("Please provide a start date for this Target Schedule", "No Start Date Provided");
                 return;
             }
 
