@@ -18,16 +18,19 @@ namespace Quoter.Targets.Setup
         {
             InitializeComponent();
 
-            // EditMode is read inside the constructor, before an object initializer can assign it,
-            // so this test sees the property's default value.
-            if (this.EditMode == TargetSetupViewModel.ScheduleEditMode.Existing)
+            // EditMode is read once the window has loaded, after an object initializer or the caller
+            // has had the chance to assign it.
+            this.Loaded += (sender, e) =>
             {
-                this.currentschedule_editor.Visibility = Visibility.Visible;
-            }
-            else
-            {
-                this.newschedule_configurator.Visibility = Visibility.Visible;
-            }
+                if (this.EditMode == TargetSetupViewModel.ScheduleEditMode.Existing)
+                {
+                    this.currentschedule_editor.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    this.newschedule_configurator.Visibility = Visibility.Visible;
+                }
+            };
 
             SubscribeToEvents();
         }
