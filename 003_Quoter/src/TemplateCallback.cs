@@ -79,7 +79,7 @@ namespace Quoter
                 bExistsCall = true;
             }
 
-            if (strSplit.Length > 0 && strSplit[0].Equals("package", StringComparison.OrdinalIgnoreCase))
+            if (strSplit.Length > 1 && strSplit[0].Equals("package", StringComparison.OrdinalIgnoreCase))
             {
                 // A custom resource takes precedence over a system resource of the same name.
                 qtPackageResource n = Global.Package.GetResource(strSplit[1], qtPackageResource.PackageResouceType.Custom);
@@ -279,7 +279,12 @@ namespace Quoter
                 image2.StreamSource = imgStream;
                 image2.EndInit();
 
-                imgStream = new System.IO.MemoryStream(HelperFunctions.BytesFromImage(image));
+                // BytesFromImage would copy the unscaled source bytes, so the scaled decode is
+                // encoded instead.
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(image2));
+                imgStream = new System.IO.MemoryStream();
+                encoder.Save(imgStream);
                 imgStream.Seek(0, System.IO.SeekOrigin.Begin);
 
                 return imgStream;
