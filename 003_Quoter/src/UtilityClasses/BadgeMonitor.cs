@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 using Telerik.Windows.Controls;
 
@@ -91,11 +92,14 @@ public class BadgeMonitor
         // A copy is iterated because unregistering an element below removes it from the list.
         foreach (var d in _registeredDependencyObjects.ToArray())
         {
-            // An element with no visual parent is taken as gone and unregistered, which also
-            // clears its badge.
-            if (d.GetVisualParent<UIElement>() == null)
+            // An element with no visual parent, or no longer connected to a presentation source,
+            // is taken as gone and unregistered, which also clears its badge. It is registered
+            // again if it is loaded again.
+            if (d.GetVisualParent<UIElement>() == null
+                || (d is Visual visual && PresentationSource.FromVisual(visual) == null))
             {
                 SetIsMonitorContainer(d, false);
+                if (d is FrameworkElement element) element.Loaded += OnUnregisteredElementLoaded;
                 continue;
             }
             var count = 0;
@@ -117,6 +121,13 @@ public class BadgeMonitor
                 SetBadgeVisibility(d, count > 0 ? Visibility.Visible : Visibility.Collapsed);
             }
         }
+    }
+
+    private static void OnUnregisteredElementLoaded(object sender, RoutedEventArgs e)
+    {
+        var element = (FrameworkElement)sender;
+        element.Loaded -= OnUnregisteredElementLoaded;
+        SetIsMonitorContainer(element, true);
     }
     #endregion
 
