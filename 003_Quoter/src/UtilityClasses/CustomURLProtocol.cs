@@ -184,7 +184,7 @@ namespace Quoter.UtilityClasses
                 {
                     // -1 allows any number of instances under one name, so servers started by
                     // repeated logins with the same company can coexist.
-                    using (var pipeServer = new NamedPipeServerStream(pipeNameToUse, PipeDirection.InOut, -1, PipeTransmissionMode.Message))
+                    using (var pipeServer = new NamedPipeServerStream(pipeNameToUse, PipeDirection.InOut, -1, PipeTransmissionMode.Message, PipeOptions.Asynchronous))
                     {
                         StreamReader reader = null;
                         StreamWriter writer = null;
