@@ -45,7 +45,8 @@ public class ListItemReorderBehavior : ListBoxDragDropBehavior
                 var item = enumerator.Current;
                 var originIndex = state.SourceItemsSource.IndexOf(item);
 
-                list.Move(originIndex, state.InsertIndex);
+                var targetIndex = originIndex < state.InsertIndex ? state.InsertIndex - 1 : state.InsertIndex;
+                list.Move(originIndex, targetIndex);
             }
         }
     }
