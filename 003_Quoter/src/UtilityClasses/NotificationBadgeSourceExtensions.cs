@@ -23,6 +23,7 @@ public static class NotificationBadgeSourceExtensions
         {
             if (element.DataContext is INotificationBadgeSource dfSource)
             {
+                countedElements.Add(dfSource);
                 count += dfSource.NotificationBadgeCount;
             }
         }
