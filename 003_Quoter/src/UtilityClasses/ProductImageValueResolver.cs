@@ -74,7 +74,10 @@ public class ProductImageValueResolver : ValueResolver<BitmapImage>
                     {
                         // The bitmap is built on the UI dispatcher, so it is created on the thread
                         // that owns the application objects.
-                        var image = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() => HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize)).Task.ConfigureAwait(false);
+                        var dispatcher = System.Windows.Application.Current.Dispatcher;
+                        var image = dispatcher.CheckAccess()
+                            ? HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize)
+                            : await dispatcher.InvokeAsync(() => HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize)).Task.ConfigureAwait(false);
                         bytes = null;
                         return image;
                     }
