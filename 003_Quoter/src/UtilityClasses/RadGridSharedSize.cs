@@ -190,6 +190,7 @@ namespace Quoter.UtilityClasses
         {
 
             string columnGroupName = GetRadSharedSizeGroup(column);
+            if (columnGroupName == null) return null;
             // Use Grid.IsSharedSizeScope to find the closest parent scope
             UIElement scopeSource = source;
             // The scope is the element itself if it is a shared-size scope; otherwise it is the
