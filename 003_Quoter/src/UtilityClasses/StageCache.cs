@@ -45,9 +45,9 @@ namespace Quoter.UtilityClasses
                 }
                 catch (Exception)
                 {
-                    // A failed fetch yields an empty list, and that empty list is cached until
-                    // expiry or the next Clear.
-                    return Enumerable.Empty<Stage>().ToList();
+                    // A failed fetch is passed to the caller and nothing is cached, so the next
+                    // request fetches again.
+                    throw;
                 }
             }, DateTimeOffset.Now.AddMinutes(StageCacheExpiryMinutes));
         }
