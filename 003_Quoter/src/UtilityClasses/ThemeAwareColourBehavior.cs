@@ -386,9 +386,9 @@ namespace Quoter.UtilityClasses
                 if (!string.IsNullOrEmpty(theme))
                 {
                     theme = theme.ToLower();
-                    // Starts as white, so a theme no branch matches still gets white and never
-                    // falls back to the parameter.
-                    string colorString = "#FFFFFF";
+                    // Starts as null, so a theme no branch matches falls back to the
+                    // parameter.
+                    string colorString = null;
 
                     switch (_option)
                     {
