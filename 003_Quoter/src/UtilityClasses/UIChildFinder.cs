@@ -22,8 +22,8 @@ namespace Quoter.UtilityClasses
                 for (int i = 0; i < childrenCount; i++)
                 {
                     DependencyObject child = VisualTreeHelper.GetChild(reference, i);
-                    // Only children of a different type are searched deeper; the subtree under a
-                    // same-type child with a different name is never searched.
+                    // Children of a different type, and same-type children with a different name,
+                    // are searched deeper.
                     if (child.GetType() != childType)
                     {
                         foundChild = FindChild(child, childName, childType);
@@ -37,6 +37,8 @@ namespace Quoter.UtilityClasses
                             foundChild = child;
                             break;
                         }
+                        foundChild = FindChild(child, childName, childType);
+                        if (foundChild != null) break;
                     }
                     else
                     {
