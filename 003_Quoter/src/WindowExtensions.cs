@@ -28,7 +28,7 @@ namespace Quoter
             IntPtr hwnd = new WindowInteropHelper(window).Handle; 
             int currentStyle = GetWindowLong(hwnd, (-16));
 
-            SetWindowLong(hwnd, (-16), currentStyle & ~(0x10000));
+            SetWindowLong(hwnd, (-16), currentStyle & ~(0x20000 | 0x10000));
         }
     }
 }
