@@ -413,6 +413,7 @@ public partial class PackageEditorWindow
         qtPackageResource res = sender.GetDataContextObject<qtPackageResource>();
         if (res != null)
         {
+            PackageResources.Remove(res);
             m_deletionList.Add(res);
         }
     }
@@ -1720,12 +1721,12 @@ public partial class PackageEditorWindow
             }
             else
             {
-                // Only a realised row has a container here. The cell loop only finds the column
-                // that matches the pasted cell.
+                // Only a realised row has a container here; a virtualised row uses the pasted
+                // cell's own column. The loop only finds the column that matches the pasted cell.
                 GridViewRow row = this.gridPaymentOptions.ItemContainerGenerator.ContainerFromItem(cellInfo.Item) as GridViewRow;
-                foreach (GridViewCell cell in row.Cells)
+                foreach (var column in row?.Cells.Select(cell => cell.Column) ?? new[] { cellInfo.Column })
                 {
-                    if (cell.Column == cellInfo.Column)
+                    if (column == cellInfo.Column)
                     {
                         // A throwaway TextBox bound two-way to the column's path pushes the pasted
                         // text through WPF binding conversion into the item's property, the same
