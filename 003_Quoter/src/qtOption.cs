@@ -1053,7 +1053,7 @@ namespace Quoter
             // bypasses the suppress flag set above and stops a further recursion even if the
             // calculator still reports NeedsRecalc.
             if (calc.NeedsRecalc && !performingInternalRecalc)
-                CalcSummary(true);
+                return CalcSummary(true);
             calc_engine = new CalulationEngine();
             // The engine runs on a thread-pool task and is not awaited, so its results can arrive
             // after this method has returned and after OptionCalculated has fired.
