@@ -707,9 +707,9 @@ namespace Quoter
                 {
 
                     // A save requested while another is running is chained after it, so saves run
-                    // one after another. m_savingTask is not replaced, so two chained saves both
-                    // wait on the same running task, not on each other.
-                    m_savingTask.ContinueWith(t => SaveInternal(specificSyncType, showDialog));
+                    // one after another. m_savingTask is replaced by the chained task, so each
+                    // further save waits on the previous one.
+                    m_savingTask = m_savingTask.ContinueWith(t => SaveInternal(specificSyncType, showDialog));
                 }
                 else
                 {
@@ -840,7 +840,8 @@ namespace Quoter
 
                             foreach (IGrouping<string, SyncedRecord> grp in grps)
                             {
-                                sync.DeleteRecords(grp.ToList());
+                                if (!sync.DeleteRecords(grp.ToList()))
+                                    throw new InvalidOperationException("Unable to delete the removed records.");
                             }
                         }
                     }
