@@ -63,9 +63,9 @@ namespace Quoter
         {
             get
             {
-                // Throws when Parent is null, which can be the case for server records not yet
+                // Zero when Parent is null, which can be the case for server records not yet
                 // attached. The setter ignores incoming values.
-                return Parent.idProduct;
+                return Parent?.idProduct ?? 0;
             }
             set { }
         }
