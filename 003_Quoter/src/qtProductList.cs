@@ -41,8 +41,11 @@ namespace Quoter
         //---------------------------------------------------------------------------		
         protected override void SetItem(int index, qtProduct item)
         {
-            // The replaced product and its children stay in the map; only the new item is indexed.
+            // The replaced product and its children are dropped from the map before the new item is indexed.
+            qtProduct replaced = base[index];
             base.SetItem(index, item);
+            m_map.Remove(replaced.idProduct);
+            RemoveChildren(replaced);
             m_map[item.idProduct] = item;
             AddChildren(item);
         }
