@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace Quoter {
     [XmlRoot("User")]
-    public class qtUser : ViewModel, IDataErrorInfo {
+    public class qtUser : ViewModel, IDataErrorInfo, INotifyPropertyChanged {
         #region Class Variables
         /// <summary>
         /// Captures the dispatcher of the thread that constructs the user, so create it on the UI
@@ -20,13 +20,17 @@ namespace Quoter {
 
         #region Class Events
 
+        private PropertyChangedEventHandler m_PropertyChanged;
         /// <summary>
-        /// This event is declared separately from the one on ViewModel; every setter in this class
-        /// raises this one.
+        /// This event is declared separately from the one on ViewModel, and a handler added to it
+        /// is added to that one too; every setter in this class raises this one.
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged {
+            add { m_PropertyChanged += value; base.PropertyChanged += value; }
+            remove { m_PropertyChanged -= value; base.PropertyChanged -= value; }
+        }
         protected void OnPropertyChanged(string name) {
-            PropertyChangedEventHandler handler = this.PropertyChanged;
+            PropertyChangedEventHandler handler = m_PropertyChanged;
             if (handler != null) {
                 handler(this, new PropertyChangedEventArgs(name));
             }
