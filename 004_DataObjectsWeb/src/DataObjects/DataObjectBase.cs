@@ -81,11 +81,13 @@ namespace DataObjects
         /// </summary>
         public static string GenericObjectToJson(object o, int maxDepth)
         {
-            return JsonConvert.SerializeObject(o, new JsonSerializerSettings
+            var json = JsonConvert.SerializeObject(o, new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 MaxDepth = maxDepth
             });
+            JsonConvert.DeserializeObject(json, new JsonSerializerSettings { MaxDepth = maxDepth });
+            return json;
         }
     }
 
