@@ -73,8 +73,9 @@ namespace SytaBex.ClientAPI.Logging
         }
 
         /// <summary>
-        /// The formatter is called twice, once for Message and once for Detail, so both hold the
-        /// same text and any side effects happen twice.
+        /// Detail holds the exception when one is given; otherwise the formatter is called twice,
+        /// once for Message and once for Detail, so both hold the same text and any side effects
+        /// happen twice.
         /// </summary>
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
         {
@@ -86,7 +87,7 @@ namespace SytaBex.ClientAPI.Logging
                 Category = _categoryName,
                 LogType = GetPluginLogType(logLevel),
                 Message = formatter(state, exception),
-                Detail = formatter(state, exception) ?? ""
+                Detail = exception?.ToString() ?? formatter(state, exception) ?? ""
             });
         }
 
