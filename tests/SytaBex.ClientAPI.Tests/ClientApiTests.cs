@@ -71,6 +71,16 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Quotes_ReferenceKeepsItsCharacters_AndAnyListsArchivedQuotes()
+    {
+        var api = await server.LoggedIn();
+        var quote = server.Store.AddQuote(new Quote { QuoteNumber = "Q-150", fidUser = api.Session.User.UserID });
+        Assert.Equal("PO #7 & 8+", (await api.Quotes.SetReference(quote.idQuote, "PO #7 & 8+")).Reference);
+        await api.Quotes.Archive(quote.idQuote);
+        Assert.Contains(await api.Quotes.GetWithFilter(archivalStatus: ArchivalStatus.Any), q => q.idQuote == quote.idQuote);
+    }
+
+    [Fact]
     public async Task Quotes_TeamFilterListsOnlyTheTeamMembersQuotes()
     {
         var api = await server.LoggedIn();

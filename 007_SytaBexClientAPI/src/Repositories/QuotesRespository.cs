@@ -65,7 +65,7 @@ namespace SytaBex.ClientAPI.Repositories
         /// Query string parameters are built first and the OData filter after, and only the filter
         /// text is rewritten to start with "?" when no parameter came first. Archival status
         /// defaults to NotArchived, so callers get archived=false unless they pass null; passing
-        /// Any sends archived=false as well, because only Archived maps to true.
+        /// Any sends no archived parameter, like passing null.
         /// </summary>
         public virtual async Task<IEnumerable<QuoteHeader>> GetWithFilter(
             DateTime? modifiedFromDate = null,
@@ -88,7 +88,7 @@ namespace SytaBex.ClientAPI.Repositories
                 queryString = AppendQueryStringParameter(queryString, "deleted", deletedStatus.ToString().ToLower());
             }
 
-            if (archivalStatus != null)
+            if (archivalStatus != null && archivalStatus != ArchivalStatus.Any)
             {
                 queryString = AppendQueryStringParameter(queryString, "archived", (archivalStatus == ArchivalStatus.Archived).ToString().ToLower());
             }
@@ -376,9 +376,9 @@ namespace SytaBex.ClientAPI.Repositories
 
         public async Task<QuoteHeader> SetReference(int quoteId, string reference)
         {
-            // reference is put into the query string without escaping, so characters such as "&"
-            // or "#" change the URL.
-            return await WebService.Post<QuoteHeader, object>($"{BaseResourcePath}/{quoteId}/reference?reference={reference}", null);
+            // reference is escaped before it is put into the query string, so characters such as
+            // "&" or "#" are kept as part of the value.
+            return await WebService.Post<QuoteHeader, object>($"{BaseResourcePath}/{quoteId}/reference?reference={Uri.EscapeDataString(reference ?? string.Empty)}", null);
         }
 
         public async Task<QuoteHeader> SetClosureDate(int quoteId, DateTime closureDate)
