@@ -317,6 +317,14 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Stages_BulkCreateReturnsTheServersIds()
+    {
+        var api = await server.LoggedIn();
+        var created = await api.Stages.CreateBulk(new[] { new Stage { Name = "Qualified", Sort = 5 } });
+        Assert.Equal((await api.Stages.Get()).Single(s => s.Name == "Qualified").idStage, Assert.Single(created).idStage);
+    }
+
+    [Fact]
     public async Task UsersAndTeams_OwnTeamAndMemberRecordReachTheSession()
     {
         var api = await server.LoggedIn();

@@ -52,9 +52,8 @@ namespace SytaBex.ClientAPI.Repositories
                 throw new APICommunicationException($"Number of created records does not match the number of posted records: {createdModels.Length} created vs {models.Length} posted");
             }
 
-            // The posted array is returned, not the server's copy, so server-assigned fields are
-            // not included.
-            return models;
+            // The server's copy is returned, so server-assigned fields are included.
+            return createdModels;
         }
 
         public async Task Delete(int id)
