@@ -178,7 +178,7 @@ namespace SytaBex.ClientAPI.Services
             try
             {
                 // Blocks on the async stop because IDisposable is synchronous.
-                StopAsync().GetAwaiter().GetResult();
+                Task.Run(() => StopAsync()).GetAwaiter().GetResult();
             }
             catch (Exception)
             {
