@@ -45,6 +45,7 @@ namespace SytaBex.ClientAPI
             var userBasic = await apiClient.Users.Get(email, CacheOption.None);
             User = new UserBasic { Email = userBasic.Email, FirstName = userBasic.FirstName, Surname = userBasic.Surname, UserID = userBasic.idUser };
             Team = await apiClient.Teams.GetOwnTeam();
+            TeamMember = null;
             if (Team != null)
                 TeamMember = await apiClient.Teams.GetTeamMemberRecord(User.UserID);
             ApplyTokens(tokens);

@@ -342,6 +342,24 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Login_AfterATeamMemberLogsOut_AUserWithoutATeamHasNoMemberRecord()
+    {
+        server.Store.AddUser("eve@example.com", "pw-e", "Eve", "Hart");
+        server.Store.AddUser("dee@example.com", "pw-d", "Dee", "Moss");
+        var (client, _) = server.NewClient();
+        await client.LoginService.Login(new UserLogin { UserName = "eve@example.com", Password = "pw-e" });
+        await client.Teams.Create(new Team { TeamName = "West", Members = new() { new TeamMember { fidUser = client.Session.User.UserID } } });
+        await client.LoginService.Logout();
+        await client.LoginService.Login(new UserLogin { UserName = "eve@example.com", Password = "pw-e" });
+        Assert.NotNull(client.Session.TeamMember);
+        await client.LoginService.Logout();
+
+        await client.LoginService.Login(new UserLogin { UserName = "dee@example.com", Password = "pw-d" });
+        Assert.Null(client.Session.Team);
+        Assert.Null(client.Session.TeamMember);
+    }
+
+    [Fact]
     public async Task Login_PremiumFollowsTheCompanysPremiumSeats()
     {
         Assert.False((await server.LoggedIn()).Session.PremiumEnabled);
