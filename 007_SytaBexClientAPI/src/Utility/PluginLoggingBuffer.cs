@@ -38,10 +38,15 @@ namespace SytaBex.ClientAPI.Utility
         private PluginsRepository _pluginsRepository;
         private string _pluginIdentifier;
         /// <summary>
-        /// Append sets this before it starts the background task, so later appends do not start a
-        /// second flush while one is pending.
+        /// Append sets this before it starts the background task. It is cleared when the last
+        /// pending flush ends.
         /// </summary>
         private bool _flushing = false;
+        /// <summary>
+        /// Number of flushes that are pending or running. Append starts a background flush only
+        /// when this is zero, and disposal waits until it returns to zero.
+        /// </summary>
+        private int _activeFlushes = 0;
 
         private readonly ILogger _logger;
 
@@ -82,6 +87,7 @@ namespace SytaBex.ClientAPI.Utility
         {
             try
             {
+                Interlocked.Increment(ref _activeFlushes);
                 _flushing = true;
 
                 if (logItems.Count > 0)
@@ -145,14 +151,15 @@ namespace SytaBex.ClientAPI.Utility
             }
             catch (Exception ex)
             {                
-                // Any other exception ends the flush quietly. The finally block still clears
-                // _flushing.
+                // Any other exception ends the flush quietly. The finally block still releases
+                // the flush count.
                 return;
             }
             finally
             {
               
-                _flushing = false;
+                if (Interlocked.Decrement(ref _activeFlushes) == 0)
+                    _flushing = false;
             }
         }
 
@@ -192,7 +199,7 @@ namespace SytaBex.ClientAPI.Utility
 
             // With MaxLogQueueSize at 0 every append qualifies, so each append starts a flush
             // unless one is already running.
-            if (logItems.Count >= MaxLogQueueSize && !_flushing)
+            if (logItems.Count >= MaxLogQueueSize && Interlocked.CompareExchange(ref _activeFlushes, 1, 0) == 0)
             {
                 _logger?.Trace("Log buffer full ({count} items), flushing in background task", logItems.Count);
 
@@ -200,7 +207,18 @@ namespace SytaBex.ClientAPI.Utility
 
                 // This uses the default retry settings. Append returns without waiting for the
                 // send.
-                Task.Run(() => FlushAsync());
+                Task.Run(async () =>
+                {
+                    try
+                    {
+                        await FlushAsync();
+                    }
+                    finally
+                    {
+                        if (Interlocked.Decrement(ref _activeFlushes) == 0)
+                            _flushing = false;
+                    }
+                });
             }
         }
 
@@ -227,7 +245,7 @@ namespace SytaBex.ClientAPI.Utility
 
                 // Wait until flushing is done, but apply a timeout just in case
                 int timeout = DisposalWaitTimeoutSeconds* 1000;
-                while (_flushing && timeout > 0)
+                while (Volatile.Read(ref _activeFlushes) > 0 && timeout > 0)
                 { 
                     await Task.Delay(DisposalWaitTimeoutIntervalMS);
                     timeout-=DisposalWaitTimeoutIntervalMS;
