@@ -313,6 +313,7 @@ namespace DocuSign
                 AnchorXOffset = info.XOffset ?? AnchorXOffetDefault,
                 AnchorYOffset = info.YOffset ?? AnchorYOffsetDefault,
                 AnchorUnits = "pixels",
+                Value = info.Value ?? info.FieldName,
                 Selected = info.Selected ? "true" : "false",
                 Required = info.Required ? "true" : "false",
                 Locked = info.ReadOnly ? "true" : "false"
