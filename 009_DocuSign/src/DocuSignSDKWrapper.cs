@@ -333,7 +333,10 @@ namespace DocuSign
             for (int i = 0; i < filteredSigners.Count; i++)
             {
                 var signer = filteredSigners[i];
-                result.Add(MapTo<T>(signer));
+                var recipient = MapTo<T>(signer);
+                // The position in the full signer list gives each recipient an envelope-wide unique id.
+                typeof(T).GetProperty("RecipientId")?.SetValue(recipient, (signerList.IndexOf(signer) + 1).ToString());
+                result.Add(recipient);
             }
 
             return result;
@@ -361,8 +364,8 @@ namespace DocuSign
             // Map values
             emailProp?.SetValue(instance, signer.Email);
             nameProp?.SetValue(instance, signer.Name);
-            // SignOrder supplies both RecipientId and RoutingOrder, so two signers sharing a sign
-            // order also share a recipient id.
+            // SignOrder supplies RoutingOrder and an initial RecipientId, which MapToRecipients
+            // replaces with an id unique within the envelope.
             recipientIdProp?.SetValue(instance, signer.SignOrder.ToString());
             routingOrderProp?.SetValue(instance, signer.SignOrder.ToString());
 

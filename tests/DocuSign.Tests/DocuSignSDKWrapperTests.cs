@@ -76,6 +76,23 @@ public class DocuSignSDKWrapperTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task CreateEnvelope_SignersSharingASignOrderGetTheirOwnRecipientIds()
+    {
+        var request = new DocuSignEnvelopeCreateRequest
+        {
+            EmailSubject = "Q101-v1",
+            DocumentName = "Quote.pdf-Q101-v1",
+            DocumentBase64 = Convert.ToBase64String(MakePdf("Sign: /s#1/  /s#2/")),
+            Signers = [new() { Email = "ann@example.com", Name = "Ann Lee", SignOrder = 1 }, new() { Email = "bob@example.com", Name = "Bob Ray", SignOrder = 1 }]
+        };
+
+        var summary = await sdk.CreateEnvelopeAsync(serverUrl + "/restapi", "acc-1", token, request, CancellationToken.None);
+
+        var signers = server.Services.GetRequiredService<DocuSignStore>().Envelopes[summary.EnvelopeId].Definition["recipients"]["signers"];
+        Assert.NotEqual((string)signers[0]["recipientId"], (string)signers[1]["recipientId"]);
+    }
+
+    [Fact]
     public async Task GetUsers_ListsTheDefaultAccountsUsers()
     {
         using var http = new HttpClient { BaseAddress = new Uri(serverUrl) };
