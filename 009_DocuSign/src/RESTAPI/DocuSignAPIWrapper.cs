@@ -160,7 +160,25 @@ public class DocuSignAPIWrapper
             if (response.IsSuccessStatusCode)
             {
                 logger.LogDebug("Recipients retrieved successfully for envelope: {0}", envelopeId);
-                return new List<DocuSignModels.RecipientStatus>();
+                var recipients = new List<DocuSignModels.RecipientStatus>();
+                if (!string.IsNullOrEmpty(response.Content))
+                {
+                    foreach (var property in JObject.Parse(response.Content).Properties())
+                    {
+                        if (property.Value is JArray items)
+                        {
+                            foreach (var item in items)
+                            {
+                                var recipient = item.ToObject<DocuSignModels.RecipientStatus>();
+                                if (recipient != null)
+                                {
+                                    recipients.Add(recipient);
+                                }
+                            }
+                        }
+                    }
+                }
+                return recipients;
             }
             else
             {
