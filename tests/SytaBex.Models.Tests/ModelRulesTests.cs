@@ -1,6 +1,8 @@
 using SytaBex.Models;
 using SytaBex.Models.Exceptions;
 using SytaBex.Models.Extensions;
+using SytaBex.Models.Integration;
+using SytaBex.Models.Plugins;
 
 public class ModelRulesTests
 {
@@ -30,5 +32,12 @@ public class ModelRulesTests
     {
         var tags = new[] { new Tag { Sort = 1, fidUser = 5 }, new Tag { Sort = 2 }, new Tag { Sort = 0, fidUser = 5 } };
         Assert.Equal(new[] { 2, 0, 1 }, tags.InDisplayOrder().Select(t => t.Sort));
+    }
+
+    [Fact]
+    public void SettingsChangedPayloadReadsFromJson()
+    {
+        var message = new IntegrationMessage("{\"Event\":{\"Event\":\"PluginSettingsChanged\"},\"Data\":[{\"Name\":\"Endpoint\",\"Value\":\"https://erp.local\"}]}");
+        Assert.Equal("https://erp.local", Assert.Single(message.PayloadAs<IEnumerable<Setting>>()).Value);
     }
 }

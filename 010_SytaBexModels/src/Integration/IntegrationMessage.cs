@@ -118,10 +118,10 @@ namespace SytaBex.Models.Integration
                         return JsonConvert.DeserializeObject<T>(Data.ToString());
                     }
 
-                    // A JObject comes from deserialization; otherwise Data must already be a T or
-                    // the cast throws. For IEnumerable<Setting>, Data arrives as JArray, which the
-                    // cast does not accept.
-                    return Data is JObject ? ((JObject)Data).ToObject<T>() : (T)Data;
+                    // A JObject or JArray comes from deserialization; otherwise Data must already be
+                    // a T or the cast throws. For IEnumerable<Setting>, Data arrives as JArray and is
+                    // converted like a JObject.
+                    return Data is JToken ? ((JToken)Data).ToObject<T>() : (T)Data;
                 }
                 else
                 {
