@@ -244,7 +244,7 @@ namespace QuoteTemplateGenerator.XsltFunctions.CalcMessages
                 // ignore - this will be fine to continue checking
             }
 
-            if (ctxNode == null || ctxNode == ctxNode.Root)
+            if (ctxNode == null || ctxNode.Equals(ctxNode.Root) || ctxNode.NodeName == null)
             {
                 lType = "Quote";
             }
