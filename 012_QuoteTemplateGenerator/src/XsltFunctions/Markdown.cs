@@ -24,7 +24,7 @@ namespace QuoteTemplateGenerator.XsltFunctions
             {
                 var markdown = ((XdmAtomicValue)arguments[0].Current).GetStringValue();
                 var markupConverter = new MarkdownToSiberix();
-                var siberix = markupConverter.ParseMarkdown(markdown, null);
+                var siberix = markupConverter.ParseMarkdown(markdown, _settings);
                 // Wrapped in one root element so converted output with several top-level elements
                 // still parses as a document.
                 var xml = siberix.Insert(0, "<root>") + "</root>";
