@@ -303,6 +303,7 @@ namespace Quoter.Database
                             productlist.Add(product);
                         }
                     }
+                    reader.Close();
                 }
                 catch (Exception ex)
                 {
