@@ -366,8 +366,9 @@ namespace Quoter.ImportExport.Contacts
             using var wb = LoadSourceFile(fileName);
             if (wb == null) return;
             SheetNames = wb.Worksheets.Select(s => s.Name).ToArray();
-            // Setting SelectedSheet triggers LoadFileHeaders through its setter when the value
-            // changes.
+            // Setting SelectedSheet triggers LoadFileHeaders through its setter; clearing it first
+            // makes that happen even when the new file's first sheet has the same name.
+            _SelectedSheet = null;
             SelectedSheet = SheetNames.FirstOrDefault();
             RaisePropertyChanged(nameof(SheetNames));
             RaisePropertyChanged(nameof(SelectedSheet));
