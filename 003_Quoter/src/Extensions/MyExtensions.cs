@@ -520,9 +520,11 @@ namespace Quoter.Extensions
                 {
                     try
                     {
+                        bmi = new BitmapImage();
                         bmi.BeginInit();
                         bmi.CacheOption = BitmapCacheOption.OnLoad;
                         bmi.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
+                        memStream.Position = 0;
                         bmi.StreamSource = memStream;
                         bmi.EndInit();
                     }
