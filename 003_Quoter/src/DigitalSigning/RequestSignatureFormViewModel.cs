@@ -275,8 +275,14 @@ public class RequestSignatureFormViewModel : ViewModel
             {
                 // The finally block clears IsBusy on every path, including the early return on a
                 // null response.
-                await this.SigningService?.FlushLogs();
-                this.IsBusy = false;
+                try
+                {
+                    await this.SigningService?.FlushLogs();
+                }
+                finally
+                {
+                    this.IsBusy = false;
+                }
             }
         });
     }
