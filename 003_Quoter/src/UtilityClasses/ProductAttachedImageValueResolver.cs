@@ -76,10 +76,10 @@ public class ProductAttachedImageValueResolver(qtProductImage productImage, int 
                     {
                         // Decoding runs on the UI dispatcher, so the BitmapImage belongs to that
                         // thread.
-                        var image = await Application.Current.Dispatcher.InvokeAsync(() =>
-                        {
-                            return HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize);
-                        }).Task.ConfigureAwait(false);
+                        var dispatcher = Application.Current.Dispatcher;
+                        var image = dispatcher.CheckAccess()
+                            ? HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize)
+                            : await dispatcher.InvokeAsync(() => HelperFunctions.ImageFromBytes(bytes, _maxDecodeSize)).Task.ConfigureAwait(false);
                         bytes = null;
                         return image;
                     }
