@@ -71,6 +71,16 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Quotes_ReferenceKeepsItsCharacters_AndAnyListsArchivedQuotes()
+    {
+        var api = await server.LoggedIn();
+        var quote = server.Store.AddQuote(new Quote { QuoteNumber = "Q-150", fidUser = api.Session.User.UserID });
+        Assert.Equal("PO #7 & 8+", (await api.Quotes.SetReference(quote.idQuote, "PO #7 & 8+")).Reference);
+        await api.Quotes.Archive(quote.idQuote);
+        Assert.Contains(await api.Quotes.GetWithFilter(archivalStatus: ArchivalStatus.Any), q => q.idQuote == quote.idQuote);
+    }
+
+    [Fact]
     public async Task Quotes_TeamFilterListsOnlyTheTeamMembersQuotes()
     {
         var api = await server.LoggedIn();
@@ -307,6 +317,14 @@ public class ClientApiTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Stages_BulkCreateReturnsTheServersIds()
+    {
+        var api = await server.LoggedIn();
+        var created = await api.Stages.CreateBulk(new[] { new Stage { Name = "Qualified", Sort = 5 } });
+        Assert.Equal((await api.Stages.Get()).Single(s => s.Name == "Qualified").idStage, Assert.Single(created).idStage);
+    }
+
+    [Fact]
     public async Task UsersAndTeams_OwnTeamAndMemberRecordReachTheSession()
     {
         var api = await server.LoggedIn();
@@ -321,6 +339,24 @@ public class ClientApiTests(ServerFixture server)
 
         var again = await server.LoggedIn();
         Assert.Equal((team.idTeam, true), (again.Session.Team.idTeam, again.Session.TeamMember.IsLeader));
+    }
+
+    [Fact]
+    public async Task Login_AfterATeamMemberLogsOut_AUserWithoutATeamHasNoMemberRecord()
+    {
+        server.Store.AddUser("eve@example.com", "pw-e", "Eve", "Hart");
+        server.Store.AddUser("dee@example.com", "pw-d", "Dee", "Moss");
+        var (client, _) = server.NewClient();
+        await client.LoginService.Login(new UserLogin { UserName = "eve@example.com", Password = "pw-e" });
+        await client.Teams.Create(new Team { TeamName = "West", Members = new() { new TeamMember { fidUser = client.Session.User.UserID } } });
+        await client.LoginService.Logout();
+        await client.LoginService.Login(new UserLogin { UserName = "eve@example.com", Password = "pw-e" });
+        Assert.NotNull(client.Session.TeamMember);
+        await client.LoginService.Logout();
+
+        await client.LoginService.Login(new UserLogin { UserName = "dee@example.com", Password = "pw-d" });
+        Assert.Null(client.Session.Team);
+        Assert.Null(client.Session.TeamMember);
     }
 
     [Fact]

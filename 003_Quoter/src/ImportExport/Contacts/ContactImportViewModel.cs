@@ -307,11 +307,14 @@ namespace Quoter.ImportExport.Contacts
                     ContactSelectionHelper.AutoSelectNewAlternate(contactsCollection);
 
                     // Sync the corrected flags back onto the live objects and refresh.
+                    var activeModels = clientVM.ClientModel.Contacts.Where(c => c.IsActive).ToList();
+                    int position = 0;
                     foreach (var corrected in contactsCollection)
                     {
-                        // Matching is by idClientContact, so with several new contacts at ID 0
-                        // every corrected flag lands on the first one found.
-                        var apiModel = clientVM.ClientModel.Contacts.FirstOrDefault(c => c.idClientContact == corrected.idClientContact);
+                        // Matching is by position, since contactsCollection was built from the
+                        // active contacts in the same order.
+                        var apiModel = position < activeModels.Count ? activeModels[position] : null;
+                        position++;
                         if (apiModel != null)
                         {
                             apiModel.IsPrimary = corrected.IsPrimary;
@@ -363,8 +366,9 @@ namespace Quoter.ImportExport.Contacts
             using var wb = LoadSourceFile(fileName);
             if (wb == null) return;
             SheetNames = wb.Worksheets.Select(s => s.Name).ToArray();
-            // Setting SelectedSheet triggers LoadFileHeaders through its setter when the value
-            // changes.
+            // Setting SelectedSheet triggers LoadFileHeaders through its setter; clearing it first
+            // makes that happen even when the new file's first sheet has the same name.
+            _SelectedSheet = null;
             SelectedSheet = SheetNames.FirstOrDefault();
             RaisePropertyChanged(nameof(SheetNames));
             RaisePropertyChanged(nameof(SelectedSheet));
