@@ -38,11 +38,6 @@ namespace SytaBex.ClientAPI.Utility
         private PluginsRepository _pluginsRepository;
         private string _pluginIdentifier;
         /// <summary>
-        /// Append sets this before it starts the background task. It is cleared when the last
-        /// pending flush ends.
-        /// </summary>
-        private bool _flushing = false;
-        /// <summary>
         /// Number of flushes that are pending or running. Append starts a background flush only
         /// when this is zero, and disposal waits until it returns to zero.
         /// </summary>
@@ -88,7 +83,6 @@ namespace SytaBex.ClientAPI.Utility
             try
             {
                 Interlocked.Increment(ref _activeFlushes);
-                _flushing = true;
 
                 if (logItems.Count > 0)
                 {
@@ -158,8 +152,7 @@ namespace SytaBex.ClientAPI.Utility
             finally
             {
               
-                if (Interlocked.Decrement(ref _activeFlushes) == 0)
-                    _flushing = false;
+                Interlocked.Decrement(ref _activeFlushes);
             }
         }
 
@@ -203,8 +196,6 @@ namespace SytaBex.ClientAPI.Utility
             {
                 _logger?.Trace("Log buffer full ({count} items), flushing in background task", logItems.Count);
 
-                _flushing = true;
-
                 // This uses the default retry settings. Append returns without waiting for the
                 // send.
                 Task.Run(async () =>
@@ -215,8 +206,7 @@ namespace SytaBex.ClientAPI.Utility
                     }
                     finally
                     {
-                        if (Interlocked.Decrement(ref _activeFlushes) == 0)
-                            _flushing = false;
+                        Interlocked.Decrement(ref _activeFlushes);
                     }
                 });
             }
