@@ -10,7 +10,7 @@ using Client = SytaBex.Models.Client;
 public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<Client>, ICreate<Client>, IDelete<Client>, IGetPagedList<Client>
 {
     /// <summary>
-    /// The GetPaged overloads default to their own literal 50 and do not read this constant.
+    /// The default page size of the GetPaged overloads.
     /// </summary>
     public const int PageSize = 50;
 
@@ -65,17 +65,17 @@ public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<C
         return await WebService.Get<IEnumerable<Client>>($"{BaseResourcePath}?includeLogos={includeLogos}&includeContacts={includeContacts}&listMode={listMode}", CompressionOptions.Gzip);
     }
 
-    public IAsyncEnumerable<Client> GetPaged(int pageSize = 50)
+    public IAsyncEnumerable<Client> GetPaged(int pageSize = PageSize)
     {
         return GetPaged(false, false, pageSize);
     }
 
-    public IAsyncEnumerable<Client> GetPaged(bool includeLogos, int pageSize = 50)
+    public IAsyncEnumerable<Client> GetPaged(bool includeLogos, int pageSize = PageSize)
     {
         return GetPaged(includeLogos, false, pageSize);
     }
 
-    public IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, int pageSize = 50)
+    public IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, int pageSize = PageSize)
     {
         return GetPaged(includeLogos, includeContacts, ClientListMode.Live, pageSize);
     }
@@ -86,7 +86,7 @@ public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<C
     /// records, so a total that is an exact multiple of pageSize costs one extra request that
     /// returns an empty page.
     /// </summary>
-    public async IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, ClientListMode listMode, int pageSize = 50)
+    public async IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, ClientListMode listMode, int pageSize = PageSize)
     {
         var skip = 0;
         var myIterator = 0;
