@@ -89,23 +89,23 @@ public class ClientsRepository : RepositoryBase<Client>, IGet<Client>, IUpdate<C
     public async IAsyncEnumerable<Client> GetPaged(bool includeLogos, bool includeContacts, ClientListMode listMode, int pageSize = PageSize)
     {
         var skip = 0;
-        var myIterator = 0;
+        var pageRecordCount = 0;
 
         while (true)
         {
             // The counter is reset for each page, since only the size of the latest page decides
             // whether another request is made.
-            myIterator = 0;
+            pageRecordCount = 0;
             foreach (var model in await WebService.Get<IEnumerable<Client>>($"{BaseResourcePath}?includeLogos={includeLogos}&includeContacts={includeContacts}&listMode={listMode}&$top={pageSize}&$skip={skip * pageSize}", CompressionOptions.Gzip))
             {
                 yield return model;
-                myIterator++;
+                pageRecordCount++;
             }
 
             skip++;
             // A page holding more records than pageSize also ends the loop, so a server that
             // ignores $top yields one page only.
-            if (myIterator != pageSize)
+            if (pageRecordCount != pageSize)
                 yield break;
         }
     }
