@@ -25,7 +25,7 @@ namespace SytaBex.ClientAPI.Repositories
 
         public Task<IEnumerable<NewsFeedTypeDefinition>> GetTypes()
         {
-            return WebService.Get<IEnumerable<NewsFeedTypeDefinition>>($"news/types", CompressionOptions.Gzip);
+            return WebService.Get<IEnumerable<NewsFeedTypeDefinition>>($"{BasePath}/types", CompressionOptions.Gzip);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SytaBex.ClientAPI.Repositories
         public Task<long> Shout(int userId, string content)
         {
             // Wraps the user id and text in an Announcement; the server's long reply is returned.
-            return WebService.Post<long, Announcement>($"news/shout", new Announcement() { idUser = userId, Content = content });
+            return WebService.Post<long, Announcement>($"{BasePath}/shout", new Announcement() { idUser = userId, Content = content });
         }
 
         /// <summary>
