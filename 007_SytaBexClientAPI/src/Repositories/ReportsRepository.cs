@@ -90,7 +90,7 @@ namespace SytaBex.ClientAPI.Repositories
 
                 // Each result row is a column-name to value map, since a report's columns are not
                 // known at compile time.
-                return await WebService.Post<IEnumerable<Dictionary<string, object>>, ReportExecutionRequest>("reports/run", request, RunTimeout, CompressionOptions.Gzip);
+                return await WebService.Post<IEnumerable<Dictionary<string, object>>, ReportExecutionRequest>($"{BasePath}/run", request, RunTimeout, CompressionOptions.Gzip);
             }
             catch (TimeoutException timeoutException) when (timeoutException.RequestTimeout == RunTimeout)
             {
