@@ -55,8 +55,8 @@ namespace SytaBex.ClientAPI.Logging
         {
             if(_loggers != null)
             {
-                var tokenMatched = _loggers.Keys.ToArray(); 
-                foreach(var key in tokenMatched)
+                var keys = _loggers.Keys.ToArray(); 
+                foreach(var key in keys)
                 {
                     // StartsWith also matches tokens that only share a prefix with this one.
                     if (key.StartsWith(_pluginToken))
