@@ -302,10 +302,10 @@ namespace DocuSign
 
             foreach (var auditEvent in eventResult.AuditEvents)
             {
-                var ee = MapToAuditEvent(auditEvent);
-                if (ee != null)
+                var mappedEvent = MapToAuditEvent(auditEvent);
+                if (mappedEvent != null)
                 {
-                    returnList.Add(ee);
+                    returnList.Add(mappedEvent);
                 }
             }
 
