@@ -541,8 +541,8 @@ namespace QuoterTemplateProcessor
         /// </summary>
         private RadDocument RemoveEmptyParagraphsUsingXaml(RadDocument doc)
         {
-            var lh = new XamlFormatProvider();
-            string xaml = lh.Export(doc);
+            var xamlProvider = new XamlFormatProvider();
+            string xaml = xamlProvider.Export(doc);
             var xdoc = new XmlDocument();
             xdoc.LoadXml(xaml);
 
@@ -567,7 +567,7 @@ namespace QuoterTemplateProcessor
                     }
                 }
             }
-            return lh.Import(xdoc.OuterXml);
+            return xamlProvider.Import(xdoc.OuterXml);
         }
 
         /// <summary>
