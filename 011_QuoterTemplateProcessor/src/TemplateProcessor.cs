@@ -419,12 +419,12 @@ namespace QuoterTemplateProcessor
         /// </summary>
         private PictureFieldDimensions GetCurrentPictureFieldDimensions(RadRichTextBox textBox)
         {
-            var tmp = textBox.Document.MailMergeDataSource.ItemsSource.GetEnumerator();
-            tmp.MoveNext();
+            var enumerator = textBox.Document.MailMergeDataSource.ItemsSource.GetEnumerator();
+            enumerator.MoveNext();
 
-            if (tmp.Current is MergeDataItemContainer)
+            if (enumerator.Current is MergeDataItemContainer)
             {
-                return ((MergeDataItemContainer)tmp.Current).PicDimensions;
+                return ((MergeDataItemContainer)enumerator.Current).PicDimensions;
             }
 
             return PictureFieldDimensions.FromText("");
