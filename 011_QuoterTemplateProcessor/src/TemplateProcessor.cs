@@ -149,11 +149,11 @@ namespace QuoterTemplateProcessor
             {
                 // File.Create truncates an existing file, so a failed export leaves it empty or
                 // partial.
-                using (Stream imgStream = File.Create(savePath))
+                using (Stream outputStream = File.Create(savePath))
                 {
                     // Stupid hack. Sometimes it needs a little more time.
                     System.Threading.Thread.Sleep(100);
-                    baseFormatProvider.Export(this.m_ProcessedDocument, imgStream);
+                    baseFormatProvider.Export(this.m_ProcessedDocument, outputStream);
                 }
             }
             catch (Exception ex)
