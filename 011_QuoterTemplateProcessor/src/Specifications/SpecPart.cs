@@ -39,7 +39,7 @@ namespace QuoterTemplateProcessor.Specifications
 
                 foreach (XPathNavigator ph in xNav.Select(expr))
                 {
-                    var xNode = ((XPathNavigator)ph).UnderlyingObject as XmlNode;
+                    var xNode = ph.UnderlyingObject as XmlNode;
                     if(xNode != null)
                     {
                         // Measures the document before reading DesiredSize; without this the width
