@@ -446,7 +446,7 @@ namespace QuoteTemplateGenerator.PDFForms
                         if (field.DashLength.GetValueOrDefault() > 0)
                         {
                             widget.Border.Style = AnnotationBorderStyle.Dashed;
-                            widget.Border.DashArray = new[] { (double)field.DashLength.Value };
+                            widget.Border.DashArray = new[] { field.DashLength.Value };
                         }
                         else
                         {
