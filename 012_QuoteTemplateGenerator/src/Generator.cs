@@ -368,12 +368,12 @@ namespace QuoteTemplateGenerator
                     val = Exists(string.Join(".", variables.Skip(1).Take(variables.Length - 2))) ? "1" : "0";
                 else
                     val = _resourceService.GetString(variables.Last());
-                object val1 = val;
+                object replacement = val;
                 try
                 {
                     // The value is inserted as one element if it parses as one, as sibling nodes
                     // if it has several top-level elements, and as plain text otherwise.
-                    val1 = XElement.Parse(val);
+                    replacement = XElement.Parse(val);
                 }
                 catch (Exception ex)
                 {
@@ -381,12 +381,12 @@ namespace QuoteTemplateGenerator
                     {
                         try
                         {
-                            val1 = XElement.Parse("<root>" + val + "</root>").Nodes();
+                            replacement = XElement.Parse("<root>" + val + "</root>").Nodes();
                         }
                         catch (Exception) { }
                     }
                 }
-                xMerge.ReplaceWith(val1);
+                xMerge.ReplaceWith(replacement);
             }
             return xElement;
         }
