@@ -149,11 +149,11 @@ namespace QuoterTemplateProcessor
             {
                 // File.Create truncates an existing file, so a failed export leaves it empty or
                 // partial.
-                using (Stream imgStream = File.Create(savePath))
+                using (Stream outputStream = File.Create(savePath))
                 {
                     // Stupid hack. Sometimes it needs a little more time.
                     System.Threading.Thread.Sleep(100);
-                    baseFormatProvider.Export(this.m_ProcessedDocument, imgStream);
+                    baseFormatProvider.Export(this.m_ProcessedDocument, outputStream);
                 }
             }
             catch (Exception ex)
@@ -419,12 +419,12 @@ namespace QuoterTemplateProcessor
         /// </summary>
         private PictureFieldDimensions GetCurrentPictureFieldDimensions(RadRichTextBox textBox)
         {
-            var tmp = textBox.Document.MailMergeDataSource.ItemsSource.GetEnumerator();
-            tmp.MoveNext();
+            var enumerator = textBox.Document.MailMergeDataSource.ItemsSource.GetEnumerator();
+            enumerator.MoveNext();
 
-            if (tmp.Current is MergeDataItemContainer)
+            if (enumerator.Current is MergeDataItemContainer)
             {
-                return ((MergeDataItemContainer)tmp.Current).PicDimensions;
+                return ((MergeDataItemContainer)enumerator.Current).PicDimensions;
             }
 
             return PictureFieldDimensions.FromText("");
@@ -541,8 +541,8 @@ namespace QuoterTemplateProcessor
         /// </summary>
         private RadDocument RemoveEmptyParagraphsUsingXaml(RadDocument doc)
         {
-            var lh = new XamlFormatProvider();
-            string xaml = lh.Export(doc);
+            var xamlProvider = new XamlFormatProvider();
+            string xaml = xamlProvider.Export(doc);
             var xdoc = new XmlDocument();
             xdoc.LoadXml(xaml);
 
@@ -567,7 +567,7 @@ namespace QuoterTemplateProcessor
                     }
                 }
             }
-            return lh.Import(xdoc.OuterXml);
+            return xamlProvider.Import(xdoc.OuterXml);
         }
 
         /// <summary>
