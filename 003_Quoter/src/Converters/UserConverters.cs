@@ -199,8 +199,7 @@ namespace Quoter.Converters
         // and doesn't need to break the application.
       }
 
-      var retval = visibility;
-      return retval;
+      return visibility;
     }
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
     {
