@@ -173,9 +173,7 @@ public class BPOIntegrationItem : IntegrationItem
 
     public override async Task<bool> RegisterPlugin()
     {
-        var registered = await base.RegisterPlugin();
-
-        return registered;
+        return await base.RegisterPlugin();
     }
 
     public override async Task ToggleActive()
@@ -212,8 +210,7 @@ public class BPOIntegrationItem : IntegrationItem
         }
 
         // Events are adjusted before the base save so it sees the updated event list.
-        var save = base.SaveSettings();
-        return save;
+        return base.SaveSettings();
     }
 
     private async Task RegisterEvents()
