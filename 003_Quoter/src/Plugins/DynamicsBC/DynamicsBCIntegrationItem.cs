@@ -100,8 +100,7 @@ namespace Quoter.Plugins.DynamicsBC
 
         public override async Task<bool> RegisterPlugin()
         {
-            bool registered = await base.RegisterPlugin();
-            return registered;
+            return await base.RegisterPlugin();
         }
 
         /// <summary>
