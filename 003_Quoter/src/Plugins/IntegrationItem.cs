@@ -215,7 +215,7 @@ namespace Quoter.Plugins
 		/// <summary>
 		/// Lists every LogTypeEnum value for the log-level picker.
 		/// </summary>
-		public IEnumerable<LogTypeEnum> LogLevels => ((System.Collections.IEnumerable)Enum.GetValues(typeof(LogTypeEnum))).Cast<LogTypeEnum>();
+		public IEnumerable<LogTypeEnum> LogLevels => Enum.GetValues(typeof(LogTypeEnum)).Cast<LogTypeEnum>();
 
 		public virtual async Task LoadSettings(bool refreshCache = false)
 		{

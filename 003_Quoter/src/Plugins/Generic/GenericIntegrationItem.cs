@@ -68,7 +68,7 @@ namespace Quoter.Plugins.Generic
             {
                 // Enumerates every value of PluginEventType, including the timer type;
                 // BuildEventList filters that one out.
-                return (IEnumerable<PluginEventType>)Enum.GetValues(typeof(PluginEventType)).Cast<PluginEventType>();
+                return Enum.GetValues(typeof(PluginEventType)).Cast<PluginEventType>();
             }
         }
 
