@@ -294,7 +294,7 @@ namespace Quoter.Plugins
 			window.DataContext = this;
 
 			// Modal dialog. The dialog result is not acted on.
-			var result = window.ShowDialog();
+			window.ShowDialog();
 		}
 
 		protected virtual Task PrepareSettingsWindow()
