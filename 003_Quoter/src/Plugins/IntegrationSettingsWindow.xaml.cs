@@ -63,7 +63,7 @@ namespace Quoter.Plugins
 
         private void OnLogs_Click(object sender, RoutedEventArgs e)
         {
-            var logDialog = new PluginLogViewer() { DataContext = new PluginLogViewModel() { Plugin = (IntegrationItem)IntegrationContext}, Owner = this };
+            var logDialog = new PluginLogViewer() { DataContext = new PluginLogViewModel() { Plugin = IntegrationContext}, Owner = this };
             logDialog.ShowDialog();
         }
 
