@@ -104,11 +104,11 @@ namespace Quoter.Plugins.Generic
         /// </summary>
         private void RadGridView_AddingNewDataItem_Setting(object sender, GridViewAddingNewEventArgs e)
         {
-            var appendDocumentSetting = new SytaBex.Models.Plugins.Setting()
+            var newSetting = new SytaBex.Models.Plugins.Setting()
             {
             };
 
-            e.NewObject = appendDocumentSetting;
+            e.NewObject = newSetting;
         }
     }
 
