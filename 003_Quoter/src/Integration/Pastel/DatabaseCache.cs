@@ -78,14 +78,14 @@ namespace Quoter.Integration.Pastel
             FormattingDataRow[] rows = GetRowsMatching("currencyhist", "", "dRateDate DESC", true);
             if ((rows != null) && (rows.Length > 0))
             {
-                foreach (FormattingDataRow httprow in rows)
+                foreach (FormattingDataRow histRow in rows)
                 {
-                    int id = httprow["iCurrencyId"].SafeToInt32();
+                    int id = histRow["iCurrencyId"].SafeToInt32();
                     if(currencies.ContainsKey(id))
                     {
                         string code = currencies[id];
                         if (!currencyrates.ContainsKey(code))
-                            currencyrates[code] = 1.0/httprow["fBuyRate"].SafeToDouble();
+                            currencyrates[code] = 1.0/histRow["fBuyRate"].SafeToDouble();
                     }
                 }
                 // Only currencies that have a history row are given a rate. The others keep their
