@@ -163,7 +163,7 @@ namespace Quoter.Integration
                     notification = _errorNotifications[message];
                     // Repeated errors with the same message append their detail to one notification
                     // instead of adding new ones.
-                    notification.Detail = notification.Detail = notification.Detail + ", " + detail;
+                    notification.Detail = notification.Detail + ", " + detail;
                 }
             }
         }
