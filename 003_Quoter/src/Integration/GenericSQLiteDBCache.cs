@@ -667,7 +667,7 @@ namespace Quoter.Integration
             {
                 // the operation must not be run on the main thread, 
                 // else the UI will freeze for the entire duration of the resync
-                await Task.Run((Action)(() => WriteToSQLLite(dt, listRemovedHashes)));
+                await Task.Run(() => WriteToSQLLite(dt, listRemovedHashes));
             }
             finally
             {
