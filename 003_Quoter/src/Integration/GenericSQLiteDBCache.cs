@@ -781,16 +781,16 @@ namespace Quoter.Integration
 
         private void RemoveHashesFromTable(SQLiteTransaction t, DataTable dt, List<String> listRemovedHashes)
         {
-            SQLiteCommand sqlInsertCommand = _con.CreateCommand();
-            sqlInsertCommand.Transaction = t;
-            sqlInsertCommand.CommandText = "delete from " + dt.TableName + " where Hash = @hash";
-            sqlInsertCommand.Parameters.AddWithValue("@hash", null);
+            SQLiteCommand sqlDeleteCommand = _con.CreateCommand();
+            sqlDeleteCommand.Transaction = t;
+            sqlDeleteCommand.CommandText = "delete from " + dt.TableName + " where Hash = @hash";
+            sqlDeleteCommand.Parameters.AddWithValue("@hash", null);
 
             foreach (string removedHash in listRemovedHashes)
             {
                 // Just reuse the same command object, changing the parameter since it maintains a cache 
-                sqlInsertCommand.Parameters[0].Value = removedHash;
-                sqlInsertCommand.ExecuteNonQuery();
+                sqlDeleteCommand.Parameters[0].Value = removedHash;
+                sqlDeleteCommand.ExecuteNonQuery();
             }
         }
 
