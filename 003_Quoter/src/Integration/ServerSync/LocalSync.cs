@@ -149,10 +149,10 @@ namespace Quoter.Integration.ServerSync
                         object result = sqliteCommand.ExecuteScalar();
                         // When no row is found, ExecuteScalar gives null, which converts to 0 and
                         // leaves the record unchanged.
-                        int integer = Convert.ToInt32(result);
-                        if (integer != 0)
+                        int rowId = Convert.ToInt32(result);
+                        if (rowId != 0)
                         {
-                            item.ID = integer;
+                            item.ID = rowId;
                             item.HashRecord();
                             // Replaces the transport ID in the Hash column with the real hash now
                             // that the ID is known.
