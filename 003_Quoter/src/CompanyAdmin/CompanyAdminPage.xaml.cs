@@ -138,7 +138,7 @@ namespace Quoter.CompanyAdmin
                     {
                         // The server user is turned into a qtUser by a JSON round trip. Only
                         // fields that serialise under matching names carry over.
-                        string json = ((DataObjects.DataObjectBase)user).ToJson();
+                        string json = user.ToJson();
                         qtUser u = DataObjects.DataObjectBase.FromJson<qtUser>(json);
                         c.Users.Add(u);
                     }
