@@ -90,9 +90,7 @@ namespace Quoter.CompanyAdmin.New.Models
             //make sure the data is a valid state for submission
             ValidationContext context = new ValidationContext(m_userData, null, null);
             IList<ValidationResult> results = new List<ValidationResult>();
-            bool valid = Validator.TryValidateObject(m_userData, context, results);
-
-            return valid;
+            return Validator.TryValidateObject(m_userData, context, results);
         }
         DelegateCommand m_SaveCommand = null;
         public DelegateCommand SaveCommand
