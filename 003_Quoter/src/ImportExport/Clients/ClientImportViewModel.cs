@@ -394,8 +394,7 @@ namespace Quoter.ImportExport.Clients
             {
                 var formatProvider = SelectFormatProvider(fileName);
                 using var fileStream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                var workbook = formatProvider.Import(fileStream, TimeSpan.FromSeconds(30));
-                return workbook;
+                return formatProvider.Import(fileStream, TimeSpan.FromSeconds(30));
             }
             catch (Exception ex)
             {
