@@ -250,8 +250,8 @@ namespace Quoter.ImportExport.Contacts
                         continue;
                     }
 
-                    SytaBex.Models.Client g = clientVM.ClientModel;
-                    g.Contacts ??= new List<SytaBex.Models.ClientContact>();
+                    SytaBex.Models.Client clientModel = clientVM.ClientModel;
+                    clientModel.Contacts ??= new List<SytaBex.Models.ClientContact>();
 
                     foreach (var row in clientGroup)
                     {
