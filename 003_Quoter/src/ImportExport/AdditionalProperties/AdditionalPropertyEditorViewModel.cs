@@ -62,8 +62,7 @@ public class AdditionalPropertyEditorViewModel : ViewModelBase
 				}
 			}
 
-            IEnumerable<string> value = result;
-			return value;
+			return result;
 		}
     }
 
