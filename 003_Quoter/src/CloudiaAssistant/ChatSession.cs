@@ -560,7 +560,7 @@ namespace Quoter.CloudiaAssistant
                     tempOutputFileName, // file path
                     false, //hasTotal,
                     Separator, // separator
-                    false, // IncludeIndexField
+                    IncludeIndexField, // IncludeIndexField
                     true)); // append clean column
 
                 // A failed export gives null, which the caller treats as a failure to prepare the
