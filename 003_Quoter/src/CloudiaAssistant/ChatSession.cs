@@ -91,7 +91,7 @@ namespace Quoter.CloudiaAssistant
         /// </summary>
         private List<string> GetTypingMessages()
         {
-            var messages = new List<string>
+            return new List<string>
             {
                 "Cloudia is evaluating methods...",
                 "Cloudia is reticulating splines...",
@@ -103,8 +103,6 @@ namespace Quoter.CloudiaAssistant
                 "Cloudia is connecting the dots...",
                 GetAssistantTypingMessage()
             };
-
-            return messages;
         }
 
         /// <summary>
@@ -1083,7 +1081,7 @@ namespace Quoter.CloudiaAssistant
             {
                 // From a background thread, the view model is built through InvokeAsync, and the
                 // caller waits for it without blocking.
-                var createdMessage = await Application.Current.Dispatcher.InvokeAsync(() =>
+                return await Application.Current.Dispatcher.InvokeAsync(() =>
                 {
                     try
                     {
@@ -1121,8 +1119,6 @@ namespace Quoter.CloudiaAssistant
                         throw;
                     }
                 });
-
-                return createdMessage;
             }
         }
     }
