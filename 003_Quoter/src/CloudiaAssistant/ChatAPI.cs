@@ -185,8 +185,7 @@ namespace Quoter.CloudiaAssistant
 
             try
             {
-                var response = await restClient.GetAsync<Run>(req);
-                return response;
+                return await restClient.GetAsync<Run>(req);
             }
             catch (Exception ex)
             {

@@ -112,9 +112,7 @@ namespace Quoter.CloudiaAssistant
 
         private async Task<AssistantKeys> AssistantKeysAsync()
         {
-            var response = await Global.APIClient.WebService.Get<AssistantKeys>("server/azurekeys");
-
-            return response;
+            return await Global.APIClient.WebService.Get<AssistantKeys>("server/azurekeys");
         }
 
         public void Dispose()
