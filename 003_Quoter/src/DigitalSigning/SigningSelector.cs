@@ -44,8 +44,8 @@ public class SigningSelector
         // case-insensitively; ActiveIntegrationId keeps the casing of the constant it was given.
         return ActiveIntegrationId switch
         {
-            "DB7BE4BC-0945-4A42-9327-1F57A3B1C654" => new SigniflowService.SigniflowService(),
-            "41655ebe-12de-4230-af18-5844152d3a13" => new DocuSignService.DocuSignService(),
+            StaticIntegrationIDs.SigniflowIntegrationId => new SigniflowService.SigniflowService(),
+            StaticIntegrationIDs.DocuSignIntegrationId => new DocuSignService.DocuSignService(),
             _ => null,
         };
     }
@@ -99,9 +99,9 @@ public class SigningSelector
             {
                 // The order sets precedence: when both plugins are active, the first identifier
                 // checked wins.
-                if(this.IsServiceActive("41655ebe-12de-4230-af18-5844152d3a13", plugins))
+                if(this.IsServiceActive(StaticIntegrationIDs.DocuSignIntegrationId, plugins))
                     return;
-                if(this.IsServiceActive("DB7BE4BC-0945-4A42-9327-1F57A3B1C654", plugins))
+                if(this.IsServiceActive(StaticIntegrationIDs.SigniflowIntegrationId, plugins))
                     return;
             }
         }

@@ -65,7 +65,7 @@ namespace Quoter.DigitalSigning.DocuSignService
         /// This id keys every setting and plugin data item of the integration; changing it leaves
         /// stored settings, tokens and envelope ids unreachable.
         /// </summary>
-        internal override string IntegrationId => "41655ebe-12de-4230-af18-5844152d3a13";
+        internal override string IntegrationId => StaticIntegrationIDs.DocuSignIntegrationId;
 
 		public override string ServiceName => "DocuSign";
 		public override string ServiceDescription => "DocuSign Digital Signing Service";

@@ -30,7 +30,7 @@ public class SigniflowService : SigningService
 		DigitalSigningExportFormat = PDFFormFieldSettings.FieldExportStyle.AcroForm;
 	}
 
-	internal override string IntegrationId => "DB7BE4BC-0945-4A42-9327-1F57A3B1C654";
+	internal override string IntegrationId => StaticIntegrationIDs.SigniflowIntegrationId;
 	public override string ServiceName => "Signiflow";
 	public override string ServiceDescription => "Signiflow Digital Signing Service";
 	public override Uri LogoUri => new Uri("pack://application:,,,/img/signiflow.jpg");
