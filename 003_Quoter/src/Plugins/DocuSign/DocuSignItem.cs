@@ -23,7 +23,7 @@ namespace Quoter.Plugins.DocuSign
         private bool _isFetchingUsers = false;
         private string _fetchUsersStatus = string.Empty;
 
-        public DocuSignItem() : base("DocuSign", "Send quotes and contracts for signature automatically through DocuSign", "", new Guid("41655ebe-12de-4230-af18-5844152d3a13"))
+        public DocuSignItem() : base("DocuSign", "Send quotes and contracts for signature automatically through DocuSign", "", new Guid(Quoter.DigitalSigning.StaticIntegrationIDs.DocuSignIntegrationId))
         {
             ImageUri = MyExtensions.ResourceUriFromPath("Plugins/DocuSign/docusign-logo.png");
             SquareImageUri = MyExtensions.ResourceUriFromPath("Plugins/DocuSign/docusign-logo-square.png");

@@ -19,7 +19,7 @@ namespace Quoter.Plugins.SigniFlow
                 name: "SigniFlow",
                 description: "Send quote and other documents directly to SigniFlow for digital signature",
                 longDescription: "",
-                identifier: new Guid("DB7BE4BC-0945-4A42-9327-1F57A3B1C654"))
+                identifier: new Guid(Quoter.DigitalSigning.StaticIntegrationIDs.SigniflowIntegrationId))
         {
             ImageUri = "img/signiflow.jpg".ResourceUriFromPath();
         }
