@@ -188,8 +188,8 @@ namespace Quoter.DigitalSigning.DocuSignService
                 var comboField = c as ComboFormField;
                 // Combo fields are matched to their tab by name; with duplicate names only the
                 // first tab receives the items.
-                var fff = signingRequest.FormFields.FirstOrDefault(ff => ff.Name == comboField.Name);
-                var tabInfo = fff?.FormFieldInfo;
+                var formField = signingRequest.FormFields.FirstOrDefault(ff => ff.Name == comboField.Name);
+                var tabInfo = formField?.FormFieldInfo;
                 // A combo with no items gets an empty list instead of null.
                 if(tabInfo != null) tabInfo.ComboItems = comboField.ComboItems?.ToList() ?? new List<string>();
             }
