@@ -429,13 +429,12 @@ namespace Quoter.DigitalSigning.DocuSignService
         private DocuSignTokenSet TokenSetFromUserSettings()
         {
             int userId = Global.Session.UserID;
-            var tokenSet = new DocuSignTokenSet
+            return new DocuSignTokenSet
             {
                 AccessToken = _userSettingsStorage.GetSettingValue<string>(SettingAccessToken, userId, null),
                 RefreshToken = _userSettingsStorage.GetSettingValue<string>(SettingRefreshToken, userId, null),
                 ExpiresAtUtc = _userSettingsStorage.GetSettingValue<string>(SettingExpiresAtUtc, userId, null)
             };
-            return tokenSet;
         }
 
         private async Task<DocuSignTokenSet> GetAndEnsureUserTokenAsync()
@@ -503,8 +502,7 @@ namespace Quoter.DigitalSigning.DocuSignService
 			await EnsureConfiguredAsync();
 			var remoteEnvelopeIds = await GetRemoteEnvelopeIdsAsync(quoteNumber);
 			// The send count equals the number of envelope ids stored for the quote.
-			int count = remoteEnvelopeIds?.Count() ?? 0;
-			return count;
+			return remoteEnvelopeIds?.Count() ?? 0;
 		}
 
 		public override async Task<IEnumerable<IDocumentSigningEvent>> GetEvents(string quoteNumber, int quoteId, string remoteDocumentId = null)
@@ -645,10 +643,9 @@ namespace Quoter.DigitalSigning.DocuSignService
 			// Without a remote document id there is nothing to download and null is returned.
 			if(!string.IsNullOrEmpty(docSigningEvent.RemoteDocumentId))
 			{
-                var stream = await _sdk.DownloadCombinedAsync(
+                return await _sdk.DownloadCombinedAsync(
                     _integrationSettings.ApiBaseUrl, _integrationSettings.AccountId, userTokenSet, 
                     docSigningEvent.RemoteDocumentId, CancellationToken.None);
-                return stream;
 			}
 			return null;
 		}
