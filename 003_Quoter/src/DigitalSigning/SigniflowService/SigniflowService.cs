@@ -164,7 +164,7 @@ public class SigniflowService : SigningService
 			});
 		}
 		
-		var response = new DocumentSignatureRequestResponse
+		return new DocumentSignatureRequestResponse
 		               {
 			               IntegrationId = IntegrationId,
 			               ResponseStatus =  signiflowResponse.success ? DocumentSignatureRequestResponseStatus.Success : DocumentSignatureRequestResponseStatus.Error,
@@ -174,8 +174,6 @@ public class SigniflowService : SigningService
 			               Message = signiflowResponse.messageDetail,
 			               Success      = signiflowResponse.success
 		               };
-
-		return response;
 	}
 
 	
@@ -244,9 +242,7 @@ public class SigniflowService : SigningService
 			return DocumentSignatureRequestResponseStatus.Error;
 		}
 		
-		var status = StatusFromSigniflowStatusText(signiflowDoc.status);
-
-		return status;
+		return StatusFromSigniflowStatusText(signiflowDoc.status);
 	}
 
 	public override async Task<IEnumerable<IDocumentSigningEvent>?> GetEvents(string                 quoteNumber, int quoteId,
@@ -454,8 +450,7 @@ public class SigniflowService : SigningService
 		var docId = 0;
 		if( int.TryParse(docSigningEvent.RemoteDocumentId, out docId))
 		{
-			var stream = await SigniflowAPI.DownloadPDF(docId);
-			return stream;
+			return await SigniflowAPI.DownloadPDF(docId);
 		}
 		return null;
 	}
@@ -530,9 +525,7 @@ public class SigniflowService : SigningService
 			// Logging is set up before the wrapper is built because the wrapper receives
 			// _pluginLogger.
 			await PrepareLogging<SigniflowService>(IntegrationId);
-			var signiflowApi = new SigniflowAPIWrapper(baseUrl, apiKey, _pluginLogger);
-
-			SigniflowAPI = signiflowApi;
+			SigniflowAPI = new SigniflowAPIWrapper(baseUrl, apiKey, _pluginLogger);
 		}
 	}
 	
@@ -541,7 +534,7 @@ public class SigniflowService : SigningService
 	/// </summary>
 	private DocumentSignatureRequestResponseStatus StatusFromSigniflowStatusText(string statusText)
 	{
-		var status = statusText switch
+		return statusText switch
 		             {
 			             "Cancelled" => DocumentSignatureRequestResponseStatus.Abandoned,
 			             "Rejected" => DocumentSignatureRequestResponseStatus.Abandoned,
@@ -552,8 +545,6 @@ public class SigniflowService : SigningService
 			             "Pending Upload" => DocumentSignatureRequestResponseStatus.AwaitingSignature,
 			             _ => DocumentSignatureRequestResponseStatus.Error
 		             };
-		
-		return status;
 	}
 
 	/// <summary>
