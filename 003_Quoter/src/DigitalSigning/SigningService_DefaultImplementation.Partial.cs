@@ -220,7 +220,7 @@ namespace Quoter.DigitalSigning
                 {
                     ActionType = AuditLog.AuditActionType.SendForSignature,
                     DataKey = quoteId,
-                    fidUser = (int?)Global.Session.UserID,
+                    fidUser = Global.Session.UserID,
                     Description = $"Sent {quoteNumber} document {documentName} for digital signature to {ServiceName}"
                 });
             }
