@@ -113,8 +113,7 @@ namespace Quoter.DigitalSigning
 
                 using (var reader = new StreamReader(memStream))
                 {
-                    var base64Content = Convert.ToBase64String(memStream.ToArray());
-                    return base64Content;
+                    return Convert.ToBase64String(memStream.ToArray());
                 }
             }
         }
