@@ -173,7 +173,7 @@ public class GetPdfPageTool
         {
             // The import runs on the WPF dispatcher, so this must be called from a context where
             // Application.Current exists.
-            int count = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
+            return await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
             {
                 var provider = new PdfFormatProvider();
                 // The import is capped at 10 seconds; a timeout or parse error lands in the catch
@@ -183,8 +183,6 @@ public class GetPdfPageTool
                 pdfStream.Seek(0, SeekOrigin.Begin);
                 return doc.Pages.Count;
             });
-
-            return count;
         }
         catch
         {

@@ -21,7 +21,7 @@ public class GetResourceListTool
     {
         // Package resources are read and formatted on the UI dispatcher, so the whole text is
         // built on that thread.
-        string result = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
+        return await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
         {
             var resources = Global.Package?.Resources;
 
@@ -89,8 +89,6 @@ public class GetResourceListTool
 
             return sb.ToString();
         });
-
-        return result;
     }
 
     /// <summary>
