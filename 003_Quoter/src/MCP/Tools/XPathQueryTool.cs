@@ -138,15 +138,15 @@ namespace Quoter.MCP.Tools
 
             if (allNodes)
             {
-                var versionResults = new List<string>(items.Count);
+                var nodeResults = new List<string>(items.Count);
                 foreach (XdmNode node in items)
-                    versionResults.Add(node.OuterXml);
+                    nodeResults.Add(node.OuterXml);
                 return System.Text.Json.JsonSerializer.Serialize(new
                 {
                     success = true,
                     resultType = "nodeset",
-                    count = versionResults.Count,
-                    nodes = versionResults
+                    count = nodeResults.Count,
+                    nodes = nodeResults
                 });
             }
             else if (items.Count == 1)
