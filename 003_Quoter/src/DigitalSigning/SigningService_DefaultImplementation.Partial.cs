@@ -113,8 +113,7 @@ namespace Quoter.DigitalSigning
 
                 using (var reader = new StreamReader(memStream))
                 {
-                    var base64Content = Convert.ToBase64String(memStream.ToArray());
-                    return base64Content;
+                    return Convert.ToBase64String(memStream.ToArray());
                 }
             }
         }
@@ -220,7 +219,7 @@ namespace Quoter.DigitalSigning
                 {
                     ActionType = AuditLog.AuditActionType.SendForSignature,
                     DataKey = quoteId,
-                    fidUser = (int?)Global.Session.UserID,
+                    fidUser = Global.Session.UserID,
                     Description = $"Sent {quoteNumber} document {documentName} for digital signature to {ServiceName}"
                 });
             }

@@ -163,7 +163,7 @@ namespace Quoter.Integration
                     notification = _errorNotifications[message];
                     // Repeated errors with the same message append their detail to one notification
                     // instead of adding new ones.
-                    notification.Detail = notification.Detail = notification.Detail + ", " + detail;
+                    notification.Detail = notification.Detail + ", " + detail;
                 }
             }
         }
@@ -667,7 +667,7 @@ namespace Quoter.Integration
             {
                 // the operation must not be run on the main thread, 
                 // else the UI will freeze for the entire duration of the resync
-                await Task.Run((Action)(() => WriteToSQLLite(dt, listRemovedHashes)));
+                await Task.Run(() => WriteToSQLLite(dt, listRemovedHashes));
             }
             finally
             {
@@ -781,16 +781,16 @@ namespace Quoter.Integration
 
         private void RemoveHashesFromTable(SQLiteTransaction t, DataTable dt, List<String> listRemovedHashes)
         {
-            SQLiteCommand sqlInsertCommand = _con.CreateCommand();
-            sqlInsertCommand.Transaction = t;
-            sqlInsertCommand.CommandText = "delete from " + dt.TableName + " where Hash = @hash";
-            sqlInsertCommand.Parameters.AddWithValue("@hash", null);
+            SQLiteCommand sqlDeleteCommand = _con.CreateCommand();
+            sqlDeleteCommand.Transaction = t;
+            sqlDeleteCommand.CommandText = "delete from " + dt.TableName + " where Hash = @hash";
+            sqlDeleteCommand.Parameters.AddWithValue("@hash", null);
 
             foreach (string removedHash in listRemovedHashes)
             {
                 // Just reuse the same command object, changing the parameter since it maintains a cache 
-                sqlInsertCommand.Parameters[0].Value = removedHash;
-                sqlInsertCommand.ExecuteNonQuery();
+                sqlDeleteCommand.Parameters[0].Value = removedHash;
+                sqlDeleteCommand.ExecuteNonQuery();
             }
         }
 
