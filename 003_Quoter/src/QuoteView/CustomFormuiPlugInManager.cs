@@ -1,6 +1,0 @@
-using Quoter;
-using System.Runtime.Loader;
-
-namespace Quoter.QuoteView
-{
-}
