@@ -210,16 +210,16 @@ namespace Quoter.QuoteView
 
             // A custom field whose EditableWhileLocked is true clears this flag, which forces
             // disabled to false.
-            var editableWhileLocked = true;
+            var lockApplies = true;
 
             var customFieldViewModel = element.GetDataContextObject<CustomFieldViewModel>();
             if (customFieldViewModel != null)
             {
-                if (customFieldViewModel?.EditableWhileLocked ?? false) editableWhileLocked = false;
+                if (customFieldViewModel?.EditableWhileLocked ?? false) lockApplies = false;
             }
 
             // Disabled only when all four conditions hold. A null ApprovalInfo counts as unlocked.
-            var disabled = editableWhileLocked && GetDisabledWhenLocked(element) && (context.Quote.ApprovalInfo?.RevisionLocked ?? false) && !context.Quote.CanApproveThisQuote;
+            var disabled = lockApplies && GetDisabledWhenLocked(element) && (context.Quote.ApprovalInfo?.RevisionLocked ?? false) && !context.Quote.CanApproveThisQuote;
 
             // Exceptions from a control action are swallowed, so they never propagate out of the
             // LockedChanged raise.
