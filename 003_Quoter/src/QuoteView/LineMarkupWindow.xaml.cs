@@ -46,7 +46,7 @@ namespace Quoter.QuoteView
         /// </summary>
         private void CancelEdit_Click(object sender, RoutedEventArgs e)
         {
-            productContext.MarkupType = origDiscType;
+            productContext.MarkupType = origMarkupType;
             productContext.MarkupPercent = origPercent;
             productContext.MarkupValue = origAmount;
             Close();
@@ -57,7 +57,7 @@ namespace Quoter.QuoteView
         /// </summary>
         double? origAmount;
         double? origPercent;
-        LineDiscountType origDiscType;
+        LineDiscountType origMarkupType;
 
         private void Window_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -66,7 +66,7 @@ namespace Quoter.QuoteView
                 productContext = e.NewValue as qtProduct;
                 origAmount = productContext.MarkupValue;
                 origPercent = productContext.MarkupPercent;
-                origDiscType = productContext.MarkupType;
+                origMarkupType = productContext.MarkupType;
 
                 // The original type is saved above. A None line is switched to Percent and the box
                 // is cleared for entry.
@@ -74,8 +74,8 @@ namespace Quoter.QuoteView
                 {
                     productContext.MarkupType = LineDiscountType.Percent;
 
-                    textboxDiscount.Text = "";
-                    textboxDiscount.Focus();
+                    textboxMarkup.Text = "";
+                    textboxMarkup.Focus();
                     
                 }
 
