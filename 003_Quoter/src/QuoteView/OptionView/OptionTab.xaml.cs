@@ -614,9 +614,9 @@ namespace Quoter.QuoteView.OptionView
                 // place. A failure partway through keeps whatever was already copied.
                 if (dr != null)
                 {
-                    string temp = dr["Description"].SafeToString();
-                    if (!String.IsNullOrWhiteSpace(temp))
-                        product.ProductName = temp;
+                    string description = dr["Description"].SafeToString();
+                    if (!String.IsNullOrWhiteSpace(description))
+                        product.ProductName = description;
 
                     int itemId = dr["iItemId"].SafeTo<int>();
                     if (itemId != 0)
