@@ -197,7 +197,7 @@ namespace Quoter.QuoteView.OptionView
             {
                 // The loop runs from the end so that RemoveAt(i) only shifts items already
                 // checked.
-                if (Items[i] is qtOption test && !options.Contains(test))
+                if (Items[i] is qtOption option && !options.Contains(option))
                 {
                     Items.RemoveAt(i);
                 }
