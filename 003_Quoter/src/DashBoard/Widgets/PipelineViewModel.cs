@@ -277,10 +277,10 @@ namespace Quoter.DashBoard.Widgets
 
             // Approvals are polled only for users who require approval, can approve, or can
             // approve company-wide.
-            bool canApproveAndContactsLoaded = Global.CurrentSecurity?.TeamSecuritySettings?.RequiresApproval == true
+            bool usesApprovals = Global.CurrentSecurity?.TeamSecuritySettings?.RequiresApproval == true
                 || Global.CurrentSecurity?.TeamSecuritySettings?.CanApprove == true || Global.CurrentSecurity?.TeamSecuritySettings?.CanApproveCompany == true;
 
-            if (canApproveAndContactsLoaded)
+            if (usesApprovals)
             {
                 // The first approval load runs after 5 seconds, then every 2 minutes.
                 m_approvaltimer = new Timer(UpdateApprovalQuotes, null, 5000, ApprovalUpdateInterval);
