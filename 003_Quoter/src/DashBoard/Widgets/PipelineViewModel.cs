@@ -599,12 +599,12 @@ namespace Quoter.DashBoard.Widgets
 
                 if (Global.CurrentSecurity == null) return;
 
-                bool isApprover = Global.CurrentSecurity.TeamSecuritySettings?.CanApproveCompany == true;
-                // The two flags are exclusive: isCompanyApprover is true only when
+                bool isCompanyApprover = Global.CurrentSecurity.TeamSecuritySettings?.CanApproveCompany == true;
+                // The two flags are exclusive: isTeamApprover is true only when
                 // CanApproveCompany is not set.
-                bool isCompanyApprover = !isApprover && Global.CurrentSecurity.TeamSecuritySettings?.CanApprove == true;
+                bool isTeamApprover = !isCompanyApprover && Global.CurrentSecurity.TeamSecuritySettings?.CanApprove == true;
 
-                var quotes = (await Global.Session.ListQuotesForApproval(isApprover, isCompanyApprover)).ToList();
+                var quotes = (await Global.Session.ListQuotesForApproval(isCompanyApprover, isTeamApprover)).ToList();
 
                 // Existing view models are kept. Only quotes with a new QuoteID are added, and
                 // only those missing from the server result are removed.
