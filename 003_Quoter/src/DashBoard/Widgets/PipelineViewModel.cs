@@ -645,8 +645,8 @@ namespace Quoter.DashBoard.Widgets
 
         private void CalculateGraphValues()
         {
-            double d = 0;
-            double a = 0;
+            double draft = 0;
+            double active = 0;
 
             foreach (PipelineQuoteViewModel vm in Quotes)
             {
@@ -655,16 +655,16 @@ namespace Quoter.DashBoard.Widgets
                 {
                     case "Draft":
                         // A null DisplayValue contributes zero.
-                        d += vm.DisplayValue ?? 0;
+                        draft += vm.DisplayValue ?? 0;
                         break;
                     default:
-                        a += vm.DisplayValue ?? 0;
+                        active += vm.DisplayValue ?? 0;
                         break;
                 }
             }
 
-            TotalDraft = d;
-            TotalActive = a;
+            TotalDraft = draft;
+            TotalActive = active;
         }
 
         /// <summary>
