@@ -253,13 +253,13 @@ namespace Quoter.DashBoard.Widgets
             // number falls back to Turnover.
             switch (Properties.QuoterSettings.Settings.PipelineMode)
             {
-                case 0:
+                case (int)PipelineViewMode.Turnover:
                     ViewMode = PipelineViewMode.Turnover;
                     break;
-                case 1:
+                case (int)PipelineViewMode.GP:
                     ViewMode = PipelineViewMode.GP;
                     break;
-                case 4:
+                case (int)PipelineViewMode.Monthly:
                     ViewMode = PipelineViewMode.Monthly;
                     break;
                 default:
