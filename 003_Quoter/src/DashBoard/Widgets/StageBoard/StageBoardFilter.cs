@@ -261,39 +261,39 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         {
             switch (savedFilter.Type)
             {
-                case "myQuotes":
+                case StageBoardSavedFilterTypes.MyQuotes:
                     new MyQuotesFilter().AddToFilters(Filters);
                     break;
-                case "team":
+                case StageBoardSavedFilterTypes.Team:
                     RestoreTeamFilter(savedFilter.TeamId);
                     break;
-                case "tag":
+                case StageBoardSavedFilterTypes.Tag:
                     RestoreTagFilter(savedFilter.TagId);
                     break;
-                case "user":
+                case StageBoardSavedFilterTypes.User:
                     RestoreUserFilter(savedFilter.UserId);
                     break;
-                case "attachedUser":
+                case StageBoardSavedFilterTypes.AttachedUser:
                     RestoreAttachedUserFilter(savedFilter.UserId);
                     break;
-                case "createdFrom":
+                case StageBoardSavedFilterTypes.CreatedFrom:
                     // A date entry with no date is skipped rather than restored as an open range.
                     if (savedFilter.Date.HasValue)
                         new DateFromFilter(savedFilter.Date.Value).AddToFilters(Filters);
                     break;
-                case "createdTo":
+                case StageBoardSavedFilterTypes.CreatedTo:
                     if (savedFilter.Date.HasValue)
                         new DateToFilter(savedFilter.Date.Value).AddToFilters(Filters);
                     break;
-                case "expectedClosureFrom":
+                case StageBoardSavedFilterTypes.ExpectedClosureFrom:
                     if (savedFilter.Date.HasValue)
                         new ExpectedClosureDateFromFilter(savedFilter.Date.Value).AddToFilters(Filters);
                     break;
-                case "expectedClosureTo":
+                case StageBoardSavedFilterTypes.ExpectedClosureTo:
                     if (savedFilter.Date.HasValue)
                         new ExpectedClosureDateToFilter(savedFilter.Date.Value).AddToFilters(Filters);
                     break;
-                case "closurePercent":
+                case StageBoardSavedFilterTypes.ClosurePercent:
                     RestoreClosurePercentFilter(savedFilter.Min, savedFilter.Max);
                     break;
             }

@@ -81,30 +81,30 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             switch (filter)
             {
                 case MyQuotesFilter _:
-                    return new StageBoardSavedFilter { Type = "myQuotes" };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.MyQuotes };
                 case TeamFilter team:
-                    return new StageBoardSavedFilter { Type = "team", TeamId = team.TeamId };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.Team, TeamId = team.TeamId };
                 // Tag, user and attached-user filters are kept only when their id is positive; a
                 // missing object or an id of 0 or less falls to the default case and is not saved.
                 case TaggedWithFilter tag when tag.Tag?.Id > 0:
-                    return new StageBoardSavedFilter { Type = "tag", TagId = tag.Tag.Id };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.Tag, TagId = tag.Tag.Id };
                 case UserFilter user when user.User?.UserID > 0:
-                    return new StageBoardSavedFilter { Type = "user", UserId = user.User.UserID };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.User, UserId = user.User.UserID };
                 case AttachedUserFilter attachedUser when attachedUser.User?.UserID > 0:
-                    return new StageBoardSavedFilter { Type = "attachedUser", UserId = attachedUser.User.UserID };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.AttachedUser, UserId = attachedUser.User.UserID };
                 case DateFromFilter dateFrom:
-                    return new StageBoardSavedFilter { Type = "createdFrom", Date = dateFrom.Date };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.CreatedFrom, Date = dateFrom.Date };
                 case DateToFilter dateTo:
-                    return new StageBoardSavedFilter { Type = "createdTo", Date = dateTo.Date };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.CreatedTo, Date = dateTo.Date };
                 case ExpectedClosureDateFromFilter closureDateFrom:
-                    return new StageBoardSavedFilter { Type = "expectedClosureFrom", Date = closureDateFrom.Date };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.ExpectedClosureFrom, Date = closureDateFrom.Date };
                 case ExpectedClosureDateToFilter closureDateTo:
-                    return new StageBoardSavedFilter { Type = "expectedClosureTo", Date = closureDateTo.Date };
+                    return new StageBoardSavedFilter { Type = StageBoardSavedFilterTypes.ExpectedClosureTo, Date = closureDateTo.Date };
                 // Min and Max are copied as they stand; no range or ordering check is made here.
                 case ClosurePercentFilter closurePercent:
                     return new StageBoardSavedFilter
                     {
-                        Type = "closurePercent",
+                        Type = StageBoardSavedFilterTypes.ClosurePercent,
                         Min = closurePercent.MinClosurePercent,
                         Max = closurePercent.MaxClosurePercent
                     };
