@@ -69,9 +69,9 @@ namespace Quoter.DashBoard.Widgets.StageBoard.Filters
         {
         }
 
-        public ExpectedClosureDateFromFilter(DateTime to)
+        public ExpectedClosureDateFromFilter(DateTime from)
         {
-            Date = to;
+            Date = from;
         }
 
 #pragma warning disable 1591 // xml comment missing
