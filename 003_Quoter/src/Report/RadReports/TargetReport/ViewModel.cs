@@ -310,7 +310,7 @@ namespace Quoter.Report.RadReports.TargetReport
         {
             var previousType = SelectedChartOwner?.TargetType;
             var previousOwner = SelectedChartOwner?.TargetOwner;
-            var hadSelection = SelectedChartOwner == null || SelectedChartOwner.IsAll;
+            var previousWasAllOrNone = SelectedChartOwner == null || SelectedChartOwner.IsAll;
 
             ChartOwnerOptions.Clear();
             var all = new ChartOwnerOption { DisplayName = "All users/teams", IsAll = true };
@@ -332,7 +332,7 @@ namespace Quoter.Report.RadReports.TargetReport
 
             // A null or All selection before the rebuild becomes All. Otherwise the same type and
             // owner pair is looked up again, falling back to All if it no longer exists.
-            SelectedChartOwner = hadSelection
+            SelectedChartOwner = previousWasAllOrNone
                 ? all
                 : ChartOwnerOptions.FirstOrDefault(o => o.TargetType == previousType && o.TargetOwner == previousOwner) ?? all;
         }
