@@ -157,7 +157,7 @@ namespace Quoter.Report.RadReports.GridReport
                continue;
             }
 
-            TimeSpan? dateTime = rowVal switch
+            TimeSpan? rowTimeOfDay = rowVal switch
             {
                DateTime dt => dt.TimeOfDay,
                DateTimeOffset dto => dto.TimeOfDay,
@@ -165,7 +165,7 @@ namespace Quoter.Report.RadReports.GridReport
             };
 
             // Any non-date value disqualifies the whole column.
-            if (dateTime == null)
+            if (rowTimeOfDay == null)
             {
                return false;
             }
@@ -173,13 +173,13 @@ namespace Quoter.Report.RadReports.GridReport
             sawDate = true;
             // For example, 09:00 and 09:00 gives true, while 09:00 and 14:30 gives false. A single
             // dated row gives true.
-            if (timeOfDay != null && timeOfDay != dateTime)
+            if (timeOfDay != null && timeOfDay != rowTimeOfDay)
             {
                return false;
             }
             else
             {
-               timeOfDay = dateTime;
+               timeOfDay = rowTimeOfDay;
             }
          }
 
