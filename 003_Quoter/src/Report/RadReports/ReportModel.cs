@@ -108,8 +108,8 @@ namespace Quoter.Report.RadReports
                     ? user.FirstName + " " + user.Surname
                     : ((OrgChartNodeDivision)node).Label,
             };
-            if (node is OrgChartNodeUser u2)
-                userPoints.Add(u2.UserID, child);
+            if (node is OrgChartNodeUser userNode)
+                userPoints.Add(userNode.UserID, child);
             point.AddPoint(child);
             foreach (OrgChartNodeBase c in node.Children)
             {
