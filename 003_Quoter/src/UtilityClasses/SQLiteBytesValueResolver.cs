@@ -45,8 +45,7 @@ namespace Quoter.UtilityClasses
                     if (reader.HasRows)
                     {
                         reader.Read();
-                        var bytes = reader[0] as byte[];
-                        return bytes;
+                        return reader[0] as byte[];
                     }
 
                     return null;
