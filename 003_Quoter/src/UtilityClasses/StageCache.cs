@@ -40,8 +40,7 @@ namespace Quoter.UtilityClasses
             {
                 try
                 {
-                    var result = (await Global.APIClient.Stages.Get()).ToList();
-                    return result;
+                    return (await Global.APIClient.Stages.Get()).ToList();
                 }
                 catch (Exception)
                 {
