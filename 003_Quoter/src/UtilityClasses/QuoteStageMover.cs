@@ -84,8 +84,7 @@ namespace Quoter.UtilityClasses
                 var stages = await Global.Package.Stages.GetStagesAsync();
                 // This returns null both when no stage has that status and when loading stages
                 // throws, so callers cannot tell those two cases apart.
-                var firstStageInStatus = stages.OrderBy(s => s.Sort).Where(s => s.MainStatus == mainStatus).FirstOrDefault();
-                return firstStageInStatus;
+                return stages.OrderBy(s => s.Sort).Where(s => s.MainStatus == mainStatus).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -176,12 +175,10 @@ namespace Quoter.UtilityClasses
         {
             if (ConfirmationNeeded(sourceStage, destinationStage))
             {
-                bool response = false;
                 // With movingCount 1 the text reads "this quote"; with 3 it reads "these 3
                 // quotes".
                 var messageContent = movingCount == 1 ? "this quote" : $"these {movingCount} quotes";
-                response = await PopupConfirmationDialog(messageContent, destinationStage);
-                return response;
+                return await PopupConfirmationDialog(messageContent, destinationStage);
             }
             else
                 return true;
@@ -301,7 +298,7 @@ namespace Quoter.UtilityClasses
 
         private async Task<int?> RequestAcceptedOptionIndex(qtQuote quote, SytaBex.Models.Quote quoteModel)
         {
-            int? selectedIndex = await Application.Current.Dispatcher.InvokeAsync<int?>(() =>
+            return await Application.Current.Dispatcher.InvokeAsync<int?>(() =>
             {
                 QuoteAcceptanceDialog acceptanceDialog = new QuoteAcceptanceDialog();
                 acceptanceDialog.Owner = Global.TheMainWindow;
@@ -318,7 +315,6 @@ namespace Quoter.UtilityClasses
                     return null;
             }
             );
-            return selectedIndex;
         }
 
         private async Task<bool> RejectQuote(int quoteId, string quoteNumber, Stage destinationStage)
@@ -349,14 +345,13 @@ namespace Quoter.UtilityClasses
             try
             {
                 var newStatus = Enum.Parse<SytaBex.Models.QuoteStatusEnum>(destinationStage.MainStatus);
-                var quoteFull = await Global.APIClient.Quotes.SetStatus(idQuote, new StatusChange()
+                return await Global.APIClient.Quotes.SetStatus(idQuote, new StatusChange()
                 {
                     Status = newStatus,
                     StatusMessage = statusMessage,
                     RejectionDescription = rejectionDescription,
                     AcceptedOptionIndex = acceptedOptionIndex,
                 });
-                return quoteFull;
             }
             catch (APICommunicationException ex)
             {
