@@ -408,9 +408,7 @@ namespace Quoter.QuoteView.Memos
 				if (string.IsNullOrWhiteSpace(key))
 					return false;
 
-				var settingsBool = Global.Package != null && PackageSettings.GetSetting(Global.Package, key, false);
-
-				return settingsBool;
+				return Global.Package != null && PackageSettings.GetSetting(Global.Package, key, false);
 			}
 		}
 
