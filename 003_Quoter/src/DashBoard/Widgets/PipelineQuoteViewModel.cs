@@ -504,7 +504,7 @@ namespace Quoter.DashBoard.Widgets
         {
             try
             {
-                var result = await Global.APIClient.Quotes.SetReference(this.QuoteID, reference);
+                await Global.APIClient.Quotes.SetReference(this.QuoteID, reference);
             }
             catch (SytaBex.ClientAPI.Exceptions.APICommunicationException apiEx)
             {
