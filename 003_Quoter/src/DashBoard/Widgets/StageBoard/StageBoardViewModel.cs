@@ -615,8 +615,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
       try
         {
         // Get archived quotes with tags
-        IEnumerable<QuoteHeaderWithTags> quoteHeadersEnumerable = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.Archived);
-        IEnumerable<QuoteHeaderWithTags> quoteHeadersArchived = quoteHeadersEnumerable;
+        IEnumerable<QuoteHeaderWithTags> quoteHeadersArchived = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.Archived);
 
         token.ThrowIfCancellationRequested();
 
