@@ -476,12 +476,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
           Quotes.Clear();
 
           // Set Quotes — Tags already baked into each QuoteHeaderWithTags
-          foreach (StageBoardQuoteViewModel quote in quoteHeaders.Select(quote => new
-          {
-            quote,
-            vm = new StageBoardQuoteViewModel(quote),
-          })
-          .Select(a => a.vm))
+          foreach (StageBoardQuoteViewModel quote in quoteHeaders.Select(quote => new StageBoardQuoteViewModel(quote)))
             {
             this.Quotes.Add(quote);
             }
@@ -628,12 +623,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
           // Add each new quote VM to collection
           foreach (StageBoardQuoteViewModel quote in quoteHeadersArchived
             .Where(quote => !Quotes.Any(q => q.QuoteNumber == quote.QuoteNumber))
-            .Select(quote => new
-            {
-              quote,
-              vm = new StageBoardQuoteViewModel(quote),
-            })
-            .Select(a => a.vm))
+            .Select(quote => new StageBoardQuoteViewModel(quote)))
             {
             this.Quotes.Add(quote);
             }
