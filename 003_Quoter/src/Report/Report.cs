@@ -138,8 +138,7 @@ namespace Quoter.Report
                 {
                     // Each row must be a JSON object string. One malformed row throws, and the
                     // catch clears the chart.
-                    var jsonrows = rows.Select(JObject.Parse).Cast<object>().ToArray();
-                    m_RawData = jsonrows;
+                    m_RawData = rows.Select(JObject.Parse).Cast<object>().ToArray();
                     GotoLevel(0, null);
                     NotifyReportDataRefreshed();
                 }
