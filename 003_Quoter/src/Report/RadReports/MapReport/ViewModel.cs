@@ -112,8 +112,7 @@ public class ViewModel : ReportBase
                         qi.SalesValue = jsonObject.Property("averagesalesprice").Value.ToString().SafeToDouble();
                         qi.GPValue = jsonObject.Property("averagegrossprofit").Value.ToString().SafeToDouble();
                         qi.TeamName = jsonObject.Property("teamname").Value.ToString();
-                        var coords = new Location(jsonObject.Property("latitude").Value.ToString().SafeToDouble(), jsonObject.Property("longitude").Value.ToString().SafeToDouble());
-                        qi.Coordinates = coords;
+                        qi.Coordinates = new Location(jsonObject.Property("latitude").Value.ToString().SafeToDouble(), jsonObject.Property("longitude").Value.ToString().SafeToDouble());
                         qi.ZoomRange = new ZoomRange(3, 18);
                         qi.BaseZoomLevel = 10;
                         qi.PointRadius = PointRadius;
