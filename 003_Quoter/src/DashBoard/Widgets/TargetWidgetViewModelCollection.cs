@@ -495,7 +495,7 @@ namespace Quoter.DashBoard.Widgets
 					targetvm.PropertyChanged += OnChildTarget_PropertyChanged;
 
 					// Personal gauges pass the user id here, and team gauges pass the team id.
-					targetvm.RefreshCurrentTargetValue((userId != 0) ? userId : (int)team.idTeam);
+					targetvm.RefreshCurrentTargetValue((userId != 0) ? userId : team.idTeam);
 				}
 			}
 		}
