@@ -135,7 +135,7 @@ public class ViewModel : ReportBase
             // Leaves NeedsRefresh set so the next Refresh fetches again. IsBusy is reset on every
             // path by the finally block.
             NeedsRefresh = true;
-            Status = "An error occurred formatting the data. " + ex.Message.ToString();
+            Status = "An error occurred formatting the data. " + ex.Message;
         }
         finally { IsBusy = false; }
     } // End of Task_FetchData method
