@@ -47,7 +47,6 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         }
 
         CombinedDragState _currentCombinedState = new CombinedDragState();
-        bool _cancelDrop = false;
         readonly AsyncLocal<CombinedDragState> _commitState = new AsyncLocal<CombinedDragState>();
 
         /// <summary>
@@ -153,16 +152,12 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         {
             this._currentCombinedState.SourceState = state as TaskBoardColumnDragDropState;
 
-            // The flag is reset after each completion, so it only affects one drag.
-            if (!_cancelDrop && !this._currentCombinedState.MustCancel) base.DragDropCompleted(state);
-            _cancelDrop = false;
+            if (!this._currentCombinedState.MustCancel) base.DragDropCompleted(state);
         }
 
         public override void DragDropCanceled(DragDropState state)
         {
-            // Resets both the flag and the stored states so the next drag starts without leftovers
-            // from this one.
-            _cancelDrop = false;
+            // Resets the stored states so the next drag starts without leftovers from this one.
             _currentCombinedState = new CombinedDragState();
             base.DragDropCanceled(state);
         }
