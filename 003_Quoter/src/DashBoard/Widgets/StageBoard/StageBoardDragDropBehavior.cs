@@ -262,10 +262,10 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             if (sourceStage.MainStatus == destinationStage.MainStatus) return false;
             switch (destinationStage.MainStatus)
             {
-                case "Draft": return sourceStage.MainStatus == "Accepted";
-                case "Active": return sourceStage.MainStatus == "Accepted";
-                case "Accepted": return true;
-                case "Rejected": return true;
+                case nameof(QuoteStatusEnum.Draft): return sourceStage.MainStatus == nameof(QuoteStatusEnum.Accepted);
+                case nameof(QuoteStatusEnum.Active): return sourceStage.MainStatus == nameof(QuoteStatusEnum.Accepted);
+                case nameof(QuoteStatusEnum.Accepted): return true;
+                case nameof(QuoteStatusEnum.Rejected): return true;
                 default: return false;
             }
         }
