@@ -16,7 +16,7 @@ namespace Quoter.UtilityClasses
         private string _Interval = Minutes;
 
         /// <summary>
-        /// The unit names must match the string cases in CalculateRelativeDate.
+        /// The same unit names are the cases of CalculateRelativeDate.
         /// </summary>
         public IEnumerable<string> Intervals => new[] { Minutes, Hours, Days };
 
@@ -60,9 +60,9 @@ namespace Quoter.UtilityClasses
         {
             return Interval switch
             {
-                "minutes" => fromDate.AddMinutes(-1 * Value),
-                "hours" => fromDate.AddHours(-1 * Value),
-                "days" => fromDate.AddDays(-1 * Value),
+                Minutes => fromDate.AddMinutes(-1 * Value),
+                Hours => fromDate.AddHours(-1 * Value),
+                Days => fromDate.AddDays(-1 * Value),
                 _ => fromDate,
             };
         }
