@@ -253,13 +253,13 @@ namespace Quoter.DashBoard.Widgets
             // number falls back to Turnover.
             switch (Properties.QuoterSettings.Settings.PipelineMode)
             {
-                case 0:
+                case (int)PipelineViewMode.Turnover:
                     ViewMode = PipelineViewMode.Turnover;
                     break;
-                case 1:
+                case (int)PipelineViewMode.GP:
                     ViewMode = PipelineViewMode.GP;
                     break;
-                case 4:
+                case (int)PipelineViewMode.Monthly:
                     ViewMode = PipelineViewMode.Monthly;
                     break;
                 default:
@@ -277,10 +277,10 @@ namespace Quoter.DashBoard.Widgets
 
             // Approvals are polled only for users who require approval, can approve, or can
             // approve company-wide.
-            bool canApproveAndContactsLoaded = Global.CurrentSecurity?.TeamSecuritySettings?.RequiresApproval == true
+            bool usesApprovals = Global.CurrentSecurity?.TeamSecuritySettings?.RequiresApproval == true
                 || Global.CurrentSecurity?.TeamSecuritySettings?.CanApprove == true || Global.CurrentSecurity?.TeamSecuritySettings?.CanApproveCompany == true;
 
-            if (canApproveAndContactsLoaded)
+            if (usesApprovals)
             {
                 // The first approval load runs after 5 seconds, then every 2 minutes.
                 m_approvaltimer = new Timer(UpdateApprovalQuotes, null, 5000, ApprovalUpdateInterval);
@@ -599,12 +599,12 @@ namespace Quoter.DashBoard.Widgets
 
                 if (Global.CurrentSecurity == null) return;
 
-                bool isApprover = Global.CurrentSecurity.TeamSecuritySettings?.CanApproveCompany == true;
-                // The two flags are exclusive: isCompanyApprover is true only when
+                bool isCompanyApprover = Global.CurrentSecurity.TeamSecuritySettings?.CanApproveCompany == true;
+                // The two flags are exclusive: isTeamApprover is true only when
                 // CanApproveCompany is not set.
-                bool isCompanyApprover = !isApprover && Global.CurrentSecurity.TeamSecuritySettings?.CanApprove == true;
+                bool isTeamApprover = !isCompanyApprover && Global.CurrentSecurity.TeamSecuritySettings?.CanApprove == true;
 
-                var quotes = (await Global.Session.ListQuotesForApproval(isApprover, isCompanyApprover)).ToList();
+                var quotes = (await Global.Session.ListQuotesForApproval(isCompanyApprover, isTeamApprover)).ToList();
 
                 // Existing view models are kept. Only quotes with a new QuoteID are added, and
                 // only those missing from the server result are removed.
@@ -645,8 +645,8 @@ namespace Quoter.DashBoard.Widgets
 
         private void CalculateGraphValues()
         {
-            double d = 0;
-            double a = 0;
+            double draft = 0;
+            double active = 0;
 
             foreach (PipelineQuoteViewModel vm in Quotes)
             {
@@ -655,16 +655,16 @@ namespace Quoter.DashBoard.Widgets
                 {
                     case "Draft":
                         // A null DisplayValue contributes zero.
-                        d += vm.DisplayValue ?? 0;
+                        draft += vm.DisplayValue ?? 0;
                         break;
                     default:
-                        a += vm.DisplayValue ?? 0;
+                        active += vm.DisplayValue ?? 0;
                         break;
                 }
             }
 
-            TotalDraft = d;
-            TotalActive = a;
+            TotalDraft = draft;
+            TotalActive = active;
         }
 
         /// <summary>

@@ -476,12 +476,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
           Quotes.Clear();
 
           // Set Quotes — Tags already baked into each QuoteHeaderWithTags
-          foreach (StageBoardQuoteViewModel quote in quoteHeaders.Select(quote => new
-          {
-            quote,
-            vm = new StageBoardQuoteViewModel(quote),
-          })
-          .Select(a => a.vm))
+          foreach (StageBoardQuoteViewModel quote in quoteHeaders.Select(quote => new StageBoardQuoteViewModel(quote)))
             {
             this.Quotes.Add(quote);
             }
@@ -615,8 +610,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
       try
         {
         // Get archived quotes with tags
-        IEnumerable<QuoteHeaderWithTags> quoteHeadersEnumerable = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.Archived);
-        IEnumerable<QuoteHeaderWithTags> quoteHeadersArchived = quoteHeadersEnumerable;
+        IEnumerable<QuoteHeaderWithTags> quoteHeadersArchived = await Global.APIClient.Quotes.AllWithTags(QuotesRespository.ArchivalStatus.Archived);
 
         token.ThrowIfCancellationRequested();
 
@@ -629,12 +623,7 @@ public class StageBoardViewModel : ViewModel, IDisposable
           // Add each new quote VM to collection
           foreach (StageBoardQuoteViewModel quote in quoteHeadersArchived
             .Where(quote => !Quotes.Any(q => q.QuoteNumber == quote.QuoteNumber))
-            .Select(quote => new
-            {
-              quote,
-              vm = new StageBoardQuoteViewModel(quote),
-            })
-            .Select(a => a.vm))
+            .Select(quote => new StageBoardQuoteViewModel(quote)))
             {
             this.Quotes.Add(quote);
             }

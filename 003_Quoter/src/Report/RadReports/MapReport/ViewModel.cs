@@ -112,8 +112,7 @@ public class ViewModel : ReportBase
                         qi.SalesValue = jsonObject.Property("averagesalesprice").Value.ToString().SafeToDouble();
                         qi.GPValue = jsonObject.Property("averagegrossprofit").Value.ToString().SafeToDouble();
                         qi.TeamName = jsonObject.Property("teamname").Value.ToString();
-                        var coords = new Location(jsonObject.Property("latitude").Value.ToString().SafeToDouble(), jsonObject.Property("longitude").Value.ToString().SafeToDouble());
-                        qi.Coordinates = coords;
+                        qi.Coordinates = new Location(jsonObject.Property("latitude").Value.ToString().SafeToDouble(), jsonObject.Property("longitude").Value.ToString().SafeToDouble());
                         qi.ZoomRange = new ZoomRange(3, 18);
                         qi.BaseZoomLevel = 10;
                         qi.PointRadius = PointRadius;
@@ -136,7 +135,7 @@ public class ViewModel : ReportBase
             // Leaves NeedsRefresh set so the next Refresh fetches again. IsBusy is reset on every
             // path by the finally block.
             NeedsRefresh = true;
-            Status = "An error occurred formatting the data. " + ex.Message.ToString();
+            Status = "An error occurred formatting the data. " + ex.Message;
         }
         finally { IsBusy = false; }
     } // End of Task_FetchData method
