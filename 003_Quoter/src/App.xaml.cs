@@ -252,8 +252,7 @@ namespace Quoter
         private bool ResyncIfIdle()
         {
             var idle = IdleMinutes();
-            const int oureSyncMins = 240;
-            if (idle >= oureSyncMins)
+            if (idle >= Global.IdleResyncTime)
             {
                 if (Global.Session.UserID != 0)
                 {
@@ -262,7 +261,7 @@ namespace Quoter
                     var lastPackageAccessTime = Global.Package.LastPackageResyncAttempt;
                     var timeSinceLastPackageAccess = DateTime.Now - lastPackageAccessTime;
 
-                    if (timeSinceLastPackageAccess.TotalMinutes > oureSyncMins)
+                    if (timeSinceLastPackageAccess.TotalMinutes > Global.IdleResyncCheckInterval)
                     {
                         Logger.Debug("Resyncing due to inactivity, last resync was {0} minutes ago", timeSinceLastPackageAccess.TotalMinutes);
 
