@@ -319,8 +319,7 @@ namespace Quoter
         private int IdleMinutes()
         {
             DateTime lastActivity = Global.LastUserActivity;
-            var IdleMinutes = (int)Math.Floor((DateTime.Now - lastActivity).TotalMinutes);
-            return IdleMinutes;
+            return (int)Math.Floor((DateTime.Now - lastActivity).TotalMinutes);
         }
 
 
