@@ -160,14 +160,14 @@ namespace Quoter
                         new EventHandler<QuoterWebService.RequestPasswordResetCompletedEventArgs>(OnRequestResetPasswordComplete);
 
 
-                    int iMilitoMegabyte = 1024 * 1024 * 32;
+                    int iBufferSize = 1024 * 1024 * 32;
 
                     var oBinding = (BasicHttpBinding)Service.Endpoint.Binding;
 
                     // increase the buffer sizes to 32 MB:
                     oBinding.MaxReceivedMessageSize =
                             oBinding.MaxBufferSize =
-                                oBinding.ReaderQuotas.MaxArrayLength = iMilitoMegabyte;
+                                oBinding.ReaderQuotas.MaxArrayLength = iBufferSize;
 
                     Service.Endpoint.Binding.ReceiveTimeout =
                         oBinding.SendTimeout = TimeSpan.FromMinutes(5);
