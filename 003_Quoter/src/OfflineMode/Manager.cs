@@ -223,8 +223,8 @@ namespace Quoter.OfflineMode
 
                     foreach (var pair in users)
                     {
-                        ((SQLiteParameter)cmd.Parameters["@uniqueid"]).Value = pair.Key;
-                        ((SQLiteParameter)cmd.Parameters["@iduser"]).Value = pair.Value.idUser;
+                        cmd.Parameters["@uniqueid"].Value = pair.Key;
+                        cmd.Parameters["@iduser"].Value = pair.Value.idUser;
 
                         using (var reader = cmd.ExecuteReader())
                         {
@@ -411,8 +411,8 @@ namespace Quoter.OfflineMode
                     cmd.Parameters.AddWithValue("@fiduser", null);
                     foreach (var pair in items)
                     {
-                        ((SQLiteParameter)cmd.Parameters["@uniqueid"]).Value = pair.Key;
-                        ((SQLiteParameter)cmd.Parameters["@fiduser"]).Value = pair.Value;
+                        cmd.Parameters["@uniqueid"].Value = pair.Key;
+                        cmd.Parameters["@fiduser"].Value = pair.Value;
                         cmd.ExecuteNonQuery();
                     }
 
