@@ -176,7 +176,7 @@ namespace Quoter
 
         public static object? GetSourceBox(DependencyObject obj)
         {
-            return (object?)obj.GetValue(SourceBoxProperty);
+            return obj.GetValue(SourceBoxProperty);
         }
 
         public static void SetSourceBox(DependencyObject obj, object? value)
@@ -187,7 +187,7 @@ namespace Quoter
         private static void OnSourceBoxChanged(DependencyObject source_control, DependencyPropertyChangedEventArgs eventArgs)
         {
             if (source_control == null || eventArgs.NewValue == null) return;
-            object d = (object)eventArgs.NewValue;
+            object d = eventArgs.NewValue;
             if (d is RadSQLiteAutoCompleteBox box) {
                 RadSQLiteAutoCompleteBox sqLiteAutoCompleteBox = box;
                 sqLiteAutoCompleteBox.SelectionChanged += delegate (object o, SelectionChangedEventArgs e) {
@@ -238,7 +238,7 @@ namespace Quoter
         public static void OnSelectSetValue(DependencyObject element, FormattingDataRow? row)
         {
             // An element without a population field does nothing.
-            string? field = ((object)element.GetValue(RadSQLiteAutoCompleteBox.SQLiteFormPopulationFieldProperty)).SafeToString();
+            string? field = element.GetValue(RadSQLiteAutoCompleteBox.SQLiteFormPopulationFieldProperty).SafeToString();
             if (!string.IsNullOrEmpty(field))
             {
                 try
