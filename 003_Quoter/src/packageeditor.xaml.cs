@@ -161,9 +161,9 @@ public partial class PackageEditorWindow
         // Load resources
         txtWindowTitle.Text = Global.Package.GetResourceText("Title", qtPackageResource.PackageResouceType.System);
         txtAppName.Text = Global.Package.GetResourceText("AppName", qtPackageResource.PackageResouceType.System);
-        imgBackground.Source = (ImageSource) Global.Package.GetResourceImage("BackgroundImage",
+        imgBackground.Source = Global.Package.GetResourceImage("BackgroundImage",
             qtPackageResource.PackageResouceType.System);
-        imgIcon.Source = (ImageSource) Global.Package.GetResourceImage("AppIcon",
+        imgIcon.Source = Global.Package.GetResourceImage("AppIcon",
             qtPackageResource.PackageResouceType.System);
         txtOpacity.Text = Global.Package.GetResourceText("BackgroundOpacity",
             qtPackageResource.PackageResouceType.System);
@@ -174,7 +174,7 @@ public partial class PackageEditorWindow
             out stretch);
         chkStretch.IsChecked = stretch;
         
-        companyLogo_Image.Source = (ImageSource) Global.Package.GetResourceImage("CompanyLogo",
+        companyLogo_Image.Source = Global.Package.GetResourceImage("CompanyLogo",
             qtPackageResource.PackageResouceType.System);
         txtCompanyName.Text = Global.Package.GetResourceText("CompanyName", qtPackageResource.PackageResouceType.System);
         txtRegisteredName.Text = Global.Package.GetSetting<string>("RegisteredName");
@@ -1709,7 +1709,7 @@ public partial class PackageEditorWindow
                 propertyName = propertyName.Substring(0, propertyName.IndexOf('['));                    
             }
                 
-            PropertyInfo propInfo = ((Type)cellInfo.Item.GetType()).GetProperty(propertyName);
+            PropertyInfo propInfo = cellInfo.Item.GetType().GetProperty(propertyName);
             var item = propInfo?.GetValue(cellInfo.Item);
                 
             // Factor columns write straight into the FactorLevels entry, and only when the pasted
