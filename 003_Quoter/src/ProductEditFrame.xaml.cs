@@ -887,13 +887,13 @@ namespace Quoter
                 {
                     qtProduct p1 = null;
                     if (product is qtProductCheck)
-                        p1 = new qtProductCheck((qtProduct)(product as qtProductCheck));
+                        p1 = new qtProductCheck(product as qtProductCheck);
                     if (product is qtProductCombo)
-                        p1 = new qtProductCombo((qtProduct)(product as qtProductCombo));
+                        p1 = new qtProductCombo(product as qtProductCombo);
                     if (product is qtProductLabel)
-                        p1 = new qtProductLabel((qtProduct)(product as qtProductLabel));
+                        p1 = new qtProductLabel(product as qtProductLabel);
                     if (product is qtProductRadio)
-                        p1 = new qtProductRadio((qtProduct)(product as qtProductRadio));
+                        p1 = new qtProductRadio(product as qtProductRadio);
                     if (p1 == null)
                     {
                         if (product is qtProduct)
@@ -1310,7 +1310,7 @@ namespace Quoter
 
             qtProduct gridProduct = null;
 
-            DependencyObject originalSource = ((RoutedEventArgs)args).OriginalSource as DependencyObject;
+            DependencyObject originalSource = args.OriginalSource as DependencyObject;
             if (originalSource != null)
             {
                 FrameworkElement sourceElement = null;
