@@ -70,7 +70,7 @@ namespace Quoter
             
             for (int i = 0; i < m_Children.Count; i++)
             {
-                p = (testProd)m_Children[i];
+                p = m_Children[i];
                 // Radio detection compares the full runtime type name, so only exact testProdRadio
                 // instances count as radio; a subclass of testProdRadio would sort like any other
                 // option.
@@ -78,7 +78,7 @@ namespace Quoter
                 {
                     for (int j = i+1; j < m_Children.Count; j++)
                     {
-                        pOther = (testProd)m_Children[j];
+                        pOther = m_Children[j];
                         if (pOther.GetType().ToString() == "Quoter.testProdRadio")
                         {
                             // Pulls the first radio found after position i up to position i, ahead
