@@ -45,8 +45,7 @@ namespace Quoter
                 // Closing the reader also closes the source stream. Only the copied bytes are used
                 // after this.
                 b.Close();
-                System.IO.Stream stream2 = ImageFromBytes(baImage, dimensions);
-                return stream2;
+                return ImageFromBytes(baImage, dimensions);
             }
             else
             {
