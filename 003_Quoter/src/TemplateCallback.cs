@@ -217,9 +217,9 @@ namespace Quoter
             }
 
             Uri imgUri1 = new Uri("/img/No_image.png", UriKind.Relative);
-            StreamResourceInfo i2 = Application.GetResourceStream(imgUri1);
-            Image i3 = new Image(i2.Stream);
-            return i3.Stream;
+            StreamResourceInfo sri = Application.GetResourceStream(imgUri1);
+            Image noImage = new Image(sri.Stream);
+            return noImage.Stream;
         }
 
         /// <summary>
