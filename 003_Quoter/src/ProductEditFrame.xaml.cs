@@ -763,10 +763,10 @@ namespace Quoter
 
         private void lstOptions_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ListViewItem lvz = ExtMethod.GetContainerAtPoint<ListViewItem>(lstOptions, e.GetPosition(lstOptions));
-            if (lvz != null)
+            ListViewItem lvi = ExtMethod.GetContainerAtPoint<ListViewItem>(lstOptions, e.GetPosition(lstOptions));
+            if (lvi != null)
             {
-                lstOptions.DataContext = lvz.DataContext;
+                lstOptions.DataContext = lvi.DataContext;
             }
             else
             {
