@@ -45,8 +45,7 @@ namespace Quoter
                 // Closing the reader also closes the source stream. Only the copied bytes are used
                 // after this.
                 b.Close();
-                System.IO.Stream stream2 = ImageFromBytes(baImage, dimensions);
-                return stream2;
+                return ImageFromBytes(baImage, dimensions);
             }
             else
             {
@@ -218,9 +217,9 @@ namespace Quoter
             }
 
             Uri imgUri1 = new Uri("/img/No_image.png", UriKind.Relative);
-            StreamResourceInfo i2 = Application.GetResourceStream(imgUri1);
-            Image i3 = new Image(i2.Stream);
-            return i3.Stream;
+            StreamResourceInfo sri = Application.GetResourceStream(imgUri1);
+            Image noImage = new Image(sri.Stream);
+            return noImage.Stream;
         }
 
         /// <summary>
