@@ -6,12 +6,12 @@ namespace Quoter.DragDropAdorners
     /// <summary>
     /// Interaction logic for OptionLabelDragDropAdorner.xaml
     /// </summary>
-    public partial class OptionRearrangeProductDragDropAdorner : DragDropAdornerBase
+    public partial class OptionLabelDragDropAdorner : DragDropAdornerBase
     {
         /// <summary>
-        /// Creates the adorner and loads its XAML layout for dragging products to rearrange them.
+        /// Creates the adorner and loads its XAML layout for dragging option labels.
         /// </summary>
-        public OptionRearrangeProductDragDropAdorner()
+        public OptionLabelDragDropAdorner()
         {
             InitializeComponent();
         }

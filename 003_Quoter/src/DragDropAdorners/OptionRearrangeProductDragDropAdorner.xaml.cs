@@ -6,12 +6,12 @@ namespace Quoter.DragDropAdorners
     /// <summary>
     /// Interaction logic for OptionRearrangeProductDragDropAdorner.xaml
     /// </summary>
-    public partial class OptionLabelDragDropAdorner : DragDropAdornerBase
+    public partial class OptionRearrangeProductDragDropAdorner : DragDropAdornerBase
     {
         /// <summary>
-        /// Creates the adorner and loads its XAML layout for dragging option labels.
+        /// Creates the adorner and loads its XAML layout for dragging products to rearrange them.
         /// </summary>
-        public OptionLabelDragDropAdorner()
+        public OptionRearrangeProductDragDropAdorner()
         {
             InitializeComponent();
         }
