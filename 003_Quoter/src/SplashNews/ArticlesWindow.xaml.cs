@@ -20,7 +20,7 @@ namespace Quoter.SplashNews
 
 		public static object GetHtmlPageContent(DependencyObject obj)
 		{
-			return (object)obj.GetValue(HtmlPageContentProperty);
+			return obj.GetValue(HtmlPageContentProperty);
 		}
 
 		public static void SetHtmlPageContent(DependencyObject obj, object value)
