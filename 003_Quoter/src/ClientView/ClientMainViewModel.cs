@@ -298,13 +298,13 @@ namespace Quoter.ClientView
             if (SelectedClient == null) return;
             // Any unrecognised sort option falls back to newest-first by creation date.
             if (SelectedMemoSortOption == "Date")
-                ((ObservableCollection<MemoViewModel>)SelectedClient.Memos).Sort(x => x.Memo.Created, MyExtensions.OrderByDirection.Descending);
+                SelectedClient.Memos.Sort(x => x.Memo.Created, MyExtensions.OrderByDirection.Descending);
             else if (SelectedMemoSortOption == "Type")
-                ((ObservableCollection<MemoViewModel>)SelectedClient.Memos).Sort(x => $"{x.MemoType} {x.ReminderType}", MyExtensions.OrderByDirection.Ascending);
+                SelectedClient.Memos.Sort(x => $"{x.MemoType} {x.ReminderType}", MyExtensions.OrderByDirection.Ascending);
             else if (SelectedMemoSortOption == "User")
-                ((ObservableCollection<MemoViewModel>)SelectedClient.Memos).Sort(x => x.Memo.UserName, MyExtensions.OrderByDirection.Ascending);
+                SelectedClient.Memos.Sort(x => x.Memo.UserName, MyExtensions.OrderByDirection.Ascending);
             else
-                ((ObservableCollection<MemoViewModel>)SelectedClient.Memos).Sort(x => x.Memo.Created, MyExtensions.OrderByDirection.Descending);
+                SelectedClient.Memos.Sort(x => x.Memo.Created, MyExtensions.OrderByDirection.Descending);
         }
 
         private void ApplyMemoTypeFilterToSelectedClient()
