@@ -894,7 +894,7 @@ namespace Quoter.Database
                         {
                             qtPackageResource package_resource = new();
                             package_resource.Name = reader["Resource"].ToString();
-                            package_resource.Type = (qtPackageResource.PackageResouceType)reader["Type"].ToEnum<qtPackageResource.PackageResouceType>();
+                            package_resource.Type = reader["Type"].ToEnum<qtPackageResource.PackageResouceType>();
                             package_resource.Text = reader["Text"].ToString();
                             if (!reader.IsDBNull(reader.GetOrdinal("Image")))
                             {
