@@ -220,7 +220,7 @@ namespace Quoter.Services
                 return null;
 
             EnsureLookups();
-            return optionsByName.TryGetValue(name, out var option) ? option as qtOption : null;
+            return optionsByName.TryGetValue(name, out var option) ? option : null;
         }
 
         private PaymentOption? FindPaymentOption(string? optionName, string? name)
@@ -229,7 +229,7 @@ namespace Quoter.Services
                 return null;
 
             EnsureLookups();
-            return paymentOptionsByName.TryGetValue((optionName, name), out var option) ? option as PaymentOption : null;
+            return paymentOptionsByName.TryGetValue((optionName, name), out var option) ? option : null;
         }
 
         private qtProduct? FindProduct(string? uniqueId)
@@ -238,7 +238,7 @@ namespace Quoter.Services
                 return null;
 
             EnsureLookups();
-            return productsByUniqueId.TryGetValue(uniqueId, out var product) ? product as qtProduct : null;
+            return productsByUniqueId.TryGetValue(uniqueId, out var product) ? product : null;
         }
 
         public void ClearAllMessages()
