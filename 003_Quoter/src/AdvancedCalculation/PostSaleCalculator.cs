@@ -380,7 +380,7 @@ namespace Quoter.AdvancedCalculation
 					ConstantExpression expression = ((RadExpression)context.Arguments[2]).GetValueAsNonArrayConstantExpression(false);
 					// col_index_num is 1-based as in Excel; it is made 0-based below, so 1 returns
 					// the lookup column itself.
-					index_number = ((RadExpression)expression).IntegerValue();
+					index_number = expression.IntegerValue();
 				}
 				else
 				{
@@ -388,7 +388,7 @@ namespace Quoter.AdvancedCalculation
 				}
 
 				index_number--;
-				string value = ((RadExpression)lookup_value).GetValueAsString();
+				string value = lookup_value.GetValueAsString();
 				CellReferenceRange range = null;
 				CellReferenceRangeExpression expression1;
 				// Only the first range of the reference is searched.
