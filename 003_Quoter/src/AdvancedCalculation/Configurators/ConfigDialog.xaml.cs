@@ -539,7 +539,6 @@ namespace Quoter.AdvancedCalculation.Configurators
             var cell = sheet.Cells[new Telerik.Documents.Spreadsheet.Model.CellIndex(row, col)];
             var formatVal = cell.GetFormat();
             var format = formatVal.Value;
-            var cellValue = cell.GetValue();
             var c = sheet.Cells[row, col].GetValue().Value;
             if (c.ResultValueType == CellValueType.Empty) return 0;
             if (c.ValueType == CellValueType.Number && format.FormatStringInfo.Category == Telerik.Documents.Spreadsheet.Formatting.FormatStrings.FormatStringCategory.Percentage)
@@ -548,7 +547,7 @@ namespace Quoter.AdvancedCalculation.Configurators
 
                 // A percentage cell stores the fraction (1.5% is stored as 0.015),
                 // so multiply by 100 to return the value as displayed.
-                return ((double)(num.Value * 100));
+                return num.Value * 100;
             }
             else if (c.ValueType == CellValueType.Number)
             {
