@@ -588,7 +588,7 @@ namespace Quoter.Leads
 
             var win = new RejectionReason(Quoter.RejectionReason.RejectionType.Lead)
             {
-                Owner = (System.Windows.Controls.ContentControl)Global.TheMainWindow.ParentOfType<Window>()
+                Owner = Global.TheMainWindow.ParentOfType<Window>()
             };
             // The dialog blocks until closed. Only a true DialogResult counts as confirmed.
             win.ShowDialog();
