@@ -130,8 +130,6 @@ namespace Quoter.ServerQuoteBrowser
       var source = PresentationSource.FromVisual(this);
       if (source != null)
       {
-        double dpiX = 96.0 * source.CompositionTarget.TransformToDevice.M11;
-        double dpiY = 96.0 * source.CompositionTarget.TransformToDevice.M22;
         return source.CompositionTarget.TransformToDevice.M11;
       }
       else
