@@ -138,7 +138,6 @@ namespace Quoter.ProductEditing
             int index = IndexOf(item);
             int newParent = item.ParentCount + 1;
             qtProduct newParentCandidate = this[index - 1];
-            qtProduct topProduct = newParentCandidate;
 
             // traverse upwards through hierarchy, looking for acceptable parent
             while (newParentCandidate.ParentCount >= newParent)
