@@ -57,16 +57,14 @@ namespace Quoter.Services
                     {
                         if (product.ProductImageData == null)
                             return null;
-                        var imageStream = new MemoryStream(product.ProductImageData);
-                        return imageStream;
+                        return new MemoryStream(product.ProductImageData);
                     }
 
                     foreach(var xtra in product.AttachedImages)
                     {
                         if (xtra.ImageID == name)
                         {
-                            var xtraImageStream = new MemoryStream(xtra.ImageData);
-                            return xtraImageStream;
+                            return new MemoryStream(xtra.ImageData);
                         }
                         
                     }
@@ -85,8 +83,7 @@ namespace Quoter.Services
                     {
                         try
                         {
-                            var attachStream = new MemoryStream(System.IO.File.ReadAllBytes(attachment.LocalFile!));
-                            return attachStream;
+                            return new MemoryStream(System.IO.File.ReadAllBytes(attachment.LocalFile!));
                         }
                         catch (Exception)
                         {
@@ -140,8 +137,7 @@ namespace Quoter.Services
                 {
                     if (child.ProductImageData == null)
                         return null;
-                    var childProdImageStream = new MemoryStream(child.ProductImageData);
-                    return childProdImageStream;
+                    return new MemoryStream(child.ProductImageData);
                 }
                 var nestedImage = GetChildProductImage(name, child);
                 if (nestedImage != null)
