@@ -226,8 +226,7 @@ namespace Quoter.AdvancedCalculation.Configurators
                     return null;
                 }
 
-                var configWorkbookOnline = await Global.APIClient.Attachments.GetConfigWorkbookForProduct(m_product.idQuoteProduct);
-                return configWorkbookOnline;
+                return await Global.APIClient.Attachments.GetConfigWorkbookForProduct(m_product.idQuoteProduct);
             }
             catch (NotFoundException )
             {
