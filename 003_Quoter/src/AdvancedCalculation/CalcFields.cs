@@ -61,8 +61,7 @@ namespace Quoter.AdvancedCalculation
 		{
 			// Only fields with a direction are written, and FromString leaves the rest at their
 			// defaults.
-			var toSerialize = JsonConvert.SerializeObject(CalculationFields.Where(cf => cf.Direction != CalcFieldDirection.None));
-			return toSerialize;  
+			return JsonConvert.SerializeObject(CalculationFields.Where(cf => cf.Direction != CalcFieldDirection.None));
 		}
 
 		/// <summary>
