@@ -1623,8 +1623,7 @@ namespace Quoter.Database
                     {
                         if (reader.Read())
                         {
-                            int ProductID = reader[0].SafeToInt32();
-                            return ProductID;
+                            return reader[0].SafeToInt32();
                         }
                     }
                 }
@@ -1655,8 +1654,7 @@ namespace Quoter.Database
                             if (!reader.IsDBNull(0))
                             {
                                 byte[] raw = (byte[])reader[0];
-                                BitmapImage image = HelperFunctions.ImageFromBytes(raw);
-                                return image;
+                                return HelperFunctions.ImageFromBytes(raw);
                             }
                         }
                     }
