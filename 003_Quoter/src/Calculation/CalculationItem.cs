@@ -56,8 +56,7 @@ namespace Quoter.Calculation
         /// </summary>
         public object Clone()
         {
-            CalculationItem item = this.MemberwiseClone() as CalculationItem;
-            return item;
+            return this.MemberwiseClone();
         }
 
         public CalcValueType StartWith
