@@ -41,9 +41,9 @@ namespace Quoter.AdvancedCalculation.UI
 			var context = sender.GetDataContextObject<CalcField>();
 			if (context != null)
 			{
-				// Cycles the direction forward and wraps back to None after the value 2.
+				// Cycles the direction forward and wraps back to None after Output.
 				context.Direction++;
-				if ((int)context.Direction > 2) context.Direction = CalcFieldDirection.None;
+				if (context.Direction > CalcFieldDirection.Output) context.Direction = CalcFieldDirection.None;
 			}
 
 			var ctx = DataContext as qtProduct;
