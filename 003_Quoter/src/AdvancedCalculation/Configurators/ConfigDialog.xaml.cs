@@ -151,7 +151,7 @@ namespace Quoter.AdvancedCalculation.Configurators
                 wrapMapping.ItemsSource = Maps;
                 // The non-custom path in ProcessParts does not read the import style, so the
                 // choice is fixed and disabled.
-                comboStyle.SelectedIndex = 1;
+                comboStyle.SelectedIndex = (int)ImportStyle.AllRowsAccessories;
                 comboStyle.IsEnabled = false;
             }            
         }
