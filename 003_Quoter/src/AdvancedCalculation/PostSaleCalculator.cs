@@ -140,8 +140,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				a1.SetValue(value);
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				cell.SetValue(value);
 			}
 			catch (Exception) { }
 		}
@@ -151,8 +151,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				a1.SetValue(text);
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				cell.SetValue(text);
 			}
 			catch (Exception) { }
 		}
@@ -167,8 +167,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				result = a1.GetValue().Value.GetResultValueAsString(new CellValueFormat(""));
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				result = cell.GetValue().Value.GetResultValueAsString(new CellValueFormat(""));
 			}
 			catch (Exception) { return string.Empty; }
 			return result;
