@@ -405,23 +405,23 @@ namespace Quoter.AdvancedCalculation
 				// wins.
 				for (int r = range.FromCellReference.ActualRowIndex; r < range.RowsCount + range.FromCellReference.ActualRowIndex; r++)
 				{
-					CellSelection sel1 = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex];
-					RangePropertyValue<ICellValue> cv = sel1.GetValue();
-					var cvalue = cv.Value.GetResultValueAsString(new CellValueFormat(""));
+					CellSelection lookupCell = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex];
+					RangePropertyValue<ICellValue> lookupCellValue = lookupCell.GetValue();
+					var cvalue = lookupCellValue.Value.GetResultValueAsString(new CellValueFormat(""));
 
 					if (string.Equals(cvalue, value))
 					{
 						// The column offset is not checked against the range width, so a large
 						// index reads cells beyond the table.
-						CellSelection sel2 = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex + index_number];
-						RangePropertyValue<ICellValue> cvv = sel2.GetValue();
-						CellValueType type = cvv.Value.ResultValueType;
+						CellSelection resultCell = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex + index_number];
+						RangePropertyValue<ICellValue> resultCellValue = resultCell.GetValue();
+						CellValueType type = resultCellValue.Value.ResultValueType;
 						// Numeric results are parsed back from their unformatted string so the
 						// result stays a number rather than text.
 						if (type == CellValueType.Number)
-							return new NumberExpression(double.Parse(cvv.Value.GetResultValueAsString(new CellValueFormat(""))));
+							return new NumberExpression(double.Parse(resultCellValue.Value.GetResultValueAsString(new CellValueFormat(""))));
 
-						return new StringExpression(cvv.Value.GetResultValueAsString(new CellValueFormat("")));
+						return new StringExpression(resultCellValue.Value.GetResultValueAsString(new CellValueFormat("")));
 					}
 				}
 			}
