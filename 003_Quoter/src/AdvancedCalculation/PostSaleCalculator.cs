@@ -224,18 +224,18 @@ namespace Quoter.AdvancedCalculation
 		{
 			try
 			{
-				var arg1 = context.Arguments[0];
-				var arg2 = context.Arguments[1];
+				var value = context.Arguments[0];
+				var valueIfError = context.Arguments[1];
 
 				// Arrays are reduced to their top-left element, without surfacing errors inside
 				// the array.
 				ConstantExpression firstArgumentExpression = ((RadExpression)context.Arguments[0]).GetValueAsNonArrayConstantExpression(false);
 				if (firstArgumentExpression is ErrorExpression)
 				{
-					return arg2 as RadExpression;
+					return valueIfError as RadExpression;
 				}
 
-				return arg1 as RadExpression;
+				return value as RadExpression;
 			}
 			catch(Exception)
 			{
