@@ -372,7 +372,7 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				ConstantExpression lookup_value = ((RadExpression)context.Arguments[0]).GetValueAsNonArrayConstantExpression(false);
-				string cellReference1 = context.Arguments[1].ToString();
+				string tableArrayReference = context.Arguments[1].ToString();
 
 				int index_number = 1;
 				if (context.Arguments[2] is RadExpression)
@@ -390,11 +390,11 @@ namespace Quoter.AdvancedCalculation
 				index_number--;
 				string value = lookup_value.GetValueAsString();
 				CellReferenceRange range = null;
-				CellReferenceRangeExpression expression1;
+				CellReferenceRangeExpression tableArrayExpression;
 				// Only the first range of the reference is searched.
-				if (NameConverter.TryConvertNamesToCellReferenceRangeExpression(cellReference1, context.Worksheet, context.RowIndex, context.ColumnIndex, out expression1))
+				if (NameConverter.TryConvertNamesToCellReferenceRangeExpression(tableArrayReference, context.Worksheet, context.RowIndex, context.ColumnIndex, out tableArrayExpression))
 				{
-					range = expression1.CellReferenceRanges.FirstOrDefault();
+					range = tableArrayExpression.CellReferenceRanges.FirstOrDefault();
 				}
 				else
 				{
