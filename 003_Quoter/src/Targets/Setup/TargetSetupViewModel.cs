@@ -341,7 +341,7 @@ namespace Quoter.Targets.Setup
             if (schedule == null) return;
             // SelectedUsers stays null until a user row has been picked; no selection adds nothing.
             if (SelectedUsers == null || !SelectedUsers.Any()) return;
-            var itemz = new List<TargetUserViewModel>();
+            var newRows = new List<TargetUserViewModel>();
             if(SelectedUsers.Any())
             {
                 foreach(TargetUserViewModel svm in SelectedUsers)
@@ -361,12 +361,12 @@ namespace Quoter.Targets.Setup
                             idTargetSchedule = schedule.idTargetSchedule
                         }
                     };
-                    itemz.Add(newItem);
+                    newRows.Add(newItem);
                 }
             }
             // The new rows are built first and added afterwards. AddScheduleToList changes
             // m_Users, and SelectedUsers may be a view over that collection.
-            foreach(TargetUserViewModel item in itemz)
+            foreach(TargetUserViewModel item in newRows)
             {
                 AddScheduleToList(item);
             }
