@@ -344,9 +344,8 @@ namespace Quoter.Targets.Setup
             var newRows = new List<TargetUserViewModel>();
             if(SelectedUsers.Any())
             {
-                foreach(TargetUserViewModel svm in SelectedUsers)
+                foreach(TargetUserViewModel u in SelectedUsers)
                 {
-                    TargetUserViewModel u = svm;
                     TargetUserViewModel? newItem = new TargetUserViewModel
                     {
                         Name = u.Name,
