@@ -140,8 +140,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				a1.SetValue(value);
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				cell.SetValue(value);
 			}
 			catch (Exception) { }
 		}
@@ -151,8 +151,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				a1.SetValue(text);
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				cell.SetValue(text);
 			}
 			catch (Exception) { }
 		}
@@ -167,8 +167,8 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				NameConverter.ConvertCellNameToIndex(cellAddress, out int rowIndex, out int columnIndex);
-				var a1 = sheet.Cells[rowIndex, columnIndex];
-				result = a1.GetValue().Value.GetResultValueAsString(new CellValueFormat(""));
+				var cell = sheet.Cells[rowIndex, columnIndex];
+				result = cell.GetValue().Value.GetResultValueAsString(new CellValueFormat(""));
 			}
 			catch (Exception) { return string.Empty; }
 			return result;
@@ -224,18 +224,18 @@ namespace Quoter.AdvancedCalculation
 		{
 			try
 			{
-				var arg1 = context.Arguments[0];
-				var arg2 = context.Arguments[1];
+				var value = context.Arguments[0];
+				var valueIfError = context.Arguments[1];
 
 				// Arrays are reduced to their top-left element, without surfacing errors inside
 				// the array.
 				ConstantExpression firstArgumentExpression = ((RadExpression)context.Arguments[0]).GetValueAsNonArrayConstantExpression(false);
 				if (firstArgumentExpression is ErrorExpression)
 				{
-					return arg2 as RadExpression;
+					return valueIfError as RadExpression;
 				}
 
-				return arg1 as RadExpression;
+				return value as RadExpression;
 			}
 			catch(Exception)
 			{
@@ -372,7 +372,7 @@ namespace Quoter.AdvancedCalculation
 			try
 			{
 				ConstantExpression lookup_value = ((RadExpression)context.Arguments[0]).GetValueAsNonArrayConstantExpression(false);
-				string cellReference1 = context.Arguments[1].ToString();
+				string tableArrayReference = context.Arguments[1].ToString();
 
 				int index_number = 1;
 				if (context.Arguments[2] is RadExpression)
@@ -380,7 +380,7 @@ namespace Quoter.AdvancedCalculation
 					ConstantExpression expression = ((RadExpression)context.Arguments[2]).GetValueAsNonArrayConstantExpression(false);
 					// col_index_num is 1-based as in Excel; it is made 0-based below, so 1 returns
 					// the lookup column itself.
-					index_number = ((RadExpression)expression).IntegerValue();
+					index_number = expression.IntegerValue();
 				}
 				else
 				{
@@ -388,13 +388,13 @@ namespace Quoter.AdvancedCalculation
 				}
 
 				index_number--;
-				string value = ((RadExpression)lookup_value).GetValueAsString();
+				string value = lookup_value.GetValueAsString();
 				CellReferenceRange range = null;
-				CellReferenceRangeExpression expression1;
+				CellReferenceRangeExpression tableArrayExpression;
 				// Only the first range of the reference is searched.
-				if (NameConverter.TryConvertNamesToCellReferenceRangeExpression(cellReference1, context.Worksheet, context.RowIndex, context.ColumnIndex, out expression1))
+				if (NameConverter.TryConvertNamesToCellReferenceRangeExpression(tableArrayReference, context.Worksheet, context.RowIndex, context.ColumnIndex, out tableArrayExpression))
 				{
-					range = expression1.CellReferenceRanges.FirstOrDefault();
+					range = tableArrayExpression.CellReferenceRanges.FirstOrDefault();
 				}
 				else
 				{
@@ -405,23 +405,23 @@ namespace Quoter.AdvancedCalculation
 				// wins.
 				for (int r = range.FromCellReference.ActualRowIndex; r < range.RowsCount + range.FromCellReference.ActualRowIndex; r++)
 				{
-					CellSelection sel1 = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex];
-					RangePropertyValue<ICellValue> cv = sel1.GetValue();
-					var cvalue = cv.Value.GetResultValueAsString(new CellValueFormat(""));
+					CellSelection lookupCell = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex];
+					RangePropertyValue<ICellValue> lookupCellValue = lookupCell.GetValue();
+					var cvalue = lookupCellValue.Value.GetResultValueAsString(new CellValueFormat(""));
 
 					if (string.Equals(cvalue, value))
 					{
 						// The column offset is not checked against the range width, so a large
 						// index reads cells beyond the table.
-						CellSelection sel2 = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex + index_number];
-						RangePropertyValue<ICellValue> cvv = sel2.GetValue();
-						CellValueType type = cvv.Value.ResultValueType;
+						CellSelection resultCell = range.Worksheet.Cells[r, range.FromCellReference.ActualColumnIndex + index_number];
+						RangePropertyValue<ICellValue> resultCellValue = resultCell.GetValue();
+						CellValueType type = resultCellValue.Value.ResultValueType;
 						// Numeric results are parsed back from their unformatted string so the
 						// result stays a number rather than text.
 						if (type == CellValueType.Number)
-							return new NumberExpression(double.Parse(cvv.Value.GetResultValueAsString(new CellValueFormat(""))));
+							return new NumberExpression(double.Parse(resultCellValue.Value.GetResultValueAsString(new CellValueFormat(""))));
 
-						return new StringExpression(cvv.Value.GetResultValueAsString(new CellValueFormat("")));
+						return new StringExpression(resultCellValue.Value.GetResultValueAsString(new CellValueFormat("")));
 					}
 				}
 			}
