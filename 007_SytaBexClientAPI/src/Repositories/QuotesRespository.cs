@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using SytaBex.ClientAPI.Extensions;
 using SytaBex.ClientAPI.Interfaces;
 using SytaBex.ClientAPI.Services;
 using SytaBex.Models;
@@ -378,7 +379,7 @@ namespace SytaBex.ClientAPI.Repositories
         {
             // reference is escaped before it is put into the query string, so characters such as
             // "&" or "#" are kept as part of the value.
-            return await WebService.Post<QuoteHeader, object>($"{BaseResourcePath}/{quoteId}/reference?reference={Uri.EscapeDataString(reference ?? string.Empty)}", null);
+            return await WebService.Post<QuoteHeader, object>($"{BaseResourcePath}/{quoteId}/reference?reference={reference.UrlEncode()}", null);
         }
 
         public async Task<QuoteHeader> SetClosureDate(int quoteId, DateTime closureDate)
