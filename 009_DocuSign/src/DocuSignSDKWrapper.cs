@@ -333,16 +333,14 @@ namespace DocuSign
             for (int i = 0; i < filteredSigners.Count; i++)
             {
                 var signer = filteredSigners[i];
-                var recipient = MapTo<T>(signer);
                 // The position in the full signer list gives each recipient an envelope-wide unique id.
-                typeof(T).GetProperty("RecipientId")?.SetValue(recipient, (signerList.IndexOf(signer) + 1).ToString());
-                result.Add(recipient);
+                result.Add(MapTo<T>(signer, (signerList.IndexOf(signer) + 1).ToString()));
             }
 
             return result;
         }
 
-        private static T MapTo<T>(DocuSignSigner signer) where T : class, new()
+        private static T MapTo<T>(DocuSignSigner signer, string recipientId) where T : class, new()
         {
             if (signer == null)
             {
@@ -364,9 +362,7 @@ namespace DocuSign
             // Map values
             emailProp?.SetValue(instance, signer.Email);
             nameProp?.SetValue(instance, signer.Name);
-            // SignOrder supplies RoutingOrder and an initial RecipientId, which MapToRecipients
-            // replaces with an id unique within the envelope.
-            recipientIdProp?.SetValue(instance, signer.SignOrder.ToString());
+            recipientIdProp?.SetValue(instance, recipientId);
             routingOrderProp?.SetValue(instance, signer.SignOrder.ToString());
 
             return instance;
