@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
@@ -47,16 +46,14 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         }
 
         CombinedDragState _currentCombinedState = new CombinedDragState();
-        readonly AsyncLocal<CombinedDragState> _commitState = new AsyncLocal<CombinedDragState>();
 
         /// <summary>
         /// Runs on the dispatcher because the commit runs on a thread-pool task and the items
         /// sources are bound to the board. Both DestinationState and SourceState must be set by the
         /// time the callback runs.
         /// </summary>
-        private void ReverseOperation()
+        private void ReverseOperation(CombinedDragState combined)
         {
-            CombinedDragState combined = this._commitState.Value ?? this._currentCombinedState;
             _ = Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 foreach (object item in combined.DestinationState.DraggedItems)
@@ -90,11 +87,11 @@ namespace Quoter.DashBoard.Widgets.StageBoard
             if (!state.IsSameControl)
             {
                 CombinedDragState combined = this._currentCombinedState;
-                _ = Task.Run(async () => { this._commitState.Value = combined; await TryCommitDrop(taskBoardState); });
+                _ = Task.Run(() => TryCommitDrop(taskBoardState, combined));
             }
         }
 
-        private async Task TryCommitDrop(TaskBoardColumnDragDropState taskBoardState)
+        private async Task TryCommitDrop(TaskBoardColumnDragDropState taskBoardState, CombinedDragState combined)
         {
             try
             {
@@ -112,7 +109,7 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                         // branch does not set MustCancel.
                         if (await quote.TryMoveToNewStage(destinationStage) == false)
                         {
-                            ReverseOperation();
+                            ReverseOperation(combined);
                             return;
                         }
                     }
@@ -124,16 +121,16 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                     Global.Session.AddNotification(new NotificationMessage("No Access", "You do not have access to change the deal stage of this quote."));
                     // When this flag is set, DragDropCompleted skips the base completion for this
                     // drag.
-                    this._commitState.Value.MustCancel = true;
-                    ReverseOperation();
+                    combined.MustCancel = true;
+                    ReverseOperation(combined);
                     return;
                 }
             }
             catch (Exception ex)
             {
                 Global.Session.AddNotification(new NotificationMessage("Error", $"Unable to change deal stages: {ex.Message}", 5));
-                this._commitState.Value.MustCancel = true;
-                ReverseOperation();
+                combined.MustCancel = true;
+                ReverseOperation(combined);
                 return;
             }
         }
