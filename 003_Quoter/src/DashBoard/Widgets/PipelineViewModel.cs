@@ -309,9 +309,9 @@ namespace Quoter.DashBoard.Widgets
                 .Subscribe(l => RemoveLeadItem(l), ThreadOption.UIThread);
 
             // LeadDeleted carries an object, so only payloads that are lead view models of this
-            // list are removed.
+            // list are removed. It is published from a pool thread too.
             _leadDeletedSubscriptionToken = _eventAggregator.GetEvent<LeadDeleted>()
-                .Subscribe(l => { if (l is PipelineLeadViewModel plv) RemoveLeadItem(plv); });
+                .Subscribe(l => { if (l is PipelineLeadViewModel plv) RemoveLeadItem(plv); }, ThreadOption.UIThread);
 
 
             // The collection is changed, so the handler is marshalled to the UI thread.
