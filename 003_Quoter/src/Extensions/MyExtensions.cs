@@ -478,6 +478,7 @@ namespace Quoter.Extensions
                 {
                     try
                     {
+                        bmi = new BitmapImage();
                         bmi.BeginInit();
                         bmi.CacheOption = BitmapCacheOption.OnLoad;
                         // The retry ignores the embedded colour profile, and null is returned only
