@@ -72,9 +72,8 @@ public class SigningSelector
         if (SigningSelector.Initialized && !reinitialize)
             return;
 
+        // The lookup sets Initialized itself, and a failed lookup leaves it as it was.
         await this.DetermineActiveDocSigningPlugin();
-
-        SigningSelector.Initialized = NoActivePlugins || ActiveIntegrationId.Length > 0;
     }
 
     /// <summary>
