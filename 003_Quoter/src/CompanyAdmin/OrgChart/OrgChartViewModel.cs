@@ -40,6 +40,8 @@ namespace Quoter.CompanyAdmin.OrgChart
             // DataChanged is subscribed only on the source created here, and is re-raised through
             // GraphSourceChange with this view model as sender.
             GraphSource.DataChanged += OnGraphSourceChange;
+            // The session outlives this window, so the handler DownloadOrgChart adds goes at logout.
+            Global.EventAggregator.GetEvent<Quoter.Events.UserLogoutEvent>().Subscribe(() => Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete);
             LayoutType = LayoutType.Tree;
             // Horizontal mind-map tree, 20 units between levels, with animated transitions.
             LayoutSettings = new TreeLayoutSettings()
@@ -86,8 +88,6 @@ namespace Quoter.CompanyAdmin.OrgChart
         {
             Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete;
             Global.Session.GetFullCompanyStructureComplete += Session_GetFullCompanyStructureComplete;
-            // The session outlives this window, so its handler goes at logout.
-            Global.EventAggregator.GetEvent<Quoter.Events.UserLogoutEvent>().Subscribe(() => Global.Session.GetFullCompanyStructureComplete -= Session_GetFullCompanyStructureComplete);
             IsOrgChartDownloaded = true;
             Global.Session.GetFullCompanyStructure(true, true, false);
         }
