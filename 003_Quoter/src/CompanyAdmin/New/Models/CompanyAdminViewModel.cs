@@ -26,14 +26,7 @@ namespace Quoter.CompanyAdmin.New.Models
 
         public CompanyAdminViewModel()
         {
-            // The company loads only for users allowed to manage users. Otherwise CurrentCompany
-            // stays null.
-            if (Global.CurrentSecurity != null && Global.CurrentSecurity.ManageUsers)
-            {
-                // Runs off the calling thread, so CurrentCompany and ErrorMessage are set from a
-                // pool thread.
-                Task.Run(LoadCompany);
-            }
+            OnCompanyAdminRefresh();
 
             // The ribbon's Refresh reloads the company.
             _subscriptionTokens.Add(Global.EventAggregator.GetEvent<Events.CompanyAdminRefresh>().Subscribe(OnCompanyAdminRefresh));
@@ -54,8 +47,12 @@ namespace Quoter.CompanyAdmin.New.Models
 
         private void OnCompanyAdminRefresh()
         {
+            // The company loads only for users allowed to manage users. Otherwise CurrentCompany
+            // stays null.
             if (Global.CurrentSecurity != null && Global.CurrentSecurity.ManageUsers)
             {
+                // Runs off the calling thread, so CurrentCompany and ErrorMessage are set from a
+                // pool thread.
                 Task.Run(LoadCompany);
             }
         }

@@ -105,10 +105,6 @@ namespace Quoter.CompanyAdmin.New.Models
                 OnPropertyChanged("Companies");
                 CompaniesListRefreshed.RaiseOnUIThread(this, null);
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 // Reset whether the load succeeded or failed. A failure leaves Loaded false, and
