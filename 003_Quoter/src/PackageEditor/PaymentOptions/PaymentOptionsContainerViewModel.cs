@@ -368,8 +368,6 @@ namespace Quoter.PackageEditor.PaymentOptions
                         // A null or empty file leaves the current rows untouched.
                         if (importedPaymentOptions != null && importedPaymentOptions.Length > 0)
                         {
-                            Rows.Clear();
-
                             // Ids are reset to 0 so no imported option carries the id stored in
                             // the file.
                             foreach (var po in importedPaymentOptions) po.idPaymentOption = 0;
