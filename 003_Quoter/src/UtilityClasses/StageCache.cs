@@ -36,19 +36,10 @@ namespace Quoter.UtilityClasses
         {
             // Every call uses the same "stages" key, so at most one list is cached for thirty
             // minutes from when it was added.
-            return await _cache.GetOrAddAsync("stages", async () =>
-            {
-                try
-                {
-                    return (await Global.APIClient.Stages.Get()).ToList();
-                }
-                catch (Exception)
-                {
-                    // A failed fetch is passed to the caller and nothing is cached, so the next
-                    // request fetches again.
-                    throw;
-                }
-            }, DateTimeOffset.Now.AddMinutes(StageCacheExpiryMinutes));
+            // A failed fetch is passed to the caller and nothing is cached, so the next request
+            // fetches again.
+            return await _cache.GetOrAddAsync("stages", async () => (await Global.APIClient.Stages.Get()).ToList(),
+                DateTimeOffset.Now.AddMinutes(StageCacheExpiryMinutes));
         }
     }
 }
