@@ -340,7 +340,7 @@ namespace Quoter.Targets.Setup
             var schedule = commandObject as TargetRecurrenceSchedule;
             if (schedule == null) return;
             // SelectedUsers stays null until a user row has been picked; no selection adds nothing.
-            if (SelectedUsers == null || !SelectedUsers.Any()) return;
+            if (SelectedUsers == null) return;
             var newRows = new List<TargetUserViewModel>();
             if(SelectedUsers.Any())
             {
