@@ -65,7 +65,12 @@ namespace Quoter.QuoteView.History
 			IsBusy = true;
 			try
 			{
-				var versionHistoryTuple = await Global.Session.ListQuoteVersions(Quote.QuoteNumber);
+				var quote = Quote;
+				var versionHistoryTuple = await Global.Session.ListQuoteVersions(quote.QuoteNumber);
+				// Moved to another quote during the load: that quote's next visibility change loads
+				// its own history.
+				if (quote != Quote)
+					return;
 				var versionItems = versionHistoryTuple.Item1;
 				var versionApprovals = versionHistoryTuple.Item2;
 
