@@ -60,9 +60,6 @@ namespace Quoter
             }
 
             var quoterSettings = QuoterSettings.Settings;
-            // An unchecked or indeterminate box counts as off.
-            if (checkUseAlternateServer.IsChecked != true)
-                quoterSettings.UseAlternativeServer = false;
 
             if (checkUseAlternateServer.IsChecked == true)
             {
@@ -89,6 +86,11 @@ namespace Quoter
                     existingAlternateServerList.Add(quoterSettings.AlternativeServer);
                     quoterSettings.AlternativeServerList = existingAlternateServerList.ToArray();
                 }
+            }
+            else
+            {
+                // An unchecked or indeterminate box counts as off.
+                quoterSettings.UseAlternativeServer = false;
             }
 
             if (checkUseProxy.IsChecked == true)
