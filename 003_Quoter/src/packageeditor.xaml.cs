@@ -1721,23 +1721,20 @@ public partial class PackageEditorWindow
             }
             else
             {
-                // Only a realised row has a container here; a virtualised row uses the pasted
-                // cell's own column. The loop only finds the column that matches the pasted cell.
+                // Only a realised row has a container here, and its cells must hold the pasted
+                // cell's column; a virtualised row uses the pasted cell's own column.
                 GridViewRow row = this.gridPaymentOptions.ItemContainerGenerator.ContainerFromItem(cellInfo.Item) as GridViewRow;
-                foreach (var column in row?.Cells.Select(cell => cell.Column) ?? new[] { cellInfo.Column })
+                if (row == null || row.Cells.Any(cell => cell.Column == cellInfo.Column))
                 {
-                    if (column == cellInfo.Column)
-                    {
-                        // A throwaway TextBox bound two-way to the column's path pushes the pasted
-                        // text through WPF binding conversion into the item's property, the same
-                        // way typed edits are converted.
-                        TextBox textBox = new TextBox();
-                        textBox.SetBinding(TextBox.TextProperty,
-                            new Binding(bindpath.Path) { Mode = BindingMode.TwoWay });
-                        textBox.DataContext = cellInfo.Item;
-                        textBox?.Text = $"{args.Value}";
-                        textBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
-                    }
+                    // A throwaway TextBox bound two-way to the column's path pushes the pasted
+                    // text through WPF binding conversion into the item's property, the same
+                    // way typed edits are converted.
+                    TextBox textBox = new TextBox();
+                    textBox.SetBinding(TextBox.TextProperty,
+                        new Binding(bindpath.Path) { Mode = BindingMode.TwoWay });
+                    textBox.DataContext = cellInfo.Item;
+                    textBox?.Text = $"{args.Value}";
+                    textBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
                 }
             }
         }
