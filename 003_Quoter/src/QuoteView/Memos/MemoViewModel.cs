@@ -70,7 +70,7 @@ namespace Quoter.QuoteView.Memos
 			Global.EventAggregator.GetEvent<AttachmentDeleted>().Subscribe(a =>
 			{
 				this.Attachments.Remove(a);
-				this._memo.Attachments.Remove(a.Attachment);
+				this._memo.Attachments?.Remove(a.Attachment);
 			}, ThreadOption.UIThread, false);
 		}
 
