@@ -113,6 +113,11 @@ namespace Quoter.QuoteView.Memos
         /// downloading again.
         /// </summary>
         bool _downloaded;
+        /// <summary>
+        /// Set once a new attachment has a server id, cleared when its bytes are uploaded, so a
+        /// failed or cancelled upload is uploaded again on the next save.
+        /// </summary>
+        bool _uploadPending;
         bool _downloading;
         [ChangeTrackingIgnore]
         public bool Downloading
@@ -311,7 +316,8 @@ namespace Quoter.QuoteView.Memos
 
         /// <summary>
         /// New attachments are created first to get a server id, then their bytes are uploaded to
-        /// that id; existing ones only have their metadata updated.
+        /// that id, again on each save until an upload succeeds; existing ones only have their
+        /// metadata updated.
         /// </summary>
         public async Task SaveAndUpload()
         {
@@ -321,9 +327,10 @@ namespace Quoter.QuoteView.Memos
                 // operations never share progress state.
                 cancellationTokenSource?.Cancel(); // cancel any current ops
                 cancellationTokenSource = new CancellationTokenSource(); // new cts for any current ops
-                if (_attachment.idAttachment == 0) // totally new attachment
+                if (_attachment.idAttachment == 0 || _uploadPending) // totally new attachment, or its upload did not finish
                 {
-                    _attachment = await Global.APIClient.Attachments.Create(Attachment);
+                    if (_attachment.idAttachment == 0) _attachment = await Global.APIClient.Attachments.Create(Attachment);
+                    _uploadPending = true;
                     // LocalPath must point to a readable file here; the file length becomes the
                     // progress maximum so Progress can be reported in bytes.
                     ProgressMax = new FileInfo(LocalPath).Length;
@@ -342,6 +349,7 @@ namespace Quoter.QuoteView.Memos
                 // A cancelled upload may still return normally, so the token is checked to avoid
                 // marking the attachment as saved.
                 if (cancellationTokenSource.IsCancellationRequested) throw new OperationCanceledException("Canceled"); 
+                _uploadPending = false;
                 Message = null;
                 // Runs only after success, so a failed upload keeps the attachment flagged as
                 // changed and it can be retried.
