@@ -694,7 +694,7 @@ namespace Quoter.QuoteView.Memos
 						}
 						catch (Exception ex)
 						{
-
+							Global.Session.AddNotification(new NotificationMessage("Unable to save memo", ex.Message));
 						}
 					});
 				}
