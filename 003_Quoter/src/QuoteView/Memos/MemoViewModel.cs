@@ -463,7 +463,7 @@ namespace Quoter.QuoteView.Memos
 				}
 				catch (Exception ex)
 				{
-
+					Global.Session.AddNotification(new NotificationMessage("Unable to save memo", ex.Message));
 				}
 			});
 		}
