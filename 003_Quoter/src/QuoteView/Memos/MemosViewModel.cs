@@ -151,8 +151,10 @@ namespace Quoter.QuoteView.Memos
                 // the next call.
                 _isLoadedForQuote = Quote;
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Global.Session.AddNotification(new NotificationMessage("Unable to load memos", ex.Message));
+            }
             finally
             {
                 IsBusy = false;
