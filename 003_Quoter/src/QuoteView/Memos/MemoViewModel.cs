@@ -70,7 +70,7 @@ namespace Quoter.QuoteView.Memos
 			Global.EventAggregator.GetEvent<AttachmentDeleted>().Subscribe(a =>
 			{
 				this.Attachments.Remove(a);
-				this._memo.Attachments.Remove(a.Attachment);
+				this._memo.Attachments?.Remove(a.Attachment);
 			}, ThreadOption.UIThread, false);
 		}
 
@@ -463,7 +463,7 @@ namespace Quoter.QuoteView.Memos
 				}
 				catch (Exception ex)
 				{
-
+					Global.Session.AddNotification(new NotificationMessage("Unable to save memo", ex.Message));
 				}
 			});
 		}
@@ -694,7 +694,7 @@ namespace Quoter.QuoteView.Memos
 						}
 						catch (Exception ex)
 						{
-
+							Global.Session.AddNotification(new NotificationMessage("Unable to save memo", ex.Message));
 						}
 					});
 				}
