@@ -186,12 +186,12 @@ namespace Quoter.UtilityClasses
 
         private async Task<bool> PopupConfirmationDialog(string messageContent, Stage destinationStage)
         {
-            return await Application.Current.Dispatcher.InvokeAsync<bool>(() =>
+            return await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                bool response = false;
-                // The confirm dialog is shown on the UI thread. Response is read only after the
-                // Closed callback sets it, so the dialog must block until it closes. A dismissed
-                // dialog with a null result counts as No.
+                var response = new TaskCompletionSource<bool>();
+                // The confirm dialog is shown on the UI thread. It does not block, so the answer
+                // comes from the Closed callback through the returned task. A dismissed dialog
+                // with a null result counts as No.
                 RadWindow.Confirm(
                     new Telerik.Windows.Controls.DialogParameters()
                     {
@@ -199,13 +199,13 @@ namespace Quoter.UtilityClasses
                                     "Are you sure you want to continue?",
                         Closed = (o, ea) =>
                         {
-                            response = ea.DialogResult.GetValueOrDefault();
+                            response.TrySetResult(ea.DialogResult.GetValueOrDefault());
                         },
                         Owner = Application.Current.MainWindow
                     });
 
-                return response;
-            });
+                return response.Task;
+            }).Task.Unwrap();
         }
 
         private async Task<ConfirmationAnswer> PopupConfirmationDialogMovingToFirstStageOfStatus(string quoteNumber, Stage destinationStage)
