@@ -211,9 +211,9 @@ namespace Quoter.UtilityClasses
         private async Task<ConfirmationAnswer> PopupConfirmationDialogMovingToFirstStageOfStatus(string quoteNumber, Stage destinationStage)
         {
             // This turns the bool from the dialog into Yes or No. It never returns NotRequired.
-            return (await Application.Current.Dispatcher.InvokeAsync<bool>(() =>
+            return (await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                bool response = false;
+                var response = new TaskCompletionSource<bool>();
                 RadWindow.Confirm(
                     new Telerik.Windows.Controls.DialogParameters()
                     {
@@ -221,13 +221,13 @@ namespace Quoter.UtilityClasses
                                     "Are you sure you want to continue?",
                         Closed = (o, ea) =>
                         {
-                            response = ea.DialogResult.GetValueOrDefault();
+                            response.TrySetResult(ea.DialogResult.GetValueOrDefault());
                         },
                         Owner = Application.Current.MainWindow
                     });
 
-                return response;
-            })) ? ConfirmationAnswer.Yes : ConfirmationAnswer.No;
+                return response.Task;
+            }).Task.Unwrap()) ? ConfirmationAnswer.Yes : ConfirmationAnswer.No;
         }
 
         private async Task<SytaBex.Models.Quote> AcceptQuote(int quoteId, string quoteNumber, Stage destinationStage)
