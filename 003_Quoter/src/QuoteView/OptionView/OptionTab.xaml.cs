@@ -380,6 +380,7 @@ namespace Quoter.QuoteView.OptionView
         {
             var quote = Global.DocManager.ActiveQuote;
             var oldStatus = quote.QuoteStatus;
+            var oldAccepted = quote.Options.FirstOrDefault(o => o.OptionAccepted);
             bool isAccepted = !quote.ActiveOption.OptionAccepted;
 
 
@@ -414,10 +415,13 @@ namespace Quoter.QuoteView.OptionView
                     var confirmationAnswer = await quoteMover.RequestConfirmationMovingToFirstStageInStatus(quote.idQuote,
                         quote.QuoteNumber, quote.QuoteStatus.ToString());
 
-                    // Returning here still runs the finally block, so the busy cursor is reset on
-                    // cancel too.
+                    // On cancel the status and acceptance set above are put back. Returning here
+                    // still runs the finally block, so the busy cursor is reset on cancel too.
                     if (confirmationAnswer == Quoter.UtilityClasses.QuoteStageMover.ConfirmationAnswer.No)
                     {
+                        quote.QuoteStatus = oldStatus;
+                        foreach (qtOption option in quote.Options)
+                            option.OptionAccepted = option == oldAccepted;
                         return;
                     }
 
