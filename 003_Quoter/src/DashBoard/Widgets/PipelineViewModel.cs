@@ -570,9 +570,9 @@ namespace Quoter.DashBoard.Widgets
                         {
                             PipelineQuoteViewModel vm = new PipelineQuoteViewModel(q);
                             vm.StatusChanged += OnQuoteStatusChanged;
-                            // Only GP uses GPValue here. Monthly and Turnover both start with
-                            // SalesValue.
-                            vm.DisplayValue = ViewMode == PipelineViewMode.GP ? vm.GPValue : vm.SalesValue;
+                            // The remembered quote mode picks the value, as in UpdateDisplayAfterSwitch,
+                            // so Leads and Approvals keep the values of the mode they were entered from.
+                            vm.DisplayValue = QuoteViewMode == PipelineViewMode.GP ? vm.GPValue : QuoteViewMode == PipelineViewMode.Monthly ? vm.Monthly : vm.SalesValue;
 
                             Quotes.Add(vm);
                         }
