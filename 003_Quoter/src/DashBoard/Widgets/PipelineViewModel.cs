@@ -680,8 +680,8 @@ namespace Quoter.DashBoard.Widgets
 
                 m_dispatcher.Invoke(() =>
                 {
-                    if (qvm.Status == "Active") TotalActive -= qvm.SalesValue.Value;
-                    else if (qvm.Status == "Draft") TotalDraft -= qvm.SalesValue.Value;
+                    if (qvm.Status == "Active") TotalActive -= qvm.DisplayValue ?? 0;
+                    else if (qvm.Status == "Draft") TotalDraft -= qvm.DisplayValue ?? 0;
 
                     Quotes.Remove(qvm);
                 });
