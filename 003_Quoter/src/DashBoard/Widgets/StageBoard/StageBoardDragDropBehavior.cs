@@ -50,19 +50,20 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         /// <summary>
         /// Runs on the dispatcher because the commit runs on a thread-pool task and the items
         /// sources are bound to the board. Both DestinationState and SourceState must be set by the
-        /// time the callback runs.
+        /// time the callback runs. Cards in moved are already in their new stage on the server, so
+        /// they stay where they were dropped.
         /// </summary>
-        private void ReverseOperation(CombinedDragState combined)
+        private void ReverseOperation(CombinedDragState combined, List<object> moved = null)
         {
             _ = Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 foreach (object item in combined.DestinationState.DraggedItems)
-                    combined.DestinationState.DestinationItemsSource.Remove(item);
+                    if (moved?.Contains(item) != true) combined.DestinationState.DestinationItemsSource.Remove(item);
 
                 // Cards go back at index 0 of the source column, not at their former positions.
                 // With several dragged items, each insert at 0 puts them in reverse order.
                 foreach (object item in combined.SourceState.DraggedItems)
-                    combined.SourceState.SourceItemsSource.Insert(0,item);
+                    if (moved?.Contains(item) != true) combined.SourceState.SourceItemsSource.Insert(0,item);
 
                 combined.Clear();
             });
@@ -102,16 +103,18 @@ namespace Quoter.DashBoard.Widgets.StageBoard
                     // This is null when no stage carries the column's name.
                     Stage destinationStage = GetStage(taskBoardState.TargetColumn.GroupName.ToString());
                     var movingQuotes = taskBoardState.DraggedItems.Cast<StageBoardQuoteViewModel>();
+                    var movedQuotes = new List<object>();
                     foreach (var quote in movingQuotes)
                     {
                         // Moves happen one quote at a time and stop at the first failure.
-                        // ReverseOperation restores every dragged card on the board, but this
-                        // branch does not set MustCancel.
+                        // ReverseOperation puts back every dragged card not yet moved on the
+                        // server, but this branch does not set MustCancel.
                         if (await quote.TryMoveToNewStage(destinationStage) == false)
                         {
-                            ReverseOperation(combined);
+                            ReverseOperation(combined, movedQuotes);
                             return;
                         }
+                        movedQuotes.Add(quote);
                     }
                     Global.EventAggregator.GetEvent<Quoter.Events.StageBoardDragDropSuccess>().Publish();
                     return;
