@@ -200,17 +200,17 @@ namespace Quoter.DashBoard.Widgets.StageBoard
         {
             return await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                bool response = false;
+                var response = new TaskCompletionSource<bool>();
                 RadWindow.Confirm(
                 new DialogParameters()
                 {
                     Content = $"Moving {messageContent} to {destinationStage.Name} will set the status to {destinationStage.MainStatus}.\r\n" +
                     $"Are you sure you want to continue?",
-                    Closed = (object o, WindowClosedEventArgs ea) => { response = ea.DialogResult.GetValueOrDefault(); },
+                    Closed = (object o, WindowClosedEventArgs ea) => { response.TrySetResult(ea.DialogResult.GetValueOrDefault()); },
                     Owner = Global.TheMainWindow.ParentOfType<Window>()
                 });
-                return response;
-            });
+                return response.Task;
+            }).Task.Unwrap();
         }
 
         private async Task<bool> AcceptQuote(StageBoardQuoteViewModel quote, Stage destinationStage)
