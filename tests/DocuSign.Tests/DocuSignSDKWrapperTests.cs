@@ -47,7 +47,9 @@ public class DocuSignSDKWrapperTests : IAsyncLifetime
             FormFields =
             [
                 new("esignCompany_1") { FormFieldInfo = new AnchorTabInfo { FieldName = "esignCompany_1", AnchorText = "cb-1", SignerNumber = 1, DocuSignFieldType = DocuSignFieldType.Check, Selected = true } },
-                new("esignSsn_2") { FormFieldInfo = new AnchorTabInfo { FieldName = "esignSsn_2", AnchorText = "ssn-2", SignerNumber = 2, DocuSignFieldType = DocuSignFieldType.Text } }
+                new("esignSsn_2") { FormFieldInfo = new AnchorTabInfo { FieldName = "esignSsn_2", AnchorText = "ssn-2", SignerNumber = 2, DocuSignFieldType = DocuSignFieldType.Text } },
+                new("esignZip5_1") { FormFieldInfo = new AnchorTabInfo { FieldName = "esignZip5_1", AnchorText = "zip-1", SignerNumber = 1, DocuSignFieldType = DocuSignFieldType.Text } },
+                new("esignZip5Dash4_1") { FormFieldInfo = new AnchorTabInfo { FieldName = "esignZip5Dash4_1", AnchorText = "zip4-1", SignerNumber = 1, DocuSignFieldType = DocuSignFieldType.Text } }
             ]
         };
 
@@ -58,6 +60,7 @@ public class DocuSignSDKWrapperTests : IAsyncLifetime
         var bob = signers[1]["tabs"];
         Assert.Equal("/s#1/", (string)ann["signHereTabs"][0]["anchorString"]);
         Assert.Equal("esignCompany_1", (string)ann["companyTabs"][0]["tabLabel"]);
+        Assert.Equal(["esignZip5_1", "esignZip5Dash4_1"], ann["zipTabs"].AsArray().Select(t => (string)t["tabLabel"]));
         Assert.Equal("true", (string)ann["checkboxTabs"][0]["selected"]);
         Assert.Equal("/ds#2/", (string)bob["dateSignedTabs"][0]["anchorString"]);
         Assert.Equal("esignSsn_2", (string)bob["ssnTabs"][0]["tabLabel"]);
