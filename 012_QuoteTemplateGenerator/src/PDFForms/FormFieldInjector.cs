@@ -254,7 +254,6 @@ namespace QuoteTemplateGenerator.PDFForms
                 // the settings background colour.
                 editor.GraphicProperties.FillColor = w.IsPrintable ? field.OriginalTextFragment.Fill : _settings.WidgetBackgroundColour;
 
-                page.Content.AddTextFragment(field.Value ?? string.Empty);
                 editor.DrawText(field.Value ?? string.Empty);
 
                 w.Content.NormalContentSource = form.FormSource;
