@@ -137,6 +137,7 @@ namespace Quoter.ImportExport.Contacts
             // Blank cells leave the row's defaults in place, so an empty IsActive cell stays true
             // from ContactImportRow while an empty IsPrimary stays false.
             if (string.IsNullOrWhiteSpace(cellValue)) return;
+            row.AppliedFields.Add(fieldName);
 
             // Case labels must match the names from ContactExportImportHelper.CSVHeaders()
             // exactly; an unmatched destination name is silently ignored.
@@ -271,21 +272,22 @@ namespace Quoter.ImportExport.Contacts
                                 continue;
                             }
                             // Update existing contact — preserve the already-attached model instance
-                            existing.ContactFirstName = apiContact.ContactFirstName;
-                            existing.ContactLastName = apiContact.ContactLastName;
-                            existing.Salutation = apiContact.Salutation;
-                            existing.Email = apiContact.Email;
-                            existing.Phone = apiContact.Phone;
-                            existing.MobileNumber = apiContact.MobileNumber;
-                            existing.ContactPosition = apiContact.ContactPosition;
-                            existing.Department = apiContact.Department;
-                            existing.PhysicalAddress = apiContact.PhysicalAddress;
-                            existing.PostalAddress = apiContact.PostalAddress;
-                            existing.DeliveryAddress = apiContact.DeliveryAddress;
-                            existing.Notes = apiContact.Notes;
-                            existing.IsPrimary = apiContact.IsPrimary;
-                            existing.IsAlternate = apiContact.IsAlternate;
-                            existing.IsActive = apiContact.IsActive;
+                            // Fields the row left blank or unmapped keep their stored values.
+                            existing.ContactFirstName = apiContact.ContactFirstName ?? existing.ContactFirstName;
+                            existing.ContactLastName = apiContact.ContactLastName ?? existing.ContactLastName;
+                            existing.Salutation = apiContact.Salutation ?? existing.Salutation;
+                            existing.Email = apiContact.Email ?? existing.Email;
+                            existing.Phone = apiContact.Phone ?? existing.Phone;
+                            existing.MobileNumber = apiContact.MobileNumber ?? existing.MobileNumber;
+                            existing.ContactPosition = apiContact.ContactPosition ?? existing.ContactPosition;
+                            existing.Department = apiContact.Department ?? existing.Department;
+                            existing.PhysicalAddress = apiContact.PhysicalAddress ?? existing.PhysicalAddress;
+                            existing.PostalAddress = apiContact.PostalAddress ?? existing.PostalAddress;
+                            existing.DeliveryAddress = apiContact.DeliveryAddress ?? existing.DeliveryAddress;
+                            existing.Notes = apiContact.Notes ?? existing.Notes;
+                            if (row.AppliedFields.Contains("IsPrimary")) existing.IsPrimary = apiContact.IsPrimary;
+                            if (row.AppliedFields.Contains("IsAlternate")) existing.IsAlternate = apiContact.IsAlternate;
+                            if (row.AppliedFields.Contains("IsActive")) existing.IsActive = apiContact.IsActive;
                             countUpdated++;
                         }
                         else
@@ -439,6 +441,8 @@ namespace Quoter.ImportExport.Contacts
         public string ClientName { get; set; }
         public int ContactID { get; set; }
         public qtClientContact Contact { get; set; } = new qtClientContact { IsActive = true };
+        // Destination fields that a non-blank cell set on this row.
+        public HashSet<string> AppliedFields { get; } = new HashSet<string>();
         public string ValidationError { get; set; }
     }
 }
