@@ -1727,6 +1727,7 @@ namespace Quoter
             try
             {
                 SecCom.EncodedParam eParam = new SecCom.EncodedParam();
+                eParam["UserID"] = userId;
 
                 Quoter.QuoterWebService.SWWebParam baReturn = Service.GetUserTeamID(CreateWebParam(eParam));
 
