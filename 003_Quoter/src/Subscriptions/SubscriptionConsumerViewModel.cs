@@ -164,9 +164,8 @@ public class SubscriptionConsumerViewModel : ViewModelBase
                     }
                     catch (Exception ce)
                     {
-                        // This alert is raised from a background thread, not through the
-                        // dispatcher.
-                        RadWindow.Alert("Unable to remove subscription to catalog: " + ce.Message);
+                        // The alert is a window, so it is raised on the UI thread.
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert("Unable to remove subscription to catalog: " + ce.Message)));
                     }
                 });
             }
