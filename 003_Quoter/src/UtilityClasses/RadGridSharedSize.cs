@@ -88,11 +88,16 @@ namespace Quoter.UtilityClasses
         private static void OnSharedSizeGroupChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             GridViewColumn col = d as GridViewColumn;
-            // Only columns that already belong to a RadGridView are handled. A group set before
-            // the column is attached to a grid has no effect.
+            // Only columns that belong to a RadGridView are handled. A group set before the
+            // column is attached to a grid (as markup does) is handled again once the dispatcher
+            // reaches Loaded priority, if the column is in a grid by then.
             if (col == null) return;
             RadGridView grid = col.DataControl as RadGridView;
-            if (grid == null) return;
+            if (grid == null)
+            {
+                col.Dispatcher.BeginInvoke(new Action(() => { if (col.DataControl is RadGridView) OnSharedSizeGroupChange(d, e); }), System.Windows.Threading.DispatcherPriority.Loaded);
+                return;
+            }
 
             string newValue = GetRadSharedSizeGroup(d);
             // Clearing the group on any one column unhooks the handlers for the whole grid, which
