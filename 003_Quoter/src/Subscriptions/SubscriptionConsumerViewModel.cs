@@ -30,17 +30,26 @@ public class SubscriptionConsumerViewModel : ViewModelBase
             // Load the subscriptions
             Task.Run(async () =>
             {               
-                var subs = await Global.Session.GetSubscriptions();
-
-                // ObservableCollection changes must happen on the UI thread, hence the dispatcher.
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                try
                 {
-                    foreach (DataObjects.Web.Subscription sub in subs)
+                    var subs = await Global.Session.GetSubscriptions();
+
+                    // ObservableCollection changes must happen on the UI thread, hence the dispatcher.
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        var s = new SubscriptionItemViewModel(sub);
-                        m_Subscriptions.Add(s);
-                    }
-                }));
+                        foreach (DataObjects.Web.Subscription sub in subs)
+                        {
+                            var s = new SubscriptionItemViewModel(sub);
+                            m_Subscriptions.Add(s);
+                        }
+                    }));
+                }
+                catch (Exception ce)
+                {
+                    // Nothing awaits this task, so a failed load is shown here rather than as an
+                    // empty list.
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert("Unable to load subscriptions: " + ce.Message)));
+                }
             });
         }
     }
