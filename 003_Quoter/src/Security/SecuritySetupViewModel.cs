@@ -108,9 +108,9 @@ namespace Quoter.Security
             }
             else
             {
-                // Both queries are deferred. They run against Items on the background task, once
-                // for the save list and again when clearing Dirty.
-                IEnumerable<SecurityViewItem> dirtyObjects = Items.Where(si => si.Dirty);
+                // The dirty items are listed here on the UI thread, so an item that becomes dirty
+                // while the save runs is neither sent nor cleared, and stays dirty for the next save.
+                IEnumerable<SecurityViewItem> dirtyObjects = Items.Where(si => si.Dirty).ToList();
                 IEnumerable<SecurityObject> objectsToSave = dirtyObjects.Select(si => { return (SecurityObject)si; });
                 // The save runs off the UI thread, so the command returns before the server
                 // answers. The outcome is reported only through the notification.
