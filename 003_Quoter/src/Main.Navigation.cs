@@ -593,8 +593,13 @@ namespace Quoter
             // The export module tries to read this named pipe to get the user information.
             using (var writer = new NamedPipeServerStream("{2F536502-E4F6-44CE-8430-30288727B070}"))
             {
-                // Wait for the exporter program to connect
-                writer.WaitForConnection();
+                // Wait for the exporter program to connect; one that fails to start or never
+                // connects is reported after 30 seconds instead of blocking the window for good.
+                if (!writer.WaitForConnectionAsync().Wait(TimeSpan.FromSeconds(30)))
+                {
+                    MessageBox.Show("The exporter did not connect.");
+                    return;
+                }
                 using (var sw = new StreamWriter(writer))
                 {
                     sw.AutoFlush = true;
