@@ -304,6 +304,8 @@ namespace Quoter.AdvancedCalculation
 		internal string? TempBaseFile{ get; set; }
 
 		Telerik.Documents.Spreadsheet.Model.Workbook m_workbook;
+		// The blank workbook LoadWorkbook puts in place when loading fails.
+		Telerik.Documents.Spreadsheet.Model.Workbook m_loadFailedWorkbook;
 		public Telerik.Documents.Spreadsheet.Model.Workbook Workbook
 		{
 			get { return m_workbook; }
@@ -352,8 +354,10 @@ namespace Quoter.AdvancedCalculation
 
 			catch (Exception ex)
 			{
-				// just to be safe
-				this.Workbook = new Telerik.Documents.Spreadsheet.Model.Workbook();
+				// The failure is logged and a blank workbook stands in, so callers still have one;
+				// SaveWorkbookToXml does not write it over the stored bytes.
+				Global.Session.RemoteLogTrace(ex);
+				this.Workbook = m_loadFailedWorkbook = new Telerik.Documents.Spreadsheet.Model.Workbook();
 			}
 			finally
 			{
@@ -367,6 +371,9 @@ namespace Quoter.AdvancedCalculation
 
 		internal void SaveWorkbookToXml()
 		{
+				// The stand-in for a workbook that failed to load would replace the stored bytes
+				// with a blank workbook, so they are kept.
+				if (m_loadFailedWorkbook != null && m_workbook == m_loadFailedWorkbook) return;
 				using (var stream = new System.IO.MemoryStream())
 				{
 					try

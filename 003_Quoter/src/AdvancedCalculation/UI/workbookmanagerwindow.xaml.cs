@@ -102,8 +102,9 @@ namespace Quoter.AdvancedCalculation.UI
         }
 
         /// <summary>
-        /// Every workbook loaded in this window is written to XML and marked for the next package
-        /// save, while deleted ones are only recorded for deletion.
+        /// Every workbook loaded in this window is written to XML (one that failed to load keeps its
+        /// stored bytes) and marked for the next package save, while deleted ones are only recorded
+        /// for deletion.
         /// </summary>
         private void OnOK_Click(object sender, RoutedEventArgs e)
         {
