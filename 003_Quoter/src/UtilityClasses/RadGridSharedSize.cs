@@ -126,10 +126,11 @@ namespace Quoter.UtilityClasses
                     }
                 }
 
-                // register on the grid
+                // register on the grid. Removing the handlers first keeps repeated group
+                // assignments, one for each grouped column, from attaching them more than once.
+                grid.ColumnWidthChanging -= Grid_ColumnWidthChanging;
                 grid.ColumnWidthChanging += Grid_ColumnWidthChanging;
-                // Removing the handlers first keeps repeated group assignments from attaching them
-                // more than once.
+                grid.ColumnWidthChanged -= Grid_ColumnWidthChanged;
                 grid.ColumnWidthChanged += Grid_ColumnWidthChanged;
             }
         }
