@@ -605,7 +605,7 @@ namespace Quoter.QuoteView.Memos
 		internal async Task Save()
 		{
 			if (_memo.MemoType == MemoType.Reminder)
-				_memo.ReminderNotificationDate = TimeBefore.CalculateRelativeDate(_memo.ReminderDate.Value);
+				_memo.ReminderNotificationDate = _memo.ReminderDate.HasValue ? TimeBefore.CalculateRelativeDate(_memo.ReminderDate.Value) : null;
 
 			foreach (var att in this.Attachments.Where(a => a.IsChanged() && a.IsValidForUpload))
 			{
