@@ -377,24 +377,31 @@ namespace Quoter.QuoteView.Memos
             Downloading = true;
             cancellationTokenSource?.Cancel(); // cancel any current ops
             cancellationTokenSource = new CancellationTokenSource(); // new cts for any current ops
-            using (var fileStream = await OpenOutputFileStream(saveAs))
+            try
             {
-                if (fileStream == null)
+                using (var fileStream = await OpenOutputFileStream(saveAs))
                 {
-                    Downloading = false;
-                    cancellationTokenSource.Cancel();
-                    return;
+                    if (fileStream == null)
+                    {
+                        Downloading = false;
+                        cancellationTokenSource.Cancel();
+                        return;
+                    }
+                    using (var downloadStream = await Global.APIClient.Attachments.Download(_attachment.idAttachment, cancellationTokenSource.Token))
+                    {
+                        Progress = 0;
+                        // Progress is counted in bytes, so the maximum is the stream length; Length
+                        // must be supported by the returned stream.
+                        ProgressMax = downloadStream.Length;
+                        await DownloadFromStream(downloadStream, fileStream);
+                        Downloading = false;
+                        _downloaded = true;
+                    }
                 }
-                using (var downloadStream = await Global.APIClient.Attachments.Download(_attachment.idAttachment, cancellationTokenSource.Token))
-                {
-                    Progress = 0;
-                    // Progress is counted in bytes, so the maximum is the stream length; Length
-                    // must be supported by the returned stream.
-                    ProgressMax = downloadStream.Length;
-                    await DownloadFromStream(downloadStream, fileStream);
-                    Downloading = false;
-                    _downloaded = true;
-                }
+            }
+            finally
+            {
+                Downloading = false;
             }
         }
 
