@@ -469,7 +469,8 @@ namespace Quoter.ServerQuoteBrowser
 
                     return toReturn;
                 });
-                Quotes.AddRangeBulk(toAdd);
+                // An append adds to the list the grid is bound to, so it runs on the UI thread.
+                Application.Current.Dispatcher.Invoke(() => Quotes.AddRangeBulk(toAdd));
                 // Records the requested range, not the narrower range actually fetched. The next
                 // append compares against the whole range the user asked for.
                 _lastFetchFromDate = _dateFrom;
