@@ -1461,6 +1461,7 @@ namespace Quoter.Integration
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
