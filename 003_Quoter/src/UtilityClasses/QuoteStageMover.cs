@@ -232,8 +232,8 @@ namespace Quoter.UtilityClasses
 
         private async Task<SytaBex.Models.Quote> AcceptQuote(int quoteId, string quoteNumber, Stage destinationStage)
         {
-            // Index 0, the first option, is used when there is only one option, or when the server
-            // copy already marks an option as accepted.
+            // Index 0, the first option, is used when no option is accepted yet and the quote has
+            // only one option.
             int? acceptedOptionIndex = 0;
             if (Global.DocManager.ActiveQuote?.QuoteNumber == quoteNumber)
             {
@@ -278,8 +278,10 @@ namespace Quoter.UtilityClasses
             else //if it's not the active quote...
             {
                 // A quote that is not open is fetched in full only to check how many options it
-                // has and whether one is already accepted.
+                // has and which one, if any, is already accepted.
                 SytaBex.Models.Quote quoteFull = await Global.APIClient.Quotes.GetFull(quoteId);
+                acceptedOptionIndex = quoteFull.Options.IndexOf(quoteFull.Options.FirstOrDefault(o => o.OptionAccepted));
+                if (acceptedOptionIndex == -1) acceptedOptionIndex = 0; //default to first option if not accepted.
                 if (quoteFull.Options.Count > 1 && !quoteFull.Options.Any(o => o.OptionAccepted))
                 {
                     //Query the user to find out.
