@@ -445,9 +445,17 @@ namespace Quoter.QuoteView.OptionView
                             }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    throw;
+                    // Nothing awaits this task, so a failed save or move is shown here and the
+                    // status and acceptance set above are put back, as on cancel.
+                    await Application.Current.Dispatcher.InvokeAsync(() =>
+                    {
+                        quote.QuoteStatus = oldStatus;
+                        foreach (qtOption option in quote.Options)
+                            option.OptionAccepted = option == oldAccepted;
+                        System.Windows.MessageBox.Show(ex.Message, "Failed changing status", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    });
                 }
                 finally
                 {
