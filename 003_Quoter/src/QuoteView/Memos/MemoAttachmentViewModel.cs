@@ -383,7 +383,6 @@ namespace Quoter.QuoteView.Memos
                 {
                     if (fileStream == null)
                     {
-                        Downloading = false;
                         cancellationTokenSource.Cancel();
                         return;
                     }
@@ -394,7 +393,6 @@ namespace Quoter.QuoteView.Memos
                         // must be supported by the returned stream.
                         ProgressMax = downloadStream.Length;
                         await DownloadFromStream(downloadStream, fileStream);
-                        Downloading = false;
                         _downloaded = true;
                     }
                 }
